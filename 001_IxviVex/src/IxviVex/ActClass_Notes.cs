@@ -1,0 +1,81 @@
+using System;
+using System.Windows.Forms;
+using System.Web;
+using System.Net.Mail;
+using System.Net.Security;
+using System.Runtime.CompilerServices;
+using Microsoft.VisualBasic;
+using Microsoft.CSharp;
+using Act.Framework.Opportunities;
+using Act.Framework.Activities;
+using Act.Framework.Contacts;
+using Act.Framework.Companies;
+using Act.Framework.DataAccess;
+using Act.Framework.Groups;
+using Act.Framework.Lookups;
+using Act.Framework.MutableEntities;
+using Act.Framework.Notes;
+using Act.Framework.Persons;
+using Act.Framework.Runtime;
+using Act.Framework.Security;
+using Act.Framework.Serialization;
+using Act.Framework.Sync;
+using Act.Framework.Links;
+using Act.Framework.Notifications;
+
+using Act.Shared;
+using Act.Shared.Serialization;
+using Act.Shared.Collections;
+using Act.Framework;
+using Act.Framework.Documents;
+using Act.Framework.Credentials;
+using Act.Framework.AuditTrail;
+
+
+using Act.Shared.Logic;
+using Act.Shared.Utilities;
+using Act.Shared.Syncronization;
+using Act.Shared.Licensing;
+
+using Act.UI;
+using Act.UI.Core;
+using System.Diagnostics.CodeAnalysis;
+
+namespace IxviVex
+{
+    /// <summary>
+    /// Wraps note creation for contacts, using the framework and application taken from the
+    /// ActClass2 passed in.
+    /// </summary>
+    public class ActClass_Notes
+    {
+        private ActClass2 ACTCLASS;
+
+        private ActFramework manactour;
+        private ActApplication manactapp;
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ActClass_Notes(ActClass2 _ActClass2)
+        {
+            ACTCLASS = _ActClass2;
+
+            manactour = ACTCLASS.Framework;
+            manactapp = ACTCLASS.actapp;
+        }
+
+
+        /// <summary>
+        /// Every note created here gets the ResponseReceived system type, whatever the details say,
+        /// so callers cannot choose another type.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)] public Note addNote(Contact _Contact, DateTime _DateTime, string _Details, bool _isPrivate)
+        {
+            NoteType ntyNoteType = new NoteType(SystemNoteType.ResponseReceived);
+            Note ntyNote = manactour.Notes.CreateNote(ntyNoteType, _Details, _DateTime, _isPrivate, _Contact);
+            // CreateNote only builds the note. Update is what saves it, so the returned note is
+            // already stored.
+            ntyNote.Update();
+            return ntyNote;
+        }
+
+    }
+}

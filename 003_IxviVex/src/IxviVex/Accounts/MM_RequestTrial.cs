@@ -1,0 +1,19 @@
+using System.Windows.Forms;
+using Act.Framework;
+using Act.Framework.Email;
+using Act.Framework.Licensing;
+using CommonToday;
+using FrameworkToday;
+using GuiToday;
+using CustomerProfiles;
+using IxviVex.ToolBoxMiddle;
+
+namespace IxviVex.Accounts
+{
+    /// <summary>
+    /// The class has no members, so the using directives above do nothing at runtime.
+    /// </summary>
+    public class MM_RequestTrial
+    {
+    }
+}

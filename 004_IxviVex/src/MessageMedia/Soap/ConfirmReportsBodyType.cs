@@ -1,0 +1,30 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Xml.Serialization;
+
+namespace IxviVex.MessageMedia.Soap {
+    [GeneratedCode("System.Xml", "4.8.3752.0")]
+    [DebuggerStepThrough]
+    [DesignerCategory("code")]
+    [Serializable]
+    [XmlType(Namespace = "http://xml.m4u.com.au/2009")]
+    public class ConfirmReportsBodyType
+    {
+        private ConfirmItemType[] reports_;
+
+        [XmlArrayItem("report", IsNullable = false)]
+        public ConfirmItemType[] reports
+        {
+            get
+            {
+                return reports_;
+            }
+            set
+            {
+                this.reports_ = value;
+            }
+        }
+    }
+}

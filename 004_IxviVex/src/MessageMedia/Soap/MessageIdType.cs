@@ -1,0 +1,30 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Xml.Serialization;
+
+namespace IxviVex.MessageMedia.Soap {
+    [GeneratedCode("System.Xml", "4.8.3752.0")]
+    [DebuggerStepThrough]
+    [DesignerCategory("code")]
+    [Serializable]
+    [XmlType(Namespace = "http://xml.m4u.com.au/2009")]
+    public class MessageIdType
+    {
+        private uint messageId_;
+
+        [XmlAttribute]
+        public uint messageId
+        {
+            get
+            {
+                return this.messageId_;
+            }
+            set
+            {
+                this.messageId_ = value;
+            }
+        }
+    }
+}
