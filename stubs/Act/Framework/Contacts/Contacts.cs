@@ -1,0 +1,88 @@
+// Stand-in for the Act! SDK: contacts, their lists, field descriptors and manager. Called members only.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Act.Framework.Database;
+using Act.Framework.MutableEntities;
+using Act.Shared.Collections;
+
+namespace Act.Framework.Contacts
+{
+    /// <summary>A contact record.</summary>
+    public partial class Contact : MutableEntity
+    {
+        internal Contact(ActFramework framework, Record record) : base(framework, record) { }
+
+        public string FullName
+        {
+            get
+            {
+                string full = Record.GetString("FULLNAME");
+                if (!string.IsNullOrEmpty(full)) return full;
+                return (Record.GetString("FIRSTNAME") + " " + Record.GetString("LASTNAME")).Trim();
+            }
+        }
+
+        public string FirstName { get { return Record.GetString("FIRSTNAME"); } }
+        public string LastName { get { return Record.GetString("LASTNAME"); } }
+        public string Company { get { return Record.GetString("COMPANYNAME"); } }
+        public Guid CompanyID { get { return Record.GetGuid("COMPANYID"); } }
+        public string EmailAddress { get { return Record.GetString("EMAIL"); } }
+        public Guid RecordManagerID { get { return Record.GetGuid("RECORDMANAGERID"); } }
+
+        public override string ToString() { return FullName; }
+    }
+
+    /// <summary>A list of contacts.</summary>
+    public partial class ContactList : MutableEntityList<Contact>
+    {
+        internal ContactList(IEnumerable<Contact> items) : base(items) { }
+    }
+
+    /// <summary>A contact field.</summary>
+    public partial class ContactFieldDescriptor : MutableEntityFieldDescriptor
+    {
+        internal ContactFieldDescriptor(FieldDefinition definition) : base(definition) { }
+    }
+
+    /// <summary>Reaches the contacts of the database.</summary>
+    public partial class ContactManager : EntityManagerBase<Contact, ContactFieldDescriptor>
+    {
+        internal const string EntityName = "Contact";
+
+        internal ContactManager(ActFramework framework) : base(framework, EntityName) { }
+
+        internal override Contact Wrap(Record record) { return new Contact(Framework, record); }
+
+        public ContactFieldDescriptor[] GetContactFieldDescriptors() { return AllDescriptors(); }
+
+        public ContactFieldDescriptor GetContactFieldDescriptor(string name, FieldNameType nameType)
+        {
+            return FindDescriptor(name, nameType);
+        }
+
+        /// <summary>A field by its real name ("TABLE.COLUMN") when <paramref name="isRealName"/>, else by any of its names.</summary>
+        public ContactFieldDescriptor GetContactFieldDescriptor(string name, bool isRealName)
+        {
+            return FindDescriptor(name, FieldNameType.Unspecified);
+        }
+
+        public ContactList GetContacts(SortCriteria[] sort) { return new ContactList(Fetch(Records(), sort)); }
+
+        public ContactList GetContactsByID(SortCriteria[] sort, Guid[] ids) { return new ContactList(FetchByID(sort, ids)); }
+
+        public ContactList GetContactAsContactList(Contact contact) { return new ContactList(contact == null ? new Contact[0] : new[] { contact }); }
+
+        /// <summary>A new contact; it is stored when it is updated.</summary>
+        public Contact CreateContact() { return Wrap(NewRecord()); }
+    }
+}
+
+namespace Act.Framework
+{
+    public partial class ActFramework
+    {
+        private Contacts.ContactManager contacts;
+        public Contacts.ContactManager Contacts { get { return contacts ?? (contacts = new Contacts.ContactManager(this)); } }
+    }
+}

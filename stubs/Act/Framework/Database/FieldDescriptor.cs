@@ -1,0 +1,175 @@
+// Stand-in for the Act! SDK: field descriptors, their data types and attributes. Called members only.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+
+namespace Act.Framework.Database
+{
+    /// <summary>Kinds of field value. The plug-ins name each of these; their values carry no meaning here.</summary>
+    public enum FieldDataType
+    {
+        Character, String, Text, Memo, Note, Uppercase, UpperCase, Lowercase, LowerCase, InitialCaps, Initials,
+        CharacterJustified, CharacterLimited, CharacterFormatted, CharacterDelimited, Char, CharString, CharStringMtp,
+        TextMtp, TextBox, MemoString, AnsiMemo, AnsiString, Alpha, AlphaNumeric, FixedString, VariableString, VariableChar,
+        LongVariableChar, UniqueString, NumericString, URL, Email, Image, File, BlobData,
+        Date, DateTime, Time, FullNumericDate, ShortDate, ShortTime, SQLDate, AnnualEvent, AnnualEventValue, DateTimeOffset,
+        DateTimeMtp, DateTimeInternal, DateTimeExternal, DateTimeAlternative, DateTimeLegacy, DateTimeOleDB, DateTimeTimeZone,
+        DateTimeType, DateTimeValue, DateValue, DateOnly, DateAndTime, SmallDateTime, TimeValue, TimeOnly,
+        Currency, CurrencyValue, Decimal, DecimalCurrency, DecimalNonCurrency, Number, Numeric, NumericDiscreet, Integer,
+        IntegerValue, Int, Double, Real, Rate, Percent, PercentLink, MonetaryWExternal, MonetaryWEmbedded, AutoNumType, SerialNumber,
+        Boolean, Bool, Flag, Logical, LogicalYesNo, YesNo, BitField,
+        Phone, PhoneNumber, PhoneValue, LookupPhoneNumber,
+    }
+
+    /// <summary>The attributes a field descriptor carries, by kind.</summary>
+    public enum FieldProperty
+    {
+        DefaultValue, Length, Mask, MaskFormat, PickList, DropdownList, Precision, DecimalPrecision,
+    }
+
+    /// <summary>Base of every field attribute.</summary>
+    public abstract class FieldDescriptorAttribute
+    {
+        internal abstract FieldProperty Property { get; }
+    }
+
+    public class DefaultValueAttribute : FieldDescriptorAttribute
+    {
+        public DefaultValueAttribute(object defaultValue) { DefaultValue = defaultValue; }
+        public object DefaultValue { get; private set; }
+        internal override FieldProperty Property { get { return FieldProperty.DefaultValue; } }
+    }
+
+    public class LengthAttribute : FieldDescriptorAttribute
+    {
+        public LengthAttribute(int length) { Length = length; }
+        public int Length { get; private set; }
+        internal override FieldProperty Property { get { return FieldProperty.Length; } }
+    }
+
+    public class MaskAttribute : FieldDescriptorAttribute
+    {
+        public MaskAttribute(string mask) { Mask = mask; }
+        public string Mask { get; private set; }
+        internal override FieldProperty Property { get { return FieldProperty.Mask; } }
+    }
+
+    public class DecimalPrecisionAttribute : FieldDescriptorAttribute
+    {
+        public DecimalPrecisionAttribute(int leftPrecision, int rightPrecision) { LeftPrecision = leftPrecision; RightPrecision = rightPrecision; }
+        public int LeftPrecision { get; private set; }
+        public int RightPrecision { get; private set; }
+        internal override FieldProperty Property { get { return FieldProperty.DecimalPrecision; } }
+    }
+
+    /// <summary>The attributes of one field, reached by property or by attribute type.</summary>
+    public class FieldDescriptorAttributeCollection : IEnumerable<FieldDescriptorAttribute>
+    {
+        private readonly List<FieldDescriptorAttribute> items = new List<FieldDescriptorAttribute>();
+
+        public FieldDescriptorAttribute this[FieldProperty property]
+        {
+            get { return items.FirstOrDefault(a => a.Property == property); }
+            set
+            {
+                items.RemoveAll(a => a.Property == property);
+                if (value != null) items.Add(value);
+            }
+        }
+
+        public object this[Type attributeType]
+        {
+            get { return items.FirstOrDefault(a => attributeType.IsInstanceOfType(a)); }
+        }
+
+        public int Count { get { return items.Count; } }
+
+        public bool Contains(FieldProperty property) { return this[property] != null; }
+
+        public IEnumerator<FieldDescriptorAttribute> GetEnumerator() { return items.GetEnumerator(); }
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
+    }
+
+    /// <summary>
+    /// Describes one field (a column of a table) and reads and writes its value on an entity.
+    /// It is a <see cref="PropertyDescriptor"/>, as the plug-ins cast it to one.
+    /// </summary>
+    public class FieldDescriptor : PropertyDescriptor
+    {
+        internal readonly FieldDefinition Definition;
+        private readonly FieldDescriptorAttributeCollection attributes = new FieldDescriptorAttributeCollection();
+
+        internal FieldDescriptor(FieldDefinition definition) : base(definition.Name, new Attribute[0])
+        {
+            Definition = definition;
+            if (definition.Length > 0) attributes[FieldProperty.Length] = new LengthAttribute(definition.Length);
+            if (definition.DefaultValue != null) attributes[FieldProperty.DefaultValue] = new DefaultValueAttribute(definition.DefaultValue);
+        }
+
+        /// <summary>"TABLE.COLUMN".</summary>
+        public override string Name { get { return Definition.Name; } }
+        public override string DisplayName { get { return Definition.DisplayName; } }
+        public string ColumnName { get { return Definition.Column; } }
+        public string TableName { get { return Definition.Table; } }
+        public string RealName { get { return Definition.Name; } }
+        public FieldDataType ACTFieldType { get { return Definition.Type; } }
+        public bool IsCustom { get { return Definition.IsCustom; } }
+        public bool IsPrimary { get { return Definition.IsPrimary; } }
+        public new FieldDescriptorAttributeCollection Attributes { get { return attributes; } }
+
+        public override Type ComponentType { get { return typeof(object); } }
+        public override bool IsReadOnly { get { return Definition.IsReadOnly; } }
+
+        public override Type PropertyType
+        {
+            get
+            {
+                if (ActStoreValues.IsDate(ACTFieldType)) return typeof(DateTime);
+                if (ActStoreValues.IsNumber(ACTFieldType)) return typeof(decimal);
+                if (ActStoreValues.IsFlag(ACTFieldType)) return typeof(bool);
+                return typeof(string);
+            }
+        }
+
+        public override bool CanResetValue(object component) { return false; }
+        public override void ResetValue(object component) { }
+        public override bool ShouldSerializeValue(object component) { return false; }
+
+        /// <summary>The value of this field on the entity (null when it holds none).</summary>
+        public override object GetValue(object component)
+        {
+            Record r = RecordOf(component);
+            return r == null ? null : r.Get(ColumnName);
+        }
+
+        /// <summary>Sets the value on the entity; it is stored when the entity is updated.</summary>
+        public override void SetValue(object component, object value)
+        {
+            Record r = RecordOf(component);
+            if (r == null) throw new ArgumentException("The field " + Name + " does not belong to this record.");
+            object old = r.Get(ColumnName);
+            object coerced = ActStoreValues.Coerce(value, ACTFieldType);
+            r.Set(ColumnName, coerced);
+            IRecordHolder holder = component as IRecordHolder;
+            if (holder != null) holder.OnFieldChanged(this, old, coerced);
+        }
+
+        internal Record RecordOf(object component)
+        {
+            IRecordHolder holder = component as IRecordHolder;
+            if (holder == null || holder.Record == null) return null;
+            if (!string.Equals(holder.Record.Entity, Definition.Entity, StringComparison.OrdinalIgnoreCase)) return null;
+            return holder.Record;
+        }
+
+        public override string ToString() { return DisplayName; }
+    }
+
+    /// <summary>What every entity of the stand-in database holds: its stored record.</summary>
+    internal interface IRecordHolder
+    {
+        Record Record { get; }
+        void OnFieldChanged(FieldDescriptor field, object oldValue, object newValue);
+    }
+}
