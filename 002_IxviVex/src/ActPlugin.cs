@@ -130,9 +130,12 @@ namespace IxviVex
                         this.actclass.CreateMenuItem(e4C95TCrIaf4yGe7oL.e6ehhpDAp(20736), e4C95TCrIaf4yGe7oL.e6ehhpDAp(20896), "", this.mnu_GeocodeCurrentContact, true);
                         this.actclass.CreateMenuItem(e4C95TCrIaf4yGe7oL.e6ehhpDAp(20944), e4C95TCrIaf4yGe7oL.e6ehhpDAp(21122), "", this.mnu_GeocodeUsers, false);
                         this.actclass.CreateMenuItem(e4C95TCrIaf4yGe7oL.e6ehhpDAp(21160), e4C95TCrIaf4yGe7oL.e6ehhpDAp(21274), "", this.menuFunction_LookupRange, true);
+                        this.actclass.CreateMenuItem(e4C95TCrIaf4yGe7oL.e6ehhpDAp(19690), "Geocode Current Lookup", "", this.mnu_GeocodeCurrentLookup, false);
+                        this.actclass.CreateMenuItem(e4C95TCrIaf4yGe7oL.e6ehhpDAp(19190), "Product Registration", "", this.mnu_Subscribe, true);
 
                         this.Listener_Refresh_Timer.Tick += this.Listener_Refresh_Timer_Tick;
                         this.adr4act.Add_FieldChanged_Listeners();
+                        IxviVex.Hooks.Addresses4Act_WindowHooks.Addhandlers();
                         this.actapp.ViewLoaded += this.actapp_ViewLoaded;
                         this.actapp.CurrentContactChanged += Actapp_CurrentContactChanged;
                     }
@@ -328,8 +331,7 @@ namespace IxviVex
 
                     else if (_viewinterfacedisplayname.StartsWith(e4C95TCrIaf4yGe7oL.e6ehhpDAp(21788)))
                     {
-                        // This branch also uses the company list, like the earlier company branch.
-                        adr4act.Geocode_Lookup(this.actapp.ApplicationState.CurrentCompanyList, e4C95TCrIaf4yGe7oL.e6ehhpDAp(21814));
+                        adr4act.Geocode_Lookup(this.actapp.ApplicationState.CurrentOpportunityList, e4C95TCrIaf4yGe7oL.e6ehhpDAp(21814));
                     }
                 }
             }

@@ -130,6 +130,8 @@ namespace IxviVex
 
     public ActApplication actapp;
 
+    public ActUI(ActApplication actapp) : base(actapp.ActFramework) { this.actapp = actapp; }
+
     // simplified access to the underlying actfw
     public new static ActUI CurrentApplication
     {

@@ -15,7 +15,7 @@ namespace IxviVex
     public class Companies : MutableEntities
     {
         public static string MenuURN = "1802cec3-0b97-437e-9550-5ff03a354ecf:act.today:1:ss:Cmpny:General:General";
-        public Companies(ActLibrary actLibrary) : base(actLibrary, RecordType.Companies)
+        public Companies(ActLibrary actLibrary) : base(actLibrary, RecordType.Company)
         {
 
         }
@@ -109,7 +109,7 @@ namespace IxviVex
 
             // Exact match on Company Name. Only the first match is returned when several companies
             // share the name, and null when there is none.
-            cList = (CompanyList)actfwk.Lookups.LookupCompaniesReplace(companyName, Act.Framework.Lookups.OperatorEnum.Equal, fdCompanyName).GetCompanies();
+            cList = (CompanyList)actfwk.Lookups.LookupCompaniesReplace(companyName, Act.Framework.Lookups.OperatorEnum.Equals, fdCompanyName).GetCompanies();
             if (cList != null && cList.Count > 0)
             {
                 c = (Company)cList[0];
@@ -127,7 +127,7 @@ namespace IxviVex
             Company c = null;
 
             
-                companies = (CompanyList)this.actfwk.Lookups.LookupCompaniesReplace(fieldValue, OperatorEnum.Equal, fd).GetCompanies();
+                companies = (CompanyList)this.actfwk.Lookups.LookupCompaniesReplace(fieldValue, OperatorEnum.Equals, fd).GetCompanies();
             
 
             if (companies != null && companies.Count > 0)
@@ -169,21 +169,21 @@ namespace IxviVex
         /// <summary>
         /// Resolves fieldName to its descriptor and then uses the overload below.
         /// </summary>
-        public CompanyList lookupCompanies(string fieldName, string fieldValue, OperatorEnum operater = Act.Framework.Lookups.OperatorEnum.Equal,string sortByFieldName = null)
+        public CompanyList lookupCompanies(string fieldName, string fieldValue, OperatorEnum operater = Act.Framework.Lookups.OperatorEnum.Equals,string sortByFieldName = null)
         {
             return this.lookupCompanies(this.getCompanyFieldDescriptor(fieldName), fieldValue, operater,sortByFieldName);
         }
 
-        public CompanyList lookupCompanies(CompanyFieldDescriptor fd, string fieldValue, OperatorEnum operater = Act.Framework.Lookups.OperatorEnum.Equal,string sortByFieldName = null)
+        public CompanyList lookupCompanies(CompanyFieldDescriptor fd, string fieldValue, OperatorEnum operater = Act.Framework.Lookups.OperatorEnum.Equals,string sortByFieldName = null)
         {
             // With no sort field, results are ordered ascending by company name. Otherwise they
             // are ordered ascending by the named field.
             SortCriteria[] criterias = ((sortByFieldName == null) ? SortBy_CompanyName : new SortCriteria[] { new SortCriteria((PropertyDescriptor)base.getFieldDescriptor(sortByFieldName), ListSortDirection.Ascending) });
 
             
-            // The lookup is always built with OperatorEnum.Equal. The operater argument is not
+            // The lookup is always built with OperatorEnum.Equals. The operater argument is not
             // used here.
-            CompanyList companies = this.actfwk.Lookups.LookupCompaniesReplace(fieldValue, OperatorEnum.Equal, fd).GetCompanies(criterias);
+            CompanyList companies = this.actfwk.Lookups.LookupCompaniesReplace(fieldValue, OperatorEnum.Equals, fd).GetCompanies(criterias);
 
             return companies;
         }
@@ -194,7 +194,7 @@ namespace IxviVex
         /// Returns null when the field is unknown, its criteria column is missing, or fieldValues
         /// is empty. A null fieldValues array throws.
         /// </summary>
-        public CompanyList getCompanies(string fieldName, string[] fieldValues, OperatorEnum operater = Act.Framework.Lookups.OperatorEnum.Equal, string sortByFieldName = null)
+        public CompanyList getCompanies(string fieldName, string[] fieldValues, OperatorEnum operater = Act.Framework.Lookups.OperatorEnum.Equals, string sortByFieldName = null)
         {
             CompanyList retVal = null;
 
@@ -222,7 +222,7 @@ namespace IxviVex
                                                                     0, // 0=NOT grouped 
                                                                     0, // 0=NOT grouped 
                                                                     entityTypeColumn,
-                                                                    Act.Framework.Lookups.OperatorEnum.Equal,
+                                                                    Act.Framework.Lookups.OperatorEnum.Equals,
                                                                     fieldValue));
                     }
                 }
@@ -304,7 +304,7 @@ namespace IxviVex
                                                                         0, // 0=NOT grouped 
                                                                         0, // 0=NOT grouped 
                                                                         entityTypeColumn,
-                                                                        Act.Framework.Lookups.OperatorEnum.Equal,
+                                                                        Act.Framework.Lookups.OperatorEnum.Equals,
                                                                         fromDate.Value.ToString("d"))};
                             }
                             else

@@ -20,6 +20,7 @@ namespace IxviVex
     {
 
         private ActFramework actfwk;
+        public Licensing(ActFramework actfwk) { this.actfwk = actfwk; }
 
         #region ** Static Methods **
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -8,6 +8,7 @@ namespace IxviVex
 {
     public class Opportunities : MutableEntities
     {
+        public Opportunities(ActLibrary actLibrary) : base(actLibrary, Act.Framework.RecordType.Opportunity) { }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public decimal TotalDiscount(Act.Framework.Opportunities.Opportunity opportunity)
         {
@@ -1128,7 +1129,7 @@ namespace IxviVex
             if (dateField != null)
             {
                 Act.Framework.Lookups.Criteria[] criteria = new Act.Framework.Lookups.Criteria[1] { new Act.Framework.Lookups.Criteria(Act.Framework.Lookups.LogicalOperator.And, 0, 0,
-                    actfwk.Lookups.GetCriteriaColumn(dateField), Act.Framework.Lookups.OperatorEnum.GreaterThanEqual, _EditDate.ToString()) };
+                    actfwk.Lookups.GetCriteriaColumn(dateField), Act.Framework.Lookups.OperatorEnum.GreaterThanOrEqual, _EditDate.ToString()) };
 
                 // LookupOpportunitiesReplace runs the criteria as a new lookup, not as a
                 // refinement of an earlier one.

@@ -14,6 +14,23 @@ namespace IxviVex
 
 		public MessageMedia.Soap.AuthenticationType authentication;
 
+		/// <summary>
+		/// The service address comes from the setting IxviVex_PRINOLIO__MessageMedia_Soap_MessageMediaService. A proxy
+		/// is used only when the default proxy settings are off and a proxy server is named.
+		/// </summary>
+		public MessageMedia_SoapClient(string username, string password, string proxyServer, int proxyPort, bool defaultProxySettings, string proxyUsername, string proxyPassword)
+		{
+			this.mm_service = new MessageMedia.Soap.MessageMediaService();
+			this.authentication = new MessageMedia.Soap.AuthenticationType { userId = username, password = password };
+			if (!defaultProxySettings && !string.IsNullOrEmpty(proxyServer))
+			{
+				System.Net.WebProxy proxy = new System.Net.WebProxy(proxyServer, proxyPort);
+				if (!string.IsNullOrEmpty(proxyUsername))
+					proxy.Credentials = new System.Net.NetworkCredential(proxyUsername, proxyPassword);
+				this.mm_service.Proxy = proxy;
+			}
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public MessageMedia.Soap.CheckUserResultType get_UserInfo() => this.mm_service.checkUser(this.authentication);
 

@@ -1,21 +1,12 @@
 using System;
 using System.Windows.Forms;
-using IxviVex.PrinoLio.OLE;
-using IxviVex.Properties;
 
 using IxviVex;
 
 namespace IxviVex
 {
-    public class PrinoLio_Reply
+    public partial class PrinoLio_Reply
     {
-        public string PhoneNumber;
-        public DateTime ReplyDate;
-        public string MessageText;
-        public uint MessageID;
-        public bool MatchFound;
-        public bool OptOut;
-
         public PrinoLio_Reply(DateTime _Date, string _PhoneNumber, string _Text, uint _ID, bool _MatchFound)
         {
             PhoneNumber = _PhoneNumber;
@@ -31,10 +22,6 @@ namespace IxviVex
             MatchFound = _MatchFound;
             // A reply never starts marked as an opt-out; OptOut begins false in both constructors.
             OptOut = false;
-        }
-
-        public PrinoLio_Reply() {
-            OptOut = false; ;
         }
     }
 }

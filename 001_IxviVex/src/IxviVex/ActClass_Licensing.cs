@@ -64,7 +64,7 @@ namespace IxviVex
         /// </summary>
         public string processLicenseState(License.License.eLicenseState _LicenseState, string _ProductName, bool _Prompt)
         {
-            string processLicenseState = processLicenseState(_LicenseState, _ProductName + "_License.dat", _ProductName + "_Trial.dat", _Prompt);
+            string processLicenseState = this.processLicenseState(_LicenseState, _ProductName + "_License.dat", _ProductName + "_Trial.dat", _Prompt);
             return processLicenseState;
         }
 

@@ -19,6 +19,7 @@ namespace IxviVex
     using System.Globalization;
     using System.Management;
     using System.Runtime.CompilerServices;
+    using timeunits = TimeUnits; // the enum stands in 002 as TimeUnits
     #endregion // using
 
     public class ActClass2
@@ -27,6 +28,8 @@ namespace IxviVex
         public Act.Framework.ActFramework Framework;
         public Act.UI.ActApplication actapp;
         public ActClass_UI UserInterface;
+        public Act.Framework.ActFramework actfwk { get { return Framework; } set { Framework = value; } } // the name 003/004 read
+        public ActClass_UI UI { get { return UserInterface; } } // the name ActPlugin (001) and 003 read
         public ActClass_Activities Activities;
         public ActClass_Companies Companies;
         public ActClass_Contacts Contacts;

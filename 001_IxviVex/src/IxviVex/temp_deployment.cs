@@ -488,6 +488,10 @@ namespace IxviVex
 		{
 
 		}
+		// A Label update that names a contact: the form shows the contact in place of a text (003 SmsSender, 004 SOAP sender).
+		public ProgressForm_Update(Act.Framework.Contacts.Contact _Contact):this(ProgressForm_Threaded.UpdateType.Label, "", 0, false, 1, _Contact)
+		{
+		}
 		/// <summary>
 		/// Despite the text argument, this builds a Step update, and the handler ignores the text.
 		/// </summary>

@@ -75,12 +75,13 @@ namespace IxviVex.Hooks
                 {
                     eventHandlerLocal(RuntimeHelpers.GetObjectValue(sender), e);
                 }
+                ACTWindowActivated?.Invoke(sender, e);
                 // Records the forwarded window even when no subscriber exists, so later
                 // activations of it stay suppressed.
                 iHandle = e.Handle;
             }
         }
-        internal void ACTWindowCreatedToolKit(object sender, ACTEventArgs e) { try { LocalACTHook.CbtEventHandler eventHandlerLocal = ACTWindowCreatedEvent; bool handledChanged = eventHandlerLocal != null; if (handledChanged) { eventHandlerLocal(RuntimeHelpers.GetObjectValue(sender), e); } }
+        internal void ACTWindowCreatedToolKit(object sender, ACTEventArgs e) { try { LocalACTHook.CbtEventHandler eventHandlerLocal = ACTWindowCreatedEvent; bool handledChanged = eventHandlerLocal != null; if (handledChanged) { eventHandlerLocal(RuntimeHelpers.GetObjectValue(sender), e); } ACTWindowCreated?.Invoke(sender, e); }
             catch (Exception ex)
             {
                 // Errors from creation subscribers are swallowed without a message, unlike the
@@ -93,12 +94,12 @@ namespace IxviVex.Hooks
         /// Clears the remembered handle when that window is destroyed, so a new window that reuses
         /// the handle is still forwarded on activation.
         /// </summary>
-        internal void ACTWindowDestroyedToolKit(object sender, ACTEventArgs e) { try { LocalACTHook.CbtEventHandler eventHandlerLocal = ACTWindowDestroyedEvent; bool handledChanged = eventHandlerLocal != null; if (handledChanged) { eventHandlerLocal(RuntimeHelpers.GetObjectValue(sender), e); } if (iHandle == e.Handle) { iHandle = IntPtr.Zero; } }
+        internal void ACTWindowDestroyedToolKit(object sender, ACTEventArgs e) { try { LocalACTHook.CbtEventHandler eventHandlerLocal = ACTWindowDestroyedEvent; bool handledChanged = eventHandlerLocal != null; if (handledChanged) { eventHandlerLocal(RuntimeHelpers.GetObjectValue(sender), e); } ACTWindowDestroyed?.Invoke(sender, e); if (iHandle == e.Handle) { iHandle = IntPtr.Zero; } }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
             } }
-        internal static void ACTWindowSetFocusToolKit(object sender, ACTEventArgs e) { try { LocalACTHook.CbtEventHandler eventHandlerLocal = ACTWindowSetFocusEvent; bool handledChanged = eventHandlerLocal != null; if (handledChanged) { eventHandlerLocal(RuntimeHelpers.GetObjectValue(sender), e); } }
+        internal static void ACTWindowSetFocusToolKit(object sender, ACTEventArgs e) { try { LocalACTHook.CbtEventHandler eventHandlerLocal = ACTWindowSetFocusEvent; bool handledChanged = eventHandlerLocal != null; if (handledChanged) { eventHandlerLocal(RuntimeHelpers.GetObjectValue(sender), e); } ACTWindowSetFocus?.Invoke(sender, e); }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);

@@ -1,3 +1,4 @@
+using static HiddenStrings.ObfuscatorRuntime;
 using System;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;

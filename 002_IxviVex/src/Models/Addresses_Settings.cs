@@ -76,10 +76,10 @@ namespace IxviVex.Models
         public void InitialiseFields(ActLibrary ac)
         {
             Field_Mappings = new List<Addresses_FieldMapping>();
-            Get_AddressFields(ac, Act.Framework.RecordType.rtContact, "Contact");
-            Get_AddressFields(ac, Act.Framework.RecordType.rtCompany, "Company");
-            Get_AddressFields(ac, Act.Framework.RecordType.rtOptional1, "Optional1");
-            Get_AddressFields(ac, Act.Framework.RecordType.rtOptional2, "Optional2");
+            Get_AddressFields(ac, Act.Framework.RecordType.Contact, "Contact");
+            Get_AddressFields(ac, Act.Framework.RecordType.Company, "Company");
+            Get_AddressFields(ac, Act.Framework.RecordType.Optional1, "Optional1");
+            Get_AddressFields(ac, Act.Framework.RecordType.Optional2, "Optional2");
         }
         private void Get_AddressFields(ActLibrary ac, Act.Framework.RecordType RECORD_TYPE, string RECORD_TYPE_LABEL)
         {
@@ -96,7 +96,7 @@ namespace IxviVex.Models
                     // "addr_") gets the company, phone, website and coordinate fields from the
                     // contact's own record; other contact blocks get them from the per-field scan
                     // below.
-                    if (RECORD_TYPE == Act.Framework.RecordType.rtContact && ((string)fd[0].ColumnName).StartsWith("addr_")) {
+                    if (RECORD_TYPE == Act.Framework.RecordType.Contact && ((string)fd[0].ColumnName).StartsWith("addr_")) {
                         // in contacts, this always comes up as the company name, and on company, this always shows phone and website
                         // so let's put them here.
                         Item.Company_Fieldname = ac.Contacts.getFieldDescriptor("con_Company").DisplayName;
@@ -122,7 +122,7 @@ namespace IxviVex.Models
                             Item.Latitude_Fieldname = ac.Contacts.getFieldDescriptor("con_Latitude").DisplayName;
                             Item.Longitude_Fieldname = ac.Contacts.getFieldDescriptor("con_Longitude").DisplayName;
                         } catch { }
-                    } else if (RECORD_TYPE == Act.Framework.RecordType.rtCompany && fd[0].ColumnName.StartsWith("cmp_"))
+                    } else if (RECORD_TYPE == Act.Framework.RecordType.Company && fd[0].ColumnName.StartsWith("cmp_"))
                     {
                         Item.Company_Fieldname = (string)ac.Companies.getFieldDescriptor("cmp_Name").DisplayName;
                         Item.TriggerOn_CompanyField = true;
@@ -214,7 +214,7 @@ namespace IxviVex.Models
                     // This last fallback for contact blocks built on company columns runs only
                     // when both coordinate names are still blank; a block that found only one of
                     // them is left alone.
-                    if (RECORD_TYPE == Act.Framework.RecordType.rtContact
+                    if (RECORD_TYPE == Act.Framework.RecordType.Contact
                         && fd[0].ColumnName.StartsWith("cmp_")
                         && string.IsNullOrWhiteSpace(Item.Longitude_Fieldname)
                         && string.IsNullOrWhiteSpace(Item.Latitude_Fieldname))

@@ -1,3 +1,4 @@
+using static HiddenStrings.ObfuscatorRuntime;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Act.Framework;

@@ -17,7 +17,7 @@ namespace IxviVex.Trial_Subsciption
     internal class ActClass_Subscriptions
     {
 
-        private string api_url = "https://api.subscriptions.example/";
+        private string api_url = PluginSettings.Get("Subscription_API_Url", "https://api.subscriptions.example/");
         private ActLibrary ac;
 
         private string product_name;
@@ -216,7 +216,7 @@ namespace IxviVex.Trial_Subsciption
                     string errormessages;
                     IxviVex.License.License.eLicenseState status;
                     status = actlicense.GetSubscriptionState(subscription_filename, out Renewal_Date, out errormessages);
-                    if (status == License.License.eLicenseState.valid_product_license || status == License.License.eLicenseState.valid_trial_license)
+                    if (status == License.License.eLicenseState.Subscribed || status == License.License.eLicenseState.valid_product_license || status == License.License.eLicenseState.valid_trial_license)
                     {
                         return true;
                     }
@@ -230,7 +230,7 @@ namespace IxviVex.Trial_Subsciption
                 string errormessages2;
 
                 Globalstatus = actlicense2.GetSubscriptionState(globallicense_filename, out Renewal_Date, out errormessages2);
-                if (Globalstatus == License.License.eLicenseState.valid_product_license || Globalstatus == License.License.eLicenseState.valid_trial_license)
+                if (Globalstatus == License.License.eLicenseState.Subscribed || Globalstatus == License.License.eLicenseState.valid_product_license || Globalstatus == License.License.eLicenseState.valid_trial_license)
                 {
                     return true;
                 }
@@ -308,7 +308,7 @@ namespace IxviVex.Trial_Subsciption
             }
             ManagementObject colObjects;
             colObjects = new ManagementObject("Win32_LogicalDisk.DeviceID=\"" + strDriveLetter + "\",FileSystem=\"NTFS\"");
-            colObjects.Get();
+            try { colObjects.Get(); } catch (NotImplementedException) { return Environment.MachineName; } // no WMI under Mono
             string pcId;
             pcId = colObjects["UniqueId"].ToString();
             return pcId;

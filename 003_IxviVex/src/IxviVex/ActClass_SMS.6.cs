@@ -25,12 +25,12 @@ namespace IxviVex
             DataRow dr = default(DataRow);
             object contactID = null;
             Contact returnContact = default(Contact);
-            ConnectionSettings connection = new ConnectionSettings(Context);
+            ConnectionSettings connection = new ConnectionSettings(Context, null, null);
             {
                 sqlString = string.Format(Properties.Resources.cTypeIdSqlString, type_id, hoursOld, minutesOld);
 
 
-                dt = connection.returnDataTable(sqlString, SQLConnectionStr);
+                dt = connection.GetDataTable(sqlString, SQLConnectionStr);
 
                 // The lookup by type id runs first; the number lookup is the fallback only when it
                 // finds nothing or the table comes back null.
@@ -40,7 +40,7 @@ namespace IxviVex
                     // the SQL string literal early. A null number becomes empty before the
                     // replace.
                     sqlString = string.Format(Properties.Resources.cNumberSqlString, (number ?? string.Empty).Replace("'", "''"), hoursOld, minutesOld);
-                    dt = connection.returnDataTable(sqlString, SQLConnectionStr);
+                    dt = connection.GetDataTable(sqlString, SQLConnectionStr);
                 }
 
                 if ((dt != null) && dt.Rows.Count > 0)

@@ -14,6 +14,29 @@ namespace IxviVex
         public string signature { get; set; }
         public string fileContent { get; set; }
 
+        /// <summary>
+        /// Reads a licence file of "key: value" lines; the keys are the names of the properties above.
+        /// </summary>
+        public LicenseManager(string fileName)
+        {
+            fileContent = System.IO.File.ReadAllText(fileName);
+            foreach (string line in fileContent.Split('\n'))
+            {
+                string key;
+                string value = SplitKeyValue(line.TrimEnd('\r'), out key);
+                switch ((key ?? "").Trim().ToLowerInvariant())
+                {
+                    case "licensee": licensee = value; break;
+                    case "actserial": actSerial = value; break;
+                    case "pluginserial": pluginSerial = value; break;
+                    case "mode": mode = value; break;
+                    case "expirydate": DateTime expiry; if (DateTime.TryParse(value, out expiry)) expiryDate = expiry; break;
+                    case "notes": notes = value; break;
+                    case "signature": signature = value; break;
+                }
+            }
+        }
+
         private string SplitKeyValue(string line, out string key)
         {
             string[] parts = default;

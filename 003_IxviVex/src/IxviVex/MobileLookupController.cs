@@ -5,7 +5,7 @@ using System.Data;
 
 namespace IxviVex
 {
-    public class PrinoLio_Reply
+    public partial class PrinoLio_Reply
     {
         public string PhoneNumber;
         public DateTime ReplyDate;

@@ -20,6 +20,13 @@ namespace IxviVex
 		private System.Windows.Forms.Button cmdDatabase;
 		public System.Windows.Forms.TextBox txtDatabase;
 
+		public frmUserDetails(string userName, string password)
+		{
+			InitializeComponent();
+			txtUserName.Text = userName;
+			txtPassword.Text = password;
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void cmdOK_Click(object sender, System.EventArgs e)
 		{

@@ -8,7 +8,7 @@ using Act.Framework.Database;
 namespace Act.Framework
 {
     /// <summary>Thrown when a call needs a logged-on framework.</summary>
-    public class NotLoggedOnException : Exception
+    public partial class NotLoggedOnException : Exception
     {
         public NotLoggedOnException() : base("The framework is not logged on to a database.") { }
     }
@@ -123,6 +123,7 @@ namespace Act.Framework
             if (!descriptors.TryGetValue(d, out fd))
             {
                 fd = EntityKinds.CreateDescriptor(d);
+                fd.Framework = this;
                 descriptors[d] = fd;
             }
             return fd;
@@ -135,19 +136,25 @@ namespace Act.Framework
     }
 
     /// <summary>Which descriptor class each kind of record uses; each manager registers its own.</summary>
-    internal static class EntityKinds
+    internal static partial class EntityKinds
     {
         internal static readonly Dictionary<string, Func<FieldDefinition, FieldDescriptor>> Factories =
             new Dictionary<string, Func<FieldDefinition, FieldDescriptor>>(StringComparer.OrdinalIgnoreCase)
             {
                 { "Contact", d => new Contacts.ContactFieldDescriptor(d) },
+                { "SecondaryContact", d => new Contacts.ContactFieldDescriptor(d) },
+                { "Company", d => new Companies.CompanyFieldDescriptor(d) },
+                { "Group", d => new Groups.GroupFieldDescriptor(d) },
+                { "Opportunity", d => new Opportunities.OpportunityFieldDescriptor(d) },
+                { "OpportunityProduct", d => new CustomEntities.CustomEntityFieldDescriptor(d) },
+                { "Product", d => new Products.ProductFieldDescriptor(d) },
             };
 
         internal static FieldDescriptor CreateDescriptor(FieldDefinition d)
         {
             Func<FieldDefinition, FieldDescriptor> make;
             if (Factories.TryGetValue(d.Entity, out make)) return make(d);
-            return new MutableEntities.MutableEntityFieldDescriptor(d);
+            return new CustomEntities.CustomEntityFieldDescriptor(d); // custom entities by their own name
         }
     }
 }

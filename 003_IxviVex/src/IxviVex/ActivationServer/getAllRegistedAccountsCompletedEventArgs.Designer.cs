@@ -7,6 +7,11 @@ namespace IxviVex.ActivationServer {
     public class getAllRegistedAccountsCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
         private object[] results;
 
+        internal getAllRegistedAccountsCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+
         public System.Data.DataSet Result {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {

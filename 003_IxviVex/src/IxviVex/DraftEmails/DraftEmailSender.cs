@@ -1,4 +1,5 @@
 using Act.UI.Email;
+using static HiddenStrings.ObfuscatorRuntime;
 namespace IxviVex.DraftEmails
 {
     partial class DraftEmailSender

@@ -69,7 +69,7 @@ namespace Act.Framework.Contacts
 
         public ContactList GetContacts(SortCriteria[] sort) { return new ContactList(Fetch(Records(), sort)); }
 
-        public ContactList GetContactsByID(SortCriteria[] sort, Guid[] ids) { return new ContactList(FetchByID(sort, ids)); }
+        public ContactList GetContactsByID(SortCriteria[] sort, params Guid[] ids) { return new ContactList(FetchByID(sort, ids)); }
 
         public ContactList GetContactAsContactList(Contact contact) { return new ContactList(contact == null ? new Contact[0] : new[] { contact }); }
 
@@ -84,5 +84,55 @@ namespace Act.Framework
     {
         private Contacts.ContactManager contacts;
         public Contacts.ContactManager Contacts { get { return contacts ?? (contacts = new Contacts.ContactManager(this)); } }
+    }
+}
+
+namespace Act.Framework.Contacts
+{
+    public partial class Contact
+    {
+        /// <summary>Links the contact to the company (COMPANYID, COMPANYNAME and the CompanyContact link); null unlinks it.</summary>
+        public void SetCompanyLink(Act.Framework.Companies.Company company)
+        {
+            Guid old = CompanyID;
+            if (old != Guid.Empty) Framework.Store.RemoveLink("CompanyContact", old, ID);
+            Record.Set("COMPANYID", company == null ? (object)null : company.ID);
+            if (company != null)
+            {
+                Record.Set("COMPANYNAME", company.Name);
+                Framework.Store.AddLink("CompanyContact", company.ID, ID);
+            }
+        }
+
+        public Act.Framework.Opportunities.OpportunityList GetOpportunities(SortCriteria[] sort)
+        {
+            return Framework.Opportunities.GetOpportunitiesByID(sort, Framework.Store.LinkedBack("OpportunityContact", ID).ToArray());
+        }
+    }
+
+    public partial class ContactManager
+    {
+        internal const string SecondaryEntityName = "SecondaryContact";
+
+        /// <summary>The contacts that are users' own records (My Records).</summary>
+        public ContactList GetContactsUsers(SortCriteria[] sort)
+        {
+            return GetContactsByID(sort, Framework.Store.RecordsOf("User").Select(u => u.GetGuid("CONTACTID")).ToArray());
+        }
+
+        /// <summary>The company the contact is linked to; null when it has none.</summary>
+        public Act.Framework.Companies.Company GetLinkedCompany(Contact contact)
+        {
+            Record r = contact == null ? null : Framework.Store.Find(Act.Framework.Companies.CompanyManager.EntityName, contact.CompanyID);
+            return r == null ? null : Framework.Companies.Wrap(r);
+        }
+
+        public ContactFieldDescriptor GetRecordManagerFieldDescriptor() { return FindDescriptor("RECORDMANAGER", FieldNameType.Column); }
+
+        /// <summary>The fields of secondary contacts (entity "SecondaryContact").</summary>
+        public ContactFieldDescriptor[] GetSecondaryContactFieldDescriptors()
+        {
+            return Framework.Descriptors(SecondaryEntityName).Cast<ContactFieldDescriptor>().ToArray();
+        }
     }
 }

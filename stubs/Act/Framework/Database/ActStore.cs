@@ -1,5 +1,15 @@
 // Stand-in for the Act! database: a plain in-memory store of records, field definitions and links,
 // loaded from and saved to one XML file (the file that ActFramework.LogOn names).
+// Link kinds (from -> to) of activities, histories, notes, teams: ActivityContact, ActivityCompany, ActivityGroup,
+// ActivityOpportunity (activity -> record); HistoryContact, HistoryCompany, HistoryGroup, HistoryOpportunity
+// (history -> record); NoteContact, NoteCompany, NoteGroup, NoteOpportunity (note -> record); TeamUser (team -> user).
+// Link kinds of contacts, companies, groups, opportunities: CompanyContact (company -> contact), GroupContact,
+// GroupCompany (group -> member), OpportunityContact, OpportunityCompany (opportunity -> record), Accessor (record ->
+// user or team that may reach it), SubEntityContact/-Company/-Group/-Opportunity (custom sub-entity row -> record).
+// Entities besides the built-in ones: Process, Stage (PROCESSID), PickList, PickListItem (PICKLISTID),
+// CustomEntity (a custom sub-entity table: NAME, DISPLAYNAME), AddressTemplate (NAME, ENTITY), Association
+// (ENTITYONEID, ENTITYTWOID, ROLE1, ROLE2, STATUS, MEMO). Fields of an address block name it: address="...".
+// A date value of kind "date" may be written relative to the day the file is read: "today", "today+1 09:30".
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,7 +20,7 @@ using System.Xml;
 namespace Act.Framework.Database
 {
     /// <summary>One field of one kind of record: a column of its table.</summary>
-    internal sealed class FieldDefinition
+    internal sealed partial class FieldDefinition
     {
         public string Entity;
         public string Table;
@@ -21,13 +31,18 @@ namespace Act.Framework.Database
         public bool IsCustom;
         public bool IsPrimary;
         public bool IsReadOnly;
+        public bool IsTracked;
+        public bool Required;
+        public string Alias;
+        /// <summary>The name of the address block (template) the field belongs to, if any.</summary>
+        public string AddressTemplate;
         public string PickList;
         public object DefaultValue;
         public string Name { get { return Table + "." + Column; } }
     }
 
     /// <summary>One stored record: its id and its values by column.</summary>
-    internal sealed class Record
+    internal sealed partial class Record
     {
         public Guid ID;
         public string Entity;
@@ -62,7 +77,7 @@ namespace Act.Framework.Database
     }
 
     /// <summary>A link between two records: a group member, a contact of an activity, a history's contacts...</summary>
-    internal sealed class Link
+    internal sealed partial class Link
     {
         public string Kind;
         public Guid From;
@@ -70,12 +85,14 @@ namespace Act.Framework.Database
     }
 
     /// <summary>The whole database, as one XML file.</summary>
-    internal sealed class ActStore
+    internal sealed partial class ActStore
     {
         public string Path;
         public string Name;
         public string Host;
         public string SerialNumbers;
+        /// <summary>The user the stand-in host logs on as (the root's "logon" attribute).</summary>
+        public string Logon;
         public readonly List<FieldDefinition> Fields = new List<FieldDefinition>();
         public readonly List<Record> Records = new List<Record>();
         public readonly List<Link> Links = new List<Link>();
@@ -173,6 +190,7 @@ namespace Act.Framework.Database
                 Name = root.GetAttribute("name"),
                 Host = root.GetAttribute("host"),
                 SerialNumbers = root.GetAttribute("serials"),
+                Logon = root.GetAttribute("logon"),
             };
             if (string.IsNullOrEmpty(s.Name)) s.Name = System.IO.Path.GetFileNameWithoutExtension(path);
             foreach (XmlElement e in root.SelectNodes("settings/setting"))
@@ -193,6 +211,8 @@ namespace Act.Framework.Database
                     IsPrimary = e.GetAttribute("primary") == "true",
                     IsReadOnly = e.GetAttribute("readonly") == "true",
                     PickList = e.HasAttribute("picklist") ? e.GetAttribute("picklist") : null,
+                    IsTracked = e.GetAttribute("tracked") == "true",
+                    AddressTemplate = e.HasAttribute("address") ? e.GetAttribute("address") : null,
                 };
                 if (string.IsNullOrEmpty(f.Table)) f.Table = f.Entity.ToUpperInvariant();
                 if (string.IsNullOrEmpty(f.DisplayName)) f.DisplayName = f.Column;
@@ -224,6 +244,7 @@ namespace Act.Framework.Database
             doc.AppendChild(root);
             root.SetAttribute("name", Name);
             if (!string.IsNullOrEmpty(Host)) root.SetAttribute("host", Host);
+            if (!string.IsNullOrEmpty(Logon)) root.SetAttribute("logon", Logon);
             if (!string.IsNullOrEmpty(SerialNumbers)) root.SetAttribute("serials", SerialNumbers);
             XmlElement settings = Child(root, "settings");
             foreach (KeyValuePair<string, string> kv in Settings)
@@ -246,6 +267,8 @@ namespace Act.Framework.Database
                 if (f.IsPrimary) e.SetAttribute("primary", "true");
                 if (f.IsReadOnly) e.SetAttribute("readonly", "true");
                 if (f.PickList != null) e.SetAttribute("picklist", f.PickList);
+                if (f.IsTracked) e.SetAttribute("tracked", "true");
+                if (f.AddressTemplate != null) e.SetAttribute("address", f.AddressTemplate);
             }
             XmlElement records = Child(root, "records");
             foreach (Record r in Records)
@@ -296,13 +319,22 @@ namespace Act.Framework.Database
             switch (kind)
             {
                 case "guid": return Guid.Parse(text);
-                case "date": return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+                case "date": return RelativeDate(text) ?? DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
                 case "number": return decimal.Parse(text, CultureInfo.InvariantCulture);
                 case "int": return int.Parse(text, CultureInfo.InvariantCulture);
                 case "bool": return text == "true";
                 case "string": return text;
             }
             return ActStoreValues.Coerce(text, type);
+        }
+
+        /// <summary>A date written relative to the day the file is read: "today", "today+1 09:30", "today-2 16:00".</summary>
+        internal static DateTime? RelativeDate(string text)
+        {
+            System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(text.Trim(), @"^today([+-]\d+)?(?:\s+(\d{1,2}):(\d{2}))?$");
+            if (!m.Success) return null;
+            DateTime d = DateTime.Today.AddDays(m.Groups[1].Success ? int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) : 0);
+            return m.Groups[2].Success ? d.AddHours(int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture)).AddMinutes(int.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture)) : d;
         }
 
         internal static string ToText(object value, out string kind)
@@ -323,7 +355,7 @@ namespace Act.Framework.Database
     }
 
     /// <summary>How a value is held for each kind of field.</summary>
-    internal static class ActStoreValues
+    internal static partial class ActStoreValues
     {
         public static bool IsDate(FieldDataType t)
         {

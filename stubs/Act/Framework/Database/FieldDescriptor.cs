@@ -19,7 +19,7 @@ namespace Act.Framework.Database
         Currency, CurrencyValue, Decimal, DecimalCurrency, DecimalNonCurrency, Number, Numeric, NumericDiscreet, Integer,
         IntegerValue, Int, Double, Real, Rate, Percent, PercentLink, MonetaryWExternal, MonetaryWEmbedded, AutoNumType, SerialNumber,
         Boolean, Bool, Flag, Logical, LogicalYesNo, YesNo, BitField,
-        Phone, PhoneNumber, PhoneValue, LookupPhoneNumber,
+        Phone, PhoneNumber, PhoneValue, LookupPhoneNumber, Text_Transactional, Text_MultiLine, TextBox_Small, TextBox_Large, Int32,
     }
 
     /// <summary>The attributes a field descriptor carries, by kind.</summary>
@@ -29,33 +29,33 @@ namespace Act.Framework.Database
     }
 
     /// <summary>Base of every field attribute.</summary>
-    public abstract class FieldDescriptorAttribute
+    public abstract partial class FieldDescriptorAttribute
     {
         internal abstract FieldProperty Property { get; }
     }
 
-    public class DefaultValueAttribute : FieldDescriptorAttribute
+    public partial class DefaultValueAttribute : FieldDescriptorAttribute
     {
         public DefaultValueAttribute(object defaultValue) { DefaultValue = defaultValue; }
         public object DefaultValue { get; private set; }
         internal override FieldProperty Property { get { return FieldProperty.DefaultValue; } }
     }
 
-    public class LengthAttribute : FieldDescriptorAttribute
+    /// <summary>The length of a character field (it is also the field's text size).</summary>
+    public partial class LengthAttribute : MutableEntities.StringSizeAttribute
     {
-        public LengthAttribute(int length) { Length = length; }
-        public int Length { get; private set; }
-        internal override FieldProperty Property { get { return FieldProperty.Length; } }
+        public LengthAttribute(int length) : base(length) { }
+        public int Length { get { return Size; } }
     }
 
-    public class MaskAttribute : FieldDescriptorAttribute
+    public partial class MaskAttribute : FieldDescriptorAttribute
     {
         public MaskAttribute(string mask) { Mask = mask; }
         public string Mask { get; private set; }
         internal override FieldProperty Property { get { return FieldProperty.Mask; } }
     }
 
-    public class DecimalPrecisionAttribute : FieldDescriptorAttribute
+    public partial class DecimalPrecisionAttribute : FieldDescriptorAttribute
     {
         public DecimalPrecisionAttribute(int leftPrecision, int rightPrecision) { LeftPrecision = leftPrecision; RightPrecision = rightPrecision; }
         public int LeftPrecision { get; private set; }
@@ -64,62 +64,93 @@ namespace Act.Framework.Database
     }
 
     /// <summary>The attributes of one field, reached by property or by attribute type.</summary>
-    public class FieldDescriptorAttributeCollection : IEnumerable<FieldDescriptorAttribute>
+    public partial class FieldDescriptorAttributeCollection : IEnumerable<FieldDescriptorAttribute>
     {
-        private readonly List<FieldDescriptorAttribute> items = new List<FieldDescriptorAttribute>();
+        private readonly List<KeyValuePair<FieldProperty, FieldDescriptorAttribute>> items = new List<KeyValuePair<FieldProperty, FieldDescriptorAttribute>>();
 
         public FieldDescriptorAttribute this[FieldProperty property]
         {
-            get { return items.FirstOrDefault(a => a.Property == property); }
+            get { return items.Where(a => a.Key == property).Select(a => a.Value).FirstOrDefault(); }
             set
             {
-                items.RemoveAll(a => a.Property == property);
-                if (value != null) items.Add(value);
+                items.RemoveAll(a => a.Key == property);
+                if (value != null) items.Add(new KeyValuePair<FieldProperty, FieldDescriptorAttribute>(property, value));
             }
         }
 
         public object this[Type attributeType]
         {
-            get { return items.FirstOrDefault(a => attributeType.IsInstanceOfType(a)); }
+            get { return items.Select(a => a.Value).FirstOrDefault(a => attributeType.IsInstanceOfType(a)); }
         }
 
         public int Count { get { return items.Count; } }
 
         public bool Contains(FieldProperty property) { return this[property] != null; }
 
-        public IEnumerator<FieldDescriptorAttribute> GetEnumerator() { return items.GetEnumerator(); }
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
+        public IEnumerator<FieldDescriptorAttribute> GetEnumerator() { return items.Select(a => a.Value).GetEnumerator(); }
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     /// <summary>
     /// Describes one field (a column of a table) and reads and writes its value on an entity.
     /// It is a <see cref="PropertyDescriptor"/>, as the plug-ins cast it to one.
     /// </summary>
-    public class FieldDescriptor : PropertyDescriptor
+    public partial class FieldDescriptor : FieldDescriptorBase
     {
         internal readonly FieldDefinition Definition;
         private readonly FieldDescriptorAttributeCollection attributes = new FieldDescriptorAttributeCollection();
 
-        internal FieldDescriptor(FieldDefinition definition) : base(definition.Name, new Attribute[0])
+        internal FieldDescriptor(FieldDefinition definition) : base(definition.Name)
         {
             Definition = definition;
             if (definition.Length > 0) attributes[FieldProperty.Length] = new LengthAttribute(definition.Length);
             if (definition.DefaultValue != null) attributes[FieldProperty.DefaultValue] = new DefaultValueAttribute(definition.DefaultValue);
+            if (definition.PickList != null) attributes[FieldProperty.PickList] = new PickListAttribute(definition.PickList);
         }
 
-        /// <summary>"TABLE.COLUMN".</summary>
-        public override string Name { get { return Definition.Name; } }
+        /// <summary>A new field of a kind of record; it is added to the database when <c>Fields.Save</c> stores it.</summary>
+        public FieldDescriptor(string name, Act.Framework.RecordType recordType, FieldDataType type) : this(name, null, recordType, type) { }
+
+        public FieldDescriptor(string name, string alias, Act.Framework.RecordType recordType, FieldDataType type)
+            : this(FieldManager.NewDefinition(name, alias, recordType, type)) { }
+
+        internal override string CurrentName { get { return Definition.Name; } }
+
+        /// <summary>"TABLE.COLUMN"; a name without a dot renames the field (its display name).</summary>
+        public new string Name
+        {
+            get { return Definition.Name; }
+            set
+            {
+                int dot = value == null ? -1 : value.IndexOf('.');
+                if (dot > 0) { Definition.Table = value.Substring(0, dot); Definition.Column = value.Substring(dot + 1); }
+                else Definition.DisplayName = value;
+            }
+        }
+
         public override string DisplayName { get { return Definition.DisplayName; } }
         public string ColumnName { get { return Definition.Column; } }
         public string TableName { get { return Definition.Table; } }
+        public string Table { get { return Definition.Table; } }
         public string RealName { get { return Definition.Name; } }
+        public string Alias { get { return Definition.Alias; } }
         public FieldDataType ACTFieldType { get { return Definition.Type; } }
         public bool IsCustom { get { return Definition.IsCustom; } }
-        public bool IsPrimary { get { return Definition.IsPrimary; } }
+        public bool IsRemovable { get { return Definition.IsCustom; } }
+        public bool IsPrimary { get { return Definition.IsPrimary; } set { Definition.IsPrimary = value; } }
+        public bool IsTracked { get { return Definition.IsTracked; } set { Definition.IsTracked = value; } }
+        public bool AllowEmpty { get { return !Definition.Required; } set { Definition.Required = !value; } }
+        public new bool IsReadOnly { get { return Definition.IsReadOnly; } set { Definition.IsReadOnly = value; } }
+        internal override bool ReadOnly { get { return Definition.IsReadOnly; } }
         public new FieldDescriptorAttributeCollection Attributes { get { return attributes; } }
 
+        /// <summary>The address block (template) the field belongs to; empty when none.</summary>
+        public Guid VirtualTypeID { get { return FieldManager.AddressTemplateID(Framework, Definition); } }
+
+        /// <summary>The framework whose database holds the field (set when the framework hands the descriptor out).</summary>
+        internal ActFramework Framework;
+
         public override Type ComponentType { get { return typeof(object); } }
-        public override bool IsReadOnly { get { return Definition.IsReadOnly; } }
 
         public override Type PropertyType
         {
@@ -164,6 +195,16 @@ namespace Act.Framework.Database
         }
 
         public override string ToString() { return DisplayName; }
+    }
+
+    /// <summary>The property-descriptor side of a field descriptor (name and read-only state as PropertyDescriptor reports them).</summary>
+    public abstract partial class FieldDescriptorBase : PropertyDescriptor
+    {
+        internal FieldDescriptorBase(string name) : base(name, new Attribute[0]) { }
+        internal abstract string CurrentName { get; }
+        internal abstract bool ReadOnly { get; }
+        public override string Name { get { return CurrentName; } }
+        public override bool IsReadOnly { get { return ReadOnly; } }
     }
 
     /// <summary>What every entity of the stand-in database holds: its stored record.</summary>

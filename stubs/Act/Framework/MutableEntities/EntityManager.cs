@@ -9,18 +9,11 @@ using Act.Shared.Collections;
 namespace Act.Framework.MutableEntities
 {
     /// <summary>Base of the managers of each kind of entity: field descriptors and record fetching.</summary>
-    public abstract class EntityManagerBase<TEntity, TDescriptor>
+    public abstract partial class EntityManagerBase<TEntity, TDescriptor> : MutableEntityManager
         where TEntity : class
         where TDescriptor : FieldDescriptor
     {
-        internal readonly ActFramework Framework;
-        internal readonly string Entity;
-
-        internal EntityManagerBase(ActFramework framework, string entity)
-        {
-            Framework = framework;
-            Entity = entity;
-        }
+        internal EntityManagerBase(ActFramework framework, string entity) : base(framework, entity) { }
 
         internal abstract TEntity Wrap(Record record);
 
@@ -44,7 +37,7 @@ namespace Act.Framework.MutableEntities
                     d = all.FirstOrDefault(f => string.Equals(f.DisplayName, name, StringComparison.OrdinalIgnoreCase));
                     break;
                 case FieldNameType.Column:
-                case FieldNameType.COLUMN:
+                case FieldNameType.COLUMN_NAME:
                 case FieldNameType.ColumnName:
                 case FieldNameType.SqlColumnName:
                     d = all.FirstOrDefault(f => string.Equals(f.Column, name, StringComparison.OrdinalIgnoreCase));
@@ -74,7 +67,7 @@ namespace Act.Framework.MutableEntities
 namespace Act.Shared.Collections
 {
     /// <summary>Sort order of a fetched list: a field and a direction.</summary>
-    public class SortCriteria
+    public partial class SortCriteria
     {
         public SortCriteria(PropertyDescriptor property, ListSortDirection direction)
         {
@@ -104,7 +97,7 @@ namespace Act.Shared.Collections
     }
 
     /// <summary>Orders stored values: empty first, then by value (text without case).</summary>
-    internal sealed class ValueComparer : IComparer<object>
+    internal sealed partial class ValueComparer : IComparer<object>
     {
         public static readonly ValueComparer Instance = new ValueComparer();
 

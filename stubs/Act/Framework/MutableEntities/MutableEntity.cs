@@ -12,15 +12,15 @@ namespace Act.Framework.MutableEntities
     /// <summary>How a field is named when it is looked up.</summary>
     public enum FieldNameType
     {
-        Unspecified, Alias, COLUMN, Column, ColumnName, Database, DatabaseIndependent, DatabaseRealName, DesignerName,
+        Unspecified, Alias, COLUMN_NAME, Column, ColumnName, Database, DatabaseIndependent, DatabaseRealName, DesignerName,
         Display, DisplayName, EntityNameWithInternalName, EntityNameWithTableColumnSyntax, InternalField, Local, MemberName,
-        NAME, Name, NonLocal, PhysicalName, Programmer, ProgrammerFailIfNotFound, SQL, SqlColumnName, TableName, UserDescription,
+        NAME_RAW, Name, NonLocal, PhysicalName, Programmer, ProgrammerFailIfNotFound, SQL, SqlColumnName, TableName, UserDescription,
     }
 
     public delegate void FieldChangedEventHandler(string fieldName);
 
     /// <summary>The field values of one entity.</summary>
-    public class EntityFields
+    public partial class EntityFields
     {
         private readonly MutableEntity owner;
         internal EntityFields(MutableEntity owner) { this.owner = owner; }
@@ -53,7 +53,7 @@ namespace Act.Framework.MutableEntities
     }
 
     /// <summary>Base of every editable entity of the stand-in database.</summary>
-    public abstract class MutableEntity : IRecordHolder
+    public abstract partial class MutableEntity : IRecordHolder, IEntity, Act.Shared.Collections.IData
     {
         internal readonly ActFramework Framework;
         internal readonly Record Record;
@@ -100,19 +100,18 @@ namespace Act.Framework.MutableEntities
     }
 
     /// <summary>A field of an editable entity.</summary>
-    public class MutableEntityFieldDescriptor : DBFieldDescriptor
+    public partial class MutableEntityFieldDescriptor : DBFieldDescriptor
     {
         internal MutableEntityFieldDescriptor(FieldDefinition definition) : base(definition) { }
     }
 
     /// <summary>A read-only list of entities, as the lookups and managers hand them out.</summary>
-    public abstract class MutableEntityList<T> : IEnumerable<T>, IList where T : MutableEntity
+    public abstract partial class MutableEntityList<T> : MutableEntityList, Act.Shared.Collections.DataList<T>, IList where T : MutableEntity
     {
         internal readonly List<T> Items;
 
         internal MutableEntityList(IEnumerable<T> items) { Items = items == null ? new List<T>() : items.ToList(); }
 
-        public int Count { get { return Items.Count; } }
         public T this[int index] { get { return Items[index]; } }
         public T[] ToArray() { return Items.ToArray(); }
         public bool Contains(T item) { return Items.Contains(item); }
@@ -140,7 +139,7 @@ namespace Act.Framework.MutableEntities
 namespace Act.Framework.ComponentModel
 {
     /// <summary>A field descriptor of a database table.</summary>
-    public class DBFieldDescriptor : FieldDescriptor
+    public partial class DBFieldDescriptor : FieldDescriptor
     {
         internal DBFieldDescriptor(FieldDefinition definition) : base(definition) { }
     }

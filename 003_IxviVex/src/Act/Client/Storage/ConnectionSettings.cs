@@ -6,6 +6,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using System.IO;
+using static HiddenStrings.ObfuscatorRuntime;
 
 using Act.Framework;
 

@@ -1,0 +1,33 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Xml.Serialization;
+
+namespace IxviVex.MessageMedia.Soap {
+    [GeneratedCode("System.Xml", "4.8.3752.0")]
+    [DebuggerStepThrough]
+    [DesignerCategory("code")]
+    [Serializable]
+    [XmlType(Namespace = "http://xml.m4u.com.au/2009")]
+    public class SendMessagesBodyType
+    {
+        private MessageListType messages_;
+
+        public SendMessagesBodyType()
+        {
+        }
+
+        public MessageListType messages
+        {
+            get
+            {
+                return this.messages_;
+            }
+            set
+            {
+                this.messages_ = value;
+            }
+        }
+    }
+}
