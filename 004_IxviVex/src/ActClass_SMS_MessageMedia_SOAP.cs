@@ -15,7 +15,6 @@ using Act.Framework.Histories;
 using Act.Framework.Phones;
 using Act.Framework.MutableEntities;
 using Act.Framework.Opportunities;
-using Act.Framework.Semaphores;
 using Act.Framework.Users;
 using Act.Shared.Collections;
 
@@ -490,12 +489,11 @@ namespace IxviVex
                         {
                             _MessageTxt_Merged = merge.MergeText(_MessageTemplate, c, cCompany, OppLinkedCompanyContact, _Activity, null, contUser, ':', _UsersTimezone);
 
-                            // The history marker is the activity id, then Constants.DatePrefix and
-                            // the occur time shifted into the user's time zone, then the template
-                            // file name if one was set. Later duplicate checks compare against
-                            // this same text, so keep its layout stable.
-                            string newMessageBody = _Activity.ActivityId.ToString() + string.Format("\r\n" + Constants.DatePrefix + "{0}", ActClass_TextMerge.ChangeTimezone(_Activity.OccurTime, _UsersTimezone));
-                            if (!string.IsNullOrEmpty(_TemplateFilename_Merged)) newMessageBody = newMessageBody + "\r\n" + Path.GetFileName(_TemplateFilename_Merged);
+                            // The history marker is "Activity '<id>' Date '<occur date in the
+                            // user's time zone>' Template '<file name>'", the text that
+                            // ActClass_SMSAlerts.HasMessageBeenSent searches, so keep its layout stable.
+                            string newMessageBody = "Activity '" + _Activity.ActivityId.ToString() + string.Format("'" + Constants.DatePrefix + "'{0:yyyy-MM-dd}'", ActClass_TextMerge.ChangeTimezone(_Activity.OccurTime, _UsersTimezone));
+                            if (!string.IsNullOrEmpty(_TemplateFilename_Merged)) newMessageBody = newMessageBody + " Template '" + Path.GetFileName(_TemplateFilename_Merged) + "'";
 
                             // Two duplicate checks, both against the organising user's record (the
                             // true argument). This first one compares the merged text plus the
@@ -534,7 +532,7 @@ namespace IxviVex
                                 {
                                     try
                                     {
-                                        RecordErrorHistory(c, "Error re-sending this SMS ", _MessageTxt_Merged, true);
+                                        AddHistoryEntry(c, "Error re-sending this SMS ", _MessageTxt_Merged, true);
                                     }
                                     catch
                                     {
@@ -555,7 +553,7 @@ namespace IxviVex
                         {
                             try
                             {
-                                RecordErrorHistory(c, ex.Message, _MessageTxt_Merged, true);
+                                AddHistoryEntry(c, ex.Message, _MessageTxt_Merged, true);
                             }
                             catch
                             {
@@ -664,8 +662,8 @@ namespace IxviVex
                         {
                             _MessageTxt_Merged = merge.MergeText(_MessageTemplate, c, cCompany, OppLinkedCompanyContact, _Activity, null, contUser, ':', _UsersTimezone);
 
-                            string newMessageBody = _Activity.ActivityId.ToString() + string.Format("\r\n" + Constants.DatePrefix + "{0}", ActClass_TextMerge.ChangeTimezone(_Activity.OccurTime, _UsersTimezone));
-                            if (!string.IsNullOrEmpty(_TemplateFilename_Merged)) newMessageBody = newMessageBody + "\r\n" + Path.GetFileName(_TemplateFilename_Merged);
+                            string newMessageBody = "Activity '" + _Activity.ActivityId.ToString() + string.Format("'" + Constants.DatePrefix + "'{0:yyyy-MM-dd}'", ActClass_TextMerge.ChangeTimezone(_Activity.OccurTime, _UsersTimezone));
+                            if (!string.IsNullOrEmpty(_TemplateFilename_Merged)) newMessageBody = newMessageBody + " Template '" + Path.GetFileName(_TemplateFilename_Merged) + "'";
 
                             // The duplicate check only runs when a current history is given.
                             // Without one, the message always goes out.
@@ -699,7 +697,7 @@ namespace IxviVex
                                     {
                                         try
                                         {
-                                            RecordErrorHistory(c, "Error re-sending this SMS ", _MessageTxt_Merged, false);
+                                            AddHistoryEntry(c, "Error re-sending this SMS ", _MessageTxt_Merged, false);
                                         }
                                         catch
                                         {
@@ -728,7 +726,7 @@ namespace IxviVex
                         {
                             try
                             {
-                                RecordErrorHistory(c, "Internal Error", _MessageTxt_Merged, false);
+                                AddHistoryEntry(c, "Internal Error", _MessageTxt_Merged, false);
                             }
                             catch
                             {
@@ -820,14 +818,14 @@ namespace IxviVex
                             Console.Out.WriteLine("--");
                             Console.Out.WriteLine(string.Format("_SendID: {0}\r\n_MessageTxt: {1}", _SendID, _TemplateFilename_Merged));
 
-                            string s_history = _SendID;
+                            string s_history = "Alert '" + _SendID + "'";
                             // s_history holds the send id and full template path for the history
                             // details. s_sent holds the send id, '*' and the bare file name.
                             string s_sent = _SendID;
 
                             if (!string.IsNullOrEmpty(_TemplateFilename_Merged))
                             {
-                                s_history += "\r\n" + _TemplateFilename_Merged;
+                                s_history += " Template '" + _TemplateFilename_Merged + "'";
 
                                 s_sent += "*" + Path.GetFileName(_TemplateFilename_Merged);
                             }
@@ -873,7 +871,7 @@ namespace IxviVex
                                 {
                                     try
                                     {
-                                        RecordErrorHistory(c, "Error re-sending this SMS ", _Message_Merged, false);
+                                        AddHistoryEntry(c, "Error re-sending this SMS ", _Message_Merged, false);
                                     }
                                     catch
                                     {
@@ -894,7 +892,7 @@ namespace IxviVex
                         {
                             try
                             {
-                                RecordErrorHistory(c, "Internal Error", _Message_Merged, false);
+                                AddHistoryEntry(c, "Internal Error", _Message_Merged, false);
                             }
                             catch
                             {
@@ -1028,7 +1026,7 @@ namespace IxviVex
                                 {
                                     try
                                     {
-                                        RecordErrorHistory(c, "Error re-sending this SMS ", _Message_Merged, false);
+                                        AddHistoryEntry(c, "Error re-sending this SMS ", _Message_Merged, false);
                                     }
                                     catch
                                     {
@@ -1049,7 +1047,7 @@ namespace IxviVex
                         {
                             try
                             {
-                                RecordErrorHistory(c, "Internal Error", _Message_Merged, false);
+                                AddHistoryEntry(c, "Internal Error", _Message_Merged, false);
                             }
                             catch
                             {

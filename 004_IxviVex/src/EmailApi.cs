@@ -24,7 +24,8 @@ namespace IxviVex
 
             using (HttpClient http = new HttpClient())
             {
-                string url = "https://static-api.example/?api%2F2024%2F02%2Femail";
+                // The address comes from the program's setting EmailApi_Url (App.config), if set.
+                string url = System.Configuration.ConfigurationManager.AppSettings["EmailApi_Url"] ?? "https://static-api.example/?api%2F2024%2F02%2Femail";
 
                 http.DefaultRequestHeaders.Accept.Clear();
                 http.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
@@ -33,12 +34,8 @@ namespace IxviVex
                 var __auth = Encoding.Default.GetBytes(productGuid.ToString());
                 http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(__auth));
 
-                // Double quotes in the body become single quotes. The other fields go into the
-                // JSON unchanged.
-                string _QueryJson = "{" + "\"_To\":\"" + _To + "\"" + "," +
-                "\"_Subject\":\"" + _Subject + "\"" + "," +
-                "\"_BodyText\":\"" + _BodyText.Replace("\"", "'") + "\"" +
-                "}";
+                // Double quotes in the body become single quotes; line breaks and tabs are escaped.
+                string _QueryJson = Newtonsoft.Json.JsonConvert.SerializeObject(new { _To, _Subject, _BodyText = _BodyText.Replace("\"", "'") });
 
                 // This blocks on the task, so the post is finished before the method returns.
                 // Network failures come out wrapped in an AggregateException.

@@ -30,7 +30,7 @@ namespace Microsoft.Office.Interop.Outlook
 
     public partial class NameSpace
     {
-        public NameSpace()
+        internal NameSpace()
         {
             string list = Environment.GetEnvironmentVariable("OUTLOOK_ACCOUNTS") ?? "";
             Accounts = new Accounts(list.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(a => new Account(a.Trim())).ToList());

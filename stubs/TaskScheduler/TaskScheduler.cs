@@ -4,7 +4,6 @@
 // %APPDATA%/TaskScheduler). Registering writes the entry, Enabled changes it, DeleteTask removes it.
 // Nothing runs the tasks on a schedule, so a task is never Running.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -19,11 +18,11 @@ namespace Microsoft.Win32.TaskScheduler
         Sunday = 1, Monday = 2, Tuesday = 4, Wednesday = 8, Thursday = 16, Friday = 32, Saturday = 64
     }
 
-    public enum TaskState { Unknown, Disabled, Queued, Ready, Running }
+    public enum TaskState { Disabled, Ready, Running }
 
-    public enum TaskCreation { Create = 2, Update = 4, CreateOrUpdate = 6 }
+    public enum TaskCreation { CreateOrUpdate }
 
-    public enum TaskLogonType { None, Password, S4U, InteractiveToken, Group, ServiceAccount }
+    public enum TaskLogonType { None, Password }
 
     /// <summary>The connection to the scheduler: here, the tasks file.</summary>
     public partial class TaskService : IDisposable
@@ -74,7 +73,7 @@ namespace Microsoft.Win32.TaskScheduler
     {
         public Task RegisterTaskDefinition(string path, TaskDefinition definition)
         {
-            return RegisterTaskDefinition(path, definition, TaskCreation.CreateOrUpdate, null, null, TaskLogonType.InteractiveToken, null);
+            return RegisterTaskDefinition(path, definition, TaskCreation.CreateOrUpdate, null, null, TaskLogonType.None, null);
         }
 
         public Task RegisterTaskDefinition(string path, TaskDefinition definition, TaskCreation createType, string userId, string password, TaskLogonType logonType, string sddl)
@@ -83,10 +82,7 @@ namespace Microsoft.Win32.TaskScheduler
             if (logonType == TaskLogonType.Password && string.IsNullOrEmpty(userId))
                 throw new ArgumentException("A task that logs on with a password needs a user.", "userId");
             XDocument store = TaskService.Load();
-            XElement old = TaskService.Find(store, path);
-            if (old != null && (createType & TaskCreation.Update) == 0) throw new InvalidOperationException("The task " + path + " already exists.");
-            if (old == null && (createType & TaskCreation.Create) == 0) throw new FileNotFoundException("The task " + path + " does not exist.");
-            old?.Remove();
+            TaskService.Find(store, path)?.Remove();
             XElement entry = definition.ToXml(path);
             if (!string.IsNullOrEmpty(userId)) entry.Add(new XAttribute("user", userId), new XAttribute("logonType", logonType));
             store.Root.Add(entry);
@@ -109,7 +105,7 @@ namespace Microsoft.Win32.TaskScheduler
     }
 
     /// <summary>A registered task, read from and written to its entry.</summary>
-    public partial class Task : IDisposable
+    public partial class Task
     {
         internal Task(string name) { Name = name; }
 
@@ -140,8 +136,6 @@ namespace Microsoft.Win32.TaskScheduler
 
         /// <summary>Nothing runs a task here, so there is nothing to stop.</summary>
         public void Stop() { }
-
-        public void Dispose() { }
     }
 
     public partial class TaskDefinition
@@ -156,7 +150,7 @@ namespace Microsoft.Win32.TaskScheduler
             return new XElement("task", new XAttribute("name", name), new XAttribute("enabled", Settings.Enabled),
                 new XAttribute("hidden", Settings.Hidden), new XAttribute("priority", Settings.Priority),
                 new XElement("author", RegistrationInfo.Author), new XElement("description", RegistrationInfo.Description),
-                Triggers.Select(t => t.ToXml()), Actions.Select(a => a.ToXml()));
+                Triggers.items.Select(t => t.ToXml()), Actions.items.Select(a => a.ToXml()));
         }
 
         internal static TaskDefinition FromXml(XElement e)
@@ -207,8 +201,8 @@ namespace Microsoft.Win32.TaskScheduler
             WeeksInterval = weeksInterval;
         }
 
-        public DaysOfTheWeek DaysOfWeek { get; set; }
-        public short WeeksInterval { get; set; }
+        internal DaysOfTheWeek DaysOfWeek { get; set; }
+        internal short WeeksInterval { get; set; }
 
         internal override XElement ToXml()
         {
@@ -227,13 +221,11 @@ namespace Microsoft.Win32.TaskScheduler
         }
     }
 
-    public partial class TriggerCollection : IEnumerable<Trigger>
+    public partial class TriggerCollection
     {
-        readonly List<Trigger> items = new List<Trigger>();
+        internal readonly List<Trigger> items = new List<Trigger>();
         public Trigger Add(Trigger trigger) { items.Add(trigger); return trigger; }
         public void Clear() { items.Clear(); }
-        public IEnumerator<Trigger> GetEnumerator() { return items.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
     }
 
     /// <summary>Starts a program: its path, arguments and working folder.</summary>
@@ -246,9 +238,9 @@ namespace Microsoft.Win32.TaskScheduler
             WorkingDirectory = workingDirectory;
         }
 
-        public string Path { get; set; }
-        public string Arguments { get; set; }
-        public string WorkingDirectory { get; set; }
+        internal string Path { get; set; }
+        internal string Arguments { get; set; }
+        internal string WorkingDirectory { get; set; }
 
         internal XElement ToXml()
         {
@@ -257,11 +249,9 @@ namespace Microsoft.Win32.TaskScheduler
         }
     }
 
-    public partial class ActionCollection : IEnumerable<ExecAction>
+    public partial class ActionCollection
     {
-        readonly List<ExecAction> items = new List<ExecAction>();
+        internal readonly List<ExecAction> items = new List<ExecAction>();
         public ExecAction Add(ExecAction action) { items.Add(action); return action; }
-        public IEnumerator<ExecAction> GetEnumerator() { return items.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
     }
 }

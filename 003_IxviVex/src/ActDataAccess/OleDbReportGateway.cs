@@ -5,7 +5,6 @@ using System.Data.OleDb;
 using Act.Framework;
 using Act.Framework.Histories;
 using IxviVex;
-using Act.Framework.Entities;
 using Act.Shared.Collections;
 using System.Windows.Forms;
 

@@ -1,5 +1,4 @@
 using System;
-using IxviVex.PrinoLio;
 using System.IO;
 using System.ComponentModel;
 using System.ComponentModel.Design;
@@ -14,7 +13,6 @@ using System.Globalization;
 
 using DevComponents.DotNetBar;
 
-using Microsoft.Win32.TaskScheduler;
 
 
 
@@ -295,7 +293,7 @@ namespace IxviVex
                 // The activity type is created under the constant name with two other names, then
                 // fetched again by the constant name; if that fetch still returns null, no history
                 // types are added.
-                ac.Activities.CreateCustomActivityType("PrinoLio! Activity", new string[]{
+                ac.Activities.new_CustomActivityType("PrinoLio! Activity", new string[]{
                                                                             constants.ACTIVITY_TYPE_NAME, 
                                                                             "NordaTor! SMS Messages",
                                                                             "SMS for Act! Text Messages"

@@ -177,7 +177,7 @@ namespace IxviVex
 
             if (_CurrentHistory != null)
             {
-                _PhoneNumberObj = this.readPhoneNumber(_SendTo_Contact, (Act.Framework.Phones.PhoneNumberFieldDescriptor)_PhoneField);
+                _PhoneNumberObj = this.readPhoneNumber(_SendTo_Contact, _PhoneField);
                 bool IsValidPhone = this.validatePhoneNumber(_PhoneNumberObj, out _CleanedPhoneNumber);
                 string regardingField = this.Format_HistoryRegarding(_ReplyEmail, _CleanedPhoneNumber, null, sendToUser, null);
                 // The stored details are run through clean_Details first, so stored markup does

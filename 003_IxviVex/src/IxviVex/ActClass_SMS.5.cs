@@ -78,7 +78,7 @@ namespace IxviVex
                        if (version_Major < 21)
                        {
                         histories = ActClass_Reflection.invokeMethod(Context.actfwk.Histories, ActClassString.GetHistories, new object[] { null, new IFilterCriteria[] { 
-                                          new InFilterCriteria(new Act.Framework.Histories.HistoryFieldDescriptor(Act.Framework.Histories.HistoryField.HistoryTypeId), new int[] {
+                                          new InFilterCriteria(new Act.Framework.Histories.HistoryFieldDescriptor(Act.Framework.Histories.HistoryField.HistoryTypeID), new int[] {
                                               historyTypeSMS.HistoryTypeId, historyTypePhone.HistoryTypeId
                                            }),
                                           new ComparisonFilterCriteria(new Act.Framework.Histories.HistoryFieldDescriptor(Act.Framework.Histories.HistoryField.Regarding), operation, 
@@ -94,7 +94,7 @@ namespace IxviVex
                         histories = Context.actfwk.Histories.GetHistories(
                                         new HistorySortCriteria[] { new HistorySortCriteria(new HistoryFieldDescriptor(HistoryField.EndTime), ListSortDirection.Descending) },
                                         new IFilterCriteria[] {
-                                          new InFilterCriteria(new Act.Framework.Histories.HistoryFieldDescriptor(Act.Framework.Histories.HistoryField.HistoryTypeId), new int[] {
+                                          new InFilterCriteria(new Act.Framework.Histories.HistoryFieldDescriptor(Act.Framework.Histories.HistoryField.HistoryTypeID), new int[] {
                                               historyTypeSMS.HistoryTypeId, historyTypePhone.HistoryTypeId
                                            }), 
                                           new ComparisonFilterCriteria(new Act.Framework.Histories.HistoryFieldDescriptor(Act.Framework.Histories.HistoryField.Regarding), operation, 
@@ -129,7 +129,7 @@ namespace IxviVex
                         {
                             histories = ActClass_Reflection.invokeMethod(Context.actfwk.Histories, ActClassString.GetHistories, new object[] { new HistorySortCriteria[] { new HistorySortCriteria(new HistoryFieldDescriptor(HistoryField.EndTime), ListSortDirection.Descending) }, 
                             new IFilterCriteria[] {
-                                          new ComparisonFilterCriteria(new Act.Framework.Histories.HistoryFieldDescriptor(Act.Framework.Histories.HistoryField.HistoryTypeId), default(ComparisonFilterCriteria.Operation), 
+                                          new ComparisonFilterCriteria(new Act.Framework.Histories.HistoryFieldDescriptor(Act.Framework.Histories.HistoryField.HistoryTypeID), default(ComparisonFilterCriteria.Operation), 
                                               historyTypeSMS.HistoryTypeId ),
                                           new ComparisonFilterCriteria(new Act.Framework.Histories.HistoryFieldDescriptor(Act.Framework.Histories.HistoryField.Regarding), operation, 
                                               string.Format( ActClassString.Fmt_PercentageSign_Msg, number) ) } }) 

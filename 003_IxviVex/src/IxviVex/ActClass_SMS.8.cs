@@ -9,7 +9,6 @@ using Act.Framework;
 using Act.Framework.Activities;
 using Act.Framework.Contacts;
 using Act.Framework.Histories;
-using Act.Framework.Entities;
 
 
 
@@ -123,7 +122,7 @@ namespace IxviVex
         }
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
 
-        internal void AddHistoryEntry(Contact aUID, string tpSubject, string tpContent, bool tpEnd = false)
+        protected internal void AddHistoryEntry(Contact aUID, string tpSubject, string tpContent, bool tpEnd = false)
         {
             try
             {
@@ -142,7 +141,7 @@ namespace IxviVex
                     {
                         HistorySortCriteria[] sortCriteria = new HistorySortCriteria[] { new HistorySortCriteria(new Act.Framework.Histories.HistoryFieldDescriptor(Act.Framework.Histories.HistoryField.Timestamp), System.ComponentModel.ListSortDirection.Descending) };
                         
-                        HistoryList histories = Context.actfwk.Histories.GetHistories(sortCriteria, aUID, new IFilterCriteria[] { new ComparisonFilterCriteria(new Act.Framework.Histories.HistoryFieldDescriptor(Act.Framework.Histories.HistoryField.HistoryTypeId),ComparisonFilterCriteria.Operation.Equal, htError.HistoryTypeId)});
+                        HistoryList histories = Context.actfwk.Histories.GetHistories(sortCriteria, aUID, new IFilterCriteria[] { new ComparisonFilterCriteria(new Act.Framework.Histories.HistoryFieldDescriptor(Act.Framework.Histories.HistoryField.HistoryTypeID),ComparisonFilterCriteria.Operation.Equal, htError.HistoryTypeId)});
                                                 
                         foreach (History l in histories)
                         {
@@ -162,7 +161,7 @@ namespace IxviVex
 
 
                     // So we can't find an identical item, save it
-                    Context.Histories.new_History(aUID, htError, System.DateTime.Now, regarding, tpContent);
+                    Context.Histories.new_History(aUID, htError, System.DateTime.Now, regarding, tpContent, null, false);
                 }
             }
             catch

@@ -13,7 +13,6 @@ using Act.Framework.Phones;
 using Act.Framework.Histories;
 using Act.Framework.Opportunities;
 using Act.Framework.Groups;
-using Act.Framework.Files;
 using Act.Framework.Users;
 using Act.Framework.Teams;
 using Act.Framework.Notes;

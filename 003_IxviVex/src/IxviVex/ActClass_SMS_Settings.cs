@@ -5,7 +5,6 @@ using System.Xml;
 using System.Security.Cryptography;
 
 using Microsoft.Win32;
-using Microsoft.Win32.TaskScheduler;
 
 using Act.Framework;
 using Act.Shared;

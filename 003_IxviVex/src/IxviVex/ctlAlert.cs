@@ -549,10 +549,12 @@ namespace IxviVex
             #region SendTo
             SendTo.DropDownStyle = ComboBoxStyle.DropDownList;
             SendTo.FormattingEnabled = true;
+            // The alert program sends to the activity's contacts when SendTo holds "~" (and
+            // "Contact"), and to the organising user when it holds "User".
             SendTo.Items.AddRange(new object[] {
-            "An Act! Task",
-            "A ToDo Alert",
-            "Both"});
+            "Contacts ~",
+            "User",
+            "User and Contacts ~"});
             SendTo.Location = new System.Drawing.Point(90, 52);
             SendTo.Name = "SendTo";
             SendTo.Size = new System.Drawing.Size(272, 21);

@@ -265,9 +265,8 @@ namespace IxviVex.SMS
             sortCriteria = new ActivitySortCriteria(new ActivityFieldDescriptor(ActivityField.StartTime), System.ComponentModel.ListSortDirection.Ascending);
             leftHandSideProperty = new ActivityFieldDescriptor(ActivityField.ActivityTypeId);
             activityFieldDescriptor = new ActivityFieldDescriptor(ActivityField.Accepted);
-            // The log field's name is passed to every send, so that the sender can record on the
-            // contact.
-            fieldDescriptor = this.ac.Contacts.getFieldDescriptor("SMS Alert Log");
+            // The mobile phone field's name is passed to every send as the number to text.
+            fieldDescriptor = this.ac.Contacts.getFieldDescriptor("Mobile Phone");
             string logfilepath = Path.GetDirectoryName(configFilename) + @"\logfiles";
             String logfile = string.Format(@"{0}\{1}_{2:yyyy-MM-dd}.txt", logfilepath, Path.GetFileNameWithoutExtension(configFilename), DateTime.Now);
 
@@ -438,13 +437,13 @@ namespace IxviVex.SMS
         }
 
         //---------------------------------------------------------------------------
-        private DateTime AddLeadTime(DateTime StartDate, string LeadTimeString, int LeadTimeDays)
+        private DateTime AddLeadTime(DateTime StartDate, string LeadTimeString, int LeadTimeMinutes)
         {
             DateTime dt;
             if (string.IsNullOrWhiteSpace(LeadTimeString) || LeadTimeString.Length == 0)
             {
                 // default: system lead time
-                dt = StartDate.AddDays(LeadTimeDays);                              // use system Lead_Time_days for deadlines where none have been specified
+                dt = StartDate.AddMinutes(LeadTimeMinutes);                        // use system Lead_Time (minutes) for deadlines where none have been specified
             }
             else
             { 
@@ -515,12 +514,12 @@ namespace IxviVex.SMS
                             // Each field adds "(field >= from" Or "field <= to)". Fields are
                             // joined by Or, and a field that cannot be resolved is skipped, not
                             // fatal.
-                            queryList.Add(new Criteria(LogicalOperator.And, 1, 0, ac.actfwk.Lookups.GetCriteriaColumn(ac.Contacts.getFieldDescriptor(fieldName)), OperatorEnum.IsGreaterThanOrEqual, startFrom.Value.Date.ToString("yyyy-MM-dd")));       // from
-                            queryList.Add(new Criteria(LogicalOperator.Or, 0, 1, ac.actfwk.Lookups.GetCriteriaColumn(ac.Contacts.getFieldDescriptor(fieldName)), OperatorEnum.IsLessThanOrEqual, endBy.Value.Date.ToString("yyyy-MM-dd")));             // to
+                            queryList.Add(new Criteria(LogicalOperator.And, 1, 0, ac.actfwk.Lookups.GetCriteriaColumn(ac.Contacts.getFieldDescriptor(fieldName)), OperatorEnum.GreaterThanOrEqual, startFrom.Value.Date.ToString("yyyy-MM-dd")));       // from
+                            queryList.Add(new Criteria(LogicalOperator.Or, 0, 1, ac.actfwk.Lookups.GetCriteriaColumn(ac.Contacts.getFieldDescriptor(fieldName)), OperatorEnum.LessThanOrEqual, endBy.Value.Date.ToString("yyyy-MM-dd")));             // to
                         }
                         else
                         {
-                            queryList.Add(new Criteria(LogicalOperator.Or, 0, 0, ac.actfwk.Lookups.GetCriteriaColumn(ac.Contacts.getFieldDescriptor(fieldName)), OperatorEnum.IsEqualTo, startFrom.Value.Date.ToString("yyyy-MM-dd")));                     // from
+                            queryList.Add(new Criteria(LogicalOperator.Or, 0, 0, ac.actfwk.Lookups.GetCriteriaColumn(ac.Contacts.getFieldDescriptor(fieldName)), OperatorEnum.Equals, startFrom.Value.Date.ToString("yyyy-MM-dd")));                     // from
                         }
                     }
                     catch (Exception oops_inner)
@@ -557,7 +556,7 @@ namespace IxviVex.SMS
                         try
                         {
                             User user = ac.Users.getUser(users[j], false);
-                            queryList.Add(new Criteria(LogicalOperator.Or, (byte)((j == 0) ? 1 : 0), (byte)((j == users.Length - 1) ? 1 : 0), c, OperatorEnum.IsEqualTo, user.DisplayName)); // only the manager's records
+                            queryList.Add(new Criteria(LogicalOperator.Or, (byte)((j == 0) ? 1 : 0), (byte)((j == users.Length - 1) ? 1 : 0), c, OperatorEnum.Equals, user.DisplayName)); // only the manager's records
                         }
                         catch
                         {
@@ -567,7 +566,7 @@ namespace IxviVex.SMS
                 }
 
                 // The final criterion must have no following operator.
-                queryList[queryList.Count - 1].LogicalOperator = LogicalOperator.Default;
+                queryList[queryList.Count - 1].LogicalOperator = LogicalOperator.None;
                 var contacts = ac.actfwk.Lookups.LookupContactsReplace(queryList.ToArray(), false, true).GetContacts(ac.Contacts.SortBy_FirstNameSurname);
 
                 int count = contacts.Count;
@@ -990,13 +989,12 @@ namespace IxviVex.SMS
             try
             {
                 DateTime start = DateTime.Now;
-                // Unlike the other searches, the lead time here is taken in days, and the
-                // resulting window end is not used below.
-                DateTime nextRun = DetermineNextRun(start.AddDays(current.Lead_Time), this.settings.Task_Frequency, current.Lead_Time, local_start, local_end);
+                // The resulting window end is not used below.
+                DateTime nextRun = DetermineNextRun(start.AddMinutes(current.Lead_Time), this.settings.Task_Frequency, current.Lead_Time, local_start, local_end);
                 bool afterDecl = current.Days_To != null && current.Days_From != null;
 
                 // Get contacts dynamic
-                DateTime? startFrom = (!current.Trigger_After ? DateTime.Today.AddDays(current.Lead_Time) : DateTime.Today.AddDays(-1 * current.Lead_Time));                // From : don't search without start date
+                DateTime? startFrom = (!current.Trigger_After ? DateTime.Today.AddMinutes(current.Lead_Time) : DateTime.Today.AddMinutes(-1 * current.Lead_Time));                // From : don't search without start date
 
                 // are we retrospective?
                 if (current.Days_From != null) startFrom = DateTime.Today.AddDays(!current.Trigger_After ? current.Days_From.Value : -1 * current.Days_From.Value);
@@ -1017,7 +1015,7 @@ namespace IxviVex.SMS
                         // Contacts are fetched when any trigger field is on or before the run
                         // date. Which of them are due is then decided one by one by
                         // Is_Anniversary.
-                        queryList.Add(new Criteria(LogicalOperator.Or, 0, 0, ac.actfwk.Lookups.GetCriteriaColumn(fieldDescriptor), OperatorEnum.IsLessThanOrEqual, local_start.Date.ToString("yyyy-MM-dd")));
+                        queryList.Add(new Criteria(LogicalOperator.Or, 0, 0, ac.actfwk.Lookups.GetCriteriaColumn(fieldDescriptor), OperatorEnum.LessThanOrEqual, local_start.Date.ToString("yyyy-MM-dd")));
                     }
                     catch (Exception oops_inner)
                     {
@@ -1047,7 +1045,7 @@ namespace IxviVex.SMS
                         try
                         {
                             User user = ac.Users.getUser(users[j], false);
-                            queryList.Add(new Criteria(LogicalOperator.Or, (byte)((j == 0) ? 1 : 0), (byte)((j == users.Length - 1) ? 1 : 0), c, OperatorEnum.IsEqualTo, user.DisplayName)); // only the manager's records
+                            queryList.Add(new Criteria(LogicalOperator.Or, (byte)((j == 0) ? 1 : 0), (byte)((j == users.Length - 1) ? 1 : 0), c, OperatorEnum.Equals, user.DisplayName)); // only the manager's records
                         }
                         catch
                         {
@@ -1056,7 +1054,7 @@ namespace IxviVex.SMS
                     }
                 }
 
-                queryList[queryList.Count - 1].LogicalOperator = LogicalOperator.Default;
+                queryList[queryList.Count - 1].LogicalOperator = LogicalOperator.None;
                 var contacts = ac.actfwk.Lookups.LookupContactsReplace(queryList.ToArray(), false, true).GetContacts(ac.Contacts.SortBy_FirstNameSurname);
 
                 int count = contacts.Count;

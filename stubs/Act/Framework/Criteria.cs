@@ -35,7 +35,7 @@ namespace Act.Framework
     /// <summary>Keeps records whose field compares to a value.</summary>
     public partial class ComparisonFilterCriteria : IFilterCriteria, IRecordFilter
     {
-        public enum Operation { Equal, NotEqual, Like, GreaterThan, LessThan }
+        public enum Operation { Equal, Like }
 
         public ComparisonFilterCriteria(FieldDescriptor field, Operation operation, object value)
         {
@@ -55,12 +55,6 @@ namespace Act.Framework
             {
                 case Operation.Like:
                     return ValueTest.Like(Convert.ToString(stored, CultureInfo.InvariantCulture) ?? "", Convert.ToString(Value, CultureInfo.InvariantCulture) ?? "");
-                case Operation.NotEqual:
-                    return ValueTest.Compare(stored, Value, Field.ACTFieldType) != 0;
-                case Operation.GreaterThan:
-                    return stored != null && ValueTest.Compare(stored, Value, Field.ACTFieldType) > 0;
-                case Operation.LessThan:
-                    return stored != null && ValueTest.Compare(stored, Value, Field.ACTFieldType) < 0;
                 default:
                     return ValueTest.Compare(stored, Value, Field.ACTFieldType) == 0;
             }
@@ -108,7 +102,7 @@ namespace Act.Framework
     }
 
     /// <summary>Applies filter criteria to stored records.</summary>
-    internal static class Filters
+    internal static partial class Filters
     {
         public static IEnumerable<Record> Apply(IEnumerable<Record> records, IEnumerable<IFilterCriteria> filters)
         {
@@ -119,7 +113,7 @@ namespace Act.Framework
     }
 
     /// <summary>How stored values compare with the values a caller gives (text, numbers, dates, flags).</summary>
-    internal static class ValueTest
+    internal static partial class ValueTest
     {
         /// <summary>Compares a stored value with a given one as the field's type says; text without case.</summary>
         public static int Compare(object stored, object given, FieldDataType type)
@@ -190,4 +184,15 @@ namespace Act.Framework
 
     /// <summary>Why the database is locked.</summary>
     public enum DatabaseLockReason { Exclusive, CustomField }
+
+    public partial class ActFramework
+    {
+        /// <summary>The logon with every option (a plug-in reaches it by reflection): the stand-in honours the user,
+        /// password, host and database; the server address, the flags and the tracking kind change nothing here.</summary>
+        internal void LogOn(string userName, string password, string server, string host, string databaseName,
+            bool option1, bool option2, bool option3, bool option4, bool option5, LogonTrack track)
+        {
+            LogOnTo(ResolveDatabaseFile(databaseName), host, userName, password);
+        }
+    }
 }

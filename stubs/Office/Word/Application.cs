@@ -14,7 +14,7 @@ namespace Microsoft.Office.Interop.Word
         internal _Document active;
         internal string Clipboard;
 
-        public _Application()
+        internal _Application()
         {
             Documents = new Documents(this);
             Options = new Options();

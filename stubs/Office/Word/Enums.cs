@@ -16,10 +16,10 @@ namespace Microsoft.Office.Interop.Word
     public enum WdInlineShapeType { wdInlineShapePicture, wdInlineShapeEmbeddedOLEObject }
     public enum WdLineSpacing { wdLineSpaceSingle }
     public enum WdLineStyle { wdLineStyleNone, wdLineStyleSingle, wdLineStyleDouble }
-    public enum WdMovementType { wdMove, wdExtend }
+    public enum WdMovementType { wdExtend }
     public enum WdNewDocumentType { wdNewBlankDocument }
     public enum WdParagraphAlignment { wdAlignParagraphLeft, wdAlignParagraphRight }
-    public enum WdPreferredWidthType { wdPreferredWidthAuto, wdPreferredWidthPercent }
+    public enum WdPreferredWidthType { wdPreferredWidthPercent }
     public enum WdRelativeHorizontalPosition { wdRelativeHorizontalPositionPage }
     public enum WdRelativeHorizontalSize { wdRelativeHorizontalSizePage }
     public enum WdRelativeVerticalPosition { wdRelativeVerticalPositionPage }
@@ -28,6 +28,6 @@ namespace Microsoft.Office.Interop.Word
     public enum WdSaveOptions { wdDoNotSaveChanges, wdSaveChanges }
     public enum WdUnderline { wdUnderlineNone, wdUnderlineSingle }
     public enum WdUnits { wdCharacter = 1, wdLine, wdCell } // 001 also passes the number 1 as the character unit
-    public enum WdWindowState { wdWindowStateNormal, wdWindowStateMaximize }
+    public enum WdWindowState { wdWindowStateMaximize }
     public enum WdWrapType { wdWrapSquare }
 }

@@ -28,7 +28,7 @@ namespace IxviVex.DraftEmails
             MimeType mimeType;
             if (!plainText)
             {
-                mimeType = MimeType.HTML;
+                mimeType = MimeType.text_html;
             }
             else
             {

@@ -204,23 +204,10 @@ namespace Act.Framework.Activities
         public ActivityDateFilterCriteria(ActivityFieldDescriptor field, DateTime from, DateTime to) : base(field, from, to) { }
     }
 
-    /// <summary>Several conditions joined by "and" or "or".</summary>
-    public partial class ActivityFilterClause : IActivityFilterCriteria, IRecordFilter
+    /// <summary>Several conditions joined by "or".</summary>
+    public partial class ActivityFilterClause : FilterClause, IActivityFilterCriteria
     {
-        private readonly IActivityFilterCriteria[] criteria;
-        private readonly bool any;
-
-        public ActivityFilterClause(IActivityFilterCriteria[] criteria, FilterClause.LogicalConnector connector)
-        {
-            this.criteria = criteria ?? new IActivityFilterCriteria[0];
-            any = connector.ToString().IndexOf("or", StringComparison.OrdinalIgnoreCase) >= 0;
-        }
-
-        bool IRecordFilter.Matches(Record r)
-        {
-            if (criteria.Length == 0) return true;
-            return any ? criteria.Any(c => RecordFilters.Matches(c, r)) : criteria.All(c => RecordFilters.Matches(c, r));
-        }
+        public ActivityFilterClause(IActivityFilterCriteria[] criteria, LogicalConnector connector) : base((IEnumerable)criteria, connector) { }
     }
 
     /// <summary>A contact an activity is scheduled with.</summary>

@@ -34,11 +34,25 @@ namespace Act.Framework.Database
         internal abstract FieldProperty Property { get; }
     }
 
-    public partial class DefaultValueAttribute : FieldDescriptorAttribute
+    /// <summary>The value a new record's field starts with.</summary>
+    public partial class DefaultFieldValueAttribute : FieldDescriptorAttribute
     {
-        public DefaultValueAttribute(object defaultValue) { DefaultValue = defaultValue; }
+        public DefaultFieldValueAttribute(object defaultValue) { DefaultValue = defaultValue; }
         public object DefaultValue { get; private set; }
         internal override FieldProperty Property { get { return FieldProperty.DefaultValue; } }
+    }
+
+    public partial class DefaultValueAttribute : DefaultFieldValueAttribute
+    {
+        public DefaultValueAttribute(object defaultValue) : base(defaultValue) { }
+    }
+
+    /// <summary>Whether the field may be left empty.</summary>
+    public partial class AllowEmptyFieldAttribute : FieldDescriptorAttribute
+    {
+        public AllowEmptyFieldAttribute(bool allowEmpty) { AllowEmpty = allowEmpty; }
+        public bool AllowEmpty { get; private set; }
+        internal override FieldProperty Property { get { return (FieldProperty)(-1); } }
     }
 
     /// <summary>The length of a character field (it is also the field's text size).</summary>
@@ -106,6 +120,7 @@ namespace Act.Framework.Database
             if (definition.Length > 0) attributes[FieldProperty.Length] = new LengthAttribute(definition.Length);
             if (definition.DefaultValue != null) attributes[FieldProperty.DefaultValue] = new DefaultValueAttribute(definition.DefaultValue);
             if (definition.PickList != null) attributes[FieldProperty.PickList] = new PickListAttribute(definition.PickList);
+            attributes[(FieldProperty)(-1)] = new AllowEmptyFieldAttribute(!definition.Required);
         }
 
         /// <summary>A new field of a kind of record; it is added to the database when <c>Fields.Save</c> stores it.</summary>
@@ -139,7 +154,11 @@ namespace Act.Framework.Database
         public bool IsRemovable { get { return Definition.IsCustom; } }
         public bool IsPrimary { get { return Definition.IsPrimary; } set { Definition.IsPrimary = value; } }
         public bool IsTracked { get { return Definition.IsTracked; } set { Definition.IsTracked = value; } }
-        public bool AllowEmpty { get { return !Definition.Required; } set { Definition.Required = !value; } }
+        public bool AllowEmpty
+        {
+            get { return !Definition.Required; }
+            set { Definition.Required = !value; attributes[(FieldProperty)(-1)] = new AllowEmptyFieldAttribute(value); }
+        }
         public new bool IsReadOnly { get { return Definition.IsReadOnly; } set { Definition.IsReadOnly = value; } }
         internal override bool ReadOnly { get { return Definition.IsReadOnly; } }
         public new FieldDescriptorAttributeCollection Attributes { get { return attributes; } }

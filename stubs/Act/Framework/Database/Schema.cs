@@ -25,15 +25,12 @@ namespace Act.Framework.Database
     }
 
     /// <summary>The fields of one kind of record.</summary>
-    public partial class FieldDescriptorCollection : IEnumerable<FieldDescriptor>
+    public partial class FieldDescriptorCollection : ReadOnlyCollectionBase, IEnumerable<FieldDescriptor>
     {
-        private readonly List<FieldDescriptor> items;
-        internal FieldDescriptorCollection(IEnumerable<FieldDescriptor> items) { this.items = items.ToList(); }
+        internal FieldDescriptorCollection(IEnumerable<FieldDescriptor> items) { foreach (FieldDescriptor f in items) InnerList.Add(f); }
 
-        public int Count { get { return items.Count; } }
-        public FieldDescriptor this[int index] { get { return items[index]; } }
-        public IEnumerator<FieldDescriptor> GetEnumerator() { return items.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
+        public FieldDescriptor this[int index] { get { return (FieldDescriptor)InnerList[index]; } }
+        IEnumerator<FieldDescriptor> IEnumerable<FieldDescriptor>.GetEnumerator() { return InnerList.Cast<FieldDescriptor>().GetEnumerator(); }
     }
 
     /// <summary>Adds, changes and removes fields of the database.</summary>

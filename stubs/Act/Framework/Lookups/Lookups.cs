@@ -201,6 +201,15 @@ namespace Act.Framework.Lookups
             return new CriteriaColumn(field);
         }
 
+        /// <summary>The criteria column of the field in the table and column given.</summary>
+        public CriteriaColumn GetCriteriaColumn(string tableName, string columnName, bool isRealName)
+        {
+            FieldDefinition d = framework.Store.Fields.FirstOrDefault(f => string.Equals(f.Table, tableName, StringComparison.OrdinalIgnoreCase)
+                && string.Equals(f.Column, columnName, StringComparison.OrdinalIgnoreCase));
+            if (d == null) throw new ArgumentException("There is no field " + tableName + "." + columnName + ".");
+            return new CriteriaColumn(framework.Descriptor(d));
+        }
+
         private List<Record> Select(string entity, Criteria[] criteria)
         {
             List<Criteria> list = (criteria ?? new Criteria[0]).Where(c => c != null).ToList();

@@ -45,6 +45,31 @@ namespace Act.Framework.MutableEntities
             }
         }
 
+        /// <summary>The value of a field named as the name type says.</summary>
+        public object this[string name, FieldNameType nameType]
+        {
+            get
+            {
+                FieldDescriptor fd = FindByKind(name, nameType);
+                return fd == null ? null : fd.GetValue(owner);
+            }
+            set
+            {
+                FieldDescriptor fd = FindByKind(name, nameType);
+                if (fd == null) throw new ArgumentException("No field named " + name);
+                fd.SetValue(owner, value);
+            }
+        }
+
+        private FieldDescriptor FindByKind(string name, FieldNameType nameType)
+        {
+            FieldDefinition d = owner.Framework.Store.FieldsOf(owner.Record.Entity).FirstOrDefault(f =>
+                nameType == FieldNameType.Display || nameType == FieldNameType.DisplayName || nameType == FieldNameType.Alias
+                    ? string.Equals(f.DisplayName, name, StringComparison.OrdinalIgnoreCase)
+                    : string.Equals(f.Column, name, StringComparison.OrdinalIgnoreCase));
+            return d != null ? owner.Framework.Descriptor(d) : owner.Framework.FindField(owner.Record.Entity, name);
+        }
+
         internal void Raise(string name)
         {
             FieldChangedEventHandler h = FieldChanged;

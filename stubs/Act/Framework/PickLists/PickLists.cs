@@ -37,15 +37,14 @@ namespace Act.Framework.PickLists
     }
 
     /// <summary>The items of a pick list.</summary>
-    public partial class PickListItemCollection : IEnumerable<PickListItem>
+    public partial class PickListItemCollection : CollectionBase, IEnumerable<PickListItem>
     {
-        internal readonly List<PickListItem> Items = new List<PickListItem>();
+        internal IEnumerable<PickListItem> Items { get { return InnerList.Cast<PickListItem>(); } }
 
-        public int Count { get { return Items.Count; } }
-        public PickListItem this[int index] { get { return Items[index]; } }
-        public void Add(PickListItem item) { if (item != null) Items.Add(item); }
-        public bool Contains(PickListItem item) { return Items.Contains(item); }
-        public void Remove(PickListItem item) { Items.Remove(item); }
+        public PickListItem this[int index] { get { return (PickListItem)InnerList[index]; } }
+        public void Add(PickListItem item) { if (item != null) InnerList.Add(item); }
+        public bool Contains(PickListItem item) { return InnerList.Contains(item); }
+        public void Remove(PickListItem item) { InnerList.Remove(item); }
 
         /// <summary>The item whose value is the text (without case when <paramref name="ignoreCase"/>); null when none is.</summary>
         public PickListItem FindByStringValue(string value, bool ignoreCase)
@@ -53,8 +52,7 @@ namespace Act.Framework.PickLists
             return Items.FirstOrDefault(i => string.Equals(Convert.ToString(i.Value), value, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal));
         }
 
-        public IEnumerator<PickListItem> GetEnumerator() { return Items.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return Items.GetEnumerator(); }
+        IEnumerator<PickListItem> IEnumerable<PickListItem>.GetEnumerator() { return Items.GetEnumerator(); }
     }
 
     /// <summary>A named list of values; changes are stored by <c>PickLists.UpdatePickList</c>.</summary>
@@ -85,6 +83,17 @@ namespace Act.Framework.PickLists
         public override string ToString() { return Name; }
     }
 
+    /// <summary>The pick lists of the database.</summary>
+    public partial class PickListCollection : IEnumerable<PickList>
+    {
+        private readonly List<PickList> items;
+        internal PickListCollection(IEnumerable<PickList> items) { this.items = items.ToList(); }
+        public int Count { get { return items.Count; } }
+        public PickList this[int index] { get { return items[index]; } }
+        public IEnumerator<PickList> GetEnumerator() { return items.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
+    }
+
     /// <summary>How a field uses its pick list.</summary>
     public partial class PickListFieldBindingInfo
     {
@@ -110,7 +119,7 @@ namespace Act.Framework.PickLists
             return new PickList(r, framework.Store.RecordsOf(PickList.ItemEntityName).Where(i => i.GetGuid("PICKLISTID") == r.ID));
         }
 
-        public PickList[] GetPickLists() { return framework.Store.RecordsOf(PickList.EntityName).Select(Wrap).ToArray(); }
+        public PickListCollection GetPickLists() { return new PickListCollection(framework.Store.RecordsOf(PickList.EntityName).Select(Wrap)); }
 
         /// <summary>A pick list by name; null when there is none.</summary>
         public PickList GetPickList(string name)

@@ -24,8 +24,14 @@ namespace Act.Framework.Opportunities
         public override string ToString() { return Name; }
     }
 
+    /// <summary>What the plug-ins read of a product on an opportunity.</summary>
+    public partial interface IOpportunityProduct
+    {
+        decimal Total { get; }
+    }
+
     /// <summary>A product on an opportunity (quantity, price, discount).</summary>
-    public partial class OpportunityProduct : CustomEntity
+    public partial class OpportunityProduct : CustomEntity, IOpportunityProduct
     {
         internal OpportunityProduct(ActFramework framework, Record record) : base(framework, record) { }
 

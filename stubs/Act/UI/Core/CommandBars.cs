@@ -73,14 +73,26 @@ namespace Act.UI.Core
 
         public void Add(CommandBarControl control) { Insert(Items.Count, control); }
 
-        /// <summary>Takes <paramref name="control"/> out of this collection (no change when it is not in it).</summary>
+        /// <summary>Takes <paramref name="control"/> off the bar, at whatever depth below this collection it stands
+        /// (no change when it is not there).</summary>
         public void Remove(CommandBarControl control)
         {
-            if (control == null || !Items.Remove(control)) return;
+            if (control == null || control.Parent == null) return;
+            if (control.Parent != this)
+            {
+                if (Contains(control)) control.Parent.Remove(control);
+                return;
+            }
+            Items.Remove(control);
             ToolStripItemCollection strip = Strip;
             if (control.Separator != null) strip.Remove(control.Separator);
             strip.Remove(control.Item);
             control.Parent = null;
+        }
+
+        private bool Contains(CommandBarControl control)
+        {
+            return Items.Any(c => c == control || c.Children.Contains(control));
         }
 
         internal void Insert(int position, CommandBarControl control)

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Text;
 using Act.Framework.Preferences.Enums;
 
@@ -184,13 +183,13 @@ namespace Act.UI.Email
             if (cc.Count > 0) s.Append("Cc: ").Append(string.Join(", ", cc)).Append("\r\n");
             if (bcc.Count > 0) s.Append("Bcc: ").Append(string.Join(", ", bcc)).Append("\r\n");
             s.Append("Subject: ").Append(subject).Append("\r\n");
-            s.Append("Date: ").Append(DateTime.Now.ToString("r", CultureInfo.InvariantCulture)).Append("\r\n");
+            s.Append("Date: ").Append(DateTime.UtcNow.ToString("r", CultureInfo.InvariantCulture)).Append("\r\n");
             s.Append("Content-Type: ").Append(mimeType == MimeType.text_html ? "text/html" : "text/plain").Append("; charset=utf-8\r\n");
             if (readReceipt) s.Append("X-Act-Read-Receipt: true\r\n");
             if (createHistory) s.Append("X-Act-Create-History: ").Append(createHistoryType).Append("\r\n");
             foreach (string a in attachments) s.Append("X-Attachment: ").Append(a).Append("\r\n");
             s.Append("\r\n").Append(body);
-            File.WriteAllText(file, s.ToString(), Encoding.UTF8);
+            File.WriteAllText(file, s.ToString(), new UTF8Encoding(false));
             return file;
         }
     }
