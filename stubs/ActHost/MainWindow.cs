@@ -92,7 +92,7 @@ namespace ActHost
             }
             else
             {
-                list.Columns.Add(name.TrimEnd('s'), 400);
+                list.Columns.Add("Name", 400);
                 foreach (object r in records)
                 {
                     list.Items.Add(new ListViewItem(r.ToString()) { Tag = r, Selected = r.Equals(current) });

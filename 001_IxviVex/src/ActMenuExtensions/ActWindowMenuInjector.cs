@@ -1,4 +1,5 @@
 using IxviVex;
+using Hooks = IxviVex.Hooks;
 using System;
 using System.Collections;
 using System.Collections.Generic;

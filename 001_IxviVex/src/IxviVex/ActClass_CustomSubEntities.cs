@@ -992,7 +992,7 @@ namespace IxviVex
                                 if (typeof(double?) == _FieldValue.GetType())
                                     _FieldDescriptor.SetValue(_SubEntity, Convert.ToDecimal((double?)_FieldValue));
                                 else
-                                    _FieldDescriptor.SetValue(_SubEntity, Convert.ToDecimal(newValue.Replace(IxviVex.Quotes4act.Resources.Strings.Currency, "").Replace(IxviVex.Quotes4act.Resources.Strings.CurrencySymbol, "").TrimEnd(new char[] { '%' })));
+                                    _FieldDescriptor.SetValue(_SubEntity, Convert.ToDecimal(newValue.Replace(global::IxviVex.Resources.Strings.Currency, "").Replace(global::IxviVex.Resources.Strings.CurrencySymbol, "").TrimEnd(new char[] { '%' })));
                             }
                             catch
                             {
@@ -1238,7 +1238,7 @@ namespace IxviVex
                                     }
                                     else
                                     {
-                                        c.Text = ((decimal)val).ToString(IxviVex.Quotes4act.Resources.Strings.TwoDigitNumeric);
+                                        c.Text = ((decimal)val).ToString(global::IxviVex.Resources.Strings.TwoDigitNumeric);
                                     }
                                 }
                             }

@@ -1,6 +1,7 @@
 using System;
 using Act.UI;
 using Act.Framework;
+using Database = Act.Framework.Database; // a using of Act.Framework does not bring its Database namespace in
 using Newtonsoft.Json;
 
 namespace IxviVex

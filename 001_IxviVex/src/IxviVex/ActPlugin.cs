@@ -66,15 +66,17 @@ namespace IxviVex
 			var m = new Merge2Word(_growerClass, false, false, null, false);
 			m.RemoveSettingsTemplateMenus();
 
-			_growerClass.UI.remove_MenuItem("IxviVex|WordMerge");
-			_growerClass.UI.remove_MenuItem("IxviVex|WordMerge|NewTemplate");
-			_growerClass.UI.remove_MenuItem("IxviVex|WordMerge|EditTemplate");
-			_growerClass.UI.remove_MenuItem("IxviVex|WordMerge|QuoteMerge");
-			_growerClass.UI.remove_MenuItem("IxviVex|WordMerge|MailMerge");
-			_growerClass.UI.remove_MenuItem("IxviVex|CustomFunctions");
+			_growerClass.UI.remove_MenuItem(URN_Menu + "/IxviVex|WordMerge");
+			_growerClass.UI.remove_MenuItem(URN_Menu + "/IxviVex|WordMerge|NewTemplate");
+			_growerClass.UI.remove_MenuItem(URN_Menu + "/IxviVex|WordMerge|EditTemplate");
+			_growerClass.UI.remove_MenuItem(URN_Menu + "/IxviVex|WordMerge|QuoteMerge");
+			_growerClass.UI.remove_MenuItem(URN_Menu + "/IxviVex|WordMerge|MailMerge");
+			_growerClass.UI.remove_MenuItem(URN_Menu + "/IxviVex|CustomFunctions");
 
-			_growerClass.UI.remove_MenuItem(URN_Menu + "IxviVex");
+			_growerClass.UI.remove_MenuItem(URN_Menu + "/IxviVex");
 
+
+			_growerClass.UI.remove_Menu(URN_Menu);
 
 			_growerClass = null;
 			_customLicensing = null;
@@ -105,12 +107,13 @@ namespace IxviVex
 				if (!Licensed)
 				{
 					_ACTLicensingClass = new SubscriptionChecker(_growerClass, "00000000-0000-0000-0000-000000000000", "ixviVex.QuoteMerge4act");
-					UseCompanyTemplate = _ACTLicensingClass.ValidateDateRange(true, 7);
+					UseCompanyTemplate = _ACTLicensingClass.CheckSubscription(true, 7);
 				}
 
 				// Without a licence or valid subscription no merge menus or window hooks are
 				// created, but the add-ons menu below is still added so activation stays
 				// reachable.
+				_growerClass.UI.new_Menu(URN_Menu, "IxviVex");
 				if (Licensed || UseCompanyTemplate)
 				{
 					MailMergeLicensed               = Get_isMailMergeLicensed();
@@ -136,7 +139,7 @@ namespace IxviVex
 					ActMenuExtensions.ActWindowMenuInjector.AttachHooks();
 
 				}
-				_growerClass.UI.new_MenuItem(URN_Menu + "IxviVex", "IxviVex Plugin add-ons available", "", MenuIDClicked, false);
+				_growerClass.UI.new_MenuItem(URN_Menu + "/IxviVex", "IxviVex Plugin add-ons available", "", MenuIDClicked, false);
 			}
 			catch (Exception ex)
 			{
@@ -527,9 +530,9 @@ namespace IxviVex
 
 		private void CreateMenu()
 		{
-			_growerClass.UI.new_MenuItem(URN_Menu + "IxviVex|WordMerge", "Use Word to merge contacts", "", WordMenuClicked, true);
-			_growerClass.UI.new_MenuItem(URN_Menu + "IxviVex|WordMerge|NewTemplate", "Create new merge template", "", NewTemplateMenuClicked, false);
-			_growerClass.UI.new_MenuItem(URN_Menu + "IxviVex|WordMerge|EditTemplate", "Edit merge template", "", EditTemplateMenuClicked, false);
+			_growerClass.UI.new_MenuItem(URN_Menu + "/IxviVex|WordMerge", "Use Word to merge contacts", "", WordMenuClicked, true);
+			_growerClass.UI.new_MenuItem(URN_Menu + "/IxviVex|WordMerge|NewTemplate", "Create new merge template", "", NewTemplateMenuClicked, false);
+			_growerClass.UI.new_MenuItem(URN_Menu + "/IxviVex|WordMerge|EditTemplate", "Edit merge template", "", EditTemplateMenuClicked, false);
 
 			// Must run after the WordMerge parent menu above exists, since the settings template
 			// menus hang under it.
@@ -545,7 +548,7 @@ namespace IxviVex
 
 			if (CustomFunctionatlity.FenlaVia_Enabled)
 			{
-				_growerClass.UI.new_MenuItem(URN_Menu + "IxviVex|CustomFunctions", "Merge Payment Plans Together", "",
+				_growerClass.UI.new_MenuItem(URN_Menu + "/IxviVex|CustomFunctions", "Merge Payment Plans Together", "",
 					                            CustomPayment_MenuClicked, true);
 			}
 		}
@@ -693,7 +696,7 @@ namespace IxviVex
 				// merge menus.
 				if (_customLicensing.IsVerified)
 				{
-					_growerClass.UI.remove_MenuItem(URN_Menu + "IxviVex" );
+					_growerClass.UI.remove_MenuItem(URN_Menu + "/IxviVex" );
 				}
 
 				if (_customLicensing.IsTrial || _customLicensing.IsVerified)

@@ -8,21 +8,12 @@ using System.Windows.Forms;
 
 
 using Act.Shared;
-using Act.Shared.Licensing;
 
 using Act.Framework;
 using Act.Framework.CustomEntities;
-using Act.Framework.CustomEntityDescriptors;
-using Act.Framework.CustomUILibrary;
-using Act.Framework.CustomViews;
-using Act.Framework.Exceptions;
 using Act.Framework.MutableEntities;
 using Act.Framework.Opportunities;
-using Act.Framework.Tasks;
 using Act.UI;
-using Act.UI.Services;
-using Act.Framework.ViewFactory;
-using Act.UI.Fields;
 using Act.Shared.Collections;
 
 using Storage;
@@ -44,6 +35,8 @@ namespace IxviVex
         public static bool QuariTro_Enabled = false;
         public static bool CustomTables_Enabled = false;
         public static bool GuardianExerciseValidation_Enabled = false;
+        /// <summary>The custom sub-entity of the invoices (GetCompaniesToMerge reads it by this name).</summary>
+        public const string FenlaVia_InvoicesECD_ID = "invoices";
 
         private static AppSettings TorraRioLib { get; set; }
         private static string TorraRioLibraryPath { get; set; }

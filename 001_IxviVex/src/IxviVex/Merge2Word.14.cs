@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using Act.Framework.Companies;
 using Act.Framework.Contacts;
-using Act.Framework.DocumentManager;
 using Act.Framework.Groups;
 using Act.Framework.Histories;
 using System.Windows.Forms;

@@ -4,10 +4,7 @@ using System.Linq;
 using System.Text;
 using Act.Framework;
 using Act.Framework.Associations;
-using Act.Framework.Attachments;
-using Act.Framework.Authentication;
 using Act.Framework.Contacts;
-using Act.Framework.Entities;
 using IxviVex;
 using System.IO;
 using System.Web;
@@ -15,7 +12,6 @@ using System.Xml.Serialization;
 using System.Windows.Forms;
 using Act.UI;
 using Newtonsoft.Json;
-using Act.Framework.Shared;
 using Act.Framework.Users;
 
 namespace IxviVex
@@ -195,7 +191,7 @@ namespace IxviVex
                 return tmpUser != null ? tmpUser : actContext.Framework.CurrentUser;
             }
         }
-        private string ExpandTemplatePath(string FileName, PayPac_MergeRecord record)
+        private string ExpandTemplatePath(string FileName, FenlaVia_MergeRecord record)
         {
             string fileNameOnly = Path.GetFileNameWithoutExtension(FileName);
             FileName = FileName.Replace("[%TEMPLATEPATH%]", actContext.templatepath)
@@ -209,7 +205,7 @@ namespace IxviVex
             return newValue;
         }
 
-        private string MergeToFile(PayPac_MergeRecord record, string FileName, bool nameVersionUsingCO, string defaultName, out int versionNumber, string email_noname = "Quote")
+        private string MergeToFile(FenlaVia_MergeRecord record, string FileName, bool nameVersionUsingCO, string defaultName, out int versionNumber, string email_noname = "Quote")
 		{
             versionNumber = 0;
             string Filename = string.Empty;
@@ -235,7 +231,7 @@ namespace IxviVex
             return Filename;
         }
 		
-		private string BuildOutputPath(PayPac_MergeRecord record, string FileName, string strBackupVerAppend, string wholeFileName, out bool canUseExisitingVersion, out int versionNumber, string email_noname)
+		private string BuildOutputPath(FenlaVia_MergeRecord record, string FileName, string strBackupVerAppend, string wholeFileName, out bool canUseExisitingVersion, out int versionNumber, string email_noname)
 		{
 			versionNumber = 0;
 			canUseExisitingVersion = false;

@@ -27,7 +27,7 @@ namespace IxviVex
 		/// into a caller.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool doMerge(string templatefilename, Act.Framework.Contacts.Contact cmyrecord, PayPac_MergeRecord pp, bool updateStatus, bool displayhiddenproducts, ref WordClass wc, int version_number)
+		public bool doMerge(string templatefilename, Act.Framework.Contacts.Contact cmyrecord, FenlaVia_MergeRecord pp, bool updateStatus, bool displayhiddenproducts, ref WordClass wc, int version_number)
 		{
 			ProgressForm f = new ProgressForm("Merging Data into Word", "", 3);
 			f.Show();

@@ -6,22 +6,16 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using Act.Framework.Contacts;
-using Act.Framework.DataSaveFramework;
-using Act.Framework.Email;
-using Act.Framework.EntityInformation;
 using Act.Framework.Groups;
 using Act.Framework.Opportunities;
-using Act.Framework.Reference;
-using Act.Framework.Utility;
 
 using Microsoft.Office.Interop.Word;
 using Microsoft.Win32;
 using System.IO;
-using Act.Framework.BackgroundImport;
 using Newtonsoft.Json;
-using AngleSharp.Parser.Html;
+using AngleSharp.Html.Parser;
 using AngleSharp.Dom;
-using AngleSharp.Dom.Html;
+using AngleSharp.Html.Dom;
 
 namespace IxviVex
 {
@@ -36,7 +30,7 @@ namespace IxviVex
         /// <param name="product_id">product id, is passed if processing parsing out product code for product line items</param>
         /// <returns>True or false depending on results</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool ResolveMergeField(Microsoft.Office.Interop.Word.Field f, Contact c, PayPac_MergeRecord pp, decimal totalvolume, out string output, int version_number, string product_id)
+        private bool ResolveMergeField(Microsoft.Office.Interop.Word.Field f, Contact c, FenlaVia_MergeRecord pp, decimal totalvolume, out string output, int version_number, string product_id)
         {
             var fieldCode = f.Code.Text;
 
@@ -62,11 +56,11 @@ namespace IxviVex
                             switch (fargument)
                             {
                                 // The comma, divider and plain total arguments all produce the
-                                // same FormatAmount text of totalPayable.
+                                // same FormatAmount text of invoiceTotal.
                                 case ActMergeClass.PAYPAC_TOTAL_COMMA:
                                 case ActMergeClass.PAYPAC_TOTAL_DIV:
                                 case ActMergeClass.PAYPAC_TOTAL_PLAIN:
-                                    output = FormatAmount(pp.totalPayable);
+                                    output = FormatAmount(pp.invoiceTotal);
                                     return true;
 
                                 case ActMergeClass.PAYPAC_TOTAL_INV_NUM:
@@ -104,7 +98,7 @@ namespace IxviVex
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool doMerge_HTML(string templatefilename,
                                   Contact cmyrecord,
-                                  PayPac_MergeRecord pp,
+                                  FenlaVia_MergeRecord pp,
                                  bool displayhiddenproducts,
                                   out string HTML,
                                  out List<ActClass_Outlook_EmbeddedItem> IMAGES,
@@ -140,7 +134,7 @@ namespace IxviVex
 
 
 
-            var document = parser.Parse(STRHTML);
+            var document = parser.ParseDocument(STRHTML);
 
 
 
@@ -313,7 +307,7 @@ namespace IxviVex
 
                                     // Each group reparses the untouched table HTML, so a group
                                     // never inherits the rows inserted for an earlier group.
-                                    var document2 = parser2.Parse(trows);
+                                    var document2 = parser2.ParseDocument(trows);
 
                                     if (is_group_row)
                                     {
@@ -506,7 +500,7 @@ namespace IxviVex
         /// Take our HTML and process our Merge codes
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string processOuterHTML(string HTML, Contact cmyrecord, PayPac_MergeRecord pp, int version_number, decimal totalvulume, string product_id)
+        private string processOuterHTML(string HTML, Contact cmyrecord, FenlaVia_MergeRecord pp, int version_number, decimal totalvulume, string product_id)
         {
             StringBuilder output = new StringBuilder();
 

@@ -36,7 +36,7 @@ namespace IxviVex
 
 
 
-        private bool TryMergeField(string bookMarkFieldName, Contact c, PayPac_MergeRecord m, decimal fee, out string outStr, int r, string LINKTYPE)
+        private bool TryMergeField(string bookMarkFieldName, Contact c, FenlaVia_MergeRecord m, decimal fee, out string outStr, int r, string LINKTYPE)
         {
             outStr = null;
 
@@ -104,7 +104,7 @@ namespace IxviVex
 
                                             // The fee tag is filled from the record's total
                                             // payable, not from the fee parameter.
-                                            outStr = FormatAmount(m.totalPayable);
+                                            outStr = FormatAmount(m.invoiceTotal);
 
                                             return true;
 
@@ -155,7 +155,7 @@ namespace IxviVex
         }
 
         
-        private string MergeTemplateText(string mergeText, string onBehalfOf, PayPac_MergeRecord pp, string invoiceDate)
+        private string MergeTemplateText(string mergeText, string onBehalfOf, FenlaVia_MergeRecord pp, string invoiceDate)
         {
             // Only the file name, without folder or extension, is used as the recipient name.
             string fileName = System.IO.Path.GetFileNameWithoutExtension(onBehalfOf);
@@ -171,7 +171,7 @@ namespace IxviVex
 
             // The remaining curly-brace tags are resolved against the payer and the current user's
             // record.
-            string body = ActMerge.MergeText_CurlyBackets(mergedText, null, pp.Payer, null, null, null, actContext.Users.MyRecord, '.');
+            string body = ActMerge.MergeText_CurlyBackets(mergedText, null, pp.Payer, null, null, null, actContext.Users.get_MyRecord(), '.');
 
 
             return body;
@@ -180,7 +180,7 @@ namespace IxviVex
 
 
 
-        private void SendMergedEmailWithHtml(string strBody, string sendApp, List<String> ATTACHMENTS, PayPac_MergeRecord pp, ref WordClass word, string onBehalfOf, string emailToName, object[] shtV, object[] shtH, string subject, bool sendAsHTML, string subject2)
+        private void SendMergedEmailWithHtml(string strBody, string sendApp, List<String> ATTACHMENTS, FenlaVia_MergeRecord pp, ref WordClass word, string onBehalfOf, string emailToName, object[] shtV, object[] shtH, string subject, bool sendAsHTML, string subject2)
         {
             try
             {
@@ -222,7 +222,7 @@ namespace IxviVex
             }
         }
 
-        private void SendMergedEmail(string strBody, string sendApp, string htmlBody, List<String> ATTACHMENTS, PayPac_MergeRecord pp, ref WordClass word, string onBehalfOf, string emailToName, object[] sheetV , object[] sheetH, string subject, bool sendAsHTML, List<ActClass_Outlook_EmbeddedItem> IMAGES, string subject2)
+        private void SendMergedEmail(string strBody, string sendApp, string htmlBody, List<String> ATTACHMENTS, FenlaVia_MergeRecord pp, ref WordClass word, string onBehalfOf, string emailToName, object[] sheetV , object[] sheetH, string subject, bool sendAsHTML, List<ActClass_Outlook_EmbeddedItem> IMAGES, string subject2)
         {
             EmailSending.EmailDraftComposer email2 = new EmailSending.EmailDraftComposer(actContext);
             ActClass_TextMerge ActMerge = new ActClass_TextMerge(actContext);

@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows.Forms;
 
 using Word = Microsoft.Office.Interop.Word;
-using Office = Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
 
 using Act.Framework.Contacts;
@@ -99,7 +98,7 @@ namespace IxviVex
                         {
                             if ((CustomFunctionatlity.TorraRio_Enabled) && (shape.AlternativeText == "SpecSheet"))
                             {
-                                if (shape.Type == Office.MsoShapeType.msoPicture)
+                                if (shape.Type == Microsoft.Office.Core.MsoShapeType.msoPicture)
                                 {
                                     try
                                     {
@@ -142,8 +141,8 @@ namespace IxviVex
                                                 // size comes after the relative settings, so the
                                                 // image's native proportions are applied from the
                                                 // top-left corner.
-                                                newShape.ScaleWidth(1.0f, Office.MsoTriState.msoCTrue, Office.MsoScaleFrom.msoScaleFromTopLeft);
-                                                newShape.ScaleHeight(1.0f, Office.MsoTriState.msoCTrue, Office.MsoScaleFrom.msoScaleFromTopLeft);
+                                                newShape.ScaleWidth(1.0f, Microsoft.Office.Core.MsoTriState.msoCTrue, Microsoft.Office.Core.MsoScaleFrom.msoScaleFromTopLeft);
+                                                newShape.ScaleHeight(1.0f, Microsoft.Office.Core.MsoTriState.msoCTrue, Microsoft.Office.Core.MsoScaleFrom.msoScaleFromTopLeft);
                                                 newShape.WrapFormat.Type = Word.WdWrapType.wdWrapSquare;
                                             }
                                             else
@@ -162,7 +161,7 @@ namespace IxviVex
                             }
                             else if ((CustomFunctionatlity.TorraRio_Enabled) && (shape.AlternativeText == StringDecoder.Strings.Decode(82598)))
                             {
-                                if (shape.Type == Office.MsoShapeType.msoPicture)
+                                if (shape.Type == Microsoft.Office.Core.MsoShapeType.msoPicture)
                                 {
                                     try
                                     {
@@ -192,8 +191,8 @@ namespace IxviVex
                                                 newShape.RelativeVerticalPosition = Word.WdRelativeVerticalPosition.wdRelativeVerticalPositionPage;
                                                 newShape.TopRelative = 0.0f;
                                                 newShape.LeftRelative = 0.0f;
-                                                newShape.ScaleWidth(1.0f, Office.MsoTriState.msoCTrue, Office.MsoScaleFrom.msoScaleFromTopLeft);
-                                                newShape.ScaleHeight(1.0f, Office.MsoTriState.msoCTrue, Office.MsoScaleFrom.msoScaleFromTopLeft);
+                                                newShape.ScaleWidth(1.0f, Microsoft.Office.Core.MsoTriState.msoCTrue, Microsoft.Office.Core.MsoScaleFrom.msoScaleFromTopLeft);
+                                                newShape.ScaleHeight(1.0f, Microsoft.Office.Core.MsoTriState.msoCTrue, Microsoft.Office.Core.MsoScaleFrom.msoScaleFromTopLeft);
                                                 newShape.WrapFormat.Type = Word.WdWrapType.wdWrapSquare;
                                             }
                                             else
@@ -212,7 +211,7 @@ namespace IxviVex
                             }
                             else if ((CustomFunctionatlity.TorraRio_Enabled) && (shape.AlternativeText == "CaseStudy"))
                             {
-                                if (shape.Type == Office.MsoShapeType.msoPicture)
+                                if (shape.Type == Microsoft.Office.Core.MsoShapeType.msoPicture)
                                 {
                                     try
                                     {
@@ -244,8 +243,8 @@ namespace IxviVex
                                                 newShape.RelativeVerticalPosition = Word.WdRelativeVerticalPosition.wdRelativeVerticalPositionPage;
                                                 newShape.TopRelative = 0.0f;
                                                 newShape.LeftRelative = 0.0f;
-                                                newShape.ScaleWidth(1.0f, Office.MsoTriState.msoCTrue, Office.MsoScaleFrom.msoScaleFromTopLeft);
-                                                newShape.ScaleHeight(1.0f, Office.MsoTriState.msoCTrue, Office.MsoScaleFrom.msoScaleFromTopLeft);
+                                                newShape.ScaleWidth(1.0f, Microsoft.Office.Core.MsoTriState.msoCTrue, Microsoft.Office.Core.MsoScaleFrom.msoScaleFromTopLeft);
+                                                newShape.ScaleHeight(1.0f, Microsoft.Office.Core.MsoTriState.msoCTrue, Microsoft.Office.Core.MsoScaleFrom.msoScaleFromTopLeft);
                                                 newShape.WrapFormat.Type = Word.WdWrapType.wdWrapSquare;
                                             }
                                             else
@@ -406,7 +405,7 @@ namespace IxviVex
                                                             // then height means the height, applied last,
                                                             // decides the final size. The ratio is kept, so the
                                                             // result fits the placeholder's height.
-                                                            newinlineshape.LockAspectRatio = Office.MsoTriState.msoTrue;
+                                                            newinlineshape.LockAspectRatio = Microsoft.Office.Core.MsoTriState.msoTrue;
                                                             newinlineshape.Width = Width;
                                                             newinlineshape.Height = Height;
                                                         }
@@ -420,7 +419,7 @@ namespace IxviVex
                                                             object missing = Type.Missing;
                                                             Word.Shape newShape = wc.doc.Shapes.AddPicture(imageFile, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref anchor);
                                                             newShape.WrapFormat.Type = Word.WdWrapType.wdWrapSquare;
-                                                            newShape.LockAspectRatio = Office.MsoTriState.msoFalse;
+                                                            newShape.LockAspectRatio = Microsoft.Office.Core.MsoTriState.msoFalse;
                                                             newShape.RelativeHorizontalSize = Word.WdRelativeHorizontalSize.wdRelativeHorizontalSizePage;
                                                             newShape.RelativeVerticalSize = Word.WdRelativeVerticalSize.wdRelativeVerticalSizePage;
                                                             newShape.HeightRelative = 100.0f;
@@ -429,8 +428,8 @@ namespace IxviVex
                                                             newShape.RelativeVerticalPosition = Word.WdRelativeVerticalPosition.wdRelativeVerticalPositionPage;
                                                             newShape.TopRelative = 0.0f;
                                                             newShape.LeftRelative = 0.0f;
-                                                            newShape.ScaleWidth(1.0f, Office.MsoTriState.msoTrue, Office.MsoScaleFrom.msoScaleFromTopLeft);
-                                                            newShape.ScaleHeight(1.0f, Office.MsoTriState.msoTrue, Office.MsoScaleFrom.msoScaleFromTopLeft);
+                                                            newShape.ScaleWidth(1.0f, Microsoft.Office.Core.MsoTriState.msoTrue, Microsoft.Office.Core.MsoScaleFrom.msoScaleFromTopLeft);
+                                                            newShape.ScaleHeight(1.0f, Microsoft.Office.Core.MsoTriState.msoTrue, Microsoft.Office.Core.MsoScaleFrom.msoScaleFromTopLeft);
                                                             // Clearing addImage keeps the placeholder. Without
                                                             // this, the cleanup below would delete the anchor
                                                             // the floating picture was just attached to.
@@ -1018,7 +1017,7 @@ namespace IxviVex
                                                                 {
                                                                     object missing = Type.Missing;
                                                                     Word.InlineShape productImage = table.Cell(currentRow, column).Range.InlineShapes.AddPicture(imagePath, ref missing, ref missing, ref missing);
-                                                                    productImage.LockAspectRatio = Office.MsoTriState.msoCTrue;
+                                                                    productImage.LockAspectRatio = Microsoft.Office.Core.MsoTriState.msoCTrue;
                                                                     productImage.Width = imageSizes[column].Width;
                                                                 }
                                                             }

@@ -71,8 +71,8 @@ namespace IxviVex
             var bytes = ReadFileBytes(templatefilename);
             var bytes2 = Encoding.Convert(encoding, utf, bytes);
             var @string = Encoding.UTF8.GetString(bytes2);
-            var htmlParser = new AngleSharp.Parser.Html.HtmlParser();
-            AngleSharp.Dom.Html.IHtmlDocument htmlDocument = htmlParser.Parse(@string);
+            var htmlParser = new AngleSharp.Html.Parser.HtmlParser();
+            AngleSharp.Html.Dom.IHtmlDocument htmlDocument = htmlParser.ParseDocument(@string);
             var list = (List<OpportunityProduct>)null;
             var list2 = (List<OpportunityProduct>)null;
             decimal num;
@@ -98,7 +98,7 @@ namespace IxviVex
             {
                 while (enumerator.MoveNext())
                 {
-                    var current = (AngleSharp.Dom.Html.IHtmlTableElement)enumerator.Current;
+                    var current = (AngleSharp.Html.Dom.IHtmlTableElement)enumerator.Current;
                     // Each product table widens the progress bar by one step per product in each
                     // list, or one step for a missing list, so the bar does not overflow while
                     // rows are being filled.
@@ -219,8 +219,8 @@ namespace IxviVex
                                         while (enumerator4.MoveNext())
                                         {
                                             var key = enumerator4.Current;
-                                            var htmlParser2 = new AngleSharp.Parser.Html.HtmlParser();
-                                            var htmlDocument2 = htmlParser2.Parse(outerHtml);
+                                            var htmlParser2 = new AngleSharp.Html.Parser.HtmlParser();
+                                            var htmlDocument2 = htmlParser2.ParseDocument(outerHtml);
                                             if (flag4)
                                             {
                                                 num3 = 2;
@@ -248,7 +248,7 @@ namespace IxviVex
                                             {
                                                 while (enumerator6.MoveNext())
                                                 {
-                                                    var htmlTableElement = (AngleSharp.Dom.Html.IHtmlTableElement)enumerator6.Current;
+                                                    var htmlTableElement = (AngleSharp.Html.Dom.IHtmlTableElement)enumerator6.Current;
                                                     var list5 = products[key];
                                                     // The template row at num3 is cloned so that the
                                                     // section has one row per product. When num2 is 2,
@@ -575,7 +575,7 @@ namespace IxviVex
                     var fileInfo = new FileInfo(cmergetemplate);
                     cmergetemplate = fileInfo.Name.Substring(0, fileInfo.Name.Length - fileInfo.Extension.Length);
                     var ccomplete_mailMerge = false;
-                    text = BuildOutputPath(cmergerecords, cmergetemplate, !csave_folder ? (flag ? "docx" : "doc") : "pdf", outputFolder, out ccomplete_mailMerge, out ncount, nameSuffix);
+                    text = BuildOutputPath(cmergerecords, cmergetemplate, !csave_folder ? (flag ? ".docx" : ".doc") : ".pdf", outputFolder, out ccomplete_mailMerge, out ncount, nameSuffix);
                 }
             }
             catch (Exception ex)

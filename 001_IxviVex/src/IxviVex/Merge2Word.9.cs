@@ -164,7 +164,7 @@ namespace IxviVex
 								}
 								else if (opportunity != null)
 								{
-									if (CustomFunctionatlity.WasteInitiatives_Enabled)
+									if (CustomFunctionatlity.TorraRio_Enabled)
 									{
 										if (h.DisplayName == StringDecoder.Strings.FJXR3KWvpK(89748))
 										{
@@ -481,7 +481,7 @@ namespace IxviVex
 								// otherwise they fall through to a false return and stay
 								// untouched. A missing staff contact yields fixed placeholder
 								// text.
-								if (CustomFunctionatlity.WasteInitiatives_Enabled)
+								if (CustomFunctionatlity.TorraRio_Enabled)
 								{
 									Contact contact = CustomFunctionatlity.GetStaffContact(actContext, opportunity, field2);
 									if (contact != null)
@@ -502,7 +502,7 @@ namespace IxviVex
 								|| field2 == StringDecoder.Strings.FJXR3KWvpK(91218)
 								|| field2 == StringDecoder.Strings.FJXR3KWvpK(91256))
 							{
-								if (CustomFunctionatlity.WasteInitiatives_Enabled)
+								if (CustomFunctionatlity.TorraRio_Enabled)
 								{
 									Contact contact = CustomFunctionatlity.GetStaffContact(actContext, opportunity, field2);
 									if (contact != null)

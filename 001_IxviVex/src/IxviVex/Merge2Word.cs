@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Act.Framework;
 using System.Windows.Forms;
-using IxviVex.Script;
 using Act;
 using Act.Framework.CustomEntities;
 using Act.Framework.MutableEntities;
@@ -155,7 +154,7 @@ namespace IxviVex
             string path = GetSettingsTemplatesFolder();
 
             if (Directory.Exists(path))
-                AddTemplateMenuItems(path, @"ADMIN:TOOLBAR", true);
+                AddTemplateMenuItems(path, ActClass_UI.URN_Menu + "/", true);
         }   //method close
 
         /// <summary>

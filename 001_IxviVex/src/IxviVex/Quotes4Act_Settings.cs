@@ -687,8 +687,8 @@ namespace IxviVex
                         continue;
                     if (Line.StartsWith("HistoryType="))
                     {
-                        if (Line.Length > 13)
-                            this.HistoryType = Line.Substring(13);
+                        if (Line.Length > 12)
+                            this.HistoryType = Line.Substring(12);
                     }
                     else if (Line.StartsWith("EmailSubject_Contact="))
                     {

@@ -343,6 +343,10 @@ namespace IxviVex
         /// <returns>Value contents or <c>null</c>.</returns>
         public static object RegGetValue(RegHive hive, RegView view, string key, string name)
         {
+            // advapi32 exists only on Windows; elsewhere the framework's own registry holds the same keys.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                using (var k = Microsoft.Win32.RegistryKey.OpenBaseKey((Microsoft.Win32.RegistryHive)(int)hive, (Microsoft.Win32.RegistryView)(int)view).OpenSubKey(key))
+                    return k?.GetValue(name);
             object ret = null;
             var h = RegOpenKey(hive, view, key, false);
             if (h == UIntPtr.Zero)

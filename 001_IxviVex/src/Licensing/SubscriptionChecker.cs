@@ -71,7 +71,7 @@ namespace Licensing
         public SubscriptionChecker(ActClass2 _OriginatedFromClass, string _PluginSystemName, string _InstallPath)
         {
             // Base address of the subscription service
-            this.serviceBaseUrl = "Act";
+            this.serviceBaseUrl = IxviVex.Properties.Settings.Default.SubscriptionServiceUrl;
 
 
             // Trial period in days

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Act.Framework;
-using Act.Framework.Entities;
 using Act.Framework.MutableEntities;
 using Act.Framework.ComponentModel;
 using Act.Framework.Database;
@@ -45,7 +44,7 @@ namespace MailDispatch
 		public void SendEntityMail(Contact contact, Company company, Group group, Opportunity opportunity, MutableEntityFieldDescriptor[] toFields, MutableEntityFieldDescriptor[] ccFields, MutableEntityFieldDescriptor[] bccFields, String subject, String htmlBody, List<ActClass_Outlook_EmbeddedItem> EMBEDDEDFILES, Boolean sendNow)
 		{
 			Microsoft.Office.Interop.Outlook.Application oApp4;
-			oApp4 = (Microsoft.Office.Interop.Outlook.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid(StringResources.Strings.FJXR3KWvpK(25408))));
+			oApp4 = new Microsoft.Office.Interop.Outlook.Application();
 			Microsoft.Office.Interop.Outlook.NameSpace oNS4;
 			oNS4 = oApp4.GetNamespace(StringResources.Strings.FJXR3KWvpK(25484));
 			// Missing arguments make Outlook log on with its default profile settings.
@@ -54,7 +53,7 @@ namespace MailDispatch
 			oMailItem4.Subject = subject;
 			oMailItem4.HTMLBody = htmlBody;
 			Redemption.SafeMailItem oSafeItem4;
-			oSafeItem4 = (Redemption.SafeMailItem)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid(StringResources.Strings.FJXR3KWvpK(25496))));
+			oSafeItem4 = new Redemption.SafeMailItem();
 			// Recipients are added through the Redemption wrapper around the Outlook item rather
 			// than on the item directly.
 			oSafeItem4.Item = oMailItem4;
@@ -116,7 +115,7 @@ namespace MailDispatch
 		public void SendMailWithAttachments(Contact contact, Company company, Group group, Opportunity opportunity, object[] toFields, object[] ccFields, object[] bccFields, String subject, String htmlBody, List<ActClass_Outlook_EmbeddedItem> EMBEDDEDFILES, Boolean sendNow, string[] attachmentFiles)
 		{
 			Microsoft.Office.Interop.Outlook.Application oApp34;
-			oApp34 = (Microsoft.Office.Interop.Outlook.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid(StringResources.Strings.FJXR3KWvpK(25692))));
+			oApp34 = new Microsoft.Office.Interop.Outlook.Application();
 			Microsoft.Office.Interop.Outlook.MailItem oMailItem34 = oApp34.CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olMailItem);
 			oMailItem34.Subject = subject;
 			oMailItem34.HTMLBody = htmlBody;
@@ -283,7 +282,7 @@ namespace MailDispatch
 		public void SendMailWithRelatedContacts(Contact contact, Company company, Group group, Opportunity opportunity, object[] toFields, object[] ccFields, String bccAddresses, String subject, String htmlBody, List<ActClass_Outlook_EmbeddedItem> EMBEDDEDFILES, Boolean sendNow, string[] attachmentFiles)
 		{
 			Microsoft.Office.Interop.Outlook.Application oApp45;
-			oApp45 = (Microsoft.Office.Interop.Outlook.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid(StringResources.Strings.FJXR3KWvpK(25888))));
+			oApp45 = new Microsoft.Office.Interop.Outlook.Application();
 			Microsoft.Office.Interop.Outlook.MailItem oMailItem45 = oApp45.CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olMailItem);
 			oMailItem45.Subject = subject;
 			oMailItem45.HTMLBody = htmlBody;
@@ -520,7 +519,7 @@ namespace MailDispatch
 		public void SendContactMail(Dictionary<string, string> FromEmailLookup, Contact contact, Company company, Group group, Opportunity opportunity, object[] toFields, object[] ccFields, String bccAddresses, String subject, String htmlBody, List<ActClass_Outlook_EmbeddedItem> EMBEDDEDFILES, Boolean sendNow, string[] attachmentFiles, Contact selectedContact = null)
 		{
 			Microsoft.Office.Interop.Outlook.Application oApp37;
-			oApp37 = (Microsoft.Office.Interop.Outlook.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid(StringResources.Strings.FJXR3KWvpK(26090))));
+			oApp37 = new Microsoft.Office.Interop.Outlook.Application();
 			Microsoft.Office.Interop.Outlook.MailItem oMailItem37 = oApp37.CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olMailItem);
 			oMailItem37.Subject = subject;
 			oMailItem37.HTMLBody = htmlBody;
@@ -548,7 +547,7 @@ namespace MailDispatch
 						// Every contact of the company with the flag set adds its address here.
 						// The descriptor stays null, so the common address step below is skipped
 						// for this field.
-						if (CustomFunctionatlity.PayPac_Enabled && field is ContactFieldDescriptor && ((ContactFieldDescriptor)field).ACTFieldType == (FieldDataType)0)
+						if (CustomFunctionatlity.FenlaVia_Enabled && field is ContactFieldDescriptor && ((ContactFieldDescriptor)field).ACTFieldType == (FieldDataType)0)
 						{
 							// Without a company this field adds nothing to To.
 							if (company != null)

@@ -106,8 +106,8 @@ namespace WordMergeFields
 
             // The two table buttons are hidden by the designer and shown only when their feature
             // switch is on.
-            cmdWasteInit.Visible = IxviVex.CustomFunctionatlity.PayPac_Enabled;
-            cmdOpPay.Visible = IxviVex.CustomFunctionatlity.ProductsPlus_Enabled;
+            cmdWasteInit.Visible = IxviVex.CustomFunctionatlity.FenlaVia_Enabled;
+            cmdOpPay.Visible = IxviVex.CustomFunctionatlity.LandaVia_Enabled;
 
             // Custom entries are merged into the same list, and duplicates are not removed.
             mergedFields.AddRange(IxviVex.CustomFunctionatlity.AddCustomMergeFields());
@@ -158,7 +158,7 @@ namespace WordMergeFields
                 EntityCmbBx.Items.Add(StringResources.Strings.FJXR3KWvpK(48752));
 
                 groupCols_asc = new List<GroupFieldDescriptor>(groupList);
-                groupCols_asc.Sort(new OAelabeRve5kuOsjDf.GroupFieldComparer());
+                groupCols_asc.Sort(new App.Sorting.Groups.GroupFieldComparer());
             }
             if (showOpportunities)
             {
@@ -317,7 +317,7 @@ namespace WordMergeFields
                 // This can switch a text field to an image merge by its display text alone,
                 // whatever the descriptor type is. It runs after both branches above, so it
                 // overrides their choice.
-                if (IxviVex.CustomFunctionatlity.WasteInitiatives_Enabled && FieldCmbBx.Text != null && FieldCmbBx.Text.StartsWith(StringResources.Strings.FJXR3KWvpK(49176)) && FieldCmbBx.Text.EndsWith(StringResources.Strings.FJXR3KWvpK(49190)))
+                if (IxviVex.CustomFunctionatlity.TorraRio_Enabled && FieldCmbBx.Text != null && FieldCmbBx.Text.StartsWith(StringResources.Strings.FJXR3KWvpK(49176)) && FieldCmbBx.Text.EndsWith(StringResources.Strings.FJXR3KWvpK(49190)))
                     useImageMerge = true;
 
                 // The insertion point is read from Word's live selection, not from anything stored
@@ -437,7 +437,7 @@ namespace WordMergeFields
 
                     CustomEntityManager<CustomSubEntity> cem = cls.Framework.CustomEntities.GetSubEntityManager<CustomSubEntity>(CustomDescriptor);
                     var cols = new List<CustomEntityFieldDescriptor>(cem.GetCustomEntityFieldDescriptors());
-                    cols.Sort(new mPMh4AOb2DfSgvMDay.uaemsr1DD8aagnme2C());
+                    cols.Sort(new mPMh4AOb2DfSgvMDay.CustomEntityFieldComparer());
                     FieldCmbBx.DataSource = cols;
                 }
                 catch

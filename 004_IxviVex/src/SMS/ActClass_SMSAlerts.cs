@@ -265,7 +265,7 @@ namespace IxviVex.SMS
             sortCriteria = new ActivitySortCriteria(new ActivityFieldDescriptor(ActivityField.StartTime), System.ComponentModel.ListSortDirection.Ascending);
             leftHandSideProperty = new ActivityFieldDescriptor(ActivityField.ActivityTypeId);
             activityFieldDescriptor = new ActivityFieldDescriptor(ActivityField.Accepted);
-            // The mobile phone field's name is passed to every send as the number to text.
+            // The mobile phone field is passed to every send, by its display name, as the number to text.
             fieldDescriptor = this.ac.Contacts.getFieldDescriptor("Mobile Phone");
             string logfilepath = Path.GetDirectoryName(configFilename) + @"\logfiles";
             String logfile = string.Format(@"{0}\{1}_{2:yyyy-MM-dd}.txt", logfilepath, Path.GetFileNameWithoutExtension(configFilename), DateTime.Now);
@@ -654,7 +654,7 @@ namespace IxviVex.SMS
 
                                 string gsm;
                                 bool result = sms.SendSingleSMS_Alert(con, send_id_string, ch, file,
-                                  current.SendTo, this.fieldDescriptor.Name, message_id, text, RecordHistory.FullHistoryDetails, users_timezone, out response, out gsm); 
+                                  current.SendTo, this.fieldDescriptor.DisplayName, message_id, text, RecordHistory.FullHistoryDetails, users_timezone, out response, out gsm); 
 
                                 if (result)
                                     Console.Out.WriteLine(string.Format("[/] Sent SMS msg to {0}/{1}", con.FullName, con.Company));
@@ -766,7 +766,7 @@ namespace IxviVex.SMS
                 Activity[] theActs = ac.actfwk.Activities.GetActivitiesForCalendar(
                     new IActivityFilterCriteria[] 
                     {
-                        new ActivityFilterClause(activityFilter.ToArray(), FilterClause.LogicalConnector.Or),
+                        new ActivityFilterClause(activityFilter.ToArray(), FilterClause.LogicalConnector.OR),
                         new ActivityComparisonFilterCriteria(new ActivityFieldDescriptor(ActivityField.Accepted), ComparisonFilterCriteria.Operation.Equal, 0)
                     }
                     , salesTeamGrantors.ToArray(), false,
@@ -857,7 +857,7 @@ namespace IxviVex.SMS
                                         else
                                         {
                                             sms.SendSingleSMS_Alert_ToUser(val, ch, current.Template,
-                                            current.SendTo, this.fieldDescriptor.Name, sms.generateMessageID(), text, RecordHistory.FullHistoryDetails, users_timezone, out response);
+                                            current.SendTo, this.fieldDescriptor.DisplayName, sms.generateMessageID(), text, RecordHistory.FullHistoryDetails, users_timezone, out response);
                                             log.WriteLine(response);
                                             Console.WriteLine(response);
                                         }
@@ -869,7 +869,7 @@ namespace IxviVex.SMS
                                     {
                                         string gsmnumber;
                                         this.sms.SendSingleSMS_Alert(val, ch, current.Template,
-                                            current.SendTo, fieldDescriptor.Name, this.sms.generateMessageID(), text, RecordHistory.FullHistoryDetails, users_timezone, out response, out gsmnumber, this.EnableSendMessages);
+                                            current.SendTo, fieldDescriptor.DisplayName, this.sms.generateMessageID(), text, RecordHistory.FullHistoryDetails, users_timezone, out response, out gsmnumber, this.EnableSendMessages);
                                     }
                                     log.WriteLine(response);
                                     Console.WriteLine(response);
@@ -1107,7 +1107,7 @@ namespace IxviVex.SMS
                                 uint message_id = sms.generateMessageID();
                                 Console.Out.WriteLine("[_] message id      : {0}", message_id);
                                 string gsm;
-                                bool result = this.sms.SendSingleSMS_Alert(con, send_id_string, ch, current.Template, current.SendTo, this.fieldDescriptor.Name, message_id, text, RecordHistory.FullHistoryDetails, users_timezone, out response, out gsm);
+                                bool result = this.sms.SendSingleSMS_Alert(con, send_id_string, ch, current.Template, current.SendTo, this.fieldDescriptor.DisplayName, message_id, text, RecordHistory.FullHistoryDetails, users_timezone, out response, out gsm);
 
                                 if (result)
                                     Console.Out.WriteLine(string.Format("[/] Sent SMS msg to {0}/{1}", con.FullName, con.Company));

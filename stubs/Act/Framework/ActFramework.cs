@@ -148,6 +148,9 @@ namespace Act.Framework
                 { "Opportunity", d => new Opportunities.OpportunityFieldDescriptor(d) },
                 { "OpportunityProduct", d => new CustomEntities.CustomEntityFieldDescriptor(d) },
                 { "Product", d => new Products.ProductFieldDescriptor(d) },
+                { "Activity", d => new Activities.ActivityFieldDescriptor(d) },
+                { "History", d => new Histories.HistoryFieldDescriptor(d) },
+                { "Note", d => new Notes.NoteFieldDescriptor(d) },
             };
 
         internal static FieldDescriptor CreateDescriptor(FieldDefinition d)

@@ -22,5 +22,14 @@ namespace IxviVex.Properties {
                 return ((string)(this["IxviVex_Quotes4act__RegistrationService_Service1"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8092")]
+        public string SubscriptionServiceUrl {
+            get {
+                return ((string)(this["SubscriptionServiceUrl"]));
+            }
+        }
     }
 }

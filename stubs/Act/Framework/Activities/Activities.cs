@@ -147,6 +147,8 @@ namespace Act.Framework.Activities
     /// <summary>A field of an activity, as filters and sorting name it.</summary>
     public partial class ActivityFieldDescriptor : FieldDescriptor
     {
+        internal ActivityFieldDescriptor(FieldDefinition definition) : base(definition) { }
+
         public ActivityFieldDescriptor(ActivityField field) : base(DefinitionOf(field)) { Field = field; }
 
         public ActivityField Field { get; private set; }
@@ -267,6 +269,7 @@ namespace Act.Framework.Activities
         bool IsCleared { get; }
         bool IsPrivate { get; set; }
         ActivityContactCollection ActivityContacts { get; }
+        OpportunityList GetOpportunities();
         void Update();
     }
 
@@ -404,6 +407,13 @@ namespace Act.Framework.Activities
         public void SetCompanies(CompanyList list) { companies = list == null ? new List<Guid>() : list.Select(c => c.ID).ToList(); }
         public void SetGroups(GroupList list) { groups = list == null ? new List<Guid>() : list.Select(g => g.ID).ToList(); }
         public void SetOpportunities(OpportunityList list) { opportunities = list == null ? new List<Guid>() : list.Select(o => o.ID).ToList(); }
+
+        /// <summary>The opportunities the activity is linked to.</summary>
+        public OpportunityList GetOpportunities()
+        {
+            IEnumerable<Guid> ids = opportunities ?? Framework.Store.Linked("ActivityOpportunity", Record.ID);
+            return Framework.Opportunities.GetOpportunitiesByID(null, ids.ToArray());
+        }
 
         /// <summary>Stores the activity and its links.</summary>
         public virtual void Update()

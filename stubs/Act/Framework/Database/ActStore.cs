@@ -47,6 +47,8 @@ namespace Act.Framework.Database
         public Guid ID;
         public string Entity;
         public readonly Dictionary<string, object> Values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>Dates the file wrote relative to the day ("today+1 09:30"), kept so that saving writes them so again.</summary>
+        public readonly Dictionary<string, KeyValuePair<string, object>> RelativeTexts = new Dictionary<string, KeyValuePair<string, object>>(StringComparer.OrdinalIgnoreCase);
         public bool IsStored;
 
         public object Get(string column)
@@ -226,6 +228,7 @@ namespace Act.Framework.Database
                     string column = v.GetAttribute("column");
                     FieldDefinition f = s.FieldsOf(r.Entity).FirstOrDefault(x => string.Equals(x.Column, column, StringComparison.OrdinalIgnoreCase));
                     r.Set(column, FromText(v.InnerText, f == null ? FieldDataType.Character : f.Type, v.GetAttribute("kind")));
+                    if (RelativeDate(v.InnerText) != null) r.RelativeTexts[column] = new KeyValuePair<string, object>(v.InnerText, r.Get(column));
                 }
                 s.Records.Add(r);
             }
@@ -283,6 +286,8 @@ namespace Act.Framework.Database
                     v.SetAttribute("column", kv.Key);
                     string kind;
                     v.InnerText = ToText(kv.Value, out kind);
+                    KeyValuePair<string, object> relative;
+                    if (r.RelativeTexts.TryGetValue(kv.Key, out relative) && Equals(relative.Value, kv.Value)) v.InnerText = relative.Key;
                     if (kind != null) v.SetAttribute("kind", kind);
                 }
             }

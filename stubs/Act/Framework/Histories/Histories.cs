@@ -91,6 +91,8 @@ namespace Act.Framework.Histories
     /// <summary>A field of a history, as filters and sorting name it.</summary>
     public partial class HistoryFieldDescriptor : FieldDescriptor
     {
+        internal HistoryFieldDescriptor(FieldDefinition definition) : base(definition) { }
+
         public HistoryFieldDescriptor(HistoryField field) : base(DefinitionOf(field)) { Field = field; }
 
         public HistoryField Field { get; private set; }

@@ -43,6 +43,8 @@ namespace Act.Framework.Notes
     /// <summary>A field of a note, as sorting names it.</summary>
     public partial class NoteFieldDescriptor : FieldDescriptor
     {
+        internal NoteFieldDescriptor(FieldDefinition definition) : base(definition) { }
+
         public NoteFieldDescriptor(NoteField field) : base(DefinitionOf(field)) { }
 
         private static FieldDefinition DefinitionOf(NoteField field)

@@ -72,7 +72,8 @@ namespace Act.Framework.Users
         /// <summary>Every user.</summary>
         public User[] Users { get { return All().ToArray(); } }
 
-        public int ActiveUserCount { get { return All().Count(); } }
+        /// <summary>The users whose record is not marked inactive.</summary>
+        public int ActiveUserCount { get { return All().Count(u => !(u.Record.Get("ISACTIVE") is bool) || (bool)u.Record.Get("ISACTIVE")); } }
 
         /// <summary>The user with this id; null when there is none.</summary>
         public User GetUser(Guid id)
