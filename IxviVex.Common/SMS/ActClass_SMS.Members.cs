@@ -1,5 +1,6 @@
 // The members of IxviVex.ActClass_SMS that its 003 parts (IxviVex/ActClass_SMS*.cs) call and that no file holds.
-// The framework class is kept in Context; 003's SmsSender and ActClass_SMS.3.cs read it as ac (the 004 name).
+// The framework class is kept in Context, the reply and e-mail queues in PendingReplies and PendingEmails; 003's
+// SmsSender and ActClass_SMS.3.cs read them as ac, Q and EQ (the 004 names).
 using System;
 using IxviVex.SMS;
 
@@ -8,6 +9,8 @@ namespace IxviVex
     public abstract partial class ActClass_SMS
     {
         public ActClass2 ac { get { return Context; } set { Context = value; } }
+        public ReplyQueue Q { get { return PendingReplies; } set { PendingReplies = value; } }
+        public EmailQueue EQ { get { return PendingEmails; } set { PendingEmails = value; } }
 
         private uint ToUInt32(string value)
         {

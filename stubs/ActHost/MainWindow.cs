@@ -41,10 +41,11 @@ namespace ActHost
                 if (!filling && list.SelectedItems.Count == 1) app.SelectRecord(list.SelectedItems[0].Tag);
             };
             app.CurrentViewChanged += (s, e) => Fill();
+            app.ApplicationState.LookupChanged += (s, e) => Fill();
             Fill();
         }
 
-        /// <summary>Lists the records of the current view, the current record selected.</summary>
+        /// <summary>Lists the current lookup of the current view's kind, the current record selected.</summary>
         private void Fill()
         {
             ActView view = app.CurrentView as ActView;
@@ -64,19 +65,19 @@ namespace ActHost
             switch (name)
             {
                 case "Companies":
-                    records = app.ActFramework.Companies.GetCompanies(null).Cast<object>();
+                    records = app.ApplicationState.CurrentCompanyList.Cast<object>();
                     current = app.ApplicationState.CurrentCompany;
                     break;
                 case "Groups":
-                    records = app.ActFramework.Groups.GetGroups(null).Cast<object>();
+                    records = app.ApplicationState.CurrentGroupList.Cast<object>();
                     current = app.ApplicationState.CurrentGroup;
                     break;
                 case "Opportunities":
-                    records = app.ActFramework.Opportunities.GetOpportunities(null).Cast<object>();
+                    records = app.ApplicationState.CurrentOpportunityList.Cast<object>();
                     current = app.ApplicationState.CurrentOpportunity;
                     break;
                 default:
-                    records = app.ActFramework.Contacts.GetContacts(null).Cast<object>();
+                    records = app.ApplicationState.CurrentContactList.Cast<object>();
                     current = app.ApplicationState.CurrentContact;
                     break;
             }

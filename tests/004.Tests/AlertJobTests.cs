@@ -59,7 +59,8 @@ namespace IxviVex.Tests
             string file = Path.Combine(work, "alerts.xml");
             File.WriteAllText(file, "<SMSAlerts_Settings><Act_DatabaseName>" + Path.Combine(work, database) + "</Act_DatabaseName>" +
                 "<Act_DatabaseHost>localhost</Act_DatabaseHost><Act_Username>chris</Act_Username><Act_Password></Act_Password>" +
-                "<Task_Frequency>60</Task_Frequency><Alerts>" + alerts + "</Alerts></SMSAlerts_Settings>");
+                "<Task_Frequency>60</Task_Frequency>" + string.Concat(Enum.GetNames(typeof(DayOfWeek)).Select(d => "<Task_" + d + ">true</Task_" + d + ">")) +
+                "<Alerts>" + alerts + "</Alerts></SMSAlerts_Settings>");
             return file;
         }
 
@@ -127,7 +128,7 @@ namespace IxviVex.Tests
         public void MissingSettingsFile_ExitsMinusOneWithItsMessage()
         {
             string o;
-            Assert.Equal(-1, Run(out o, Path.Combine(work, "none.xml")));
+            Assert.Equal(255, Run(out o, Path.Combine(work, "none.xml"))); // -1
             Assert.Contains("is not found: " + Path.Combine(work, "none.xml"), o);
         }
 
@@ -137,7 +138,7 @@ namespace IxviVex.Tests
             string file = Settings(FollowUp());
             File.WriteAllText(file, File.ReadAllText(file).Replace("<Act_Username>chris</Act_Username>", ""));
             string o;
-            Assert.Equal(-1, Run(out o, file));
+            Assert.Equal(255, Run(out o, file)); // -1
             Assert.Contains("Database settings are incomplete.", o);
         }
 

@@ -952,11 +952,11 @@ namespace EmailSending
                 {
                     // A fresh connector per call. Draft indexes therefore belong to this instance.
                     InternalEmail = new EmailConnectors.OutlookEmailConnector();
-                    if (InternalEmail.Initialize(true))
+                    if (InternalEmail.Initialize(true, false))
                     {
-                        if (InternalEmail.IsAccountReady())
+                        if (InternalEmail.IsAccountReady(0))
                         {
-                            LastSentMessageIndex = InternalEmail.NewDraft();
+                            LastSentMessageIndex = InternalEmail.NewDraft(0, false);
                             if (ToFields != null && ToFields.Length > 0)
                             {
                                 string emailAddress = string.Empty;
@@ -995,7 +995,7 @@ namespace EmailSending
                                 {
                                     Guid entityID = Guid.Empty;
                                     emailAddress = actClass2.MutableEntities.getField_String(contact, company, group, opportunity, fieldDescriptor, out entityID);
-                                    if (!string.IsNullOrEmpty(emailAddress)) InternalEmail.BCCAdd(LastSentMessageIndex, emailAddress, "", entityID.ToString(), "");
+                                    if (!string.IsNullOrEmpty(emailAddress)) InternalEmail.BCCAdd(LastSentMessageIndex, emailAddress, "", entityID.ToString(), "", true);
                                 }
                             }
                             if (!string.IsNullOrEmpty(emailBody))

@@ -114,9 +114,9 @@ namespace IxviVex {
             ActivityList _ActivityList;
             // Look for Duplicates: Same Regarding, Activity Type.
             _ActivityList = this._ActClass2.Framework.Activities.GetActivitiesForContact(null, new IActivityFilterCriteria[] {
-                                                    new ActivityComparisonFilterCriteria(new ActivityFieldDescriptor(ActivityField.Completed), Act.Framework.ComparisonFilterCriteria.Operation.Equals, 0),
-                                                    new ActivityComparisonFilterCriteria(new ActivityFieldDescriptor(ActivityField.Regarding), Act.Framework.ComparisonFilterCriteria.Operation.Equals, _Regarding),
-                                                    new ActivityComparisonFilterCriteria(new ActivityFieldDescriptor(ActivityField.ActivityTypeId), Act.Framework.ComparisonFilterCriteria.Operation.Equals, _Type.ActivityTypeId)},
+                                                    new ActivityComparisonFilterCriteria(new ActivityFieldDescriptor(ActivityField.Completed), Act.Framework.ComparisonFilterCriteria.Operation.Equal, 0),
+                                                    new ActivityComparisonFilterCriteria(new ActivityFieldDescriptor(ActivityField.Regarding), Act.Framework.ComparisonFilterCriteria.Operation.Equal, _Regarding),
+                                                    new ActivityComparisonFilterCriteria(new ActivityFieldDescriptor(ActivityField.ActivityTypeId), Act.Framework.ComparisonFilterCriteria.Operation.Equal, _Type.ActivityTypeId)},
                                                     _C,
                                                     FirstInstanceRestriction.OpenActivitiesOnly
                                                 );

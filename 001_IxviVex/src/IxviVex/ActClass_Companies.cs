@@ -732,7 +732,7 @@ namespace IxviVex
             // The match is an exact equality lookup and only the first result is returned when
             // several companies share the name.
             CompanyList L = fwk.Lookups.LookupCompaniesReplace(_CompanyName
-                    , OperatorEnum.IsEqual, CFD).GetCompanies(null);
+                    , OperatorEnum.Equals, CFD).GetCompanies(null);
 
             if (L != null && L.Count > 0)
                 return L[0]; 
@@ -743,7 +743,7 @@ namespace IxviVex
         public Company getCompany(CompanyFieldDescriptor FIELD, string _CompanyName)
         {
             CompanyList L = fwk.Lookups.LookupCompaniesReplace(_CompanyName
-                    , OperatorEnum.IsEqual, FIELD).GetCompanies(null);
+                    , OperatorEnum.Equals, FIELD).GetCompanies(null);
 
             if (L != null && L.Count > 0)
                 return L[0];
@@ -754,7 +754,7 @@ namespace IxviVex
         public CompanyList getCompanies(CompanyFieldDescriptor FIELD, string _CompanyName)
         {
             CompanyList L = fwk.Lookups.LookupCompaniesReplace(_CompanyName
-                    , OperatorEnum.IsEqual, FIELD).GetCompanies(null);
+                    , OperatorEnum.Equals, FIELD).GetCompanies(null);
 
             return L;
         }
@@ -801,7 +801,7 @@ namespace IxviVex
                     // Each value becomes an OR criterion; the last one is switched to AND to close
                     // the group. An empty array creates no criteria and returns null.
                     foreach (string s in _FieldValues)
-                        cl.Add(new Criteria(LogicalOperator.Or, 0, 0, t, OperatorEnum.IsEqual, s));
+                        cl.Add(new Criteria(LogicalOperator.Or, 0, 0, t, OperatorEnum.Equals, s));
 
                     if (cl.Count > 0)
                     {
@@ -825,7 +825,7 @@ namespace IxviVex
                 {
                     new Criteria(LogicalOperator.And, 0, 0,
                         fwk.Lookups.GetCriteriaColumn(LastUpdateField),
-                        OperatorEnum.IsGreaterThanOrEqual, _EditDate.ToString())
+                        OperatorEnum.GreaterThanOrEqual, _EditDate.ToString())
                 };
                 return fwk.Lookups.LookupCompaniesReplace(c).GetCompanies(SortBy_CompanyName);
             }
@@ -838,7 +838,7 @@ namespace IxviVex
             {
                 return fwk.Lookups.LookupCompaniesReplace(
                     _FieldValue
-                    , OperatorEnum.IsEqual, getFieldDescriptor(_FieldName)
+                    , OperatorEnum.Equals, getFieldDescriptor(_FieldName)
                     ).GetCompanies(SortBy_CompanyName);
             }
             catch { }
@@ -851,7 +851,7 @@ namespace IxviVex
             {
                 return fwk.Lookups.LookupCompaniesReplace(
                     _FieldValue
-                    , OperatorEnum.BeginsWith, getFieldDescriptor(_FieldName)
+                    , OperatorEnum.StartsWith, getFieldDescriptor(_FieldName)
                     ).GetCompanies(SortBy_CompanyName);
             }
             catch { }

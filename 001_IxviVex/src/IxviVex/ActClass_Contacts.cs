@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using IxviVex.Properties;
 using Act.Shared.Collections;
-using Act.Shared.Licensing;
 using Act.Shared.Utilities;
 using Act.Framework;
 using Act.Framework.Activities;
@@ -23,8 +22,6 @@ using Act.Framework.Users;
 using Act.UI;
 using Act.UI.Email;
 using Act.UI.Core;
-using IxviVex.Forms;
-using IxviVex.API;
 using IxviVex.License;
 using Act.Framework.Phones;
 using System.Runtime.CompilerServices;
@@ -1052,7 +1049,7 @@ namespace IxviVex
 			ContactFieldDescriptor contactFieldDescriptor = getFieldDescriptor(_FieldName);
 			return ((object)contactFieldDescriptor != null) ? framework.Lookups.LookupContactsReplace(new Criteria[1]
 			{
-				new Criteria(LogicalOperator.End, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.EqualTo, _FieldValue)
+				new Criteria(LogicalOperator.None, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.Equals, _FieldValue)
 			}, true, true).GetContacts(SortBy_ContactName) : null;
 		}
 
@@ -1062,7 +1059,7 @@ namespace IxviVex
 			ContactFieldDescriptor contactFieldDescriptor = getFieldDescriptor(_FieldName);
 			return ((object)contactFieldDescriptor != null) ? framework.Lookups.LookupContactsReplace(new Criteria[1]
 			{
-				new Criteria(LogicalOperator.End, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.EqualTo, _FieldValue)
+				new Criteria(LogicalOperator.None, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.Equals, _FieldValue)
 			}, true, true).GetContacts(new SortCriteria[1]
 			{
 				new SortCriteria(getFieldDescriptor(_SortByFieldName), ListSortDirection.Ascending)
@@ -1075,7 +1072,7 @@ namespace IxviVex
 			ContactFieldDescriptor contactFieldDescriptor = getFieldDescriptor(_FieldName);
 			return ((object)contactFieldDescriptor != null) ? framework.Lookups.LookupContactsReplace(new Criteria[1]
 			{
-				new Criteria(LogicalOperator.End, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.Contains, _FieldValue)
+				new Criteria(LogicalOperator.None, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.Contains, _FieldValue)
 			}, true, true).GetContacts(SortBy_ContactName) : null;
 		}
 
@@ -1086,7 +1083,7 @@ namespace IxviVex
 			// returns null without querying.
 			return ((object)_FD != null && !string.IsNullOrEmpty(_FieldValue.ToString())) ? framework.Lookups.LookupContactsReplace(new Criteria[1]
 			{
-				new Criteria(LogicalOperator.End, 0, 0, framework.Lookups.GetCriteriaColumn(_FD), OperatorEnum.EqualTo, _FieldValue)
+				new Criteria(LogicalOperator.None, 0, 0, framework.Lookups.GetCriteriaColumn(_FD), OperatorEnum.Equals, _FieldValue)
 			}, true, true).GetContacts(SortBy_ContactName) : null;
 		}
 
@@ -1113,7 +1110,7 @@ namespace IxviVex
 			{
 				criteria = new Criteria[1]
 				{
-					new Criteria(LogicalOperator.End, 0, 0, criteriaColumn, OperatorEnum.EqualTo, _FromDate.ToShortDateString())
+					new Criteria(LogicalOperator.None, 0, 0, criteriaColumn, OperatorEnum.Equals, _FromDate.ToShortDateString())
 				};
 			}
 			else
@@ -1124,13 +1121,13 @@ namespace IxviVex
 						0,
 						0,
 						criteriaColumn,
-						OperatorEnum.GreaterOrEqualTo,
+						OperatorEnum.GreaterThanOrEqual,
 						_FromDate.ToShortDateString()),
-					new Criteria(LogicalOperator.End,
+					new Criteria(LogicalOperator.None,
 						0,
 						0,
 						criteriaColumn,
-						OperatorEnum.LessOrEqualTo,
+						OperatorEnum.LessThanOrEqual,
 						_ToDate.ToShortDateString())
 				};
 			}
@@ -1153,14 +1150,14 @@ namespace IxviVex
 						0,
 						0,
 						framework.Lookups.GetCriteriaColumn(contactFieldDescriptor2),
-						OperatorEnum.EqualTo,
+						OperatorEnum.Equals,
 						_CompanyName),
 					new Criteria(
-						LogicalOperator.End,
+						LogicalOperator.None,
 						0,
 						0,
 						framework.Lookups.GetCriteriaColumn(contactFieldDescriptor),
-						OperatorEnum.EqualTo,
+						OperatorEnum.Equals,
 						_ContactName)
 				}, true, true).GetContacts(SortBy_ContactName);
 				return contactList;
@@ -1190,7 +1187,7 @@ namespace IxviVex
 			ContactFieldDescriptor contactFieldDescriptor = getFieldDescriptor(StringDecoder.Strings.Get(4508));
 			return ((object)contactFieldDescriptor != null) ? framework.Lookups.LookupContactsReplace(new Criteria[1]
 			{
-				new Criteria(LogicalOperator.End, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.GreaterOrEqualTo, _EditDate.ToString(StringDecoder.Strings.Get(4534)))
+				new Criteria(LogicalOperator.None, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.GreaterThanOrEqual, _EditDate.ToString(StringDecoder.Strings.Get(4534)))
 			}, true, true).GetContacts(new SortCriteria[1]
 			{
 				new SortCriteria(contactFieldDescriptor, ListSortDirection.Ascending)
@@ -1203,7 +1200,7 @@ namespace IxviVex
 			ContactFieldDescriptor contactFieldDescriptor = getFieldDescriptor(StringDecoder.Strings.Get(4574));
 			return (((object)contactFieldDescriptor != null) ? true : false) ? framework.Lookups.LookupContactsReplace(new Criteria[1]
 			{
-				new Criteria(LogicalOperator.End, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.GreaterOrEqualTo, _EditDate.ToString())
+				new Criteria(LogicalOperator.None, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.GreaterThanOrEqual, _EditDate.ToString())
 			}, true, true).GetContacts(SortBy_ContactName) : null;
 		}
 

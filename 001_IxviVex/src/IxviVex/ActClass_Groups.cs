@@ -545,7 +545,7 @@ namespace IxviVex
             GroupList results = 
                 (_Prefix == string.Empty)
                 ?actFrmwk.Lookups.LookupGroupsReplace((ValueEnum)100, (OperatorEnum)100, _GroupField).GetGroups(sortOrder)
-                :actFrmwk.Lookups.LookupGroupsReplace(_Prefix, OperatorEnum.BeginsWith, _GroupField).GetGroups(sortOrder);
+                :actFrmwk.Lookups.LookupGroupsReplace(_Prefix, OperatorEnum.StartsWith, _GroupField).GetGroups(sortOrder);
 
 
             // The first value that parses decides the result. Values that are not numbers are
@@ -686,7 +686,7 @@ namespace IxviVex
         public Group getGroup_NameStartsWith(string _GroupName)
         {
             GroupFieldDescriptor nameDescriptor = getFieldDescriptor("_Name");
-            GroupList groups = actFrmwk.Lookups.LookupGroupsReplace(_GroupName, OperatorEnum.BeginsWith, nameDescriptor).GetGroups(null);
+            GroupList groups = actFrmwk.Lookups.LookupGroupsReplace(_GroupName, OperatorEnum.StartsWith, nameDescriptor).GetGroups(null);
 
             if (groups != null && groups.Count > 0)
             {

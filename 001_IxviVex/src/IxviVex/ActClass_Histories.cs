@@ -217,7 +217,7 @@ namespace IxviVex
                 IFilterCriteria[] filter = new IFilterCriteria[]
                 {
                     new InFilterCriteria(new HistoryFieldDescriptor(HistoryField.HistoryTypeID), new int[]{_Historytype.HistoryTypeId}),
-                    new ComparisonFilterCriteria(new HistoryFieldDescriptor(HistoryField.Regarding), ComparisonFilterCriteria.Operation.EqualTo, _Regarding)
+                    new ComparisonFilterCriteria(new HistoryFieldDescriptor(HistoryField.Regarding), ComparisonFilterCriteria.Operation.Equal, _Regarding)
                 };
                 histories = this.actFramework.Histories.GetHistories(criteria, _Contact, filter, false);
             }
@@ -245,7 +245,7 @@ namespace IxviVex
                 IFilterCriteria[] filter = new IFilterCriteria[]
                 {
                     new InFilterCriteria(new HistoryFieldDescriptor(HistoryField.HistoryTypeID), new int[]{_Historytype.HistoryTypeId}),
-                    new ComparisonFilterCriteria(new HistoryFieldDescriptor(HistoryField.Regarding), ComparisonFilterCriteria.Operation.EqualTo, _Regarding),
+                    new ComparisonFilterCriteria(new HistoryFieldDescriptor(HistoryField.Regarding), ComparisonFilterCriteria.Operation.Equal, _Regarding),
                     new DateFilterCriteria(new HistoryFieldDescriptor(HistoryField.CreateDate), _Date.Date, _Date.Date.AddDays(1).AddSeconds(-1))
                 };
                 histories = this.actFramework.Histories.GetHistories(criteria, _Contact, filter, false);

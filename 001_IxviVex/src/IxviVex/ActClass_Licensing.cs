@@ -309,13 +309,13 @@ namespace IxviVex
         }
 
         /// <summary>
-        /// Given the currently executung assembly, extracts it's ID from it's GuidAttribute.
+        /// Given the plug-in assembly that created the ActClass2, extracts it's ID from it's GuidAttribute.
         /// This may not function while debugging in the ACT! environment since the executing 
         /// assembly may be Act.Exe.
         /// </summary>
         public System.Guid getCurrentAssemblyGuid()
         {
-            object[] attribs = System.Reflection.Assembly.GetExecutingAssembly().GetCustomAttributes(
+            object[] attribs = actClass2.PluginAssembly.GetCustomAttributes(
             typeof(System.Runtime.InteropServices.GuidAttribute), false);
             System.Guid result = attribs.Length > 0
                  ? new Guid(((System.Runtime.InteropServices.GuidAttribute)(attribs[0])).Value)
@@ -325,13 +325,13 @@ namespace IxviVex
 
 
         /// <summary>
-        /// Given the currently executing assembly, extracts its AssemblyName. 
+        /// Given the plug-in assembly that created the ActClass2, extracts its AssemblyName. 
         /// This may not function while debugging in the ACT! environment since the executing 
         /// assembly may be Act.Exe.
         /// </summary>
         public string getCurrentAssemblyName()
         {
-            System.Reflection.AssemblyName thisAssembly = System.Reflection.Assembly.GetExecutingAssembly().GetName();
+            System.Reflection.AssemblyName thisAssembly = actClass2.PluginAssembly.GetName();
             string assyName = thisAssembly.Name;
             return assyName;
         }

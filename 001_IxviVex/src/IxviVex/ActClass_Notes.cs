@@ -10,32 +10,17 @@ using Act.Framework.Opportunities;
 using Act.Framework.Activities;
 using Act.Framework.Contacts;
 using Act.Framework.Companies;
-using Act.Framework.DataAccess;
 using Act.Framework.Groups;
 using Act.Framework.Lookups;
 using Act.Framework.MutableEntities;
 using Act.Framework.Notes;
-using Act.Framework.Persons;
-using Act.Framework.Runtime;
-using Act.Framework.Security;
-using Act.Framework.Serialization;
-using Act.Framework.Sync;
-using Act.Framework.Links;
-using Act.Framework.Notifications;
 
 using Act.Shared;
-using Act.Shared.Serialization;
 using Act.Shared.Collections;
 using Act.Framework;
-using Act.Framework.Documents;
-using Act.Framework.Credentials;
-using Act.Framework.AuditTrail;
 
 
-using Act.Shared.Logic;
 using Act.Shared.Utilities;
-using Act.Shared.Syncronization;
-using Act.Shared.Licensing;
 
 using Act.UI;
 using Act.UI.Core;

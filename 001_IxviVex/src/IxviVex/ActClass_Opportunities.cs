@@ -1798,7 +1798,7 @@ namespace IxviVex
             if (fd != null)
             {
                 Criteria[] criteria = new Criteria[] { 
-                            new Criteria(LogicalOperator.BeginGroup, (byte)0, (byte)0, actfw.Lookups.GetCriteriaColumn(fd), OperatorEnum.GreaterThanEqualTo, _EditDate.ToString())
+                            new Criteria(LogicalOperator.BeginGroup, (byte)0, (byte)0, actfw.Lookups.GetCriteriaColumn(fd), OperatorEnum.GreaterThanOrEqual, _EditDate.ToString())
                         };
                 return actfw.Lookups.LookupOpportunitiesReplace(criteria).GetOpportunities((SortCriteria[])null);
             }
@@ -1815,7 +1815,7 @@ namespace IxviVex
             if (fd != null)
             {
                 Criteria[] criteria = new Criteria[] { 
-                    new Criteria(LogicalOperator.BeginGroup, (byte)0, (byte)0, actfw.Lookups.GetCriteriaColumn(fd), OperatorEnum.EqualTo, _SearchValue)
+                    new Criteria(LogicalOperator.BeginGroup, (byte)0, (byte)0, actfw.Lookups.GetCriteriaColumn(fd), OperatorEnum.Equals, _SearchValue)
                 };
                 return this.actfw.Lookups.LookupOpportunitiesReplace(criteria);
             }

@@ -11,7 +11,6 @@ using Act.Framework.Contacts;
 using Act.Framework.Users;
 using Act.Framework.Groups;
 using Act.Framework.Associations;
-using Act.Framework.Utility;
 using Act.Framework.ComponentModel;
 
 namespace IxviVex

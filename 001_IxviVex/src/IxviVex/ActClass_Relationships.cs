@@ -5,7 +5,6 @@ using Act.Framework;
 using Act.Framework.Associations;
 using Act.Framework.Contacts;
 using Act.Framework.Companies;
-using Act.Framework.Utility;
 using Act.Framework.MutableEntities;
 using Act.UI;
 

@@ -24,7 +24,6 @@ namespace IxviVex
     using Act.UI;
     using Act.UI.Core;
     using Act.UI.Correspondence;
-    using Act.UI.CustomControls;
     using Act.UI.LayoutDesigner;
     
     using IWshRuntimeLibrary;

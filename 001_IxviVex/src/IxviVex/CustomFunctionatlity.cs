@@ -161,11 +161,11 @@ namespace IxviVex
                 // Sorting by InvoiceNumber and then CustomSubEntityID makes the row that creates
                 // each record the lowest-ID row of that invoice number. That row decides Payer and
                 // chargeGST for the whole group.
-                subEntities = Invoices_CFD.getSubEntities(new IFilterCriteria[] { new ComparisonFilterCriteria(Invoices_CFD.getFieldDescriptor("InvoiceStatus"), ComparisonFilterCriteria.Operation.EqualTo, "Approved") }, new SortCriteria[] { new SortCriteria(InvoiceNumber_CFD, System.ComponentModel.ListSortDirection.Ascending), new SortCriteria(Invoices_CFD.getFieldDescriptor("CustomSubEntityID"), System.ComponentModel.ListSortDirection.Ascending) });
+                subEntities = Invoices_CFD.getSubEntities(new IFilterCriteria[] { new ComparisonFilterCriteria(Invoices_CFD.getFieldDescriptor("InvoiceStatus"), ComparisonFilterCriteria.Operation.Equal, "Approved") }, new SortCriteria[] { new SortCriteria(InvoiceNumber_CFD, System.ComponentModel.ListSortDirection.Ascending), new SortCriteria(Invoices_CFD.getFieldDescriptor("CustomSubEntityID"), System.ComponentModel.ListSortDirection.Ascending) });
             }
             else
             {
-                subEntities = Invoices_CFD.getSubEntities(company, new IFilterCriteria[] { new ComparisonFilterCriteria(Invoices_CFD.getFieldDescriptor("InvoiceStatus"), ComparisonFilterCriteria.Operation.EqualTo, "Approved") }, new SortCriteria[] { new SortCriteria(InvoiceNumber_CFD, System.ComponentModel.ListSortDirection.Ascending), new SortCriteria(Invoices_CFD.getFieldDescriptor("CustomSubEntityID"), System.ComponentModel.ListSortDirection.Ascending) });
+                subEntities = Invoices_CFD.getSubEntities(company, new IFilterCriteria[] { new ComparisonFilterCriteria(Invoices_CFD.getFieldDescriptor("InvoiceStatus"), ComparisonFilterCriteria.Operation.Equal, "Approved") }, new SortCriteria[] { new SortCriteria(InvoiceNumber_CFD, System.ComponentModel.ListSortDirection.Ascending), new SortCriteria(Invoices_CFD.getFieldDescriptor("CustomSubEntityID"), System.ComponentModel.ListSortDirection.Ascending) });
             }
 
             foreach (CustomSubEntity lst in subEntities)

@@ -44,6 +44,7 @@ namespace IxviVex
         public ActClass_Teams Teams;
         public ActClass_Users Users;
         public ActClass_Licensing Licensing;
+        public System.Reflection.Assembly PluginAssembly; // the plug-in that created this library object: names its licence and settings files
         public static System.DateTime actMinDate = new DateTime(1754, 1, 1, 0, 30, 0);
         public static System.DateTime actMaxDate = new DateTime(3000, 1, 1, 0, 30, 0);
         public static System.DateTime actSmallDateMin = new DateTime(1900, 1, 2);
@@ -55,6 +56,7 @@ namespace IxviVex
 
         [MethodImpl(MethodImplOptions.NoInlining)] public ActClass2(string databasename, string host, string username, string password, bool surpresschecks = false)
         {
+            PluginAssembly = System.Reflection.Assembly.GetCallingAssembly();
             try
             {
                 Framework = new Act.Framework.ActFramework();
@@ -88,6 +90,7 @@ namespace IxviVex
 
         [MethodImpl(MethodImplOptions.NoInlining)] public ActClass2(string padfile, string username, string password)
         {
+            PluginAssembly = System.Reflection.Assembly.GetCallingAssembly();
             Framework = new Act.Framework.ActFramework();
             Framework.LogOn(padfile, username, password);
             InitializeMembers();
@@ -95,6 +98,7 @@ namespace IxviVex
 
         [MethodImpl(MethodImplOptions.NoInlining)] public ActClass2(Act.UI.ActApplication _ActApplication)
         {
+            PluginAssembly = System.Reflection.Assembly.GetCallingAssembly();
             Framework = _ActApplication.ActFramework;
             actapp = _ActApplication;
             InitializeMembers();
@@ -102,6 +106,7 @@ namespace IxviVex
 
         [MethodImpl(MethodImplOptions.NoInlining)] public ActClass2(Act.Framework.ActFramework fwk)
         {
+            PluginAssembly = System.Reflection.Assembly.GetCallingAssembly();
             Framework = fwk;
             InitializeMembers();
         }
@@ -131,22 +136,22 @@ namespace IxviVex
 
         [MethodImpl(MethodImplOptions.NoInlining)]string GetAssemblyVersion(System.Reflection.Assembly asm = null)
         {
-            System.Reflection.Assembly thisAsm = asm ?? System.Reflection.Assembly.GetExecutingAssembly();
+            System.Reflection.Assembly thisAsm = asm ?? PluginAssembly;
             return thisAsm != null ? thisAsm.GetName().Version.ToString(4) : string.Empty;
         }
-        //This method returns the plugin's name based on the current assembly
+        //This method returns the plugin's name based on the calling (plug-in) assembly
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string Get_PluginAssemblyName()
         {
-            System.Reflection.Assembly plugin = System.Reflection.Assembly.GetExecutingAssembly();
+            System.Reflection.Assembly plugin = System.Reflection.Assembly.GetCallingAssembly();
             System.Reflection.AssemblyName plugin_assemblyname = plugin.GetName();
             return plugin_assemblyname.Name;
         }
-        //This method returns the plugin's guid based on the current assembly
+        //This method returns the plugin's guid based on the calling (plug-in) assembly
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Guid Get_CurrentAssemblyGuid()
         {
-            object[] attributes = System.Reflection.Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), false);
+            object[] attributes = System.Reflection.Assembly.GetCallingAssembly().GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), false);
             // Returns Guid.Empty when the assembly carries no GuidAttribute, so callers must treat
             // Empty as "no guid".
             if (attributes.Length > 0)

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using Word = Microsoft.Office.Interop.Word;
 using Act.Framework.Contacts;
+using IxviVex.Resources;
 
 namespace IxviVex
 {

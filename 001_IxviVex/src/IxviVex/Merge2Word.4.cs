@@ -112,7 +112,8 @@ namespace IxviVex
                         catch { }//this should no delete when no image is found so we leave the previous image in place
                         // Aspect ratio is locked before the width is set, so the height scales to
                         // match the template picture.
-                        InlineShape shape = tbl.Rows[rowNo].Cells[colNo].Range.InlineShapes.AddPicture(imagePath, Type.Missing, Type.Missing, Type.Missing);
+                        object missingValue = Type.Missing;
+                        InlineShape shape = tbl.Rows[rowNo].Cells[colNo].Range.InlineShapes.AddPicture(imagePath, ref missingValue, ref missingValue, ref missingValue);
                         shape.LockAspectRatio = Microsoft.Office.Core.MsoTriState.msoCTrue;
                         shape.Width = _shapeWidth;
                     }
@@ -170,7 +171,7 @@ namespace IxviVex
                 ActClass_CustomSubEntities LabourLinkActClass_CustomSubEntities = new ActClass_CustomSubEntities(actContext, "LabourLink");
                 Act.Framework.CustomEntities.CustomEntityFieldDescriptor WageDate = LabourLinkActClass_CustomSubEntities.getFieldDescriptor("WageDate");
                 // Only entries of Type "Time" are listed, in ascending WageDate order.
-                LabourLinks = LabourLinkActClass_CustomSubEntities.getSubEntities(Company, new IFilterCriteria[] { new ComparisonFilterCriteria(LabourLinkActClass_CustomSubEntities.getFieldDescriptor("Type"), ComparisonFilterCriteria.Operation.is_, "Time") }, new SortCriteria[] { new SortCriteria(LabourLinkActClass_CustomSubEntities.getFieldDescriptor("WageDate"), ListSortDirection.Ascending) });
+                LabourLinks = LabourLinkActClass_CustomSubEntities.getSubEntities(Company, new IFilterCriteria[] { new ComparisonFilterCriteria(LabourLinkActClass_CustomSubEntities.getFieldDescriptor("Type"), ComparisonFilterCriteria.Operation.Equal, "Time") }, new SortCriteria[] { new SortCriteria(LabourLinkActClass_CustomSubEntities.getFieldDescriptor("WageDate"), ListSortDirection.Ascending) });
                 if (LabourLinks != null && LabourLinks.Count > 0)
                 {
                     // Groups the entries by tradesperson description. Insertion keeps the WageDate

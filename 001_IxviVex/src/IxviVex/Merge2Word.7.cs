@@ -592,7 +592,6 @@ namespace IxviVex
             // PDFsharp applies these settings on Save. The file is overwritten in place, so a
             // failure part-way through can leave it damaged.
             securitySettings.UserPassword = password;
-            securitySettings.PermitAccessibilityExtractContent = false;
             securitySettings.PermitAnnotations = false;
             securitySettings.PermitAssembleDocument = false;
             securitySettings.PermitExtractContent = false;

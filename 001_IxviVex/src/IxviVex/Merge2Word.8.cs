@@ -74,7 +74,7 @@ namespace IxviVex
 
             // Record field tokens in curly brackets are filled from whichever records are passed.
             // Null records are handed through unchanged.
-            tmpFilename = textMerger.MergeText_CurlyBackets(tmpFilename, merge.CONTACT, merge.COMPANY, merge.GROUP, merge.OPPORTUNITY, null, this.actContext.Users.get_MyRecord());
+            tmpFilename = textMerger.MergeText_CurlyBackets(tmpFilename, merge.CONTACT, merge.COMPANY, merge.GROUP, merge.OPPORTUNITY, null, this.actContext.Users.get_MyRecord(), '.');
 
 
             // fix potential error where the tmp filename has started with a double '\'

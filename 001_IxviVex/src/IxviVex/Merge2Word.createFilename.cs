@@ -81,8 +81,8 @@ namespace IxviVex
                 var fw = actContext.Framework;
                 History history = fw.Histories.CreateHistory(
                     contact == null ? null : fw.Contacts.GetContactAsContactList(contact),
-                    company == null ? null : fw.Companies.GetCompanyAsCompanyList(company),
                     group == null ? null : fw.Groups.GetGroupAsGroupList(group),
+                    company == null ? null : fw.Companies.GetCompanyAsCompanyList(company),
                     opportunity == null ? null : fw.Opportunities.GetOpportunityAsOpportunityList(opportunity),
                     Guid.Empty, historyType, false, DateTime.Now, DateTime.Now, Path.GetFileNameWithoutExtension(template), description, null,
                     fw.CurrentUser.ID, fw.CurrentUser.ID);

@@ -189,7 +189,7 @@ namespace IxviVex
                     // Lists-2" gives "ADMIN:TOOLBARPrice_Lists2". Two sibling folders that differ
                     // only by these characters would get the same URN.
                     string mName = URNBUILD + DIRECTORY.Name.Replace(@" ", "_").Replace(@"-", "");
-                    actContext.UserInterface.new_MenuItem(mName, mTag, mTag);
+                    actContext.UserInterface.new_MenuItem(mName, mTag, mTag, null, false);
 
                     // call recursive method
                     string mURNBUILD = mName;

@@ -27,43 +27,43 @@ namespace IxviVex
         private readonly bool runSettings;
         private readonly string viewName;
 
-        private readonly RadioButton rbCurrentRecord = new RadioButton { Text = "Current record", Checked = true, AutoSize = true };
-        private readonly RadioButton rbCurrentLookup = new RadioButton { Text = "Current lookup", AutoSize = true };
-        private readonly CheckedListBox lstContacts = new CheckedListBox { CheckOnClick = true };
-        private readonly CheckedListBox lstCompanies = new CheckedListBox { CheckOnClick = true };
-        private readonly CheckedListBox lstGroups = new CheckedListBox { CheckOnClick = true };
-        private readonly CheckedListBox lstOpportunities = new CheckedListBox { CheckOnClick = true };
+        private readonly RadioButton rbCurrentRecord = new RadioButton { Name = "rbCurrentRecord", Text = "Current record", Checked = true, AutoSize = true };
+        private readonly RadioButton rbCurrentLookup = new RadioButton { Name = "rbCurrentLookup", Text = "Current lookup", AutoSize = true };
+        private readonly CheckedListBox lstContacts = new CheckedListBox { Name = "lstContacts", CheckOnClick = true };
+        private readonly CheckedListBox lstCompanies = new CheckedListBox { Name = "lstCompanies", CheckOnClick = true };
+        private readonly CheckedListBox lstGroups = new CheckedListBox { Name = "lstGroups", CheckOnClick = true };
+        private readonly CheckedListBox lstOpportunities = new CheckedListBox { Name = "lstOpportunities", CheckOnClick = true };
 
-        private readonly CheckBox chkDocument = new CheckBox { Text = "Merge to document", AutoSize = true };
-        private readonly TextBox txtTemplate = new TextBox { Width = 330 };
-        private readonly RadioButton rbWord = new RadioButton { Text = "Word", AutoSize = true, Checked = true };
-        private readonly RadioButton rbPDF = new RadioButton { Text = "PDF", AutoSize = true };
-        private readonly CheckBox chkAttach = new CheckBox { Text = "Attach to history", AutoSize = true };
-        private readonly ComboBox cmbHistoryType = new ComboBox { Width = 150 };
-        private readonly CheckBox chkOpen = new CheckBox { Text = "Open document", AutoSize = true };
-        private readonly TextBox txtFilename = new TextBox { Width = 330 };
-        private readonly TextBox txtPassword = new TextBox { Width = 150 };
+        private readonly CheckBox chkDocument = new CheckBox { Name = "chkDocument", Text = "Merge to document", AutoSize = true };
+        private readonly TextBox txtTemplate = new TextBox { Name = "txtTemplate", Width = 330 };
+        private readonly RadioButton rbWord = new RadioButton { Name = "rbWord", Text = "Word", AutoSize = true, Checked = true };
+        private readonly RadioButton rbPDF = new RadioButton { Name = "rbPDF", Text = "PDF", AutoSize = true };
+        private readonly CheckBox chkAttach = new CheckBox { Name = "chkAttach", Text = "Attach to history", AutoSize = true };
+        private readonly ComboBox cmbHistoryType = new ComboBox { Name = "cmbHistoryType", Width = 150 };
+        private readonly CheckBox chkOpen = new CheckBox { Name = "chkOpen", Text = "Open document", AutoSize = true };
+        private readonly TextBox txtFilename = new TextBox { Name = "txtFilename", Width = 330 };
+        private readonly TextBox txtPassword = new TextBox { Name = "txtPassword", Width = 150 };
 
-        private readonly CheckBox chkEmail = new CheckBox { Text = "Merge to e-mail", AutoSize = true };
-        private readonly CheckBox chkRelated = new CheckBox { Text = "Related contacts", AutoSize = true };
-        private readonly TextBox txtSubject = new TextBox { Width = 330 };
-        private readonly TextBox txtBodyTemplate = new TextBox { Width = 330 };
-        private readonly TextBox txtAttachmentTemplate = new TextBox { Width = 330 };
-        private readonly TextBox txtTo = new TextBox { Width = 330 };
-        private readonly TextBox txtCC = new TextBox { Width = 330 };
-        private readonly TextBox txtBCC = new TextBox { Width = 330 };
-        private readonly CheckBox chkAttachPDF = new CheckBox { Text = "Attach as PDF", AutoSize = true };
-        private readonly CheckBox chkSelectedDocs = new CheckBox { Text = "Attach selected documents", AutoSize = true };
-        private readonly CheckBox chkSendNow = new CheckBox { Text = "Send immediately", AutoSize = true };
+        private readonly CheckBox chkEmail = new CheckBox { Name = "chkEmail", Text = "Merge to e-mail", AutoSize = true };
+        private readonly CheckBox chkRelated = new CheckBox { Name = "chkRelated", Text = "Related contacts", AutoSize = true };
+        private readonly TextBox txtSubject = new TextBox { Name = "txtSubject", Width = 330 };
+        private readonly TextBox txtBodyTemplate = new TextBox { Name = "txtBodyTemplate", Width = 330 };
+        private readonly TextBox txtAttachmentTemplate = new TextBox { Name = "txtAttachmentTemplate", Width = 330 };
+        private readonly TextBox txtTo = new TextBox { Name = "txtTo", Width = 330 };
+        private readonly TextBox txtCC = new TextBox { Name = "txtCC", Width = 330 };
+        private readonly TextBox txtBCC = new TextBox { Name = "txtBCC", Width = 330 };
+        private readonly CheckBox chkAttachPDF = new CheckBox { Name = "chkAttachPDF", Text = "Attach as PDF", AutoSize = true };
+        private readonly CheckBox chkSelectedDocs = new CheckBox { Name = "chkSelectedDocs", Text = "Attach selected documents", AutoSize = true };
+        private readonly CheckBox chkSendNow = new CheckBox { Name = "chkSendNow", Text = "Send immediately", AutoSize = true };
 
-        private readonly CheckBox chkActivity = new CheckBox { Text = "Schedule activity", AutoSize = true };
-        private readonly ComboBox cmbActivityType = new ComboBox { Width = 150 };
-        private readonly TextBox txtRegarding = new TextBox { Width = 330 };
-        private readonly TextBox txtStartsIn = new TextBox { Width = 150 };
-        private readonly TextBox txtDuration = new TextBox { Width = 150 };
-        private readonly ComboBox cmbPriority = new ComboBox { Width = 150 };
+        private readonly CheckBox chkActivity = new CheckBox { Name = "chkActivity", Text = "Schedule activity", AutoSize = true };
+        private readonly ComboBox cmbActivityType = new ComboBox { Name = "cmbActivityType", Width = 150 };
+        private readonly TextBox txtRegarding = new TextBox { Name = "txtRegarding", Width = 330 };
+        private readonly TextBox txtStartsIn = new TextBox { Name = "txtStartsIn", Width = 150 };
+        private readonly TextBox txtDuration = new TextBox { Name = "txtDuration", Width = 150 };
+        private readonly ComboBox cmbPriority = new ComboBox { Name = "cmbPriority", Width = 150 };
 
-        private readonly CheckBox chkInvoices = new CheckBox { Text = "Merge approved invoices", AutoSize = true };
+        private readonly CheckBox chkInvoices = new CheckBox { Name = "chkInvoices", Text = "Merge approved invoices", AutoSize = true };
         private readonly ProgressBar progress = new ProgressBar { Dock = DockStyle.Bottom, Height = 12, Visible = false };
 
         public Quotes4Act_Settings Settings { get; private set; }
@@ -134,7 +134,7 @@ namespace IxviVex
             Controls.AddRange(new Control[] { records, output, ok, cancel, save, progress });
 
             cmbPriority.Items.AddRange(new object[] { "Low", "Normal", "High" });
-            try { cmbHistoryType.Items.AddRange(actContext.Framework.Histories.GetHistoryTypes().Select(t => (object)t.Name).ToArray()); } catch { }
+            try { cmbHistoryType.Items.AddRange(actContext.Framework.Histories.GetHistoryTypes(null, false).Select(t => (object)t.Name).ToArray()); } catch { }
             try { cmbActivityType.Items.AddRange(actContext.Framework.Activities.GetActivityTypes().Select(t => (object)t.Name).ToArray()); } catch { }
             ShowSettings(Settings);
             FillRecords();

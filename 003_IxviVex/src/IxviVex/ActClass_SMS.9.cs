@@ -8,8 +8,6 @@ namespace IxviVex
     using Act.Framework.Histories;
     using Act.Framework.Users;
     using Act.Shared.Collections;
-    using Act.UI.Email.Email_Emails;
-    using Act.UI.Email.Email_Emails.SendEmail.EmailItems.ReplyEmail;
     using System;
     using System.Collections.Generic;
     using System.Data;

@@ -103,22 +103,54 @@ namespace Act.UI
         }
     }
 
-    /// <summary>The records the user is on: the current record of each kind, and the current lookup (the list the
-    /// host shows: every record of that kind).</summary>
+    /// <summary>The records the user is on: the current record of each kind, and the current lookup of each kind (the
+    /// list the host shows: every record of that kind until a lookup replaces it).</summary>
     public partial class ApplicationState
     {
         private readonly ActApplication application;
+        private ContactList contacts;
+        private CompanyList companies;
+        private GroupList groups;
+        private OpportunityList opportunities;
 
         internal ApplicationState(ActApplication application) { this.application = application; }
+
+        /// <summary>Raised when a current lookup is replaced (the host shows the new list).</summary>
+        internal event EventHandler LookupChanged;
 
         public Contact CurrentContact { get; internal set; }
         public Company CurrentCompany { get; internal set; }
         public Group CurrentGroup { get; internal set; }
         public Opportunity CurrentOpportunity { get; internal set; }
 
-        public ContactList CurrentContactList { get { return application.ActFramework.Contacts.GetContacts(null); } }
-        public CompanyList CurrentCompanyList { get { return application.ActFramework.Companies.GetCompanies(null); } }
-        public GroupList CurrentGroupList { get { return application.ActFramework.Groups.GetGroups(null); } }
-        public OpportunityList CurrentOpportunityList { get { return application.ActFramework.Opportunities.GetOpportunities(null); } }
+        public ContactList CurrentContactList
+        {
+            get { return contacts ?? application.ActFramework.Contacts.GetContacts(null); }
+            set { contacts = value; OnLookupChanged(); }
+        }
+
+        public CompanyList CurrentCompanyList
+        {
+            get { return companies ?? application.ActFramework.Companies.GetCompanies(null); }
+            set { companies = value; OnLookupChanged(); }
+        }
+
+        public GroupList CurrentGroupList
+        {
+            get { return groups ?? application.ActFramework.Groups.GetGroups(null); }
+            set { groups = value; OnLookupChanged(); }
+        }
+
+        public OpportunityList CurrentOpportunityList
+        {
+            get { return opportunities ?? application.ActFramework.Opportunities.GetOpportunities(null); }
+            set { opportunities = value; OnLookupChanged(); }
+        }
+
+        private void OnLookupChanged()
+        {
+            EventHandler h = LookupChanged;
+            if (h != null) h(this, EventArgs.Empty);
+        }
     }
 }

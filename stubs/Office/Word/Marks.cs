@@ -211,7 +211,7 @@ namespace Microsoft.Office.Interop.Word
     {
         internal OLEFormat(string classType) { ClassType = classType; }
         public string ClassType { get; private set; }
-        public object Object { get { return null; } }
+        public dynamic Object { get { return null; } }
     }
 
     public partial class Shapes : IEnumerable

@@ -21,6 +21,7 @@ namespace Act.Framework.Contacts
                 if (!string.IsNullOrEmpty(full)) return full;
                 return (Record.GetString("FIRSTNAME") + " " + Record.GetString("LASTNAME")).Trim();
             }
+            set { Record.Set("FULLNAME", value); }
         }
 
         public string FirstName { get { return Record.GetString("FIRSTNAME"); } }

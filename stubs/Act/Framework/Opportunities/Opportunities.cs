@@ -221,13 +221,13 @@ namespace Act.Framework.Opportunities
 
         private string UserField(string column) { return Record.GetString(column); }
 
-        public string User1 { get { return UserField("USER1"); } set { Record.Set("USER1", value); } }
-        public string User2 { get { return UserField("USER2"); } set { Record.Set("USER2", value); } }
-        public string User3 { get { return UserField("USER3"); } set { Record.Set("USER3", value); } }
-        public string User4 { get { return UserField("USER4"); } set { Record.Set("USER4", value); } }
-        public string User5 { get { return UserField("USER5"); } set { Record.Set("USER5", value); } }
-        public string User6 { get { return UserField("USER6"); } set { Record.Set("USER6", value); } }
-        public string User7 { get { return UserField("USER7"); } set { Record.Set("USER7", value); } }
-        public string User8 { get { return UserField("USER8"); } set { Record.Set("USER8", value); } }
+        public object User1 { get { return UserField("USER1"); } set { Record.Set("USER1", value); } }
+        public object User2 { get { return UserField("USER2"); } set { Record.Set("USER2", value); } }
+        public object User3 { get { return UserField("USER3"); } set { Record.Set("USER3", value); } }
+        public object User4 { get { return UserField("USER4"); } set { Record.Set("USER4", value); } }
+        public object User5 { get { return UserField("USER5"); } set { Record.Set("USER5", value); } }
+        public object User6 { get { return UserField("USER6"); } set { Record.Set("USER6", value); } }
+        public object User7 { get { return UserField("USER7"); } set { Record.Set("USER7", value); } }
+        public object User8 { get { return UserField("USER8"); } set { Record.Set("USER8", value); } }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Act! SDK: pick lists (named lists of values that fields offer). A pick list is a record of
-// entity "PickList" (NAME, DESCRIPTION, TYPE, LIMITTOLIST); its items are records of "PickListItem" (PICKLISTID,
+// entity "PickList" (NAME, DESCRIPTION, TYPE, LIMITTOLIST, MULTISELECT); its items are records of "PickListItem" (PICKLISTID,
 // VALUE, DESCRIPTION). Called members only.
 using System;
 using System.Collections;
@@ -100,6 +100,7 @@ namespace Act.Framework.PickLists
         internal PickListFieldBindingInfo(PickList list) { PickList = list; }
         public PickList PickList { get; private set; }
         public bool IsLimitToList { get { return PickList != null && PickList.LimitToList; } }
+        public bool IsMultiSelect { get { return PickList != null && PickList.Record.GetString("MULTISELECT") == "True"; } }
     }
 
     /// <summary>What a control needs of the pick lists of fields.</summary>

@@ -1,0 +1,102 @@
+// Test support: a session of the Act! stand-in host with the Word merge plug-in loaded, on a copy of the sample
+// database whose workgroup holds 001's templates; and a driver that answers the dialogs a job opens (on the UI
+// thread, from a Windows Forms timer, as a user would).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Act.UI;
+
+namespace IxviVex.Tests
+{
+    internal sealed class Session : IDisposable
+    {
+        public readonly string Folder;
+        public readonly ActApplication App;
+        public readonly List<string> Messages = new List<string>();
+        private readonly Timer timer = new Timer { Interval = 100 };
+        private readonly List<Func<Form, bool>> handlers = new List<Func<Form, bool>>();
+
+        public Session()
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "001-tests-" + Guid.NewGuid().ToString("N"));
+            string templates = Path.Combine(Folder, "sample-workgroup", "Plugins", "Templates");
+            Directory.CreateDirectory(templates);
+            string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+            File.Copy(Path.Combine(data, "sample.xml"), Path.Combine(Folder, "sample.xml"));
+            foreach (string f in Directory.GetFiles(Path.Combine(data, "Templates"), "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(templates, f.Substring(Path.Combine(data, "Templates").Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(f, target);
+            }
+            Environment.SetEnvironmentVariable("TEMP", Directory.CreateDirectory(Path.Combine(Folder, "temp")).FullName);
+            Environment.SetEnvironmentVariable("USERPROFILE", Folder);
+            Environment.SetEnvironmentVariable("OUTLOOK_OUTBOX", Path.Combine(Folder, "outbox"));
+            Environment.SetEnvironmentVariable("OUTLOOK_DRAFTS", Path.Combine(Folder, "drafts"));
+            timer.Tick += (s, e) => Answer();
+            timer.Start();
+            App = ActHost.Host.Start(Path.Combine(Folder, "sample.xml"), typeof(ActPlugin));
+        }
+
+        public string Templates { get { return Path.Combine(Folder, "sample-workgroup", "Plugins", "Templates"); } }
+
+        /// <summary>Answers the next open form that <paramref name="handler"/> takes (returns true for).</summary>
+        public void On(Func<Form, bool> handler) { handlers.Add(handler); }
+
+        public bool Click(string urn) { return ActHost.Host.Click(App, urn); }
+
+        private void Answer()
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            {
+                if (!form.Visible) continue;
+                var handler = handlers.FirstOrDefault(h => h(form));
+                if (handler != null) { handlers.Remove(handler); return; }
+                if (form.GetType().FullName.Contains("MessageBox"))
+                {
+                    Messages.Add(string.Join(" ", All(form).Select(c => c.Text)));
+                    form.Close();
+                }
+            }
+        }
+
+        public static IEnumerable<Control> All(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control grand in All(child)) yield return grand;
+            }
+        }
+
+        public static T Find<T>(Control form, string name) where T : Control
+        {
+            return All(form).OfType<T>().First(c => c.Name == name || c.Text == name);
+        }
+
+        public void Dispose()
+        {
+            timer.Stop();
+            try { ActHost.Host.Close(App); } catch { }
+            try { Directory.Delete(Folder, true); } catch { }
+        }
+
+        /// <summary>Runs the test body on a single-threaded-apartment thread, as Windows Forms wants.</summary>
+        public static void Run(Action<Session> body)
+        {
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                try { using (var s = new Session()) body(s); }
+                catch (Exception ex) { error = ex; }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (error != null) throw new Exception(error.Message, error);
+        }
+    }
+}
