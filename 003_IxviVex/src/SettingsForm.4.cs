@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using IxviVex.SMS;
 using System.Web.Services;
-using Act.Framework.Lists;
 using IxviVex.Properties;
 using Microsoft.VisualBasic;
 using Microsoft.Win32.TaskScheduler;

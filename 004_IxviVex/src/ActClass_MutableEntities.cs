@@ -36,16 +36,16 @@ namespace IxviVex
 
             switch (_RecordType)
             {
-                case Act.Framework.RecordType.Contacts:
+                case Act.Framework.RecordType.Contact:
                     oFD = this.ac.Contacts.getFieldDescriptor(_FieldName);
                     break;
-                case Act.Framework.RecordType.Companies:
+                case Act.Framework.RecordType.Company:
                     oFD = this.ac.Companies.getFieldDescriptor(_FieldName);
                     break;
-                case Act.Framework.RecordType.Groups:
+                case Act.Framework.RecordType.Group:
                     oFD = this.ac.Groups.getFieldDescriptor(_FieldName);
                     break;
-                case Act.Framework.RecordType.Opportunities:
+                case Act.Framework.RecordType.Opportunity:
                     // Opportunities take an extra true argument that the other record types do
                     // not.
                     oFD = this.ac.Opportunities.getFieldDescriptor(_FieldName, true);

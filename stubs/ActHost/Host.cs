@@ -24,6 +24,7 @@ namespace ActHost
         /// A plug-in whose OnLoad throws is left out; the error is in the application's HandlerErrors.</summary>
         public static ActApplication Start(string databaseFile, params object[] pluginsToLoad)
         {
+            RegisterInstallFolder();
             ActApplication app = new ActApplication(new ActFramework());
             List<IPlugin> loaded = new List<IPlugin>();
             foreach (IPlugin plugin in (pluginsToLoad ?? new object[0]).SelectMany(Create))
@@ -46,6 +47,21 @@ namespace ActHost
             if (me == null) me = app.ActFramework.Contacts.GetContacts(null).FirstOrDefault();
             if (me != null) app.SelectRecord(me);
             return app;
+        }
+
+        /// <summary>As Act!'s installer does, records the program's folder (HKLM\SOFTWARE\ACT!\pro INSTALLDIR), where
+        /// the plug-ins find their Plugins folder.</summary>
+        public static void RegisterInstallFolder()
+        {
+            try
+            {
+                using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ACT!\pro"))
+                    key.SetValue("INSTALLDIR", AppDomain.CurrentDomain.BaseDirectory);
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine("Act! host: the install folder cannot be recorded: " + ex.Message);
+            }
         }
 
         /// <summary>The plug-ins loaded into <paramref name="app"/>.</summary>

@@ -1,6 +1,6 @@
 // Stand-in for the Act! desktop program's main window: the application's menu bar and tool bar (which the
-// plug-ins fill), buttons that switch the view (Contacts, Companies, Groups, Opportunities) and the list of the
-// view's records; selecting a record makes it the current one.
+// plug-ins fill), buttons that switch the view (Contacts, Companies, Groups, Opportunities) and the current lookup
+// of the view's kind (every record until a plug-in sets another); selecting a record makes it the current one.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -31,9 +31,9 @@ namespace IxviVex.Tests
                     return true;
                 });
 
-                Assert.True(s.Click(Menu + "|WordMerge"));
+                Assert.True(s.Click(Menu + "|WordMerge"), string.Join(" | ", s.Messages));
 
-                Assert.Empty(s.Messages);
+                Assert.True(s.Messages.Count == 0, string.Join(" | ", s.Messages));
                 History history = s.App.ActFramework.Histories.GetHistories(null).Single(h => h.Attachment != null);
                 string merged = File.ReadAllText(history.Attachment.FileName);
                 Assert.Contains(opportunity.Name, merged);

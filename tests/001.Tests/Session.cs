@@ -16,7 +16,7 @@ namespace IxviVex.Tests
         public readonly string Folder;
         public readonly ActApplication App;
         public readonly List<string> Messages = new List<string>();
-        private readonly Timer timer = new Timer { Interval = 100 };
+        private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
         private readonly List<Func<Form, bool>> handlers = new List<Func<Form, bool>>();
 
         public Session()
@@ -57,7 +57,8 @@ namespace IxviVex.Tests
                 if (handler != null) { handlers.Remove(handler); return; }
                 if (form.GetType().FullName.Contains("MessageBox"))
                 {
-                    Messages.Add(string.Join(" ", All(form).Select(c => c.Text)));
+                    var text = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    Messages.Add(form.Text + ": " + (text == null ? "" : text.GetValue(form)));
                     form.Close();
                 }
             }

@@ -526,8 +526,8 @@ namespace IxviVex
             DateTime workingFromDateTimeRemaining = startDateTime;
 
             // Whole months are counted by stepping the start forward one calendar month at a time
-            // while the end is still later.
-            while (endDateTime > (workingFromDateTimeRemaining.AddMonths(1)))
+            // while the end is on or after it.
+            while (endDateTime >= (workingFromDateTimeRemaining.AddMonths(1)))
             {
                 monthsDifference += 1;
                 workingFromDateTimeRemaining = workingFromDateTimeRemaining.AddMonths(1);

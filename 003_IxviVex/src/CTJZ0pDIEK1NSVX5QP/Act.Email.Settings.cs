@@ -6,8 +6,6 @@ using IxviVex;
 using TrialSignup;
 using Strings = NpjBrfBvflTis5LpTjx.StringTable;
 
-namespace CTJZ0pDIEK1NSVX5QP
-{
     internal partial class SettingsForm : Form
     {
         #region settings_AlertDetails
@@ -331,4 +329,3 @@ namespace CTJZ0pDIEK1NSVX5QP
             SaveSettings();
         }
     }
-}

@@ -4,8 +4,6 @@ using Microsoft.Win32.TaskScheduler;
 using IxviVex;
 using IxviVex.SMS;
 
-namespace CTJZ0pDIEK1NSVX5QP
-{
     partial class SettingsForm : Form
     {
         private void InitializeHistoryState(object sender, EventArgs e)
@@ -223,4 +221,3 @@ namespace CTJZ0pDIEK1NSVX5QP
             base.Dispose(disposing);
         }
     }
-}

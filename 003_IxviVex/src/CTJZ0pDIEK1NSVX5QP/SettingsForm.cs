@@ -6,8 +6,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
-namespace CTJZ0pDIEK1NSVX5QP
-{
 	internal partial class SettingsForm : Form
 	{
 		public ActClass_SMS ActApp;
@@ -608,4 +606,3 @@ namespace CTJZ0pDIEK1NSVX5QP
 			}
 		}
 	}
-}

@@ -6,27 +6,18 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using Act.Framework;
-using Act.Framework.ActUI;
 using Act.Framework.Activities;
-using Act.Framework.Addresses;
-using Act.Framework.Communications;
-using Act.Framework.Communications.ActEmail;
-using Act.Framework.Communications.ActProcess;
 using Act.Framework.ComponentModel;
 using Act.Framework.Contacts;
 using Act.Framework.Database;
-using Act.Framework.ExtensionMethods;
 using Act.Framework.MutableEntities;
 using Act.Framework.Lookups;
 using Act.Framework.PickLists;
 using Act.Framework.Phones;
 using Act.Framework.Users;
-using Act.Framework.Template;
-using Act.Integration.Mail;
 using Act.Shared;
 using Act.Shared.Collections;
 using Act.UI.Email;
-using Act.UI.Email.Models;
 using Act.Framework.Teams;
 using Act.UI;
 using Newtonsoft.Json;
@@ -43,6 +34,13 @@ namespace IxviVex
       private ActApplication actapp;
 
       public bool ignoreMissingFields;
+
+      public ActClass_Contacts(ActClass2 _ActClass2)
+         {
+         General = _ActClass2;
+         actfwk = General.actfwk;
+         actapp = General.actapp;
+         }
 
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       public string Get_GivenNames(Contact c)
@@ -1163,7 +1161,7 @@ namespace IxviVex
          if (field != null)
             {
             var _Criteria = new Act.Framework.Lookups.Criteria[]{
-				new Act.Framework.Lookups.Criteria(Act.Framework.Lookups.LogicalOperator.And, 0, 0, actfwk.Lookups.GetCriteriaColumn(field), Act.Framework.Lookups.OperatorEnum.Equal_To, _FieldValue)
+				new Act.Framework.Lookups.Criteria(Act.Framework.Lookups.LogicalOperator.And, 0, 0, actfwk.Lookups.GetCriteriaColumn(field), Act.Framework.Lookups.OperatorEnum.Equals, _FieldValue)
 				};
             result = this.actfwk.Lookups.LookupContactsReplace(_Criteria, true, true).GetContacts(this.SortBy_ContactName);
             }
@@ -1182,7 +1180,7 @@ namespace IxviVex
          if (field != null)
             {
             var _Criteria = new Act.Framework.Lookups.Criteria[]{
-				new Act.Framework.Lookups.Criteria(Act.Framework.Lookups.LogicalOperator.And, 0, 0, this.actfwk.Lookups.GetCriteriaColumn(field), Act.Framework.Lookups.OperatorEnum.Equal_To, _FieldValue)
+				new Act.Framework.Lookups.Criteria(Act.Framework.Lookups.LogicalOperator.And, 0, 0, this.actfwk.Lookups.GetCriteriaColumn(field), Act.Framework.Lookups.OperatorEnum.Equals, _FieldValue)
 				};
             result = this.actfwk.Lookups.LookupContactsReplace(_Criteria, true, true).GetContacts(new SortCriteria[] { new SortCriteria(this.getFieldDescriptor(_SortByFieldName), ListSortDirection.Ascending) });
             }
@@ -1218,7 +1216,7 @@ namespace IxviVex
          if (_FD != null && !string.IsNullOrEmpty(_FieldValue.ToString()))
             {
             var _Criteria = new[]{
-				new Act.Framework.Lookups.Criteria(LogicalOperator.And, 0, 0, actfwk.Lookups.GetCriteriaColumn(_FD), OperatorEnum.Equal_To, _FieldValue)
+				new Act.Framework.Lookups.Criteria(LogicalOperator.And, 0, 0, actfwk.Lookups.GetCriteriaColumn(_FD), OperatorEnum.Equals, _FieldValue)
 				};
             result = this.actfwk.Lookups.LookupContactsReplace(_Criteria, true, true).GetContacts(this.SortBy_ContactName);
             }
@@ -1256,15 +1254,15 @@ namespace IxviVex
                {
                _Criteria = new Criteria[]
 				   {
-					new Criteria(LogicalOperator.And, 0, 0, _Field_, OperatorEnum.Equal_To, _FromDate.ToShortDateString())
+					new Criteria(LogicalOperator.And, 0, 0, _Field_, OperatorEnum.Equals, _FromDate.ToShortDateString())
 					};
                }
             else
                {
                _Criteria = new Criteria[]
 						{
-						new Criteria(LogicalOperator.Or, 0, 0, _Field_, OperatorEnum.Greater_Than_or_Equal_To, _FromDate.ToShortDateString()),
-						new Criteria(LogicalOperator.And, 0, 0, _Field_, OperatorEnum.Less_Than_or_Equal_To, _ToDate.ToShortDateString())
+						new Criteria(LogicalOperator.Or, 0, 0, _Field_, OperatorEnum.GreaterThanOrEqual, _FromDate.ToShortDateString()),
+						new Criteria(LogicalOperator.And, 0, 0, _Field_, OperatorEnum.LessThanOrEqual, _ToDate.ToShortDateString())
 						};
                }
 
@@ -1290,8 +1288,8 @@ namespace IxviVex
             // The company name is matched against the Contact Name column and the contact name
             // against Company Name.
             var _Criteria = new Act.Framework.Lookups.Criteria[]{
-				new Act.Framework.Lookups.Criteria(Act.Framework.Lookups.LogicalOperator.Or, 0, 0, this.actfwk.Lookups.GetCriteriaColumn(fieldContactName), Act.Framework.Lookups.OperatorEnum.Equal_To, _CompanyName),
-				new Act.Framework.Lookups.Criteria(Act.Framework.Lookups.LogicalOperator.And, 0, 0, this.actfwk.Lookups.GetCriteriaColumn(fieldCompanyName), Act.Framework.Lookups.OperatorEnum.Equal_To, _ContactName)
+				new Act.Framework.Lookups.Criteria(Act.Framework.Lookups.LogicalOperator.Or, 0, 0, this.actfwk.Lookups.GetCriteriaColumn(fieldContactName), Act.Framework.Lookups.OperatorEnum.Equals, _CompanyName),
+				new Act.Framework.Lookups.Criteria(Act.Framework.Lookups.LogicalOperator.And, 0, 0, this.actfwk.Lookups.GetCriteriaColumn(fieldCompanyName), Act.Framework.Lookups.OperatorEnum.Equals, _ContactName)
 				};
             var result = (Act.Framework.Contacts.ContactList)this.actfwk.Lookups.LookupContactsReplace(_Criteria, true, true).GetContacts(this.SortBy_ContactName);
 
@@ -1335,7 +1333,7 @@ namespace IxviVex
          if (field != null)
             {
             _Criteria = new Act.Framework.Lookups.Criteria[]{
-				new Act.Framework.Lookups.Criteria(Act.Framework.Lookups.LogicalOperator.And, 0, 0, this.actfwk.Lookups.GetCriteriaColumn(field), Act.Framework.Lookups.OperatorEnum.Greater_Than_or_Equal_To, _EditDate.ToString("dd/MM/yyyy 00:00:00.000"))
+				new Act.Framework.Lookups.Criteria(Act.Framework.Lookups.LogicalOperator.And, 0, 0, this.actfwk.Lookups.GetCriteriaColumn(field), Act.Framework.Lookups.OperatorEnum.GreaterThanOrEqual, _EditDate.ToString("dd/MM/yyyy 00:00:00.000"))
 				};
             result = (Act.Framework.Contacts.ContactList)this.actfwk.Lookups.LookupContactsReplace(_Criteria, true, true).GetContacts(new SortCriteria[]{new SortCriteria(field, ListSortDirection.Ascending)});
             }
@@ -1355,7 +1353,7 @@ namespace IxviVex
          if (field != null)
             {
             _Criteria = new Act.Framework.Lookups.Criteria[]{
-				new Act.Framework.Lookups.Criteria(LogicalOperator.And, 0, 0, actfwk.Lookups.GetCriteriaColumn(field), OperatorEnum.Greater_Than_or_Equal_To, _EditDate.ToString())
+				new Act.Framework.Lookups.Criteria(LogicalOperator.And, 0, 0, actfwk.Lookups.GetCriteriaColumn(field), OperatorEnum.GreaterThanOrEqual, _EditDate.ToString())
 				};
             result = (Act.Framework.Contacts.ContactList)this.actfwk.Lookups.LookupContactsReplace(_Criteria, true, true).GetContacts(this.SortBy_ContactName);
             }

@@ -156,13 +156,13 @@ namespace IxviVex
             {
                
                 bool exists = System.IO.Directory.Exists(
-                ac.getDataFolder() + @"\activitytype_txtfiles\");
+                ac.PluginsFolder + @"\activitytype_txtfiles\");
 
                 if (exists)
                 {
 
 
-                    DirectoryInfo dirInfo = new DirectoryInfo(ac.getDataFolder()
+                    DirectoryInfo dirInfo = new DirectoryInfo(ac.PluginsFolder
                                             + @"\activitytype_txtfiles\");
                     FileInfo[] filesInDirectory = dirInfo.GetFiles("*.txt", SearchOption.TopDirectoryOnly);
 

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 
 namespace TrialRegistration
 {
-	internal class RegistrationClient
+	internal partial class RegistrationClient
 	{
 		private string baseUrl;
 

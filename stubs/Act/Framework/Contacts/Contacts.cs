@@ -109,6 +109,14 @@ namespace Act.Framework.Contacts
         {
             return Framework.Opportunities.GetOpportunitiesByID(sort, Framework.Store.LinkedBack("OpportunityContact", ID).ToArray());
         }
+
+        /// <summary>The opportunities linked to the contact that meet the filters.</summary>
+        public Act.Framework.Opportunities.OpportunityList GetOpportunities(SortCriteria[] sort, IFilterCriteria[] filters)
+        {
+            HashSet<Guid> linked = new HashSet<Guid>(Framework.Store.LinkedBack("OpportunityContact", ID));
+            IEnumerable<Record> rows = Framework.Opportunities.Records().Where(r => linked.Contains(r.ID));
+            return new Act.Framework.Opportunities.OpportunityList(Framework.Opportunities.Fetch(Filters.Apply(rows, filters), sort));
+        }
     }
 
     public partial class ContactManager
