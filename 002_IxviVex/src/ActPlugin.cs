@@ -2,7 +2,6 @@ using System;
 using Act.UI;
 using Act.Framework.MutableEntities;
 using System.Windows.Forms;
-using Act.Framework.Scripting;
 using System.Runtime.CompilerServices;
 using Act.Framework;
 using eibMRcQ0Ks0IoRspGg;

@@ -12,8 +12,6 @@ using Act.Framework.Groups;
 using Act.Framework.Histories;
 using Act.Framework.Companies;
 using Act.Framework.Opportunities;
-using Act.Framework.Prospectors;
-using Act.Framework.Salutations;
 using Act.Framework.Users;
 using Act.Framework.Contacts;
 
@@ -539,15 +537,15 @@ namespace IxviVex {
                 new IActivityFilterCriteria[] {
                     new ActivityComparisonFilterCriteria(
                         new ActivityFieldDescriptor(ActivityField.Completed),
-                        ComparisonFilterCriteria.Operation.Equals,
+                        ComparisonFilterCriteria.Operation.Equal,
                         0)
                     , new ActivityComparisonFilterCriteria(
                         new ActivityFieldDescriptor(ActivityField.Regarding),
-                        ComparisonFilterCriteria.Operation.Equals,
+                        ComparisonFilterCriteria.Operation.Equal,
                         _Regarding)
                     , new ActivityComparisonFilterCriteria(
                         new ActivityFieldDescriptor(ActivityField.TypeID),
-                        ComparisonFilterCriteria.Operation.Equals,
+                        ComparisonFilterCriteria.Operation.Equal,
                         _Type.ActivityTypeId)
                 };
             ActivityList aListMatches = ac.actfwk.Activities.GetActivitiesForContact((ActivitySortCriteria)null, _ActivityFilter, _C, FirstInstanceRestriction.StartDateRange);
@@ -692,15 +690,15 @@ namespace IxviVex {
                 new IActivityFilterCriteria[] {
                     new ActivityComparisonFilterCriteria(
                         new ActivityFieldDescriptor(ActivityField.StartTime),
-                        ComparisonFilterCriteria.Operation.Equals,
+                        ComparisonFilterCriteria.Operation.Equal,
                         _StartDateTime)
                     , new ActivityComparisonFilterCriteria(
                         new ActivityFieldDescriptor(ActivityField.Completed),
-                        ComparisonFilterCriteria.Operation.Equals,
+                        ComparisonFilterCriteria.Operation.Equal,
                         0)
                     , new ActivityComparisonFilterCriteria(
                         new ActivityFieldDescriptor(ActivityField.TypeID),
-                        ComparisonFilterCriteria.Operation.Equals,
+                        ComparisonFilterCriteria.Operation.Equal,
                         _Type.ActivityTypeId)
                 };
             ActivityList aListMatches = ac.actfwk.Activities.GetActivitiesForContact((ActivitySortCriteria)null, _ActivityFilter, _C, FirstInstanceRestriction.StartDateRange);

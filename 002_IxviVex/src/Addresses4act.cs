@@ -253,45 +253,46 @@ namespace IxviVex
 
         public void doLookupPostcodeRange_Contact()
         {
-            LookupPostcodeRange("Contact", c => { ac.actapp.ApplicationState.CurrentContactList = ac.actfwk.Lookups.LookupContactsReplace(c, true, true).GetContacts(null); });
+            LookupPostcodeRange(Act.Framework.RecordType.Contact, c => { ac.actapp.ApplicationState.CurrentContactList = ac.actfwk.Lookups.LookupContactsReplace(c, true, true).GetContacts(null); });
         }
 
         public void doLookupPostcodeRange_Company()
         {
-            LookupPostcodeRange("Company", c => { ac.actapp.ApplicationState.CurrentCompanyList = ac.actfwk.Lookups.LookupCompaniesReplace(c).GetCompanies(null); });
+            LookupPostcodeRange(Act.Framework.RecordType.Company, c => { ac.actapp.ApplicationState.CurrentCompanyList = ac.actfwk.Lookups.LookupCompaniesReplace(c).GetCompanies(null); });
         }
 
         public void doLookupPostcodeRange_Group()
         {
-            LookupPostcodeRange("Group", c => { ac.actapp.ApplicationState.CurrentGroupList = ac.actfwk.Lookups.LookupGroupsReplace(c).GetGroups(null); });
+            LookupPostcodeRange(Act.Framework.RecordType.Group, c => { ac.actapp.ApplicationState.CurrentGroupList = ac.actfwk.Lookups.LookupGroupsReplace(c).GetGroups(null); });
         }
 
         public void doLookupPostcodeRange_Opportunity()
         {
-            LookupPostcodeRange("Opportunity", c => { ac.actapp.ApplicationState.CurrentOpportunityList = ((OpportunityLookup)ac.actfwk.Lookups.LookupOpportunitiesReplace(c)).GetOpportunities(null); });
+            LookupPostcodeRange(Act.Framework.RecordType.Opportunity, c => { ac.actapp.ApplicationState.CurrentOpportunityList = ((OpportunityLookup)ac.actfwk.Lookups.LookupOpportunitiesReplace(c)).GetOpportunities(null); });
         }
 
         /// <summary>
         /// Asks for the first and last postcode and looks up the records whose mapped postcode field (any of them) lies in
         /// that range; the lookup becomes the current one.
         /// </summary>
-        private void LookupPostcodeRange(string recordTypeLabel, Action<Criteria[]> lookup)
+        private void LookupPostcodeRange(Act.Framework.RecordType recordType, Action<Criteria[]> lookup)
         {
+            string recordTypeLabel = LabelOf(recordType);
             try
             {
                 List<string> fields = settings.Get_Mappings(recordTypeLabel).Select(m => m.Postcode_Fieldname)
                     .Where(f => !string.IsNullOrWhiteSpace(f)).Distinct().ToList();
                 if (fields.Count == 0)
                 {
-                    MessageBox.Show("No postcode field is mapped for " + recordTypeLabel + " records.", Properties.Resources.Product_Name);
+                    MessageBox.Show("No postcode field is mapped for " + recordType + " records.", Properties.Resources.Product_Name);
                     return;
                 }
                 string from, to;
-                if (!frmPostcodeRange.Ask(recordTypeLabel, out from, out to)) return;
+                if (!frmPostcodeRange.Ask(recordType.ToString(), out from, out to)) return;
                 var criteria = new List<Criteria>();
                 foreach (string field in fields)
                 {
-                    CriteriaColumn column = ac.actfwk.Lookups.GetCriteriaColumn(ac.MutableEntities.getFieldDescriptor(ac.MutableEntities.GetRecordType(recordTypeLabel.ToLowerInvariant()), field));
+                    CriteriaColumn column = ac.actfwk.Lookups.GetCriteriaColumn(ac.MutableEntities.getFieldDescriptor(recordType, field));
                     criteria.Add(new Criteria(LogicalOperator.And, 1, 0, column, OperatorEnum.GreaterThanOrEqual, from));
                     criteria.Add(new Criteria(LogicalOperator.Or, 0, 1, column, OperatorEnum.LessThanOrEqual, to));
                 }
@@ -303,12 +304,20 @@ namespace IxviVex
 
         #endregion
 
+        /// <summary>The record type label that the settings' mappings carry (Addresses_Settings.InitialiseFields): groups and
+        /// opportunities have the two optional address record kinds.</summary>
+        internal static string LabelOf(Act.Framework.RecordType recordType)
+        {
+            if (recordType == Act.Framework.RecordType.Group) return "Optional1";
+            return recordType == Act.Framework.RecordType.Opportunity ? "Optional2" : recordType.ToString();
+        }
+
         private static string LabelOf(MutableEntity entity)
         {
-            if (entity is Contact) return "Contact";
-            if (entity is Company) return "Company";
-            if (entity is Group) return "Group";
-            return entity is Opportunity ? "Opportunity" : entity.GetType().Name;
+            if (entity is Contact) return LabelOf(Act.Framework.RecordType.Contact);
+            if (entity is Company) return LabelOf(Act.Framework.RecordType.Company);
+            if (entity is Group) return LabelOf(Act.Framework.RecordType.Group);
+            return entity is Opportunity ? LabelOf(Act.Framework.RecordType.Opportunity) : entity.GetType().Name;
         }
 
         /// <summary>The mapped address as one line ("1 Main St, Springfield, NSW, 2000, Australia").</summary>

@@ -19,7 +19,6 @@ using Act.Framework.Groups;
 using Act.Framework.Opportunities;
 using Act.Framework.Activities;
 using Act.Framework.MutableEntities;
-using Act.Shared.Licensing;
 using COR = IxviVex.Corrections;
 
 namespace IxviVex
@@ -230,7 +229,7 @@ namespace IxviVex
             // empty regarding.
             if (_Regarding != null)
             {
-                filters.Add(new ComparisonFilterCriteria(new HistoryFieldDescriptor(HistoryField.HISTORY_REGARDING_T), ComparisonFilterCriteria.Operation.EQUALS, _Regarding));
+                filters.Add(new ComparisonFilterCriteria(new HistoryFieldDescriptor(HistoryField.HISTORY_REGARDING_T), ComparisonFilterCriteria.Operation.Equal, _Regarding));
             }
 
             // The date range is only applied when both ends are given. A single bound on its own
@@ -276,7 +275,7 @@ namespace IxviVex
 
                 if (_Regarding != null)
                 {
-                    filters.Add(new ComparisonFilterCriteria(new HistoryFieldDescriptor(HistoryField.HISTORY_REGARDING_T), ComparisonFilterCriteria.Operation.EQUALS, _Regarding));
+                    filters.Add(new ComparisonFilterCriteria(new HistoryFieldDescriptor(HistoryField.HISTORY_REGARDING_T), ComparisonFilterCriteria.Operation.Equal, _Regarding));
                 }
 
                 if (_FromDate.HasValue && _ToDate.HasValue)
@@ -321,7 +320,7 @@ namespace IxviVex
 
                 if (_Regarding != null)
                 {
-                    filters.Add(new ComparisonFilterCriteria(new HistoryFieldDescriptor(HistoryField.HISTORY_REGARDING_T), ComparisonFilterCriteria.Operation.EQUALS, _Regarding));
+                    filters.Add(new ComparisonFilterCriteria(new HistoryFieldDescriptor(HistoryField.HISTORY_REGARDING_T), ComparisonFilterCriteria.Operation.Equal, _Regarding));
                 }
 
                 if (_FromDate.HasValue && _ToDate.HasValue)
@@ -369,7 +368,7 @@ namespace IxviVex
 
             if (_Regarding != null)
             {
-                filters.Add(new ComparisonFilterCriteria(new HistoryFieldDescriptor(HistoryField.HISTORY_REGARDING_T), ComparisonFilterCriteria.Operation.EQUALS, _Regarding));
+                filters.Add(new ComparisonFilterCriteria(new HistoryFieldDescriptor(HistoryField.HISTORY_REGARDING_T), ComparisonFilterCriteria.Operation.Equal, _Regarding));
             }
 
             if (_FromDate.HasValue && _ToDate.HasValue)

@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 using IxviVex.License;
 
 using Act.Framework;
-using Act.Shared.Licensing;
 
 
 

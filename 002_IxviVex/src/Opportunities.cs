@@ -1335,9 +1335,9 @@ namespace IxviVex
             switch (statusString)
             {
                 case "Lost":
-                    return Act.Framework.Opportunities.OpportunityStatus.Lost;
+                    return Act.Framework.Opportunities.OpportunityStatus.ClosedLost;
                 case "Won":
-                    return Act.Framework.Opportunities.OpportunityStatus.Won;
+                    return Act.Framework.Opportunities.OpportunityStatus.ClosedWon;
                 case "Closed":
                     return Act.Framework.Opportunities.OpportunityStatus.Closed;
                 case "Open":

@@ -6,11 +6,9 @@ using System.Collections;
 using Act.Framework.ComponentModel;
 using Act.Framework.Histories;
 using Act.Framework.Activities;
-using Act.Framework.Columns;
 
 using Act.Framework;
 
-using Act.Shared.Licensing;
 
 using Act.Shared.Collections;
 using Act.Shared;

@@ -4,6 +4,8 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 
+namespace k9x9vkWS94RyUyACi8
+{
 internal class HttpApiClient
 {
 	public static async Task<HttpResponseMessage> GetResponse(string url)
@@ -122,4 +124,5 @@ internal class HttpApiClient
 		HttpResponseMessage httpResponseMessage = await HttpApiClient.Put(url, new AuthenticationHeaderValue(StringTable.StringTable.WBPbIhuf66(128424), token), content, contentType, additionalHeader, additionalHeaderValue);
 		return httpResponseMessage;
 	}
+}
 }

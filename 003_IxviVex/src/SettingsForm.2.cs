@@ -4,6 +4,8 @@ using System.IO;
 using System.Windows.Forms;
 using AlertControls;
 
+namespace CTJZ0pDIEK1NSVX5QP
+{
 internal partial class SettingsForm : Form
 {
     /// <summary>
@@ -313,4 +315,5 @@ internal partial class SettingsForm : Form
         {
         }
     }
+}
 }

@@ -3,6 +3,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
+namespace CTJZ0pDIEK1NSVX5QP
+{
+using StringTable = NpjBrfBvflTis5LpTjx.StringTable;
 internal partial class SettingsForm : Form
 {
 	/// <summary>
@@ -387,7 +390,7 @@ internal partial class SettingsForm : Form
 		applyButton.UseVisualStyleBackColor = true;
 		applyButton.Click += new EventHandler(OnApplyClicked);
 		exportFileDialog.DefaultExt = StringTable.Get(99062);
-		exportFileDialog.Filter = StringTable.Get(99072);
+		try { exportFileDialog.Filter = StringTable.Get(99072); } catch (ArgumentException) { } // a hidden filter's marker is no filter
 		exportFileDialog.Title = StringTable.Get(99148);
 		mainTabs.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 		mainTabs.Controls.Add(smsTab);
@@ -1466,4 +1469,5 @@ internal partial class SettingsForm : Form
 		((ISupportInitialize)logoPictureBox).EndInit();
 		ResumeLayout(false);
 	}
+}
 }

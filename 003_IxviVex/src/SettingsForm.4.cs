@@ -10,6 +10,8 @@ using Microsoft.VisualBasic;
 using Microsoft.Win32.TaskScheduler;
 
 
+namespace CTJZ0pDIEK1NSVX5QP
+{
 internal partial class SettingsForm : System.Windows.Forms.Form
 {
     /// <summary>
@@ -270,4 +272,5 @@ internal partial class SettingsForm : System.Windows.Forms.Form
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     internal static void CompleteComponentInit(object c) { ((System.ComponentModel.ISupportInitialize)c).EndInit(); }
+}
 }

@@ -1,3 +1,7 @@
+namespace CTJZ0pDIEK1NSVX5QP
+{
+using StringTable = NpjBrfBvflTis5LpTjx.StringTable;
+using TrialRegistration;
 internal partial class SettingsForm : System.Windows.Forms.Form
 {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -223,4 +227,5 @@ internal partial class SettingsForm : System.Windows.Forms.Form
         DialogResult = System.Windows.Forms.DialogResult.OK;
         Close();
     }
+}
 }

@@ -1,3 +1,5 @@
+namespace CTJZ0pDIEK1NSVX5QP
+{
 partial class SettingsForm : System.Windows.Forms.Form
 {
 	[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -220,4 +222,5 @@ internal static Microsoft.Win32.TaskScheduler.TaskState GetTaskState(object c){r
 internal static void SetToolItemEnabled(object c,bool e){((System.Windows.Forms.ToolStripItem)c).Enabled=e;}
 	[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 internal static object CreateContactField(object c,object e,Act.Framework.Database.FieldDataType ft,bool p,bool t,bool r){return ((IxviVex.ActClass_DBFields)c).newContactField((string)((object)e),ft,p,t,r);}
+}
 }

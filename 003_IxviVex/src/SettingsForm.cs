@@ -3,6 +3,8 @@ using System.Windows.Forms;
 using IxviVex;
 using IxviVex.ActivationServer;
 
+namespace CTJZ0pDIEK1NSVX5QP
+{
 partial class SettingsForm : Form
 {
     // ==================
@@ -476,4 +478,5 @@ partial class SettingsForm : Form
         // suffix.
         IxviVex.ActClass2.open_WebPage_InDefaultBrowser(StringTable.StringTable.WBPbIhuf66(90968) + trialAccountLink.Text + StringTable.StringTable.WBPbIhuf66(90986));
     }
+}
 }

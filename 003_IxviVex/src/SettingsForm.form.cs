@@ -7,6 +7,8 @@ using IxviVex.SMS;
 using AlertControls;
 
 
+namespace CTJZ0pDIEK1NSVX5QP
+{
 internal partial class SettingsForm : System.Windows.Forms.Form
 {
     bool SaveSettings()
@@ -28,8 +30,8 @@ internal partial class SettingsForm : System.Windows.Forms.Form
 
             parms.Task_Name = Foea8DCujE.Text;
             parms.Act_DatabaseName = ActApp.Context.actfwk.CurrentDatabase;
-            parms.Act_Server = ActApp.Context.actfwk.CurrentHost;
-            parms.Act_Show_Authentication = ActPasswordBox.Text;
+            parms.Act_DatabaseHost = ActApp.Context.actfwk.CurrentHost;
+            parms.Act_Password = ActPasswordBox.Text;
             parms.Act_Username = ActUsernameBox.Text;
             parms.Task_Monday = mondayCheckBox.Checked;
             parms.Task_Tuesday = tuesdayCheckBox.Checked;
@@ -39,8 +41,8 @@ internal partial class SettingsForm : System.Windows.Forms.Form
             parms.Task_Saturday = saturdayCheckBox.Checked;
             parms.Task_Sunday = sundayCheckBox.Checked;
             // Start and end times are stored as display text, not as TimeSpan values.
-            parms.Task_StartTimeHours = startTimePicker.Text;
-            parms.Task_EndTimeHours = endTimePicker.Text;
+            parms.Task_StartTime = startTimePicker.Text;
+            parms.Task_EndTime = endTimePicker.Text;
             parms.Task_Frequency = (int)intervalUpDown.Value;
 
 
@@ -50,7 +52,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
             // are saved in the order of the controls.
             foreach (ISelectable c in this.XUbafA44E6.Controls)
             {
-                parms.Alerts.Add(c.alert);
+                parms.Alerts.Add(c.AlertSettings);
             }
 
             // currentSettings is updated only after the save call returns. If that call throws,
@@ -298,7 +300,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
 
             // The exe path and the connection name are wrapped in quotes so that paths or names
             // with spaces reach the plugin as single values.
-            task.Actions.Add(new ExecAction("\"" + ActApp.Context.getPluginsFileName("Plugin.exe") + "\"", "\"" + BuildConnectionName() + "\"", ActApp.Context.getPluginsFolder()));
+            task.Actions.Add(new ExecAction("\"" + ActApp.Context.getPluginsFileName("Plugin.exe") + "\"", "\"" + BuildConnectionName() + "\"", ActApp.Context.PluginsFolder));
 
             if (createNewRec)
             {
@@ -366,4 +368,5 @@ internal partial class SettingsForm : System.Windows.Forms.Form
     }
 
 
+}
 }

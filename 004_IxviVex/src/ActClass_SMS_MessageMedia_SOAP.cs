@@ -542,7 +542,12 @@ namespace IxviVex
                             }
                         }
 
-                        else _Log += string.Format("{0} - {1} has opted out of receiving SMS messages.{2}", c.FullName, c.Company, Environment.NewLine);
+                        else
+                        {
+                            _Log += string.Format("{0} - {1} has opted out of receiving SMS messages.{2}", c.FullName, c.Company, Environment.NewLine);
+                            // The error history says why nothing was sent.
+                            AddHistoryEntry(c, "Opted out", string.Format("{0} - {1} has opted out of receiving SMS messages.{2}", c.FullName, c.Company, ""));
+                        }
                     }
 
                     catch (System.Exception ex)
@@ -715,6 +720,8 @@ namespace IxviVex
                         else
                         {
                             _Log += string.Format("{0} - {1} has opted out of receiving SMS messages.{2}", c.FullName, c.Company, Environment.NewLine);
+                            // The error history says why nothing was sent.
+                            AddHistoryEntry(c, "Opted out", string.Format("{0} - {1} has opted out of receiving SMS messages.{2}", c.FullName, c.Company, ""));
                         }
                     }
 
@@ -881,7 +888,12 @@ namespace IxviVex
                             }
                         }
 
-                        else _Log += string.Format("Recipient '{0}' - {1} has opted out of receiving SMS messages{2}", c.FullName, c.Company, Environment.NewLine);
+                        else
+                        {
+                            _Log += string.Format("Recipient '{0}' - {1} has opted out of receiving SMS messages{2}", c.FullName, c.Company, Environment.NewLine);
+                            // The error history says why nothing was sent.
+                            AddHistoryEntry(c, "Opted out", string.Format("Recipient '{0}' - {1} has opted out of receiving SMS messages{2}", c.FullName, c.Company, ""));
+                        }
                     }
 
                     catch (System.Exception ex)
@@ -1036,7 +1048,12 @@ namespace IxviVex
                             }
                         }
 
-                        else _Log += string.Format("Recipient '{0}' - {1} has opted out of receiving SMS messages{2}", c.FullName, c.Company, Environment.NewLine);
+                        else
+                        {
+                            _Log += string.Format("Recipient '{0}' - {1} has opted out of receiving SMS messages{2}", c.FullName, c.Company, Environment.NewLine);
+                            // The error history says why nothing was sent.
+                            AddHistoryEntry(c, "Opted out", string.Format("Recipient '{0}' - {1} has opted out of receiving SMS messages{2}", c.FullName, c.Company, ""));
+                        }
                     }
 
                     catch (System.Exception ex)

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using ListItem = System.Web.UI.WebControls.ListItem;
 
 
 
@@ -45,7 +46,8 @@ namespace PrinoLio.Web
 
 			SMS.GetWebCredentials(out  string username, out  string password, out replyto);
             
-			txtUsername.Text = username;
+			if (!IsPostBack)
+				txtUsername.Text = username;
 			storedPassword = password;
 			ContactList contacts = ((SessionManager)ACTSessionManager).Framework.Contacts.GetContactsByID(null,new Guid(ACTSessionManager.CurrentContactID));
 			if (contacts != null && contacts.Count > 0)

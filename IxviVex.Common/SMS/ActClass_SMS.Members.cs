@@ -39,3 +39,15 @@ namespace IxviVex
         }
     }
 }
+
+namespace IxviVex
+{
+    public abstract partial class ActClass_SMS
+    {
+        /// <summary>Sets the key of the stored passwords and activation code (the value of 004's copy of the class).</summary>
+        protected ActClass_SMS()
+        {
+            EncryptionKey = "CHANGEME";
+        }
+    }
+}

@@ -3,7 +3,7 @@
 // look-up are not known and stay empty: replies are then forwarded through the user's own route or queued.
 namespace IxviVex.Properties
 {
-    internal class Resources
+    internal partial class Resources
     {
         internal static string cTypeIdSqlString { get { return ""; } }
         internal static string cNumberSqlString { get { return ""; } }

@@ -22,6 +22,9 @@ namespace Stubs.PlacesServer
 		private HttpHost host;
 		private List<JObject> places = new List<JObject>();
 
+		/// <summary>The requests answered (path and query), in order.</summary>
+		public readonly List<string> Requests = new List<string>();
+
 		public static int Main(string[] args)
 		{
 			var server = new PlacesServer();
@@ -45,6 +48,7 @@ namespace Stubs.PlacesServer
 		{
 			string path = context.Request.Url.AbsolutePath;
 			var query = context.Request.QueryString;
+			lock (Requests) Requests.Add(context.Request.Url.PathAndQuery);
 			JObject answer;
 			if (path.EndsWith("/place/autocomplete/json"))
 				answer = Autocomplete(query["input"], query["components"]);

@@ -1,4 +1,5 @@
 // One test a job of the Word merge plug-in, each started from its menu item in the Act! stand-in host.
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -25,6 +26,7 @@ namespace IxviVex.Tests
                     Session.Find<CheckBox>(f, "chkEmail").Checked = false;
                     Session.Find<CheckBox>(f, "chkDocument").Checked = true;
                     Session.Find<TextBox>(f, "txtTemplate").Text = Path.Combine(s.Templates, "Quote.docx");
+                    Session.Find<RadioButton>(f, "rbWord").Checked = true;
                     Session.Find<CheckBox>(f, "chkAttach").Checked = true;
                     Session.Find<ComboBox>(f, "cmbHistoryType").Text = "Document Attached";
                     Session.Find<Button>(f, "btnOK").PerformClick();
@@ -34,11 +36,97 @@ namespace IxviVex.Tests
                 Assert.True(s.Click(Menu + "|WordMerge"), string.Join(" | ", s.Messages));
 
                 Assert.True(s.Messages.Count == 0, string.Join(" | ", s.Messages));
-                History history = s.App.ActFramework.Histories.GetHistories(null).Single(h => h.Attachment != null);
+                History history = s.App.ActFramework.Histories.GetHistories(null, (Act.Framework.IFilterCriteria[])null).Single(h => h.Attachment != null);
                 string merged = File.ReadAllText(history.Attachment.FileName);
                 Assert.Contains(opportunity.Name, merged);
                 Assert.Contains(opportunity.GetContacts(null)[0].FullName, merged);
                 Assert.EndsWith(".docx", history.Attachment.FileName);
+            });
+        }
+
+        /// <summary>Answers the selection dialog: no document, no e-mail, unless <paramref name="set"/> says so.</summary>
+        static void Dialog(Session s, Action<Form> set)
+        {
+            s.On(f =>
+            {
+                if (!(f is frmMailMerge2)) return false;
+                Session.Find<CheckBox>(f, "chkEmail").Checked = false;
+                Session.Find<CheckBox>(f, "chkDocument").Checked = false;
+                set(f);
+                Session.Find<Button>(f, "btnOK").PerformClick();
+                return true;
+            });
+        }
+
+        static Act.Framework.Contacts.Contact WithEmail(Session s)
+        {
+            var contact = s.App.ActFramework.Contacts.GetContacts(null).First(c => !string.IsNullOrEmpty(c.EmailAddress));
+            s.App.ShowView(new Act.UI.ActView("Contacts"));
+            s.App.SelectRecord(contact);
+            return contact;
+        }
+
+        [Fact]
+        public void EmailsTheMergeThroughOutlookWithTheMergedAttachment()
+        {
+            Session.Run(s =>
+            {
+                var contact = WithEmail(s);
+                Dialog(s, f =>
+                {
+                    Session.Find<CheckBox>(f, "chkEmail").Checked = true;
+                    Session.Find<TextBox>(f, "txtSubject").Text = "Your quotation";
+                    Session.Find<TextBox>(f, "txtAttachmentTemplate").Text = Path.Combine(s.Templates, "Letter.docx");
+                    Session.Find<CheckBox>(f, "chkAttachPDF").Checked = true;
+                    Session.Find<TextBox>(f, "txtTo").Text = "E-mail";
+                    Session.Find<CheckBox>(f, "chkSendNow").Checked = true;
+                });
+
+                Assert.True(s.Click(Menu + "|WordMerge"));
+
+                Assert.True(s.Messages.Count == 0, string.Join(" | ", s.Messages));
+                string mail = File.ReadAllText(Directory.GetFiles(Path.Combine(s.Folder, "outbox"), "*.eml").Single());
+                Assert.Contains(contact.EmailAddress, mail);
+                Assert.Contains(".pdf", mail);
+            });
+        }
+
+        [Fact]
+        public void SchedulesTheFollowUpActivityAfterTheMerge()
+        {
+            Session.Run(s =>
+            {
+                var contact = WithEmail(s);
+                Dialog(s, f =>
+                {
+                    Session.Find<CheckBox>(f, "chkActivity").Checked = true;
+                    Session.Find<ComboBox>(f, "cmbActivityType").Text = "Call";
+                    Session.Find<TextBox>(f, "txtRegarding").Text = "Follow up the quote";
+                    Session.Find<TextBox>(f, "txtStartsIn").Text = "2 Days";
+                });
+
+                Assert.True(s.Click(Menu + "|WordMerge"));
+
+                Assert.True(s.Messages.Count == 0, string.Join(" | ", s.Messages));
+                var activities = s.App.ActFramework.Activities.GetActivitiesForContact(null, null, contact, Act.Framework.Activities.FirstInstanceRestriction.None);
+                var activity = activities.Cast<Act.Framework.Activities.Activity>().Single(a => a.Regarding == "Follow up the quote");
+                Assert.Equal(DateTime.Today.AddDays(2), activity.StartTime.Date);
+            });
+        }
+
+        [Fact]
+        public void RunsASavedMergeSettingsFileFromItsMenuItem()
+        {
+            Session.Run(s =>
+            {
+                WithEmail(s);
+
+                Assert.True(s.Click("Quotes4act!.urn/Quote_as_PDF.xml"), "settings menu item");
+
+                Assert.True(s.Messages.Count == 0, string.Join(" | ", s.Messages));
+                var history = s.App.ActFramework.Histories.GetHistories(null, (Act.Framework.IFilterCriteria[])null).Single(h => h.Attachment != null);
+                Assert.EndsWith(".pdf", history.Attachment.FileName);
+                Assert.StartsWith("%PDF", File.ReadAllText(history.Attachment.FileName));
             });
         }
     }

@@ -9,6 +9,9 @@ using System.Threading;
 using System.Windows.Forms;
 using Act.UI;
 
+// One host session at a time: the host and Windows Forms keep state per process.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace IxviVex.Tests
 {
     internal sealed class Session : IDisposable
@@ -32,6 +35,9 @@ namespace IxviVex.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(f, target);
             }
+            string plugins = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins");
+            Directory.CreateDirectory(plugins);
+            foreach (string f in Directory.GetFiles(Path.Combine(data, "Plugins"))) File.Copy(f, Path.Combine(plugins, Path.GetFileName(f)), true);
             Environment.SetEnvironmentVariable("TEMP", Directory.CreateDirectory(Path.Combine(Folder, "temp")).FullName);
             Environment.SetEnvironmentVariable("USERPROFILE", Folder);
             Environment.SetEnvironmentVariable("OUTLOOK_OUTBOX", Path.Combine(Folder, "outbox"));

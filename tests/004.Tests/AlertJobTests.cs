@@ -150,7 +150,7 @@ namespace IxviVex.Tests
             // Alice, and the organising user about Alice; Bob has opted out.
             Assert.Equal(new[] { Alice, Chris }, sent.OrderBy(s => s));
             Assert.Equal(2, AlertHistoriesOf("00000000-0000-0000-0001-000000000002").Length);
-            Assert.Empty(AlertHistoriesOf("00000000-0000-0000-0001-000000000003"));
+            Assert.Contains("Opted out", Assert.Single(AlertHistoriesOf("00000000-0000-0000-0001-000000000003")));
             Assert.Contains("Bob Baker - Baker Bros has opted out", Log);
             XElement alice = Database.Root.Element("records").Elements("record").Single(r => (string)r.Attribute("id") == "00000000-0000-0000-0001-000000000002");
             Assert.Contains(alice.Elements("value"), v => (string)v.Attribute("column") == "cf_950");

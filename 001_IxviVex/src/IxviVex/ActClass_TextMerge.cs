@@ -9,7 +9,6 @@ using Act.Framework.Histories;
 using Act.Framework.Activities;
 using Act.Framework.MutableEntities;
 
-using TextProcessing;
 
 namespace IxviVex
 {
@@ -99,7 +98,7 @@ namespace IxviVex
                         if ( ACTIVITY.Details.StartsWith( @"{\rtf1" ) )
                             _FieldValue = ActClass2.remove_RichTextFormating( ACTIVITY.Details );
                         else
-                            _FieldValue = TextCleaner.CleanText( ACTIVITY.Details );
+                            _FieldValue = ActClass_HTML.ToPlainText( ACTIVITY.Details );
                     }
                     break;
                 case "<ActivityDuration>":

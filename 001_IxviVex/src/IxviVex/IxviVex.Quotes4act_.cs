@@ -49,6 +49,7 @@ namespace IxviVex
         public static System.DateTime actMaxDate = new DateTime(3000, 1, 1, 0, 30, 0);
         public static System.DateTime actSmallDateMin = new DateTime(1900, 1, 2);
         public static ActClass2 StaticFramework = null;
+        public static string DB_CRD = ""; // the prefix of the custom field aliases that 004's ActClass_MutableEntities makes; no file holds its value
 
         //Load Win32 DLL for API calls
         [System.Runtime.InteropServices.DllImport("kernel32.dll")]
@@ -912,7 +913,7 @@ namespace IxviVex
         public static string remove_HTMLFormating(string _HTML)
         {
             // Null or empty input gives an empty string, not null.
-            return !string.IsNullOrEmpty(_HTML) ? TextProcessing.TextCleaner.CleanText(_HTML) : "";
+            return !string.IsNullOrEmpty(_HTML) ? ActClass_HTML.ToPlainText(_HTML) : "";
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

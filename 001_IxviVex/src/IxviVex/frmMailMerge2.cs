@@ -61,7 +61,9 @@ namespace IxviVex
         private readonly TextBox txtRegarding = new TextBox { Name = "txtRegarding", Width = 330 };
         private readonly TextBox txtStartsIn = new TextBox { Name = "txtStartsIn", Width = 150 };
         private readonly TextBox txtDuration = new TextBox { Name = "txtDuration", Width = 150 };
+        private readonly TextBox txtLocation = new TextBox { Name = "txtLocation", Width = 330 };
         private readonly ComboBox cmbPriority = new ComboBox { Name = "cmbPriority", Width = 150 };
+        private readonly ComboBox cmbScheduledFor = new ComboBox { Name = "cmbScheduledFor", Width = 150 };
 
         private readonly CheckBox chkInvoices = new CheckBox { Name = "chkInvoices", Text = "Merge approved invoices", AutoSize = true };
         private readonly ProgressBar progress = new ProgressBar { Dock = DockStyle.Bottom, Height = 12, Visible = false };
@@ -123,7 +125,9 @@ namespace IxviVex
             Row(output, "Regarding", txtRegarding);
             Row(output, "Starts in", txtStartsIn);
             Row(output, "Duration", txtDuration);
+            Row(output, "Location", txtLocation);
             Row(output, "Priority", cmbPriority);
+            Row(output, "Scheduled for", cmbScheduledFor);
 
             var ok = new Button { Text = "Merge", DialogResult = DialogResult.OK, Location = new Point(730, 520), Name = "btnOK" };
             var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(812, 520), Name = "btnCancel" };
@@ -134,6 +138,8 @@ namespace IxviVex
             Controls.AddRange(new Control[] { records, output, ok, cancel, save, progress });
 
             cmbPriority.Items.AddRange(new object[] { "Low", "Normal", "High" });
+            cmbScheduledFor.Items.Add("Current User");
+            try { cmbScheduledFor.Items.AddRange(actContext.Framework.Users.Users.Select(u => (object)u.DisplayName).ToArray()); } catch { }
             try { cmbHistoryType.Items.AddRange(actContext.Framework.Histories.GetHistoryTypes(null, false).Select(t => (object)t.Name).ToArray()); } catch { }
             try { cmbActivityType.Items.AddRange(actContext.Framework.Activities.GetActivityTypes().Select(t => (object)t.Name).ToArray()); } catch { }
             ShowSettings(Settings);
@@ -202,7 +208,9 @@ namespace IxviVex
             txtRegarding.Text = s.ActivityRegarding;
             txtStartsIn.Text = s.ActivityStartsIn;
             txtDuration.Text = s.ActivityDuration;
+            txtLocation.Text = s.ActivityLocation;
             cmbPriority.Text = s.ActivityPriority;
+            cmbScheduledFor.Text = string.IsNullOrEmpty(s.ActivityScheduledFor) ? "Current User" : s.ActivityScheduledFor;
         }
 
         /// <summary>The dialog's choices as settings; the recipients are resolved as the settings file reader does.</summary>
@@ -236,21 +244,37 @@ namespace IxviVex
             s.ActivityRegarding = txtRegarding.Text;
             s.ActivityStartsIn = txtStartsIn.Text;
             s.ActivityDuration = txtDuration.Text;
+            s.ActivityLocation = txtLocation.Text;
             s.ActivityPriority = cmbPriority.Text;
+            s.ActivityScheduledFor = cmbScheduledFor.Text;
             s.ToEmailFieldDescriptors = Recipients(txtTo.Text);
             s.CCEmailFieldDescriptors = Recipients(txtCC.Text);
             return s;
         }
 
+        /// <summary>The recipient fields, by display name: "Field" is a contact, company or group field of the merged
+        /// records, "Relationship.Field" the contact field of the contacts related that way.</summary>
         private List<object> Recipients(string fields)
         {
-            string file = Path.GetTempFileName();
-            try
+            var list = new List<object>();
+            foreach (string entry in (fields ?? "").Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select(f => f.Trim()))
             {
-                File.WriteAllText(file, new System.Xml.Linq.XElement("Configuration", new System.Xml.Linq.XElement("ToEmailFields", fields)).ToString());
-                return Quotes4Act_Settings.readXmlConfiguration(actContext, file).ToEmailFieldDescriptors;
+                int dot = entry.IndexOf('.');
+                MutableEntityFieldDescriptor field = Descriptor(dot < 0 ? entry : entry.Substring(dot + 1), dot >= 0);
+                if (field == null) continue;
+                if (dot < 0) list.Add(field);
+                else list.Add(new Quotes4Act_RelatedContactField { Label = entry, FieldDescriptor = field, Relationship = entry.Substring(0, dot) });
             }
-            finally { File.Delete(file); }
+            return list;
+        }
+
+        private MutableEntityFieldDescriptor Descriptor(string name, bool contactOnly)
+        {
+            try { return actContext.Contacts.getFieldDescriptor(name); } catch { }
+            if (contactOnly) return null;
+            try { return actContext.Companies.getFieldDescriptor(name); } catch { }
+            try { return actContext.Groups.getFieldDescriptor(name); } catch { }
+            return null;
         }
 
         private void SaveSettings()

@@ -128,12 +128,12 @@ namespace IxviVex.Models
                         Item.TriggerOn_CompanyField = true;
                         try
                         {
-                            Item.Phone_Fieldname = ac.Contacts.getFieldDescriptor("cmp_Phone1").DisplayName;
+                            Item.Phone_Fieldname = ac.Companies.getFieldDescriptor("cmp_Phone1").DisplayName;
                         }
                         catch { }
                         try
                         {
-                            Item.Website_Fieldname = (string)ac.Contacts.getFieldDescriptor("cmp_Website").DisplayName;
+                            Item.Website_Fieldname = (string)ac.Companies.getFieldDescriptor("cmp_Website").DisplayName;
                         }
                         catch { }
                     }

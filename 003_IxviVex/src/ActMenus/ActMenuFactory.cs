@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 
-using Act.Shared.Licensing;
 using Act.Framework;
 using Act.UI;
-using Act.UI.Input;
 
 
 using System.Drawing;

@@ -6,6 +6,8 @@ using IxviVex;
 using TrialSignup;
 using Strings = NpjBrfBvflTis5LpTjx.StringTable;
 
+namespace CTJZ0pDIEK1NSVX5QP
+{
     internal partial class SettingsForm : Form
     {
         #region settings_AlertDetails
@@ -315,7 +317,7 @@ using Strings = NpjBrfBvflTis5LpTjx.StringTable;
         {
             // The prompt appears only when the schedule changed and a scheduled task already
             // exists; Cancel aborts both the task update and the save.
-            if (HasScheduleChanges() && TaskExists())
+            if (HasScheduleChanges && TaskExists)
             {
                 DialogResult userresult = MessageBox.Show(Strings.WBPbIhuf66(94294), Strings.WBPbIhuf66(94462), MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation);
                 if (userresult == DialogResult.Cancel)
@@ -329,3 +331,4 @@ using Strings = NpjBrfBvflTis5LpTjx.StringTable;
             SaveSettings();
         }
     }
+}

@@ -4,6 +4,8 @@ using Microsoft.Win32.TaskScheduler;
 using IxviVex;
 using IxviVex.SMS;
 
+namespace CTJZ0pDIEK1NSVX5QP
+{
     partial class SettingsForm : Form
     {
         private void InitializeHistoryState(object sender, EventArgs e)
@@ -194,7 +196,7 @@ using IxviVex.SMS;
         private void OnAddAnniversaryTriggerClicked(object sender, EventArgs e)
         {
             Alert_Settings s = new Alert_Settings();
-            s.Action_Type = StringTable.StringTable.WBPbIhuf66(97374);
+            s.Anniversary = StringTable.StringTable.WBPbIhuf66(97374);
             s.SMS_Username = (string)GetControlText(usernameBox);
             s.SMS_Password = PasswordBox.Text;
             s.Task_StartTime = StringTable.StringTable.WBPbIhuf66(97390);
@@ -221,3 +223,4 @@ using IxviVex.SMS;
             base.Dispose(disposing);
         }
     }
+}

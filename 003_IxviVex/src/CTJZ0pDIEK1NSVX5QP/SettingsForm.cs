@@ -6,6 +6,8 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
+namespace CTJZ0pDIEK1NSVX5QP
+{
 	internal partial class SettingsForm : Form
 	{
 		public ActClass_SMS ActApp;
@@ -568,7 +570,7 @@ using System.Windows.Forms;
 			AlertSettings = new SMSAlerts_Settings();
 			AlertSettings.Act_DatabaseName = ActApp.Context.actfwk.CurrentDatabase;
 			AlertSettings.Act_DatabaseHost = ActApp.Context.actfwk.CurrentHost;
-			LoadAlertSettings();
+			LoadAlertSettings(null, null);
 
 			AddVisibleChangedHandler(panelsFlow, new EventHandler(RefreshPanels));
 			// Without the expected install path marker, the test button is hidden and the method
@@ -606,3 +608,4 @@ using System.Windows.Forms;
 			}
 		}
 	}
+}

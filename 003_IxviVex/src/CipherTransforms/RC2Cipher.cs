@@ -10,7 +10,7 @@ namespace CipherTransforms
     /// <summary>
     /// This class builds the decryption transform for the selected algorithm.
     /// </summary>
-    internal sealed class TransformBuilder
+    internal sealed partial class TransformBuilder
     {
         #region "Variables"
 

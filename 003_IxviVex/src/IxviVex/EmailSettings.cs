@@ -1,4 +1,5 @@
 using RegClass;
+using static HiddenStrings.ObfuscatorRuntime;
 namespace IxviVex
 {
     public partial class EmailSettings

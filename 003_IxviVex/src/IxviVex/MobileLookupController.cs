@@ -30,7 +30,7 @@ namespace IxviVex
         public string Error { get; set; }
     }
 
-    public class EmailQueue
+    public partial class EmailQueue
     {
         private string fn;
         private System.IO.FileStream lockfs;
@@ -113,7 +113,7 @@ namespace IxviVex
 
     }
 
-    public class ReplyQueue
+    public partial class ReplyQueue
     {
         private string fn;
         private System.IO.FileStream lockfs;

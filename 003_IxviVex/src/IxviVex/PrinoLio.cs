@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using Act.Framework.Activities;
 using Act.Framework.Contacts;
+using CTJZ0pDIEK1NSVX5QP;
 
 namespace IxviVex
 {
@@ -11,7 +12,7 @@ namespace IxviVex
     /// This class provides access to SMS Message sending through the Act Addin
     /// of the same name.
     /// </summary>
-    public class PrinoLio
+    public partial class PrinoLio
     {
         /// <summary>
         /// Host add-in object that supplies the Act application, framework and template path used
@@ -148,7 +149,7 @@ namespace IxviVex
                 MESSAGE_TEXT,
                 REPLY_EMAILADDRESS,
                 RecordHistory.FullHistoryDetails,
-                displayMessages: false
+                _DisplayPrompts: false
                 );
         }
         /// <summary>

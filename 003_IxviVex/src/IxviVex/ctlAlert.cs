@@ -15,7 +15,7 @@ namespace IxviVex
     /// Settings panel for one reminder. It reports its selection, edit and validity state through
     /// ISelectable so a parent holding several of these panels can treat them alike.
     /// </summary>
-    public class ctlAlert : UserControl, ISelectable
+    public partial class ctlAlert : UserControl, ISelectable
     {
         public bool isSelected = false;
         public bool Edited = false;

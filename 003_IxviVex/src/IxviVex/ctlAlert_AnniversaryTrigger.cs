@@ -9,7 +9,7 @@ namespace IxviVex
     /// Panel for one anniversary alert; it reports selection, unsaved edits and lead-time validity
     /// through ISelectable.
     /// </summary>
-    public class ctlAlert_AnniversaryTrigger: UserControl, ISelectable
+    public partial class ctlAlert_AnniversaryTrigger: UserControl, ISelectable
 	{
 
 		public ctlAlert_AnniversaryTrigger()

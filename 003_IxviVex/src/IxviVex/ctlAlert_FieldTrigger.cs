@@ -8,7 +8,7 @@ using Microsoft.Win32.TaskScheduler;
 
 namespace IxviVex
 {
-    public class ctlAlert_FieldTrigger : UserControl, AlertControls.ISelectable
+    public partial class ctlAlert_FieldTrigger : UserControl, AlertControls.ISelectable
     {
         ActClass2 actClass;
         IxviVex.SMS.Alert_Settings alertSettings;

@@ -3,8 +3,8 @@ using System.Windows.Forms;
 using Act.UI;
 using Act.Framework;
 using Act.Framework.Users;
-using Act.Shared.Licensing;
 using Act.Framework.ActDatabase;
+using CTJZ0pDIEK1NSVX5QP;
 
 namespace SMSActPlugin
 {

@@ -13,7 +13,7 @@ namespace SettingsDialogs
 	/// Template editor form; isDirty tracks unsaved edits and isNewDocument marks text that has no
 	/// file path yet, so saving must go through SaveAs.
 	/// </summary>
-	internal class MainForm : Form
+	internal partial class MainForm : Form
 	{
 		#region Variables
 		/// <summary>

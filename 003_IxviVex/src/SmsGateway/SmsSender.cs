@@ -19,7 +19,7 @@ using IxviVex.MessageMedia.Soap;
 
 namespace SmsGateway
 {
-	internal class SmsSender : ActClass_SMS
+	internal partial class SmsSender : ActClass_SMS
 	{
 		System.Timers.Timer myTimer;
 		private IxviVex.MessageMedia_SoapClient soap;

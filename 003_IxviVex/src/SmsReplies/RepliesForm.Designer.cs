@@ -1,6 +1,6 @@
 namespace SmsReplies
 {
-    internal class RepliesForm : System.Windows.Forms.Form
+    internal partial class RepliesForm : System.Windows.Forms.Form
     {
 
         private IxviVex.ActClass_SMS smsClass;

@@ -38,7 +38,7 @@ namespace TrialRegistration
 
 		public async Task<IxviVex.Registration> FetchTrialAsync(string trialToken)
 		{
-			HttpResponseMessage response = await k9x9vkWS94RyUyACi8.HttpApiClient.PENuMeiroU(this.baseUrl + this.trialPath + trialToken);
+			HttpResponseMessage response = await k9x9vkWS94RyUyACi8.HttpApiClient.GetResponse(this.baseUrl + this.trialPath + trialToken);
 			if (response.IsSuccessStatusCode)
 			{
 				string text = response.Content.ReadAsStringAsync().Result;

@@ -60,10 +60,10 @@ namespace IxviVex.Resources
         internal static string mergeprocess_FilterWordDocHTML_end12 { get { return ">"; } }
         internal static string mergeprocess_FilterWordDocHTML_start13 { get { return "</m:"; } }
         internal static string mergeprocess_FilterWordDocHTML_end13 { get { return ">"; } }
-        internal static string mergeprocess_FilterWordDocHTML_start14 { get { return " class=Mso"; } }
-        internal static string mergeprocess_FilterWordDocHTML_end14 { get { return ">"; } }
-        internal static string mergeprocess_FilterWordDocHTML_start15 { get { return " lang="; } }
-        internal static string mergeprocess_FilterWordDocHTML_end15 { get { return " "; } }
+        internal static string mergeprocess_FilterWordDocHTML_start14 { get { return "<style"; } }
+        internal static string mergeprocess_FilterWordDocHTML_end14 { get { return "</style>"; } }
+        internal static string mergeprocess_FilterWordDocHTML_start15 { get { return "<!--"; } }
+        internal static string mergeprocess_FilterWordDocHTML_end15 { get { return "-->"; } }
         internal static string mergeprocess_FilterWordDocHTML_start16 { get { return "<![if"; } }
         internal static string mergeprocess_FilterWordDocHTML_end16 { get { return "]>"; } }
         internal static string mergeprocess_FilterWordDocHTML_start17 { get { return "<![endif"; } }

@@ -1,12 +1,7 @@
 using System.Windows.Forms;
 using Act.Framework;
-using Act.Framework.Email;
 using Act.Framework.Licensing;
-using CommonToday;
-using FrameworkToday;
-using GuiToday;
 using CustomerProfiles;
-using IxviVex.ToolBoxMiddle;
 
 namespace IxviVex.Accounts
 {

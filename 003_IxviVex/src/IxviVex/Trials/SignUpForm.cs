@@ -6,7 +6,7 @@ using SMSActPlugin;
 
 namespace IxviVex.Trials
 {
-    public class SignUpForm : Form
+    public partial class SignUpForm : Form
     {
         private PluginMain hostWindow;
 
@@ -113,7 +113,7 @@ namespace IxviVex.Trials
             this.Hide();
 
             // The trial registration is prefilled from the current Act! user's own contact record.
-            promptedContact = (Act.Framework.Contacts.Contact)this.hostWindow.pluginCore.ac.Users.MyRecord;
+            promptedContact = (Act.Framework.Contacts.Contact)this.hostWindow.pluginCore.ac.Users.get_MyRecord();
             bool r = false;
             registrationForm = new TrialSignup.RegistrationForm(this.hostWindow.pluginCore.ac, promptedContact);
             r = registrationForm.ShowDialog() == System.Windows.Forms.DialogResult.OK;

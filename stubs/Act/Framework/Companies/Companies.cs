@@ -45,6 +45,9 @@ namespace Act.Framework.Companies
 
         public CompanyFieldDescriptor[] GetCompanyFieldDescriptors() { return AllDescriptors(); }
 
+        /// <summary>The fields of the given types.</summary>
+        public CompanyFieldDescriptor[] GetCompanyFieldDescriptors(FieldDataType[] types) { return AllDescriptors().Where(f => types != null && types.Contains(f.ACTFieldType)).ToArray(); }
+
         public CompanyFieldDescriptor GetCompanyFieldDescriptor(string name, FieldNameType nameType) { return FindDescriptor(name, nameType); }
 
         public CompanyFieldDescriptor GetCompanyFieldDescriptor(string name, bool isRealName) { return FindDescriptor(name, FieldNameType.Unspecified); }

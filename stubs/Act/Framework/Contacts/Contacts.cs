@@ -57,6 +57,9 @@ namespace Act.Framework.Contacts
 
         public ContactFieldDescriptor[] GetContactFieldDescriptors() { return AllDescriptors(); }
 
+        /// <summary>The fields of the given types.</summary>
+        public ContactFieldDescriptor[] GetContactFieldDescriptors(FieldDataType[] types) { return AllDescriptors().Where(f => types != null && types.Contains(f.ACTFieldType)).ToArray(); }
+
         public ContactFieldDescriptor GetContactFieldDescriptor(string name, FieldNameType nameType)
         {
             return FindDescriptor(name, nameType);
@@ -67,6 +70,9 @@ namespace Act.Framework.Contacts
         {
             return FindDescriptor(name, FieldNameType.Unspecified);
         }
+
+        /// <summary>A field by any of its names.</summary>
+        public ContactFieldDescriptor GetContactFieldDescriptor(string name) { return FindDescriptor(name, FieldNameType.Unspecified); }
 
         public ContactList GetContacts(SortCriteria[] sort) { return new ContactList(Fetch(Records(), sort)); }
 

@@ -9,6 +9,7 @@
 // Entities besides the built-in ones: Process, Stage (PROCESSID), PickList, PickListItem (PICKLISTID),
 // CustomEntity (a custom sub-entity table: NAME, DISPLAYNAME), AddressTemplate (NAME, ENTITY), Association
 // (ENTITYONEID, ENTITYTWOID, ROLE1, ROLE2, STATUS, MEMO). Fields of an address block name it: address="...".
+// A field may have an alias name: alias="..." (looked up by FieldNameType.Alias, else its display name is).
 // A date value of kind "date" may be written relative to the day the file is read: "today", "today+1 09:30".
 using System;
 using System.Collections.Generic;
@@ -215,6 +216,7 @@ namespace Act.Framework.Database
                     PickList = e.HasAttribute("picklist") ? e.GetAttribute("picklist") : null,
                     IsTracked = e.GetAttribute("tracked") == "true",
                     AddressTemplate = e.HasAttribute("address") ? e.GetAttribute("address") : null,
+                    Alias = e.HasAttribute("alias") ? e.GetAttribute("alias") : null,
                 };
                 if (string.IsNullOrEmpty(f.Table)) f.Table = f.Entity.ToUpperInvariant();
                 if (string.IsNullOrEmpty(f.DisplayName)) f.DisplayName = f.Column;
@@ -272,6 +274,7 @@ namespace Act.Framework.Database
                 if (f.PickList != null) e.SetAttribute("picklist", f.PickList);
                 if (f.IsTracked) e.SetAttribute("tracked", "true");
                 if (f.AddressTemplate != null) e.SetAttribute("address", f.AddressTemplate);
+                if (f.Alias != null) e.SetAttribute("alias", f.Alias);
             }
             XmlElement records = Child(root, "records");
             foreach (Record r in Records)

@@ -41,6 +41,10 @@ namespace Act.Framework.Database
 
         internal static string EntityOf(Act.Framework.RecordType recordType)
         {
+            // The two optional address record kinds are the groups' and the opportunities' (002 reads the address
+            // blocks of Contact, Company, Optional1 and Optional2 for its contact, company, group and opportunity jobs).
+            if (recordType == Act.Framework.RecordType.Optional1) return "Group";
+            if (recordType == Act.Framework.RecordType.Optional2) return "Opportunity";
             return recordType.ToString();
         }
 

@@ -45,6 +45,9 @@ namespace Act.Framework.Groups
 
         public GroupFieldDescriptor[] GetGroupFieldDescriptors() { return AllDescriptors(); }
 
+        /// <summary>The fields of the given types.</summary>
+        public GroupFieldDescriptor[] GetGroupFieldDescriptors(FieldDataType[] types) { return AllDescriptors().Where(f => types != null && types.Contains(f.ACTFieldType)).ToArray(); }
+
         public GroupFieldDescriptor GetGroupFieldDescriptor(string name, FieldNameType nameType) { return FindDescriptor(name, nameType); }
 
         public GroupFieldDescriptor GetGroupFieldDescriptor(string name, bool isRealName) { return FindDescriptor(name, FieldNameType.Unspecified); }

@@ -34,7 +34,8 @@ namespace Act.Framework.MutableEntities
                 case FieldNameType.DisplayName:
                 case FieldNameType.UserDescription:
                 case FieldNameType.Alias:
-                    d = all.FirstOrDefault(f => string.Equals(f.DisplayName, name, StringComparison.OrdinalIgnoreCase));
+                    d = all.FirstOrDefault(f => nameType == FieldNameType.Alias && string.Equals(f.Alias, name, StringComparison.OrdinalIgnoreCase))
+                        ?? all.FirstOrDefault(f => string.Equals(f.DisplayName, name, StringComparison.OrdinalIgnoreCase));
                     break;
                 case FieldNameType.Column:
                 case FieldNameType.COLUMN_NAME:

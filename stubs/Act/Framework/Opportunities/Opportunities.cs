@@ -45,6 +45,9 @@ namespace Act.Framework.Opportunities
 
         public OpportunityFieldDescriptor[] GetOpportunityFieldDescriptors() { return AllDescriptors(); }
 
+        /// <summary>The fields of the given types.</summary>
+        public OpportunityFieldDescriptor[] GetOpportunityFieldDescriptors(FieldDataType[] types) { return AllDescriptors().Where(f => types != null && types.Contains(f.ACTFieldType)).ToArray(); }
+
         public OpportunityFieldDescriptor GetOpportunityFieldDescriptor(string name, FieldNameType nameType) { return FindDescriptor(name, nameType); }
 
         public OpportunityFieldDescriptor GetOpportunityFieldDescriptor(string name, bool isRealName) { return FindDescriptor(name, FieldNameType.Unspecified); }

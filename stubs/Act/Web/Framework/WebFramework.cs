@@ -2,7 +2,8 @@
 // contact, and the base class of plug-in pages. The smallest host part lives here too: the first page a session
 // opens logs on to the database that web.config names (appSettings ActDatabase, ActUser, ActPassword), creates each
 // IWebPlugin of the site's assemblies and calls Init with the session. The current contact is the one the page's
-// query string names (contactid=...), else the session's last one. Called members only.
+// query string names (contactid=...), else the session's last one, at first the user's own contact. The host page
+// that shows the menu is HostPage.cs. Called members only.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -132,15 +133,19 @@ namespace Act.Web.Framework.Core
             ActFramework framework = new ActFramework();
             framework.LogOn(context.Server.MapPath(database), ConfigurationManager.AppSettings["ActUser"], ConfigurationManager.AppSettings["ActPassword"]);
             SessionManager session = new SessionManager(framework);
-            foreach (Type t in AppDomain.CurrentDomain.GetAssemblies().SelectMany(PluginTypes))
+            Act.Framework.Contacts.Contact me = framework.CurrentUser.Contact;
+            if (me != null) session.CurrentContactID = me.ID.ToString();
+            foreach (Type t in System.Web.Compilation.BuildManager.GetReferencedAssemblies().Cast<System.Reflection.Assembly>().Distinct().SelectMany(PluginTypes))
             {
                 ((IWebPlugin)Activator.CreateInstance(t, true)).Init(session);
             }
             return session;
         }
 
+        /// <summary>The plug-in classes of an assembly that is built against Act.</summary>
         private static IEnumerable<Type> PluginTypes(System.Reflection.Assembly assembly)
         {
+            if (!assembly.GetReferencedAssemblies().Any(n => n.Name == typeof(IWebPlugin).Assembly.GetName().Name)) return new Type[0];
             Type[] types;
             try { types = assembly.GetTypes(); }
             catch (System.Reflection.ReflectionTypeLoadException ex) { types = ex.Types.Where(t => t != null).ToArray(); }

@@ -1,0 +1,14 @@
+// The missing constructor of the decryption transform builder (RC2Cipher.cs), which StringDecryptor.Decrypt calls
+// with the algorithm and the initialisation vector.
+namespace CipherTransforms
+{
+    internal sealed partial class TransformBuilder
+    {
+        public TransformBuilder(IxviVex.EncryptionAlgorithm algorithm, byte[] iv)
+        {
+            _Algorithm = algorithm;
+            _iv = iv;
+            _ivSet = iv != null;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+// Stand-in for xsp4 (Debian 12's does not start under Mono 6.8): `mono ActWebServer.exe --address 127.0.0.1
+// --port 8090 --root <site>` serves the ASP.NET site in <site> (its bin/ and web.config) until Ctrl+C or the end of
+// standard input. The serving is done by Act.Web.Framework.Core.WebServer in the site's application domain.
+using System;
+using System.IO;
+using System.Threading;
+using System.Web.Hosting;
+using Act.Web.Framework.Core;
+
+namespace Act.Web.Server
+{
+    internal static class Program
+    {
+        private static int Main(string[] args)
+        {
+            string address = "127.0.0.1", port = "8090", root = ".";
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--address") address = args[i + 1];
+                else if (args[i] == "--port") port = args[i + 1];
+                else if (args[i] == "--root") root = args[i + 1];
+                else { Console.Error.WriteLine("Usage: ActWebServer.exe [--address A] [--port N] [--root FOLDER]"); return 1; }
+            }
+            string prefix = "http://" + address + ":" + port + "/";
+            WebServer server = (WebServer)ApplicationHost.CreateApplicationHost(typeof(WebServer), "/", Path.GetFullPath(root));
+            server.Start(prefix);
+            Console.WriteLine("Serving {0} on {1}; Ctrl+C or end of input stops it.", Path.GetFullPath(root), prefix);
+            ManualResetEvent stop = new ManualResetEvent(false);
+            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+            new Thread(() => { while (Console.In.ReadLine() != null) { } stop.Set(); }) { IsBackground = true }.Start();
+            stop.WaitOne();
+            server.Stop();
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,75 @@
+// The licence checks the jobs rest on: the add-ons / activation dialog asks the licence server (stand-in: it
+// refuses), and the licence-gated extras stay off without their licence files.
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace IxviVex.Tests
+{
+    public class LicenceTests
+    {
+        [Fact]
+        public void ActivationIsSentToTheLicenceServerAndRefused()
+        {
+            var server = new Stubs.LicenceServer.LicenceServer();
+            string data = Path.Combine(Path.GetTempPath(), "001-licence-" + System.Guid.NewGuid().ToString("N"));
+            server.Start("http://127.0.0.1:8092/", data);
+            try
+            {
+                Session.Run(s =>
+                {
+                    string status = null;
+                    s.On(f =>
+                    {
+                        if (f.GetType().Name != "ActivationForm") return false;
+                        Session.Find<TextBox>(f, "txtCompany").Text = "Example Ltd";
+                        Session.Find<Button>(f, "btnActivate").PerformClick();
+                        status = Session.Find<Label>(f, "lblStatus").Text;
+                        f.Close();
+                        return true;
+                    });
+
+                    Assert.True(s.Click("Quotes4act!.urn/IxviVex"));
+
+                    Assert.StartsWith("Activation refused", status);
+                    Assert.NotNull(ActHost.Host.Click(s.App, "Quotes4act!.urn/IxviVex|WordMerge") ? "" : null);
+                });
+                Assert.Contains("Subscription.php", File.ReadAllText(Path.Combine(data, "requests.log")));
+            }
+            finally { server.Stop(); }
+        }
+
+        [Fact]
+        public void ExtrasStayOffWithoutTheirLicenceFiles()
+        {
+            Session.Run(s =>
+            {
+                File.WriteAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Plugins", "4739609b-6ab6-4cb5-8385-c9c90e5a4b7d.act10eLicense"),
+                    "Product=4739609b-6ab6-4cb5-8385-c9c90e5a4b7d\nSerials=00000-00000-SAMPLE\nExpiry=2099-01-01\nSignature=AAAA\n");
+                try
+                {
+                    CustomFunctionatlity.CheckForCustomLicenses(new ActClass2(s.App));
+
+                    Assert.False(CustomFunctionatlity.FenlaVia_Enabled);
+                    Assert.False(CustomFunctionatlity.TorraRio_Enabled);
+                    Assert.False(CustomFunctionatlity.GuardianExerciseValidation_Enabled);
+                    Assert.Empty(CustomFunctionatlity.AddCustomMergeFields());
+                    Assert.False(s.Click("Quotes4act!.urn/IxviVex|CustomFunctions"));
+                }
+                finally { File.Delete(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Plugins", "4739609b-6ab6-4cb5-8385-c9c90e5a4b7d.act10eLicense")); }
+            });
+        }
+
+        [Fact]
+        public void ExtrasWorkBehindTheCheck()
+        {
+            // Behind the licence check: the invoice numbers are grouped into range folders, the waste fields are listed.
+            Assert.Equal("INV1000-INV1999\\", CustomFunctionatlity.GetNumberRangeFolder("INV1234", 1000));
+            Assert.Equal("", CustomFunctionatlity.GetNumberRangeFolder(" ", 1000));
+            CustomFunctionatlity.TorraRio_Enabled = true;
+            try { Assert.Contains("{!Waste_RoadAhead6Months!}", CustomFunctionatlity.AddCustomMergeFields()); }
+            finally { CustomFunctionatlity.TorraRio_Enabled = false; }
+        }
+    }
+}
