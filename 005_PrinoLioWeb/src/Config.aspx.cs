@@ -150,7 +150,7 @@ namespace PrinoLio.Web
 			if (at == null)
 			{
 				BareCustomHistoryType[] history_bare = new BareCustomHistoryType[]{
-					new BareCustomHistoryType(@"SMS Sent",@"",HistoryClearType.Always,true),
+					new BareCustomHistoryType(@"Sent SMS",@"",HistoryClearType.Always,true),
 					new BareCustomHistoryType(@"SMS Reply",@"",HistoryClearType.Never,false),
 					new BareCustomHistoryType(@"SMS Alert",@"",HistoryClearType.Never,false),
 					new BareCustomHistoryType(@"SMS Error",@"",HistoryClearType.IfSuccessful,false),
@@ -161,7 +161,7 @@ namespace PrinoLio.Web
 			}
 			else if (at != null)
 			{
-				HistoryType sent = actfwk.Histories.GetHistoryType("SMS Sent");
+				HistoryType sent = actfwk.Histories.GetHistoryType("Sent SMS");
 				HistoryType receive = actfwk.Histories.GetHistoryType("SMS Reply");
 				HistoryType alert = actfwk.Histories.GetHistoryType("SMS Alert");
 				HistoryType error = actfwk.Histories.GetHistoryType("SMS Error");
@@ -188,7 +188,7 @@ namespace PrinoLio.Web
 				if (sent == null)
 				{
 					HistoryClearType hct = always ? HistoryClearType.Never : HistoryClearType.Always;
-					history_bare[i++] = new BareCustomHistoryType(@"SMS Sent",@"PrinoLio! Message Sent",hct,false);
+					history_bare[i++] = new BareCustomHistoryType(@"Sent SMS",@"PrinoLio! Message Sent",hct,false);
 				}
 				if (receive == null)
 				{

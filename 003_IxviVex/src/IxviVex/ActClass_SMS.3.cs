@@ -293,8 +293,8 @@ namespace IxviVex
                 // The activity type is created under the constant name with two other names, then
                 // fetched again by the constant name; if that fetch still returns null, no history
                 // types are added.
-                ac.Activities.new_CustomActivityType("PrinoLio! Activity", new string[]{
-                                                                            constants.ACTIVITY_TYPE_NAME, 
+                ac.Activities.new_CustomActivityType(constants.ACTIVITY_TYPE_NAME, new string[]{
+                                                                            "PrinoLio! Activity", 
                                                                             "NordaTor! SMS Messages",
                                                                             "SMS for Act! Text Messages"
                                                                           });

@@ -35,7 +35,8 @@ namespace Act.Web.Framework.Core
             }) { IsBackground = true }.Start();
         }
 
-        public void Stop() { listener.Close(); }
+        /// <summary>Stops serving when <paramref name="stop"/>; else only shows that the site's domain is still there.</summary>
+        public void Stop(bool stop) { if (stop) listener.Close(); }
 
         /// <summary>One request: read from the listener's request, the answer buffered and sent at its end.</summary>
         private class WorkerRequest : HttpWorkerRequest

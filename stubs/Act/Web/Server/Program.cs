@@ -22,15 +22,26 @@ namespace Act.Web.Server
                 else { Console.Error.WriteLine("Usage: ActWebServer.exe [--address A] [--port N] [--root FOLDER]"); return 1; }
             }
             string prefix = "http://" + address + ":" + port + "/";
-            WebServer server = (WebServer)ApplicationHost.CreateApplicationHost(typeof(WebServer), "/", Path.GetFullPath(root));
-            server.Start(prefix);
+            WebServer server = Start(root, prefix);
             Console.WriteLine("Serving {0} on {1}; Ctrl+C or end of input stops it.", Path.GetFullPath(root), prefix);
             ManualResetEvent stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             new Thread(() => { while (Console.In.ReadLine() != null) { } stop.Set(); }) { IsBackground = true }.Start();
-            stop.WaitOne();
-            server.Stop();
+            while (!stop.WaitOne(1000))
+            {
+                // ASP.NET unloads the site's domain when its web.config or bin/ changes: serve it anew.
+                try { server.Stop(false); }
+                catch (AppDomainUnloadedException) { server = Start(root, prefix); }
+            }
+            server.Stop(true);
             return 0;
+        }
+
+        private static WebServer Start(string root, string prefix)
+        {
+            WebServer server = (WebServer)ApplicationHost.CreateApplicationHost(typeof(WebServer), "/", Path.GetFullPath(root));
+            server.Start(prefix);
+            return server;
         }
     }
 }
