@@ -75,7 +75,13 @@ namespace IxviVex.Tests
         /// <summary>Answers the next open form that <paramref name="handler"/> takes (returns true for).</summary>
         public void On(Func<Form, bool> handler) { handlers.Add(handler); }
 
-        public bool Click(string name) { return ActHost.Host.Click(App, name); }
+        public bool Click(string name)
+        {
+            started = DateTime.Now;
+            return ActHost.Host.Click(App, name);
+        }
+
+        private DateTime started = DateTime.MaxValue;
 
         /// <summary>Answers the next message box with the button <paramref name="button"/> ("OK", "Yes"...).</summary>
         public void Answer(string button)
@@ -110,6 +116,16 @@ namespace IxviVex.Tests
 
         private void Answer()
         {
+            if (DateTime.Now - started > TimeSpan.FromSeconds(40))
+            {
+                // A job that still shows a form after 40 s is stuck: its forms are closed and named.
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+                {
+                    Messages.Add("stuck: " + form.GetType().Name + " " + form.Text + " " + MessageText(form));
+                    form.Close();
+                }
+                return;
+            }
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
                 if (!form.Visible) continue;

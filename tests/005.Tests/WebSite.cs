@@ -39,16 +39,16 @@ namespace PrinoLio.Web.Tests
             foreach (string assembly in Closure(Path.Combine(output, "005_PrinoLioWeb.dll"), new HashSet<string>()))
                 CopyTo(assembly, Path.Combine(site, "bin", Path.GetFileName(assembly)));
 
-            // The reply-to field that the web settings fall back to has a hidden name (README).
-            Database = Path.Combine(site, "App_Data", "sample.xml");
-            File.WriteAllText(Database, File.ReadAllText(Path.Combine(output, "Data", "sample.xml")).Replace("display=\"E-mail\"", "display=\"S43922\""));
             string templates = Path.Combine(site, "App_Data", "sample-workgroup", "Plugins", "Templates", "sms");
             Directory.CreateDirectory(templates);
             File.WriteAllText(Path.Combine(templates, "Order ready.rtf"), Template);
+            // The reply-to field that the web settings fall back to has a hidden name (README).
+            Database = Path.Combine(site, "App_Data", "sample.xml");
+            File.WriteAllText(Database, File.ReadAllText(Path.Combine(output, "Data", "sample.xml")).Replace("display=\"E-mail\"", "display=\"S43922\""));
 
             string sms = Path.Combine(root, "sms"), smsAddress = "http://127.0.0.1:" + FreePort() + "/";
             Directory.CreateDirectory(sms);
-            File.WriteAllText(Path.Combine(sms, "accounts.xml"), "<accounts><account userId=\"demo\" password=\"pw\" type=\"prepaid\" creditLimit=\"100\" creditRemaining=\"100\"/></accounts>");
+            SetCredit(100);
             gateway.Start(smsAddress, sms);
             string config = Path.Combine(site, "web.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("http://127.0.0.1:8091/", smsAddress));
@@ -64,6 +64,12 @@ namespace PrinoLio.Web.Tests
         }
 
         public WebSession Session() { return new WebSession(Address); }
+
+        /// <summary>The gateway's one account, demo/pw, with this credit left.</summary>
+        public void SetCredit(int credit)
+        {
+            File.WriteAllText(Path.Combine(root, "sms", "accounts.xml"), "<accounts><account userId=\"demo\" password=\"pw\" type=\"prepaid\" creditLimit=\"100\" creditRemaining=\"" + credit + "\"/></accounts>");
+        }
 
         /// <summary>The messages the gateway took: recipient and text.</summary>
         public List<XElement> Sent()
@@ -125,21 +131,48 @@ namespace PrinoLio.Web.Tests
 
         public WebPage Get(string path) { return new WebPage(http.GetAsync(path).Result); }
 
-        /// <summary>Submits the page's form with its current values, <paramref name="values"/> set, by the button
-        /// <paramref name="button"/>, or, when that is null, as the auto-post-back of the control <paramref name="eventTarget"/>.</summary>
+        /// <summary>Submits the page's form with its current values and <paramref name="values"/> (name, value, ...) set,
+        /// by the button <paramref name="button"/>.</summary>
         public WebPage Post(WebPage page, string button, params string[] values)
         {
-            return Post(page, button, null, values);
+            return Submit(page, button, values);
         }
 
-        public WebPage Post(WebPage page, string button, string eventTarget, params string[] values)
+        /// <summary>The auto-post-back of the list <paramref name="list"/> set to <paramref name="value"/>, inside the update
+        /// panel <paramref name="panel"/>: an asynchronous post-back (as the page's ASP.NET AJAX script sends it), whose
+        /// answer updates the panel and the hidden fields of the page.</summary>
+        public WebPage PostBack(WebPage page, string scriptManager, string panel, string list, string value)
+        {
+            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, page.Address);
+            request.Headers.Add("X-MicrosoftAjax", "Delta=true");
+            request.Content = new FormUrlEncodedContent(Fields(page, null, scriptManager, panel + "|" + list, "__ASYNCPOST", "true", "__EVENTTARGET", list, list, value));
+            HttpResponseMessage response = http.SendAsync(request).Result;
+            string delta = response.Content.ReadAsStringAsync().Result, html = page.Html;
+            for (int at = 0; at < delta.Length;)
+            {
+                string[] head = delta.Substring(at).Split(new[] { '|' }, 4);
+                string content = head[3].Substring(0, int.Parse(head[0]));
+                at += head[0].Length + head[1].Length + head[2].Length + 3 + content.Length + 1;
+                if (head[1] == "updatePanel")
+                    html = Regex.Replace(html, "(<div id=\"" + head[2] + "\">).*?(</div>)", m => m.Groups[1].Value + content + m.Groups[2].Value, RegexOptions.Singleline);
+                else if (head[1] == "hiddenField")
+                    html = Regex.Replace(html, "(id=\"" + head[2] + "\" value=\")[^\"]*", m => m.Groups[1].Value + HttpUtility.HtmlAttributeEncode(content));
+            }
+            return new WebPage(page.Address, response.StatusCode, html);
+        }
+
+        private WebPage Submit(WebPage page, string button, params string[] values)
+        {
+            string action = HttpUtility.HtmlDecode(Regex.Match(page.Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
+            return new WebPage(http.PostAsync(new Uri(page.Address, action), new FormUrlEncodedContent(Fields(page, button, values))).Result);
+        }
+
+        private static Dictionary<string, string> Fields(WebPage page, string button, params string[] values)
         {
             Dictionary<string, string> form = page.Form();
-            for (int i = 0; i + 1 < values.Length; i += 2) form[values[i]] = values[i + 1];
             if (button != null) form[button] = "";
-            if (eventTarget != null) form["__EVENTTARGET"] = eventTarget;
-            string action = HttpUtility.HtmlDecode(Regex.Match(page.Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
-            return new WebPage(http.PostAsync(new Uri(page.Address, action), new FormUrlEncodedContent(form)).Result);
+            for (int i = 0; i + 1 < values.Length; i += 2) form[values[i]] = values[i + 1];
+            return form;
         }
 
         public void Dispose() { http.Dispose(); }
@@ -152,10 +185,13 @@ namespace PrinoLio.Web.Tests
         public readonly string Html;
 
         public WebPage(HttpResponseMessage response)
+            : this(response.RequestMessage.RequestUri, response.StatusCode, response.Content.ReadAsStringAsync().Result) { }
+
+        public WebPage(Uri address, HttpStatusCode status, string html)
         {
-            Address = response.RequestMessage.RequestUri;
-            Status = response.StatusCode;
-            Html = response.Content.ReadAsStringAsync().Result;
+            Address = address;
+            Status = status;
+            Html = html;
         }
 
         /// <summary>The text of the element with this id.</summary>

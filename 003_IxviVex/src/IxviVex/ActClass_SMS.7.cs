@@ -371,10 +371,15 @@ namespace IxviVex
            PrinoLio_Settings Settings = new PrinoLio_Settings();
             
            string fn = GetWebSettingsFileName();
-           if (File.Exists(fn)) 
-              Settings = LoadSettings(fn);
-           else
-              Settings.Username = fn;
+           // The file that SaveWebSettings writes: <sms4web><emailaccount/><password/><replyto/>.
+           if (File.Exists(fn))
+           {
+              System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+              doc.Load(fn);
+              Settings.Username = doc.SelectSingleNode("sms4web/emailaccount")?.InnerText;
+              Settings.Password = doc.SelectSingleNode("sms4web/password")?.InnerText;
+              Settings.ReplyToEmailAddress = doc.SelectSingleNode("sms4web/replyto")?.InnerText;
+           }
           
           // An empty reply-to address in the settings falls back to the current user's own contact
           // field.
