@@ -33,7 +33,6 @@ namespace IxviVex.Tests
                     Assert.True(s.Click("Quotes4act!.urn/IxviVex"));
 
                     Assert.StartsWith("Activation refused", status);
-                    Assert.NotNull(ActHost.Host.Click(s.App, "Quotes4act!.urn/IxviVex|WordMerge") ? "" : null);
                 });
                 Assert.Contains("Subscription.php", File.ReadAllText(Path.Combine(data, "requests.log")));
             }

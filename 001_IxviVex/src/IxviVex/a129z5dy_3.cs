@@ -220,7 +220,7 @@ namespace IxviVex
 
         /// <summary>
         /// Reuses the running Word if the ROT has one; GetActiveObject throws when none is
-        /// registered, and that is the signal to start a new instance by class id.
+        /// registered, and that is the signal to start a new instance.
         /// </summary>
         public void NewWordApplication ()
         {
@@ -230,7 +230,7 @@ namespace IxviVex
             }
             catch
             {
-                this.wordApp = (Microsoft.Office.Interop.Word.Application) Activator.CreateInstance ( Type.GetTypeFromCLSID ( new Guid ( "000209FF-0000-0000-C000-000000000046" ) ) );
+                this.wordApp = new Microsoft.Office.Interop.Word.Application ();
             }
         }
 

@@ -254,7 +254,8 @@ namespace Licensing
         {
             if (drive == "" || drive == null) drive = "C"; // Default to C if it has not been set, or is not sent through
             System.Management.ManagementObject disk = new System.Management.ManagementObject(@"Win32_LogicalDisk.DeviceID=""" + drive + @":""");
-            disk.Get();
+            try { disk.Get(); }
+            catch (NotImplementedException) { return ""; } // no WMI (Mono): the volume serial is unknown
             return disk["VolumeSerialNumber"].ToString();
         }
 

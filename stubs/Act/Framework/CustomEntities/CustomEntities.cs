@@ -100,6 +100,8 @@ namespace Act.Framework.CustomEntities
 
         public CustomEntityList<T> GetCustomEntities(SortCriteria[] sort) { return new CustomEntityList<T>(Fetch(Records(), sort)); }
 
+        public CustomEntityList<T> GetCustomEntities(SortCriteria[] sort, IFilterCriteria[] filters) { return new CustomEntityList<T>(Fetch(Filters.Apply(Records(), filters), sort)); }
+
         public CustomEntityList<T> GetCustomEntitiesByID(SortCriteria[] sort, params Guid[] ids) { return new CustomEntityList<T>(FetchByID(sort, ids)); }
 
         public void DeleteCustomEntity(T entity) { if (entity != null) entity.Delete(); }

@@ -199,10 +199,15 @@ namespace Act.Framework.MutableEntities
             }
         }
 
-        /// <summary>The user who created the record (CREATEUSERID; the record manager when it was not noted).</summary>
-        public Guid RecordCreator
+        /// <summary>The name of the user who created the record (CREATEUSERID; the record manager when it was not noted).</summary>
+        public string RecordCreator
         {
-            get { Guid g = Record.GetGuid("CREATEUSERID"); return g == Guid.Empty ? RecordManagerID : g; }
+            get
+            {
+                Guid g = Record.GetGuid("CREATEUSERID");
+                Record u = Framework.Store.Find("User", g == Guid.Empty ? RecordManagerID : g);
+                return u == null ? "" : u.GetString("NAME");
+            }
         }
 
         public void SetRecordManager(Act.Framework.Users.User user)
