@@ -129,5 +129,31 @@ namespace IxviVex.Tests
                 Assert.StartsWith("%PDF", File.ReadAllText(history.Attachment.FileName));
             });
         }
+
+        [Fact]
+        public void CreatesANewTemplateWithTheMergeFieldPicker()
+        {
+            // The picker names the built-in entities and their field lists by hidden texts (markers that do not
+            // match each other), so the field is picked from a custom table, whose names the database holds.
+            Session.Run(s =>
+            {
+                Assert.True(s.Click(Menu + "|WordMerge|NewTemplate"));
+
+                Form picker = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "MergeFieldForm");
+                var fields = (ComboBox)Session.Field(picker, "FieldCmbBx");
+                ((ComboBox)Session.Field(picker, "EntityCmbBx")).SelectedItem = "Quotes";
+                fields.SelectedIndex = fields.Items.Cast<System.ComponentModel.PropertyDescriptor>().ToList().FindIndex(f => f.DisplayName == "Total");
+                ((Button)Session.Field(picker, "Insrt")).PerformClick();
+
+                // The user saves the new document in Word, then closes the picker.
+                string file = Path.Combine(s.Folder, "New template.docx");
+                Session.Call(((WordClass)Session.Field(picker, "page")).doc, "SaveAs", new object[] { file }.Concat(new object[15]).ToArray());
+                picker.Close();
+
+                Assert.True(s.Messages.Count == 0, string.Join(" | ", s.Messages));
+                Assert.Matches(@"^\{ DOCVARIABLE \S*QUOTE\S*TOTAL \}$", File.ReadAllText(file));
+            }, db => db.Replace("</fields>", "<field entity=\"Quote\" table=\"QUOTE\" column=\"TOTAL\" display=\"Total\" type=\"Currency\"/></fields>")
+                .Replace("<records>", "<records><record entity=\"CustomEntity\" id=\"" + Guid.NewGuid() + "\"><value column=\"NAME\">Quote</value><value column=\"DISPLAYNAME\">Quotes</value></record>"));
+        }
     }
 }

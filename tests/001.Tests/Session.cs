@@ -22,13 +22,13 @@ namespace IxviVex.Tests
         private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
         private readonly List<Func<Form, bool>> handlers = new List<Func<Form, bool>>();
 
-        public Session()
+        public Session(Func<string, string> database = null)
         {
             Folder = Path.Combine(Path.GetTempPath(), "001-tests-" + Guid.NewGuid().ToString("N"));
             string templates = Path.Combine(Folder, "sample-workgroup", "Plugins", "Templates");
             Directory.CreateDirectory(templates);
             string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
-            File.Copy(Path.Combine(data, "sample.xml"), Path.Combine(Folder, "sample.xml"));
+            File.WriteAllText(Path.Combine(Folder, "sample.xml"), (database ?? (x => x))(File.ReadAllText(Path.Combine(data, "sample.xml"))));
             foreach (string f in Directory.GetFiles(Path.Combine(data, "Templates"), "*", SearchOption.AllDirectories))
             {
                 string target = Path.Combine(templates, f.Substring(Path.Combine(data, "Templates").Length + 1));
@@ -84,6 +84,23 @@ namespace IxviVex.Tests
             return All(form).OfType<T>().First(c => c.Name == name || c.Text == name);
         }
 
+        /// <summary>Calls the member of the plug-in that a job reaches (private ones included), chosen by its
+        /// name and the arguments' types; out and ref values come back in <paramref name="args"/>.</summary>
+        public static object Call(object target, string name, params object[] args)
+        {
+            Type type = target as Type ?? target.GetType();
+            var method = type.GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static)
+                .Single(m => m.Name == name && m.GetParameters().Length == args.Length && m.GetParameters().Select((p, i) => args[i] == null
+                    || (p.ParameterType.IsByRef ? p.ParameterType.GetElementType() : p.ParameterType).IsInstanceOfType(args[i])).All(ok => ok));
+            try { return method.Invoke(target is Type ? null : target, args); }
+            catch (System.Reflection.TargetInvocationException ex) { throw ex.InnerException; }
+        }
+
+        public static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
+        }
+
         public void Dispose()
         {
             timer.Stop();
@@ -91,13 +108,14 @@ namespace IxviVex.Tests
             try { Directory.Delete(Folder, true); } catch { }
         }
 
-        /// <summary>Runs the test body on a single-threaded-apartment thread, as Windows Forms wants.</summary>
-        public static void Run(Action<Session> body)
+        /// <summary>Runs the test body on a single-threaded-apartment thread, as Windows Forms wants;
+        /// <paramref name="database"/> edits the text of the sample database before the host loads it.</summary>
+        public static void Run(Action<Session> body, Func<string, string> database = null)
         {
             Exception error = null;
             var thread = new Thread(() =>
             {
-                try { using (var s = new Session()) body(s); }
+                try { using (var s = new Session(database)) body(s); }
                 catch (Exception ex) { error = ex; }
             });
             thread.SetApartmentState(ApartmentState.STA);

@@ -27,12 +27,13 @@ namespace IxviVex.Tests
         private readonly Stubs.LicenceServer.LicenceServer licence = new Stubs.LicenceServer.LicenceServer();
 
         /// <summary>A session; <paramref name="settings"/> (the plug-in's settings file, XML) is written first when given.</summary>
-        public Session(string settings = null, string user = null)
+        public Session(string settings = null, string user = null, Func<string, string> database = null)
         {
             Folder = Path.Combine(Path.GetTempPath(), "003-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
             string db = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "sample.xml"));
             if (user != null) db = db.Replace("logon=\"chris\"", "logon=\"" + user + "\"");
+            if (database != null) db = database(db);
             File.WriteAllText(Path.Combine(Folder, "sample.xml"), db);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "appdata"));
             Environment.SetEnvironmentVariable("TASKSCHEDULER_DIR", Path.Combine(Folder, "tasks"));
@@ -47,11 +48,22 @@ namespace IxviVex.Tests
             Sms = Path.Combine(Folder, "sms");
             Directory.CreateDirectory(Sms);
             File.WriteAllText(Path.Combine(Sms, "accounts.xml"), "<accounts><account userId=\"demo\" password=\"pw\" type=\"prepaid\" creditLimit=\"100\" creditRemaining=\"100\"/></accounts>");
+            // Under Mono a library's application settings come from the program's (the test host's) config file, not
+            // from 003.Tests.dll.config; the servers' addresses are given to the settings here.
+            var settingsType = typeof(IxviVex.PrinoLio).Assembly.GetType("IxviVex.Properties.Settings");
+            var settingsDefault = (System.Configuration.ApplicationSettingsBase)settingsType.GetProperty("Default").GetValue(null, null);
+            settingsDefault["IxviVex_PRINOLIO__MessageMedia_Soap_MessageMediaService"] = "http://127.0.0.1:18191/";
+            settingsDefault["IxviVex_SMS_for_ACT__net_redirectme_perth_SMSforACT_Activation"] = "http://127.0.0.1:18192/SMSforACT/SMSforACT_Activation.asmx";
             gateway.Start("http://127.0.0.1:18191/", Sms);
             licence.Start("http://127.0.0.1:18192/", Path.Combine(Folder, "licence"));
+            Application.ThreadException += (s, e) => Messages.Add("error: " + e.Exception);
             timer.Tick += (s, e) => Answer();
             timer.Start();
             App = ActHost.Host.Start(Path.Combine(Folder, "sample.xml"), typeof(SMSActPlugin.PluginMain).Assembly, typeof(IxviVex.PrinoLio).Assembly);
+            // The host's main window, which owns the plug-in's windows (its menu and tool bars in it).
+            window = new Form { Text = "Act!" };
+            window.Controls.Add(App.Content);
+            window.Show();
         }
 
         /// <summary>A settings file with the gateway account demo/pw (and the given extra elements).</summary>
@@ -68,6 +80,48 @@ namespace IxviVex.Tests
             return System.Xml.Linq.XDocument.Load(file).Root.Elements().Select(m => (string)m.Attribute("recipient") + ": " + m.Value).ToList();
         }
 
+        /// <summary>Waits (handling the window messages) until <paramref name="done"/> holds or 30 s have passed.</summary>
+        public bool WaitFor(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(30);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            return done();
+        }
+
+        /// <summary>The histories of the contact named <paramref name="fullName"/>: "type: regarding | details".</summary>
+        public List<string> Histories(string fullName)
+        {
+            var fwk = App.ActFramework;
+            var contact = fwk.Contacts.GetContacts(null).Cast<Act.Framework.Contacts.Contact>().Single(c => c.FullName == fullName);
+            return fwk.Histories.GetHistories(null, contact).Cast<Act.Framework.Histories.History>()
+                .Select(h => (h.HistoryType == null ? "" : h.HistoryType.Name) + ": " + h.Regarding + " | " + h.Details).ToList();
+        }
+
+        public Act.Framework.Contacts.Contact Contact(string fullName)
+        {
+            return App.ActFramework.Contacts.GetContacts(null).Cast<Act.Framework.Contacts.Contact>().Single(c => c.FullName == fullName);
+        }
+
+        /// <summary>The plug-in's SMS sender (made at logon).</summary>
+        public ActClass_SMS Sender { get { return Field<ActClass_SMS>(Plugin, "pluginCore"); } }
+
+        /// <summary>Answers the next form of type <paramref name="typeName"/> with <paramref name="act"/> (run after the
+        /// driver's tick).</summary>
+        public void OnForm(string typeName, Action<Form> act)
+        {
+            On(f =>
+            {
+                // Only once the form is the top one: not while it still shows a message of its own while loading.
+                if (f.GetType().Name != typeName || Application.OpenForms.Cast<Form>().Last(o => o.Visible) != f) return false;
+                Later(f, () => act(f));
+                return true;
+            });
+        }
+
         public string SettingsFile { get { return Path.Combine(Folder, "appdata", "ACT!", "PrinoLio_Settings.xml"); } }
 
         public string Database { get { return Path.Combine(Folder, "sample.xml"); } }
@@ -82,6 +136,7 @@ namespace IxviVex.Tests
         }
 
         private DateTime started = DateTime.MaxValue;
+        private Form window;
 
         /// <summary>Answers the next message box with the button <paramref name="button"/> ("OK", "Yes"...).</summary>
         public void Answer(string button)
@@ -92,12 +147,16 @@ namespace IxviVex.Tests
                 Messages.Add(f.Text + ": " + MessageText(f) + " -> " + button);
                 Control b = All(f).FirstOrDefault(c => c is Button && c.Text.Replace("&", "") == button);
                 if (b == null) return false;
-                ((Button)b).PerformClick();
+                Later(b, () => ((Button)b).PerformClick());
                 return true;
             });
         }
 
-        private static string MessageText(Form f)
+        /// <summary>Runs <paramref name="action"/> after the driver's tick (a click that opens a dialog must not run
+        /// inside the tick, or the driver could not answer that dialog).</summary>
+        public static void Later(Control c, Action action) { c.BeginInvoke(action); }
+
+        public static string MessageText(Form f)
         {
             var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
             return text == null ? "" : Convert.ToString(text.GetValue(f));
@@ -156,18 +215,31 @@ namespace IxviVex.Tests
         {
             timer.Stop();
             try { ActHost.Host.Close(App); } catch { }
+            try { window.Close(); } catch { }
             gateway.Stop();
             licence.Stop();
             try { Directory.Delete(Folder, true); } catch { }
         }
 
         /// <summary>Runs the test body on a single-threaded-apartment thread, as Windows Forms wants.</summary>
-        public static void Run(Action<Session> body, string settings = null, string user = null)
+        public static void Run(Action<Session> body, string settings = null, string user = null, Func<string, string> database = null)
         {
             Exception error = null;
             var thread = new Thread(() =>
             {
-                try { using (var s = new Session(settings, user)) body(s); }
+                try
+                {
+                    using (var s = new Session(settings, user, database))
+                    {
+                        try
+                        {
+                            body(s);
+                            string failure = s.Messages.FirstOrDefault(m => m.StartsWith("error: "));
+                            if (failure != null) throw new Exception("A handler failed: " + failure);
+                        }
+                        catch (Exception ex) { throw new Exception(ex.Message + "\nDialogs: " + string.Join("\n", s.Messages) + "\nHandler errors: " + string.Join("\n", s.App.HandlerErrors), ex); }
+                    }
+                }
                 catch (Exception ex) { error = ex; }
             });
             thread.SetApartmentState(ApartmentState.STA);

@@ -109,9 +109,8 @@ namespace IxviVex
         public string get_ParentURN(string _URN)
         {
             // Everything before the last slash, e.g. "company.urn/show/new_company" gives
-            // "company.urn/show". A URN with no slash makes LastIndexOf return -1, and Substring
-            // then throws ArgumentOutOfRangeException.
-            return _URN.Substring(0, _URN.LastIndexOf("/"));
+            // "company.urn/show". A URN with no slash has no parent: "".
+            return _URN.LastIndexOf("/") < 0 ? "" : _URN.Substring(0, _URN.LastIndexOf("/"));
         }
 
         public bool exists_MenuItem(string _URN)

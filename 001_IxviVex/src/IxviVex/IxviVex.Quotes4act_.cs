@@ -1268,8 +1268,8 @@ namespace IxviVex
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static CultureInfo getSystemRegionalSettings()
         {
-            //Get the Current Culture's LCID, and create culture object
-            UInt32 lcid = GetSystemDefaultLCID();
+            //Get the Current Culture's LCID, and create culture object (kernel32 exists only on Windows; elsewhere the system's culture)
+            UInt32 lcid = Environment.OSVersion.Platform == PlatformID.Unix ? (uint)CultureInfo.InstalledUICulture.LCID : GetSystemDefaultLCID();
             return new System.Globalization.CultureInfo((int)lcid);
         }
 

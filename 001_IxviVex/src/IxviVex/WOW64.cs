@@ -322,6 +322,9 @@ namespace IxviVex
         /// <returns><c>true</c> if key exists, <c>false</c> otherwise.</returns>
         public static bool RegCanOpenKey(RegHive hive, RegView view, string key, bool writable)
         {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                using (var k = OpenFrameworkKey(hive, view, key, writable))
+                    return k != null;
             // The handle is closed right away; only whether the key opens with the requested
             // access is reported, so passing writable checks write rights too.
             var h = RegOpenKey(hive, view, key, writable);
@@ -343,9 +346,8 @@ namespace IxviVex
         /// <returns>Value contents or <c>null</c>.</returns>
         public static object RegGetValue(RegHive hive, RegView view, string key, string name)
         {
-            // advapi32 exists only on Windows; elsewhere the framework's own registry holds the same keys.
             if (Environment.OSVersion.Platform == PlatformID.Unix)
-                using (var k = Microsoft.Win32.RegistryKey.OpenBaseKey((Microsoft.Win32.RegistryHive)(int)hive, (Microsoft.Win32.RegistryView)(int)view).OpenSubKey(key))
+                using (var k = OpenFrameworkKey(hive, view, key, false))
                     return k?.GetValue(name);
             object ret = null;
             var h = RegOpenKey(hive, view, key, false);
@@ -371,6 +373,9 @@ namespace IxviVex
         {
             // Callers always get an array, empty when the key cannot be opened, never null.
             var res = new string[0];
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                using (var k = OpenFrameworkKey(hive, view, key, false))
+                    return k == null ? res : k.GetSubKeyNames();
             var h = RegOpenKey(hive, view, key, false);
             if (h == UIntPtr.Zero)
             {
@@ -379,6 +384,22 @@ namespace IxviVex
             res = RegGetSubkeyNames(h);
             RegCloseKey(h);
             return res;
+        }
+
+        /// <summary>
+        /// advapi32 exists only on Windows; elsewhere the framework's own registry holds the same keys.
+        /// </summary>
+        private static Microsoft.Win32.RegistryKey OpenFrameworkKey(RegHive hive, RegView view, string key, bool writable)
+        {
+            try
+            {
+                return Microsoft.Win32.RegistryKey.OpenBaseKey((Microsoft.Win32.RegistryHive)(int)hive, (Microsoft.Win32.RegistryView)(int)view).OpenSubKey(key, writable);
+            }
+            catch (Exception e) when (e is System.Security.SecurityException || e is UnauthorizedAccessException)
+            {
+                // As RegOpenKeyEx does, a key that can't be opened with the access asked for is "not available".
+                return null;
+            }
         }
 
         #endregion

@@ -1,0 +1,77 @@
+// The rules the SMS jobs rest on, through the plug-in's own SMS sender (made at logon in the host): phone numbers with
+// country codes, the opt-out count of a lookup, the free-typing team rule and the settings file round trip.
+using System.IO;
+using System.Linq;
+using Act.Framework.Phones;
+using Xunit;
+
+namespace IxviVex.Tests
+{
+    public class SmsRuleTests
+    {
+        [Fact]
+        public void PhoneNumbersGetOrLoseTheCountryCode()
+        {
+            Session.Run(s =>
+            {
+                var sms = s.Sender;
+                var gb = new PhoneNumber("7700 900018", "+44 7700 900018", null, 44);
+                Assert.Equal("447700900018", sms.formatPhoneNumber(gb, 61, true));
+                Assert.Equal("07700900018", sms.formatPhoneNumber(gb, 61, false));
+                var local = new PhoneNumber("0412 345 678", "0412 345 678", null, 0); // no code: the default country's
+                Assert.Equal("61412345678", sms.formatPhoneNumber(local, 61, true));
+                Assert.Throws<System.Exception>(() => sms.formatPhoneNumber(new PhoneNumber("", "", null, 0), 61, true));
+            }, Session.Account());
+        }
+
+        [Fact]
+        public void OptedOutContactsAreCounted()
+        {
+            Session.Run(s =>
+            {
+                Assert.True(s.Sender.HasOptedOut(s.Contact("Hannah Lund")));
+                Assert.False(s.Sender.HasOptedOut(s.Contact("Dana Whitlock")));
+                s.Sender.HasOptedOut(s.App.ApplicationState.CurrentContactList, out int optedOut, out int optedIn);
+                Assert.Equal(1, optedOut);
+                Assert.Equal(s.App.ApplicationState.CurrentContactList.Count - 1, optedIn);
+            }, Session.Account());
+        }
+
+        [Fact]
+        public void OnlyTheTeamMayTypeFreelyWhenTheTeamExists()
+        {
+            Session.Run(s => Assert.True(s.Sender.CanIFreeTypeMesssages()), Session.Account()); // no team "15x175"
+            Session.Run(s => Assert.False(s.Sender.CanIFreeTypeMesssages()), Session.Account(), null, db => db
+                .Replace("<value column=\"NAME\">Sales</value>", "<value column=\"NAME\">15x175</value>")
+                .Replace("<link kind=\"TeamUser\" from=\"00000000-0000-0000-000a-000000000001\" to=\"00000000-0000-0000-0009-000000000001\"/>", ""));
+        }
+
+        [Fact]
+        public void SettingsSurviveAWriteAndRead()
+        {
+            Session.Run(s =>
+            {
+                var sms = s.Sender;
+                sms.Settings.Proxy_Server = "proxy.example";
+                sms.Settings.Proxy_Port = 3128;
+                sms.Settings.EmailViaSMTP = true;
+                sms.Settings.Email_Port = 2525;
+                sms.Settings.DefaultCountry = 61;
+                sms.Settings.IncludeCountryCode = false;
+                sms.Settings.trialToken = "t-1";
+                string file = Path.Combine(s.Folder, "round.xml");
+                sms.writeXmlConfiguration(file);
+                sms.readXmlConfiguration(file);
+                Assert.Equal("demo", sms.Settings.Username);
+                Assert.Equal("pw", sms.Settings.Password);
+                Assert.Equal("proxy.example", sms.Settings.Proxy_Server);
+                Assert.Equal(3128, sms.Settings.Proxy_Port);
+                Assert.True(sms.Settings.EmailViaSMTP);
+                Assert.Equal(2525, sms.Settings.Email_Port);
+                Assert.Equal(61, sms.Settings.DefaultCountry);
+                Assert.False(sms.Settings.IncludeCountryCode);
+                Assert.Equal("t-1", sms.Settings.trialToken);
+            }, Session.Account());
+        }
+    }
+}
