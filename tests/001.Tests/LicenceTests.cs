@@ -1,9 +1,13 @@
 // The licence checks the jobs rest on: the add-ons / activation dialog asks the licence server (stand-in: it
-// refuses), and the licence-gated extras stay off without their licence files.
+// refuses), the licence-gated extras stay off without their licence files, the licence state decides, and the
+// trial runs its days.
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
+using State = IxviVex.License.License.eLicenseState;
 
 namespace IxviVex.Tests
 {
@@ -69,6 +73,64 @@ namespace IxviVex.Tests
             CustomFunctionatlity.TorraRio_Enabled = true;
             try { Assert.Contains("{!Waste_RoadAhead6Months!}", CustomFunctionatlity.AddCustomMergeFields()); }
             finally { CustomFunctionatlity.TorraRio_Enabled = false; }
+        }
+
+        [Fact]
+        public void WithoutAVerifiedLicenceTheStateIsRefusedUnlessActNamesNoSerialNumbers()
+        {
+            Session.Run(s =>
+            {
+                var licensing = new ActClass2(s.App).Licensing;
+                Assert.False(licensing.isValidateLicenseState(licensing.getLicenseState()));
+                Assert.True(licensing.isValidateLicenseState(State.TrialOk) && licensing.isValidateLicenseState(State.LicenseValid));
+                Assert.Equal("", licensing.processLicenseState(State.TrialOk, "Merge", "Merge.dat", false));
+                Assert.Contains("'Merge'", licensing.processLicenseState(State.LicenseExpired, "Merge", "Merge.dat", false));
+                foreach (var refused in new[] { State.TrialExpired, State.InvalidLicense, State.LicenseNotFound })
+                    Assert.Contains("'Merge.dat'", licensing.processLicenseState(refused, "Merge", "Merge.dat", false));
+            });
+            Session.Run(s => Assert.Equal(State.TrialOk, new ActClass2(s.App).Licensing.getLicenseState()), db => db.Replace(" serials=\"00000-00000-SAMPLE\"", ""));
+        }
+
+        [Fact]
+        public void TheTrialRunsThirtyDaysFromTheFirstStartAndAnUnverifiedSubscriptionFileDoesNotReplaceIt()
+        {
+            // The first start as the trial keeps it (Mono's registry drops a key with its last value: a new handle each time).
+            Func<object, object> firstStart = set =>
+            {
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\TrialInformation"))
+                {
+                    if (set == null) key.DeleteValue("FirstTimeOpen", false);
+                    else if (!(set is bool)) key.SetValue("FirstTimeOpen", set);
+                    return key.GetValue("FirstTimeOpen");
+                }
+            };
+            object saved = firstStart(true);
+            Session.Run(s =>
+            {
+                object checker = Activator.CreateInstance(typeof(ActPlugin).Assembly.GetType("Licensing.SubscriptionChecker"), new ActClass2(s.App), "Quote merge", "");
+                string subscription = (string)Session.Field(checker, "subscriptionFilePath");
+                Func<int?, string> check = daysAgo =>
+                {
+                    firstStart(daysAgo == null ? null : DateTime.Today.AddDays(-daysAgo.Value).ToOADate().ToString());
+                    bool passed = (bool)Session.Call(checker, "CheckSubscription", false, null);
+                    return passed + " " + checker.GetType().GetField("SubscriptionStatus").GetValue(checker) + " " + Session.Call(checker, "DaysRemaining");
+                };
+                try
+                {
+                    Assert.Equal("True valid_trial 30", check(null));
+                    Assert.NotNull(firstStart(true));
+                    Assert.Equal("True valid_trial 20", check(10));
+                    Assert.Equal("False expired_trial ", check(30));
+                    Assert.Equal("False expired_trial ", check(-1)); // a first start in the future: the clock was turned back
+                    File.WriteAllText(subscription, "activation-token");
+                    Assert.Equal("False expired_trial ", check(40));
+                }
+                finally
+                {
+                    File.Delete(subscription);
+                    firstStart(saved);
+                }
+            });
         }
     }
 }

@@ -29,6 +29,7 @@ namespace IxviVex.Tests
                     Session.Find<RadioButton>(f, "rbWord").Checked = true;
                     Session.Find<CheckBox>(f, "chkAttach").Checked = true;
                     Session.Find<ComboBox>(f, "cmbHistoryType").Text = "Document Attached";
+                    Session.Find<CheckBox>(f, "chkOpen").Checked = true; // Mono opens no document: quietly passed over
                     Session.Find<Button>(f, "btnOK").PerformClick();
                     return true;
                 });

@@ -1,5 +1,9 @@
-// The rules the merge jobs rest on: the settings files, the Word HTML clean-up of e-mail bodies.
+// The rules the merge jobs rest on: the settings files, the Word HTML clean-up of e-mail bodies, the field values
+// merged into content controls, and the names of the merged files.
+using System;
 using System.IO;
+using System.Linq;
+using Act.Framework;
 using Xunit;
 
 namespace IxviVex.Tests
@@ -36,6 +40,65 @@ namespace IxviVex.Tests
             string html = "<html><head><meta charset=utf-8><xml>x</xml><style>p {}</style></head><body><p class=MsoNormal>Hello<o:p></o:p></p><!--[if gte mso 9]>y<![endif]--></body></html>";
             string body = Merge2Word.FilterWordDocHTML(html);
             Assert.Equal("<html><head></head><body><p class=MsoNormal>Hello</p></body></html>", body);
+        }
+
+        [Fact]
+        public void MergeFieldsTakeTheFirstAlternativeWhoseRecordIsThereAndAmountsDropOnlyEmptyCents()
+        {
+            Session.Run(s =>
+            {
+                var ac = new ActClass2(s.App);
+                var merge = new Merge2Word(ac);
+                var contact = s.App.ActFramework.Contacts.GetContacts(null).First(c => c.FullName == "Chris Mallory");
+                ac.Contacts.getFieldDescriptor_ByDisplayName("SMS Opt Out").SetValue(contact, false);
+                var opportunity = s.App.ActFramework.Opportunities.GetOpportunities(null).First();
+                Func<string, object, object> resolve = (field, opp) =>
+                {
+                    var args = new object[] { field, null, contact, null, null, opp, null, 0m, null };
+                    return (bool)Session.Call(merge, "TryResolveMergeField", args) ? args[8] : "unresolved";
+                };
+
+                Assert.Equal("Chris Mallory", resolve("O:Opportunity Name;C:Contact", null));
+                Assert.Null(resolve("O:No Such Field;C:Contact", opportunity)); // a failed look-up ends the search
+                Assert.Equal(opportunity.Name, resolve("O:Opportunity Name;C:Contact", opportunity));
+                Assert.Equal("01 Feb 2023", resolve("C:Create Date", null));
+                Assert.Equal(true, resolve("!C:SMS Opt Out", null));
+                Assert.Equal("unresolved", resolve("Co:Company;X:Contact", null));
+
+                Assert.Equal("12", Session.Call(merge, "FormatAmount", 12.00m, false, ""));
+                Assert.Equal("12.50", Session.Call(merge, "FormatAmount", 12.50m, false, ""));
+                Assert.Equal("100 pcs", Session.Call(merge, "FormatAmount", 100m, false, " pcs"));
+            });
+        }
+
+        [Fact]
+        public void MergedFilesAreNamedFromTheNameTemplateAndASecondSaveDoesNotOverwriteTheFirst()
+        {
+            Session.Run(s =>
+            {
+                var ac = new ActClass2(s.App);
+                var merge = new Merge2Word(ac);
+                var contact = s.App.ActFramework.Contacts.GetContacts(null).First(c => c.FullName == "Chris Mallory");
+                var record = new Merge_Records(contact, null, null, null, RecordType.Contact);
+                string template = Path.Combine(s.Templates, "Letter.docx"), temp = Environment.GetEnvironmentVariable("TEMP");
+
+                Assert.Equal(ac.templatepath + "\\Chris Mallory.docx",
+                    Session.Call(merge, "MergeFilePathText", "<#USER_APPLICATION_FOLDER>\\{<ContactField>.Contact}.docx", contact, null, null, null, null));
+                // The template's name, the record's fields and the unique id fill the name template; a file name
+                // loses the characters it may not hold, the folders stay; the name is placed under TEMP.
+                Assert.Equal(temp + "\\out\\Letter for Chris Mallory (A, B).pdf",
+                    Session.Call(merge, "GenerateOutputName", record, template, true, "out\\%%merge_file%% for {<ContactField>.Contact}/ %%unique_id%%", 0, "(A, B)"));
+
+                var word = new WordClass(string.Empty, false, false, false);
+                object[] save = { word, record, template, false, null, false, false, "%%merge_file%%", "", "", "", true };
+                string first = (string)Session.Call(merge, "createFilename", save);
+                string second = (string)Session.Call(merge, "createFilename", save);
+                word.Close(false);
+
+                Assert.Equal(temp + "\\Letter.docx", first);
+                Assert.Matches(@"Letter [0-9a-f-]{36}\.docx$", second);
+                Assert.True(File.Exists(first) && File.Exists(second));
+            });
         }
     }
 }
