@@ -13,14 +13,14 @@ namespace IxviVex.Properties
         internal static string cTimeOfMessageColumn { get { return "StartTime"; } }
         internal static string cMessageIdColumn { get { return "MessageID"; } }
         internal static string cFromToFoundEntriesMessage { get { return "Found the sent message '{0}' for {1}."; } }
-        internal static string cGroupDelimiterString { get { return "Group:"; } }
+        internal static string cGroupDelimiterString { get { return "{{"; } }
         internal static string cMessageToReceivedFrom { get { return "Message to {0} ({1}): {2}\r\nReceived {3} from {4}"; } }
         internal static string cDebugCaption { get { return "Debug"; } }
         internal static string cFoundReplyDFString { get { return "Reply e-mail goes to: "; } }
         internal static string cFoundReplyCaption { get { return "Reply found"; } }
         internal static string cEveryoneGroup { get { return "Everyone"; } }
         internal static string cEmailGroupField { get { return "E-mail"; } }
-        internal static string cDontBlast { get { return "Do not e-mail"; } }
+        internal static string cDontBlast { get { return "@"; } }
         internal static string cRemembersMessage { get { return "Reply from {0} at {1}:\r\n{2}"; } }
         internal static string cEmailReceivedReplyFromDateFormat { get { return "yyyy-MM-dd HH:mm"; } }
         internal static string cRemembersMessageMore { get { return "{0}\r\n\r\nIn answer to the SMS sent {1} to {2} ({3}):\r\n{4}"; } }

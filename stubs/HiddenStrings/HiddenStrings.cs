@@ -94,3 +94,12 @@ namespace HiddenStrings
         public static void uLpXsDBkBnPExYnA7uZ(object instance) { }
     }
 }
+
+namespace IxviVex
+{
+    /// <summary>The hooks library's decryptor of its encrypted literals: the text is handed back unchanged.</summary>
+    public static class Cryptor
+    {
+        public static string Decrypt(string text) { return text; }
+    }
+}

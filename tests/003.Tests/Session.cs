@@ -221,11 +221,13 @@ namespace IxviVex.Tests
             try { Directory.Delete(Folder, true); } catch { }
         }
 
-        /// <summary>Runs the test body on a single-threaded-apartment thread, as Windows Forms wants.</summary>
+        /// <summary>Runs the test body on the tests' one single-threaded-apartment thread, as Windows Forms wants (one
+        /// thread for all: Mono's Windows Forms posts a BackgroundWorker's completion to the first UI thread it saw).</summary>
         public static void Run(Action<Session> body, string settings = null, string user = null, Func<string, string> database = null)
         {
             Exception error = null;
-            var thread = new Thread(() =>
+            var done = new ManualResetEvent(false);
+            Work.Add(() =>
             {
                 try
                 {
@@ -241,11 +243,21 @@ namespace IxviVex.Tests
                     }
                 }
                 catch (Exception ex) { error = ex; }
+                done.Set();
             });
+            done.WaitOne();
+            if (error != null) throw new Exception(error.Message, error);
+        }
+
+        private static readonly System.Collections.Concurrent.BlockingCollection<Action> Work = StartUiThread();
+
+        private static System.Collections.Concurrent.BlockingCollection<Action> StartUiThread()
+        {
+            var work = new System.Collections.Concurrent.BlockingCollection<Action>();
+            var thread = new Thread(() => { foreach (Action a in work.GetConsumingEnumerable()) a(); }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            thread.Join();
-            if (error != null) throw new Exception(error.Message, error);
+            return work;
         }
     }
 }

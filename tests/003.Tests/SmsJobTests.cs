@@ -67,7 +67,8 @@ namespace IxviVex.Tests
                     sender.InitialiseDatabase(out _, out _, out _);
                     var chris = s.Contact("Chris Mallory");
                     var mobile = s.App.ActFramework.PhoneManager.GetPhoneNumberFieldDescriptor("Mobile Phone");
-                    bool ok = sender.SendSingleSMS(chris, mobile, sender.generateMessageID(), "Can you come?", "chris.mallory@ardent.example", RecordHistory.FullHistoryDetails);
+                    // The reply address names a group ("{{Sales;"): the reply then goes to the sending user's e-mail.
+                    bool ok = sender.SendSingleSMS(chris, mobile, sender.generateMessageID(), "Can you come?", "{{Sales;", RecordHistory.FullHistoryDetails);
                     Assert.True(ok, string.Join(";", s.Messages) + string.Join(";", s.Sent()));
                     string uid = (string)System.Xml.Linq.XDocument.Load(Path.Combine(s.Sms, "sent.xml")).Root.Elements().Single().Attribute("uid");
                     File.WriteAllText(Path.Combine(s.Sms, "replies.txt"), "447700900018\tStop\t" + uid + "\n");
@@ -84,14 +85,37 @@ namespace IxviVex.Tests
                     Assert.True(sender.HasOptedOut(s.Contact("Chris Mallory")));
                     Assert.Contains(s.Histories("Chris Mallory"), h => h.StartsWith("SMS Reply") && h.Contains("Stop"));
                     Assert.True(s.WaitFor(() => Directory.Exists(Path.Combine(mail, "new")) && Directory.GetFiles(Path.Combine(mail, "new")).Length > 0), "the reply was not e-mailed");
-                    Assert.Contains("Stop", File.ReadAllText(Directory.GetFiles(Path.Combine(mail, "new"))[0]));
-                }, Session.Account("<Sender><EmailViaSMTP>True</EmailViaSMTP><EmailReplies>True</EmailReplies><Email_Server>127.0.0.1</Email_Server><Email_Port>18125</Email_Port></Sender>"));
+                    string forwarded = File.ReadAllText(Directory.GetFiles(Path.Combine(mail, "new"))[0]);
+                    Assert.Contains("To: chris.mallory@ardent.example", forwarded);
+                    Assert.Contains("Stop", forwarded);
+                }, Session.Account("<Sender><EmailViaSMTP>True</EmailViaSMTP><EmailReplies>True</EmailReplies><Email_Server>127.0.0.1</Email_Server><Email_Port>18125</Email_Port><Email_Username>sms@ardent.example</Email_Username></Sender>"));
             }
             finally
             {
                 smtp.Kill();
                 try { Directory.Delete(mail, true); } catch { }
             }
+        }
+
+        [Fact]
+        public void RepliesAreCheckedOnTheTimer()
+        {
+            Session.Run(s =>
+            {
+                var sender = s.Sender;
+                var timer = Session.Field<System.Timers.Timer>(sender, "myTimer"); // started at logon, for 1 minute
+                Assert.True(timer.Enabled);
+                Assert.Equal(60000, timer.Interval);
+                sender.InitialiseDatabase(out _, out _, out _);
+                var mobile = s.App.ActFramework.PhoneManager.GetPhoneNumberFieldDescriptor("Mobile Phone");
+                sender.SendSingleSMS(s.Contact("Dana Whitlock"), mobile, sender.generateMessageID(), "Lunch?", "", RecordHistory.FullHistoryDetails);
+                string uid = (string)System.Xml.Linq.XDocument.Load(Path.Combine(s.Sms, "sent.xml")).Root.Elements().Single().Attribute("uid");
+                File.WriteAllText(Path.Combine(s.Sms, "replies.txt"), "447700900022\tYes please\t" + uid + "\n");
+                timer.Interval = 100; // the next tick now, not in a minute
+                Assert.True(s.WaitFor(() => s.Histories("Dana Whitlock").Any(h => h.StartsWith("SMS Reply") && h.Contains("Yes please"))));
+                Assert.True(s.WaitFor(() => File.Exists(Path.Combine(s.Sms, "confirmed.txt"))));
+                Assert.True(timer.Enabled); // restarted for the next check
+            }, Session.Account("<Site Check4Replies=\"True\"><Check4RepliesWaitMinutes>1</Check4RepliesWaitMinutes></Site>"));
         }
 
         [Fact]

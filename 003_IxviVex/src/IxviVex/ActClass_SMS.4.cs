@@ -327,10 +327,10 @@ namespace IxviVex
                         try
                         {
                             this.optOutField = Context.Contacts.getFieldDescriptor(this.OptOut_FieldName);
-                            // The opt-out only applies when the whole reply, in upper case, equals
-                            // OptOut_Message. Text around the keyword, or spaces, stop the match.
+                            // The opt-out only applies when the whole reply equals OptOut_Message,
+                            // case aside. Text around the keyword, or spaces, stop the match.
                             // A failure here is swallowed so that forwarding still runs.
-                            if (this.optOutField != null && !String.IsNullOrEmpty(_Reply.MessageText) && _Reply.MessageText.ToUpper() == this.OptOut_Message)
+                            if (this.optOutField != null && !String.IsNullOrEmpty(_Reply.MessageText) && _Reply.MessageText.ToUpper() == this.OptOut_Message.ToUpper())
                             {
                                 Context.Contacts.setField(SMSSentTo, this.optOutField, true);
                                 SMSSentTo.Update();

@@ -179,11 +179,12 @@ namespace IxviVex
                     }
 
                     // Unless the marker names the everyone group, the recipient is replaced by the
-                    // email group field of the user named by sendTo. A missing user makes
-                    // user.Contact throw, which is caught below.
+                    // email group field of the user named by sendTo (the history's manager: a display
+                    // name, so the look-up tries both names). A missing user makes user.Contact throw,
+                    // which is caught below.
                     if (sendThis.IndexOf(Properties.Resources.cEveryoneGroup) == -1)
                     {
-                        var user = Context.Users.getUser(sendTo, false);
+                        var user = Context.Users.getUser(sendTo, true);
                         sendThis = Context.Contacts.getField_String(user.Contact, Properties.Resources.cEmailGroupField, null);
                     }
 

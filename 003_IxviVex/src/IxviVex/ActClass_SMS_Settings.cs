@@ -121,9 +121,10 @@ namespace IxviVex
                             case MyGlobals.default_Settings_NodeName_AutoCheck4Replies:
                                 // If the attribute is missing or unparsable, AutoCheck4Replies is
                                 // false. The wait time is read separately from the child element.
+                                // The attribute is the one writeXmlConfiguration writes.
                                 try
                                 {
-                                    var val = entry.Attributes[MyGlobals.default_Settings_NodeName_AutoCheck4Replies_WaitMinutes].Value;
+                                    var val = entry.Attributes["Check4Replies"].Value;
                                     bool.TryParse(val, out settings.AutoCheck4Replies);
                                 }
                                 catch (Exception)
