@@ -116,6 +116,11 @@ namespace Stubs.SmsGateway
 						code = "invalidRecipient";
 						problem = "'" + number + "' is not a phone number.";
 					}
+					else if (string.IsNullOrWhiteSpace((string)message.Element(Ns + "content")))
+					{
+						code = "emptyMessage";
+						problem = "The message has no text.";
+					}
 					else if (credit == 0)
 					{
 						code = "noCredit";

@@ -147,7 +147,7 @@ namespace IxviVex.Tests
         }
 
         [Fact]
-        public void DatabaseSetUpIsRefusedForAStandardUser()
+        public void DatabaseSetUpIsRefusedForAStandardUserOrOnASubscriber()
         {
             Session.Run(s =>
             {
@@ -155,6 +155,12 @@ namespace IxviVex.Tests
                 Assert.Contains(s.Messages, m => m.StartsWith("S5808"));
                 Assert.Null(s.App.ActFramework.Activities.GetActivityTypes().FirstOrDefault(t => t.Name == "SMS"));
             }, Session.Account(), "pat");
+            Session.Run(s =>
+            {
+                Assert.True(s.Click("SMS"));
+                Assert.Equal(new[] { "S5024: S4264" }, s.Messages);
+                Assert.Null(s.App.ActFramework.Activities.GetActivityTypes().FirstOrDefault(t => t.Name == "SMS"));
+            }, Session.Account(), null, db => db.Replace("<settings>", "<settings><setting name=\"Subscriber\">True</setting>"));
         }
 
         [Fact]

@@ -59,6 +59,8 @@ namespace IxviVex.Tests
                 sms.Settings.DefaultCountry = 61;
                 sms.Settings.IncludeCountryCode = false;
                 sms.Settings.trialToken = "t-1";
+                sms.Settings.AutoCheck4Replies = true;
+                sms.Settings.AutoCheck4RepliesWaitMinutes = 7;
                 string file = Path.Combine(s.Folder, "round.xml");
                 sms.writeXmlConfiguration(file);
                 sms.readXmlConfiguration(file);
@@ -71,6 +73,8 @@ namespace IxviVex.Tests
                 Assert.Equal(61, sms.Settings.DefaultCountry);
                 Assert.False(sms.Settings.IncludeCountryCode);
                 Assert.Equal("t-1", sms.Settings.trialToken);
+                Assert.True(sms.Settings.AutoCheck4Replies);
+                Assert.Equal(7, sms.Settings.AutoCheck4RepliesWaitMinutes);
             }, Session.Account());
         }
     }

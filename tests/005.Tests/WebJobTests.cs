@@ -143,14 +143,13 @@ namespace PrinoLio.Web.Tests
         }
 
         [Fact]
-        public void SendThatTheGatewayRefusesShowsItsErrorAndWritesNoHistory()
+        public void EmptyMessageIsRefusedWithItsErrorAndWritesNoHistory()
         {
             Initialise();
             using (WebSession s = site.Session()) SaveAccount(s, "pw");
             int histories = site.Framework().Histories.GetHistories(null, (Act.Framework.IFilterCriteria[])null).Count;
-            site.SetCredit(0);
             using (WebSession s = site.Session())
-                Assert.Contains("noCredit - The account has no credit left.", s.Post(s.Get("Send.aspx"), "btnSend", "txtMessage", "Hi").Alerts().Single());
+                Assert.Contains("emptyMessage - The message has no text.", s.Post(s.Get("Send.aspx"), "btnSend", "txtMessage", "").Alerts().Single());
             Assert.Equal(histories, site.Framework().Histories.GetHistories(null, (Act.Framework.IFilterCriteria[])null).Count);
         }
 

@@ -12,6 +12,8 @@ namespace IxviVex.MessageMedia.Soap {
     {
         invalidRecipient,
 
-        noCredit
+        noCredit,
+
+        emptyMessage
     }
 }

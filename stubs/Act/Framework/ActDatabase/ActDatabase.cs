@@ -1,5 +1,6 @@
 // Stand-in for the Act! SDK: facts about the database (its schema version, file, sessions and lock). The
-// stand-in database is one local file with one session; it is never a synchronising subscriber. Called members only.
+// stand-in database is one local file with one session; a setting of the file makes it a synchronising subscriber.
+// Called members only.
 using System;
 using System.Linq;
 
@@ -35,7 +36,11 @@ namespace Act.Framework.ActDatabase
             get { string v; return framework.Store.Settings.TryGetValue("SchemaVersion", out v) ? v : ""; }
         }
 
-        public bool IsSubscriber { get { return false; } }
+        /// <summary>A synchronising subscriber: the file's setting "Subscriber" says so (True).</summary>
+        public bool IsSubscriber
+        {
+            get { string v; return framework.Store.Settings.TryGetValue("Subscriber", out v) && string.Equals(v, "True", StringComparison.OrdinalIgnoreCase); }
+        }
 
         public string DatabasePath { get { return framework.Store.Path; } }
 
