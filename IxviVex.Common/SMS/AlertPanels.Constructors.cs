@@ -13,13 +13,16 @@ namespace IxviVex
 {
     internal static class AlertPanel
     {
-        /// <summary>The Act! users (by logon), the activity types and the time zones, in the given boxes.</summary>
+        /// <summary>The Act! users (by logon), the activity types and the time zones (the local one among them), in the given boxes.</summary>
         public static void Fill(ActClass2 actClass, CheckedComboBox users, CheckedComboBox activityTypes, ComboBox timeZones)
         {
             foreach (var user in actClass.actfwk.Users.Users) users.Items.Add(user.UserLogOn, false);
             if (activityTypes != null)
                 foreach (var type in actClass.actfwk.Activities.GetActivityTypes()) activityTypes.Items.Add(type.Name, false);
-            timeZones.Items.AddRange(TimeZoneInfo.GetSystemTimeZones().Cast<object>().ToArray());
+            // The local zone is listed too where the system's list lacks it (a machine set to Etc/UTC).
+            var zones = TimeZoneInfo.GetSystemTimeZones().ToList();
+            if (!zones.Any(z => z.Id == TimeZoneInfo.Local.Id)) zones.Insert(0, TimeZoneInfo.Local);
+            timeZones.Items.AddRange(zones.Cast<object>().ToArray());
         }
 
         /// <summary>Shows the alert's time zone (else the local one), users and activity types (checked).</summary>

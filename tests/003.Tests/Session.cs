@@ -226,7 +226,7 @@ namespace IxviVex.Tests
         public static void Run(Action<Session> body, string settings = null, string user = null, Func<string, string> database = null)
         {
             Exception error = null;
-            var done = new ManualResetEvent(false);
+            var done = new ManualResetEvent(false); File.AppendAllText("/tmp/h16-order.txt", DateTime.Now.ToString("T") + " " + body.Method.Name + "\n"); //DBG
             Work.Add(() =>
             {
                 try

@@ -119,6 +119,169 @@ namespace IxviVex.Tests
         }
 
         [Fact]
+        public void TemplateEditorInsertsAFieldAndSaves()
+        {
+            Session.Run(s =>
+            {
+                string file = Path.Combine(s.Folder, "reminder.txt");
+                string text = null;
+                s.OnForm("MainForm", f =>
+                {
+                    var fields = Session.Field<ComboBox>(f, "fieldComboBox"); // the contact fields
+                    fields.SelectedIndex = fields.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf("Mobile Phone");
+                    var box = Session.Field<RichTextBox>(f, "templateTextBox");
+                    box.Text = "Call me on ";
+                    box.SelectionStart = box.TextLength;
+                    Session.Field<Button>(f, "insertButton").PerformClick(); // its placeholder (a hidden format) at the caret
+                    // Open and Save As can't run: their file dialogs' filters are hidden texts. The template is taken as
+                    // opened from its file, as Open leaves it.
+                    f.GetType().GetField("isNewDocument", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(f, false);
+                    f.GetType().GetField("FilePath").SetValue(f, file);
+                    Session.Field<ToolStripSplitButton>(f, "saveSplitButton").PerformButtonClick();
+                    text = box.Text;
+                    Session.Field<ToolStripButton>(f, "newButton").PerformClick();
+                    Assert.Equal("", box.Text);
+                    f.Close();
+                });
+                Assert.True(s.Click("Setup"));
+                Assert.Equal("Call me on S548", text);
+                Assert.Equal(text, File.ReadAllText(file));
+            }, Session.Account());
+        }
+
+        /// <summary>Opens the settings' alert set-up tab (on a database set up for SMS) and runs <paramref name="act"/> there.</summary>
+        private static void OnAlertTab(Session s, Action<Form, string> act)
+        {
+            s.Sender.InitialiseDatabase(out _, out _, out _);
+            s.OnForm("SettingsForm", f =>
+File.AppendAllText("/tmp/h16-order.txt", "form\n");
+            {
+                Session.Field<TabControl>(f, "mainTabs").SelectedTab = Session.Field<TabPage>(f, "advancedTab");
+                // The alert settings file: the plug-ins' data folder and the task's name (hidden texts around them).
+                string file = (string)f.GetType().GetMethod("BuildConnectionName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, null);
+                try { act(f, file); }
+                catch
+                {
+                    // A failed step must not leave the form asking to save its changes: it closes, and the test fails.
+                    f.GetType().GetField("hasPendingChanges", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(f, false);
+                    throw;
+                }
+                finally
+                {
+                    File.Delete(file);
+                    f.Close();
+                }
+            });
+            Assert.True(s.Click("Process"));
+        }
+
+        [Fact]
+        public void AlertSetUpSavesTheFilePluginExeReads()
+        {
+            Session.Run(s =>
+            {
+                IxviVex.SMS.Alert_Settings[] alerts = null;
+                OnAlertTab(s, (f, file) =>
+                {
+                    Session.Field<ToolStripMenuItem>(f, "connectMenuItem").PerformClick(); // an activity alert
+                    Session.Field<ToolStripMenuItem>(f, "syncMenuItem").PerformClick(); // a field trigger
+                    Session.Field<ToolStripMenuItem>(f, "reportMenuItem").PerformClick(); // an anniversary
+                    Session.Field<TextBox>(f, "ActPasswordBox").Text = "secret";
+                    Session.Field<ToolStripButton>(f, "deleteToolButton").PerformClick(); // save
+                    var saved = IxviVex.SMS.SMSAlerts_Settings.Load_Settings(file);
+                    Assert.Equal("Sample", saved.Act_DatabaseName);
+                    Assert.Equal("chris", saved.Act_Username);
+                    Assert.Equal("secret", saved.Act_Password);
+                    alerts = saved.Alerts.ToArray();
+                });
+                Assert.Equal(3, alerts.Length);
+                Assert.Equal(10, alerts[0].Lead_Time);
+                Assert.Equal("demo", alerts[0].SMS_Username);
+                Assert.False(string.IsNullOrEmpty(alerts[1].Trigger_FieldNames));
+                Assert.False(string.IsNullOrEmpty(alerts[2].Anniversary));
+                foreach (var alert in alerts) // the times are read as Plugin.exe reads them
+                    Assert.True(DateTime.Parse(alert.Task_StartTime) < DateTime.Parse(alert.Task_EndTime));
+            }, Session.Account());
+        }
+
+        [Fact]
+        public void AlertScheduleIsRegisteredDisabledEnabledAndDeleted()
+        {
+            Session.Run(s =>
+            {
+                string tasks = Path.Combine(s.Folder, "tasks", "tasks.xml");
+File.AppendAllText("/tmp/h16-order.txt", "L4\n");
+                Func<System.Xml.Linq.XElement> task = () => System.Xml.Linq.XDocument.Load(tasks).Root.Element("task");
+File.AppendAllText("/tmp/h16-order.txt", "L5\n");
+                var states = new System.Collections.Generic.List<string>();
+File.AppendAllText("/tmp/h16-order.txt", "L6\n");
+                OnAlertTab(s, (f, file) =>
+                {
+                    var toggle = Session.Field<Button>(f, "toggleTaskButton");
+File.AppendAllText("/tmp/h16-order.txt", "L9\n");
+                    // The button's first caption is a hidden text, so its "Create" branch never runs in the program;
+File.AppendAllText("/tmp/h16-order.txt", "L10\n");
+                    // here the caption says what the code compares it with.
+                    toggle.Text = "Create Service";
+File.AppendAllText("/tmp/h16-order.txt", "L12\n");
+                    s.OnForm("frmWindowsUser", u => ((Form)u).AcceptButton.PerformClick()); // the account the task runs as
+                    toggle.PerformClick();
+File.AppendAllText("/tmp/h16-order.txt", "L14\n");
+                    var exec = task().Element("exec");
+File.AppendAllText("/tmp/h16-order.txt", "L15\n");
+                    Assert.EndsWith("Plugin.exe\"", (string)exec.Attribute("path"));
+File.AppendAllText("/tmp/h16-order.txt", "L16\n");
+                    Assert.Equal("\"" + file + "\"", (string)exec.Attribute("arguments"));
+File.AppendAllText("/tmp/h16-order.txt", "L17\n");
+                    Assert.Equal("Monday, Tuesday, Wednesday, Thursday, Friday", (string)task().Element("weeklyTrigger").Attribute("days"));
+File.AppendAllText("/tmp/h16-order.txt", "L18\n");
+                    states.Add((string)task().Attribute("enabled"));
+File.AppendAllText("/tmp/h16-order.txt", "L19\n");
+                    toggle.PerformClick(); // disable
+                    states.Add((string)task().Attribute("enabled"));
+File.AppendAllText("/tmp/h16-order.txt", "L21\n");
+                    toggle.PerformClick(); // enable
+                    states.Add((string)task().Attribute("enabled"));
+File.AppendAllText("/tmp/h16-order.txt", "L23\n");
+                    s.Answer("OK"); // delete it?
+                    Session.Field<ToolStripMenuItem>(f, "exitMenuItem").PerformClick();
+File.AppendAllText("/tmp/h16-order.txt", "L25\n");
+                    states.Add(task() == null ? "deleted" : "kept");
+File.AppendAllText("/tmp/h16-order.txt", "L26\n");
+                });
+File.AppendAllText("/tmp/h16-order.txt", "L27\n");
+                Assert.Equal(new[] { "true", "false", "true", "deleted" }, states);
+File.AppendAllText("/tmp/h16-order.txt", "L28\n");
+            }, Session.Account());
+        }
+
+        [Fact]
+        public void SettingsCreateTheSmsContactFields()
+        {
+            Session.Run(s =>
+            {
+                s.Answer("OK"); // set up the database for SMS
+                var buttons = new System.Collections.Generic.List<Button>();
+                s.OnForm("SettingsForm", f =>
+                {
+                    foreach (string name in new[] { "createFieldButton", "clearCacheButton", "contactFieldButton" })
+                    {
+                        buttons.Add(Session.Field<Button>(f, name));
+                        buttons.Last().PerformClick();
+                    }
+                    f.Close();
+                });
+                Assert.True(s.Click("Process"));
+                // The fields' names are hidden texts (markers here).
+                var fields = s.App.ActFramework.Contacts.GetContactFieldDescriptors().ToDictionary(d => d.DisplayName, d => d.ACTFieldType);
+                Assert.Equal(Act.Framework.Database.FieldDataType.Character, fields["S96792"]);
+                Assert.Equal(Act.Framework.Database.FieldDataType.Memo, fields["S96860"]);
+                Assert.Equal(Act.Framework.Database.FieldDataType.Memo, fields["S96936"]);
+                Assert.All(buttons, b => Assert.False(b.Enabled));
+            }, Session.Account());
+        }
+
+        [Fact]
         public void SettingsValidateAndSaveAndActivationIsRefused()
         {
             Session.Run(s =>

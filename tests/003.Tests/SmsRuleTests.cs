@@ -38,6 +38,29 @@ namespace IxviVex.Tests
         }
 
         [Fact]
+        public void RepliesMatchTheirSentSmsAndOnlyAWholeStopOptsOut()
+        {
+            Session.Run(s =>
+            {
+                var sms = s.Sender;
+                sms.InitialiseDatabase(out _, out _, out _);
+                uint id = sms.generateMessageID();
+                sms.SendSingleSMS(s.Contact("Dana Whitlock"), s.App.ActFramework.PhoneManager.GetPhoneNumberFieldDescriptor("Mobile Phone"), id, "Lunch?", "", RecordHistory.FullHistoryDetails);
+                System.Func<string, string, string> reply = (from, text) =>
+                {
+                    var r = new PrinoLio_Reply(System.DateTime.Now, from, text, id, false);
+                    sms.recordReplyHistory(RecordHistory.FullHistoryDetails, ref r, out _, out Act.Framework.Contacts.Contact c, out _, out _);
+                    return c == null ? null : c.FullName;
+                };
+                Assert.Null(reply("447700900099", "Who is this?")); // another number: no match
+                Assert.Equal("Dana Whitlock", reply("447700900022", "stop please"));
+                Assert.False(sms.HasOptedOut(s.Contact("Dana Whitlock")));
+                Assert.Equal("Dana Whitlock", reply("447700900022", "STOP"));
+                Assert.True(sms.HasOptedOut(s.Contact("Dana Whitlock")));
+            }, Session.Account());
+        }
+
+        [Fact]
         public void OnlyTheTeamMayTypeFreelyWhenTheTeamExists()
         {
             Session.Run(s => Assert.True(s.Sender.CanIFreeTypeMesssages()), Session.Account()); // no team "15x175"

@@ -475,7 +475,7 @@ namespace IxviVex
             // Task_EndTime
             //
             #region Task_EndTime
-            Task_EndTime.CustomFormat = "dddd \'s\' h:mm tt";
+            Task_EndTime.CustomFormat = "h:mm tt";
             Task_EndTime.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
             Task_EndTime.Location = new System.Drawing.Point(597, 53);
             Task_EndTime.Name = "Task_EndTime";
