@@ -29,6 +29,7 @@ namespace IxviVex.Tests
         /// <summary>A session; <paramref name="settings"/> (the plug-in's settings file, XML) is written first when given.</summary>
         public Session(string settings = null, string user = null, Func<string, string> database = null)
         {
+            current = this;
             Folder = Path.Combine(Path.GetTempPath(), "003-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
             string db = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "sample.xml"));
@@ -136,6 +137,7 @@ namespace IxviVex.Tests
         }
 
         private DateTime started = DateTime.MaxValue;
+        private readonly HashSet<Form> stuck = new HashSet<Form>();
         private Form window;
 
         /// <summary>Answers the next message box with the button <paramref name="button"/> ("OK", "Yes"...).</summary>
@@ -154,7 +156,14 @@ namespace IxviVex.Tests
 
         /// <summary>Runs <paramref name="action"/> after the driver's tick (a click that opens a dialog must not run
         /// inside the tick, or the driver could not answer that dialog).</summary>
-        public static void Later(Control c, Action action) { c.BeginInvoke(action); }
+        public static void Later(Control c, Action action)
+        {
+            // Mono keeps an invoked action's exception to itself: it is recorded here, and fails the test.
+            Session s = current;
+            c.BeginInvoke((Action)(() => { try { action(); } catch (Exception ex) { s.Messages.Add("error: " + ex); } }));
+        }
+
+        private static Session current;
 
         public static string MessageText(Form f)
         {
@@ -177,11 +186,13 @@ namespace IxviVex.Tests
         {
             if (DateTime.Now - started > TimeSpan.FromSeconds(40))
             {
-                // A job that still shows a form after 40 s is stuck: its forms are closed and named.
+                // A job that still shows a form after 40 s is stuck: its forms are closed and named (a form that
+                // refuses to close is disposed).
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
                 {
                     Messages.Add("stuck: " + form.GetType().Name + " " + form.Text + " " + MessageText(form));
-                    form.Close();
+                    if (stuck.Add(form)) form.Close();
+                    else form.Dispose();
                 }
                 return;
             }
@@ -226,7 +237,7 @@ namespace IxviVex.Tests
         public static void Run(Action<Session> body, string settings = null, string user = null, Func<string, string> database = null)
         {
             Exception error = null;
-            var done = new ManualResetEvent(false); File.AppendAllText("/tmp/h16-order.txt", DateTime.Now.ToString("T") + " " + body.Method.Name + "\n"); //DBG
+            var done = new ManualResetEvent(false);
             Work.Add(() =>
             {
                 try

@@ -154,21 +154,16 @@ namespace IxviVex.Tests
         {
             s.Sender.InitialiseDatabase(out _, out _, out _);
             s.OnForm("SettingsForm", f =>
-File.AppendAllText("/tmp/h16-order.txt", "form\n");
             {
                 Session.Field<TabControl>(f, "mainTabs").SelectedTab = Session.Field<TabPage>(f, "advancedTab");
                 // The alert settings file: the plug-ins' data folder and the task's name (hidden texts around them).
                 string file = (string)f.GetType().GetMethod("BuildConnectionName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, null);
                 try { act(f, file); }
-                catch
-                {
-                    // A failed step must not leave the form asking to save its changes: it closes, and the test fails.
-                    f.GetType().GetField("hasPendingChanges", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(f, false);
-                    throw;
-                }
                 finally
                 {
                     File.Delete(file);
+                    // The form closes without asking whether to save the alert set-up again (a user's "No").
+                    f.GetType().GetField("hasPendingChanges", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(f, false);
                     f.Close();
                 }
             });
@@ -210,48 +205,30 @@ File.AppendAllText("/tmp/h16-order.txt", "form\n");
             Session.Run(s =>
             {
                 string tasks = Path.Combine(s.Folder, "tasks", "tasks.xml");
-File.AppendAllText("/tmp/h16-order.txt", "L4\n");
                 Func<System.Xml.Linq.XElement> task = () => System.Xml.Linq.XDocument.Load(tasks).Root.Element("task");
-File.AppendAllText("/tmp/h16-order.txt", "L5\n");
                 var states = new System.Collections.Generic.List<string>();
-File.AppendAllText("/tmp/h16-order.txt", "L6\n");
                 OnAlertTab(s, (f, file) =>
                 {
                     var toggle = Session.Field<Button>(f, "toggleTaskButton");
-File.AppendAllText("/tmp/h16-order.txt", "L9\n");
                     // The button's first caption is a hidden text, so its "Create" branch never runs in the program;
-File.AppendAllText("/tmp/h16-order.txt", "L10\n");
                     // here the caption says what the code compares it with.
                     toggle.Text = "Create Service";
-File.AppendAllText("/tmp/h16-order.txt", "L12\n");
                     s.OnForm("frmWindowsUser", u => ((Form)u).AcceptButton.PerformClick()); // the account the task runs as
                     toggle.PerformClick();
-File.AppendAllText("/tmp/h16-order.txt", "L14\n");
                     var exec = task().Element("exec");
-File.AppendAllText("/tmp/h16-order.txt", "L15\n");
                     Assert.EndsWith("Plugin.exe\"", (string)exec.Attribute("path"));
-File.AppendAllText("/tmp/h16-order.txt", "L16\n");
                     Assert.Equal("\"" + file + "\"", (string)exec.Attribute("arguments"));
-File.AppendAllText("/tmp/h16-order.txt", "L17\n");
                     Assert.Equal("Monday, Tuesday, Wednesday, Thursday, Friday", (string)task().Element("weeklyTrigger").Attribute("days"));
-File.AppendAllText("/tmp/h16-order.txt", "L18\n");
                     states.Add((string)task().Attribute("enabled"));
-File.AppendAllText("/tmp/h16-order.txt", "L19\n");
                     toggle.PerformClick(); // disable
                     states.Add((string)task().Attribute("enabled"));
-File.AppendAllText("/tmp/h16-order.txt", "L21\n");
                     toggle.PerformClick(); // enable
                     states.Add((string)task().Attribute("enabled"));
-File.AppendAllText("/tmp/h16-order.txt", "L23\n");
                     s.Answer("OK"); // delete it?
                     Session.Field<ToolStripMenuItem>(f, "exitMenuItem").PerformClick();
-File.AppendAllText("/tmp/h16-order.txt", "L25\n");
                     states.Add(task() == null ? "deleted" : "kept");
-File.AppendAllText("/tmp/h16-order.txt", "L26\n");
                 });
-File.AppendAllText("/tmp/h16-order.txt", "L27\n");
                 Assert.Equal(new[] { "true", "false", "true", "deleted" }, states);
-File.AppendAllText("/tmp/h16-order.txt", "L28\n");
             }, Session.Account());
         }
 
@@ -295,6 +272,10 @@ File.AppendAllText("/tmp/h16-order.txt", "L28\n");
                     Session.Field<Button>(f, "applyButton").PerformClick(); // a proxy host needs a port: nothing is saved
                     invalidKept = f.Visible && !File.ReadAllText(s.SettingsFile).Contains("proxy.example");
                     Session.Field<NumericUpDown>(f, "AmountInput").Value = 3128;
+                    Session.Field<RadioButton>(f, "smtpRadio").Checked = true; // replies e-mailed through this server
+                    Session.Field<TextBox>(f, "emailServerTextBox").Text = "smtp.ardent.example";
+                    Session.Field<NumericUpDown>(f, "ProxyPortInput").Value = 2525; // (the e-mail port)
+                    Session.Field<TextBox>(f, "LogoPathBox").Text = "reminder.txt"; // (the default template)
                     Session.Field<TextBox>(f, "usernameBox").Text = "demo";
                     s.Answer("Yes"); // activate now: the licence server refuses
                     Session.Field<Button>(f, "applyButton").PerformClick();
@@ -304,6 +285,10 @@ File.AppendAllText("/tmp/h16-order.txt", "L28\n");
                 string saved = File.ReadAllText(s.SettingsFile);
                 Assert.Contains("<Proxy_Server>proxy.example</Proxy_Server>", saved);
                 Assert.Contains("<Proxy_Port>3128</Proxy_Port>", saved);
+                Assert.Contains("<EmailViaSMTP>True</EmailViaSMTP>", saved);
+                Assert.Contains("<Email_Server>smtp.ardent.example</Email_Server>", saved);
+                Assert.Contains("<Email_Port>2525</Email_Port>", saved);
+                Assert.Contains("<DefaultTemplate>reminder.txt</DefaultTemplate>", saved);
                 Assert.False(s.Sender.Settings.Is_Activated);
                 Assert.Contains("activateSMSforACT", File.ReadAllText(Path.Combine(s.Folder, "licence", "requests.log")));
             }, Session.Account());
@@ -326,8 +311,10 @@ File.AppendAllText("/tmp/h16-order.txt", "L28\n");
             }, Session.Account(), null, db => db.Replace("<settings>", "<settings><setting name=\"Subscriber\">True</setting>"));
         }
 
+        /// <summary>The sign-up is reached and refused; the request never reaches the licence stand-in, as its Accept
+        /// header is a hidden media type (S128336), which the HTTP client refuses to send.</summary>
         [Fact]
-        public void TrialSignUpIsRefusedByTheLicenceServer()
+        public void TrialSignUpIsRefused()
         {
             Session.Run(s =>
             {
@@ -352,13 +339,20 @@ File.AppendAllText("/tmp/h16-order.txt", "L28\n");
         }
 
         [Fact]
-        public void ApiSendImmediatelyNeedsActivation()
+        public void ApiKeepsCredentialsListsTemplatesAndSendsOnlyWhenActivated()
         {
             Session.Run(s =>
             {
                 var api = new PrinoLio(s.App.ActFramework, "", "");
                 api.GetSMSCredentials(out string user, out string password);
                 Assert.Equal("demo", user);
+                api.SaveWebCredentials("web-user", "web-pw", "replies@ardent.example");
+                Assert.True(new PrinoLio(s.App.ActFramework, "", "").GetWebCredentials(out string webUser, out string webPassword, out string replyTo));
+                Assert.Equal(new[] { "web-user", "web-pw", "replies@ardent.example" }, new[] { webUser, webPassword, replyTo });
+                string templates = s.Sender.Context.templatepath + "/sms";
+                Directory.CreateDirectory(templates);
+                File.WriteAllText(Path.Combine(templates, "Reminder.rtf"), "Hello");
+                Assert.Equal(new[] { "Reminder.rtf" }, api.GetSMSTemplates().Select(f => Path.GetFileName(f.Replace('\\', '/'))));
                 Assert.Throws<PrinoLio_ActivationException>(() => api.SendSMS_Immediately(s.Contact("Chris Mallory"), "Mobile Phone", "Hi"));
                 Assert.Empty(s.Sent());
             }, Session.Account());

@@ -282,9 +282,8 @@ namespace IxviVex
                 if (isNew)
                     Directory.CreateDirectory(fldr);
 
-                // The file is rewritten but countryCodes is not reassigned on this path, so the
-                // in-memory codes come only from an earlier CSV parse.
                 File.WriteAllText(fil, sb.ToString());
+                this.countryCodes = countries;
             }
         }
 
