@@ -92,6 +92,31 @@ namespace Act.Framework
             return d == null ? null : Descriptor(d);
         }
 
+        /// <summary>A field by name; the name type says which of its names is given (any when unspecified).</summary>
+        internal FieldDefinition FindDefinition(string entity, string name, MutableEntities.FieldNameType nameType)
+        {
+            FieldDefinition d = null;
+            List<FieldDefinition> all = Store.FieldsOf(entity).ToList();
+            switch (nameType)
+            {
+                case MutableEntities.FieldNameType.Display:
+                case MutableEntities.FieldNameType.DisplayName:
+                case MutableEntities.FieldNameType.UserDescription:
+                case MutableEntities.FieldNameType.Alias:
+                    d = all.FirstOrDefault(f => nameType == MutableEntities.FieldNameType.Alias && string.Equals(f.Alias, name, StringComparison.OrdinalIgnoreCase))
+                        ?? all.FirstOrDefault(f => string.Equals(f.DisplayName, name, StringComparison.OrdinalIgnoreCase));
+                    break;
+                case MutableEntities.FieldNameType.Column:
+                case MutableEntities.FieldNameType.COLUMN_NAME:
+                case MutableEntities.FieldNameType.ColumnName:
+                case MutableEntities.FieldNameType.SqlColumnName:
+                case MutableEntities.FieldNameType.PhysicalName:
+                    d = all.FirstOrDefault(f => string.Equals(f.Column, name, StringComparison.OrdinalIgnoreCase));
+                    break;
+            }
+            return d ?? FindDefinition(entity, name);
+        }
+
         internal FieldDefinition FindDefinition(string entity, string name)
         {
             if (string.IsNullOrEmpty(name)) return null;

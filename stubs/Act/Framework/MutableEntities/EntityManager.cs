@@ -26,25 +26,7 @@ namespace Act.Framework.MutableEntities
         /// <summary>A field by name; the name type says which of its names is given (any when unspecified).</summary>
         internal TDescriptor FindDescriptor(string name, FieldNameType nameType)
         {
-            FieldDefinition d = null;
-            List<FieldDefinition> all = Framework.Store.FieldsOf(Entity).ToList();
-            switch (nameType)
-            {
-                case FieldNameType.Display:
-                case FieldNameType.DisplayName:
-                case FieldNameType.UserDescription:
-                case FieldNameType.Alias:
-                    d = all.FirstOrDefault(f => nameType == FieldNameType.Alias && string.Equals(f.Alias, name, StringComparison.OrdinalIgnoreCase))
-                        ?? all.FirstOrDefault(f => string.Equals(f.DisplayName, name, StringComparison.OrdinalIgnoreCase));
-                    break;
-                case FieldNameType.Column:
-                case FieldNameType.COLUMN_NAME:
-                case FieldNameType.ColumnName:
-                case FieldNameType.SqlColumnName:
-                    d = all.FirstOrDefault(f => string.Equals(f.Column, name, StringComparison.OrdinalIgnoreCase));
-                    break;
-            }
-            if (d == null) d = Framework.FindDefinition(Entity, name);
+            FieldDefinition d = Framework.FindDefinition(Entity, name, nameType);
             return d == null ? null : (TDescriptor)Framework.Descriptor(d);
         }
 

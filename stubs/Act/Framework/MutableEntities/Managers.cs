@@ -112,26 +112,7 @@ namespace Act.Framework.MutableEntities
         internal MutableEntityFieldDescriptor FindField(string name, FieldNameType nameType)
         {
             if (string.IsNullOrEmpty(name)) return null;
-            FieldDefinition d = null;
-            List<FieldDefinition> all = Framework.Store.FieldsOf(Entity).ToList();
-            switch (nameType)
-            {
-                case FieldNameType.Display:
-                case FieldNameType.DisplayName:
-                case FieldNameType.UserDescription:
-                case FieldNameType.Alias:
-                    d = all.FirstOrDefault(f => nameType == FieldNameType.Alias && string.Equals(f.Alias, name, StringComparison.OrdinalIgnoreCase))
-                        ?? all.FirstOrDefault(f => string.Equals(f.DisplayName, name, StringComparison.OrdinalIgnoreCase));
-                    break;
-                case FieldNameType.Column:
-                case FieldNameType.COLUMN_NAME:
-                case FieldNameType.ColumnName:
-                case FieldNameType.SqlColumnName:
-                case FieldNameType.PhysicalName:
-                    d = all.FirstOrDefault(f => string.Equals(f.Column, name, StringComparison.OrdinalIgnoreCase));
-                    break;
-            }
-            if (d == null) d = Framework.FindDefinition(Entity, name);
+            FieldDefinition d = Framework.FindDefinition(Entity, name, nameType);
             return d == null ? null : Framework.Descriptor(d) as MutableEntityFieldDescriptor;
         }
     }
