@@ -17,8 +17,6 @@ namespace IxviVex
         public new Users Users;
         public new PickLists PickLists;
 
-        public ActFramework actfwk { get { return Framework; } }
-
         public ActLibrary(ActFramework framework) : base(framework)
         {
             Plugin = new Assembly();

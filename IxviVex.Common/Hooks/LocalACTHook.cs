@@ -22,8 +22,6 @@ namespace IxviVex.Hooks
 
         public LocalACTHook() { timer.Tick += (s, e) => Poll(); }
 
-        public bool IsInstalled { get { return timer.Enabled; } }
-
         public void Install()
         {
             known.Clear();

@@ -10,7 +10,7 @@ namespace DevComponents.DotNetBar
     public enum eImagePosition { Left, Right, Top, Bottom }
 
     /// <summary>How a button shows its image and text.</summary>
-    public enum eButtonStyle { Default, TextOnlyAlways, ImageAndText }
+    public enum eButtonStyle { ImageAndText }
 
     /// <summary>A docking area at the edge of a window; its controls are the bars docked in it.</summary>
     public partial class DockSite : Panel

@@ -11,32 +11,15 @@ using System.Web.Script.Serialization;
 
 namespace Stubs.EmailApi
 {
-	public class EmailApiServer
+	public class EmailApiServer : LocalServer
 	{
-		private HttpHost host;
-		private string data;
-
 		public static int Main(string[] args)
 		{
 			var server = new EmailApiServer();
 			return HttpHost.Run(args, "EmailApi", server.Start, server.Stop);
 		}
 
-		/// <summary>Listens on the prefix (e.g. http://127.0.0.1:8093/) and keeps the mails in dataFolder.</summary>
-		public void Start(string prefix, string dataFolder)
-		{
-			data = dataFolder;
-			Directory.CreateDirectory(data);
-			host = new HttpHost(prefix, Handle);
-		}
-
-		public void Stop()
-		{
-			host?.Stop();
-			host = null;
-		}
-
-		private void Handle(HttpListenerContext context)
+		protected override void Handle(HttpListenerContext context)
 		{
 			string authorization = context.Request.Headers["Authorization"] ?? "";
 			if (context.Request.HttpMethod != "POST" || !authorization.StartsWith("Basic "))

@@ -43,7 +43,6 @@ namespace NpjBrfBvflTis5LpTjx
     {
         public static string WBPbIhuf66(int id) { return HiddenStrings.Marker.For(id); }
         public static string Get(int id) { return HiddenStrings.Marker.For(id); }
-        public static string GetString(int id) { return HiddenStrings.Marker.For(id); }
     }
 }
 

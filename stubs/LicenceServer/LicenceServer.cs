@@ -18,13 +18,10 @@ using System.Xml.Serialization;
 
 namespace Stubs.LicenceServer
 {
-	public class LicenceServer
+	public class LicenceServer : LocalServer
 	{
 		private static readonly XNamespace Ns = "http://tempuri.org/";
 		private const string Refusal = "Refused: this licence server grants no activation, registration, subscription or trial.";
-
-		private HttpHost host;
-		private string data;
 
 		public static int Main(string[] args)
 		{
@@ -32,21 +29,7 @@ namespace Stubs.LicenceServer
 			return HttpHost.Run(args, "LicenceServer", server.Start, server.Stop);
 		}
 
-		/// <summary>Listens on the prefix (e.g. http://127.0.0.1:8092/) and logs the requests in dataFolder.</summary>
-		public void Start(string prefix, string dataFolder)
-		{
-			data = dataFolder;
-			Directory.CreateDirectory(data);
-			host = new HttpHost(prefix, Handle);
-		}
-
-		public void Stop()
-		{
-			host?.Stop();
-			host = null;
-		}
-
-		private void Handle(HttpListenerContext context)
+		protected override void Handle(HttpListenerContext context)
 		{
 			string body = HttpHost.ReadBody(context);
 			string action = HttpHost.SoapAction(context);

@@ -17,9 +17,8 @@ using Newtonsoft.Json.Linq;
 
 namespace Stubs.PlacesServer
 {
-	public class PlacesServer
+	public class PlacesServer : LocalServer
 	{
-		private HttpHost host;
 		private List<JObject> places = new List<JObject>();
 
 		/// <summary>The requests answered (path and query), in order.</summary>
@@ -31,20 +30,13 @@ namespace Stubs.PlacesServer
 			return HttpHost.Run(args, "PlacesServer", server.Start, server.Stop);
 		}
 
-		/// <summary>Listens on the prefix (e.g. http://127.0.0.1:8093/) and answers from the places in dataFile.</summary>
-		public void Start(string prefix, string dataFile)
+		/// <summary>Reads the places of the data file (places.json).</summary>
+		protected override void Open()
 		{
-			places = JArray.Parse(File.ReadAllText(dataFile)).Cast<JObject>().ToList();
-			host = new HttpHost(prefix, Handle);
+			places = JArray.Parse(File.ReadAllText(data)).Cast<JObject>().ToList();
 		}
 
-		public void Stop()
-		{
-			host?.Stop();
-			host = null;
-		}
-
-		private void Handle(HttpListenerContext context)
+		protected override void Handle(HttpListenerContext context)
 		{
 			string path = context.Request.Url.AbsolutePath;
 			var query = context.Request.QueryString;

@@ -20,12 +20,9 @@ using System.Xml.Linq;
 
 namespace Stubs.SmsGateway
 {
-	public class GatewayServer
+	public class GatewayServer : LocalServer
 	{
 		private static readonly XNamespace Ns = "http://xml.m4u.com.au/2009";
-
-		private HttpHost host;
-		private string data;
 
 		public static int Main(string[] args)
 		{
@@ -33,23 +30,9 @@ namespace Stubs.SmsGateway
 			return HttpHost.Run(args, "SmsGateway", server.Start, server.Stop);
 		}
 
-		/// <summary>Listens on the prefix (e.g. http://127.0.0.1:8091/) and keeps its files in dataFolder.</summary>
-		public void Start(string prefix, string dataFolder)
-		{
-			data = dataFolder;
-			Directory.CreateDirectory(data);
-			host = new HttpHost(prefix, Handle);
-		}
-
-		public void Stop()
-		{
-			host?.Stop();
-			host = null;
-		}
-
 		private string FileIn(string name) => Path.Combine(data, name);
 
-		private void Handle(HttpListenerContext context)
+		protected override void Handle(HttpListenerContext context)
 		{
 			XElement operation = HttpHost.ReadSoapOperation(HttpHost.ReadBody(context));
 			string name = operation.Name.LocalName;

@@ -1,6 +1,7 @@
-// Shared by the local stand-in servers (SmsGateway, LicenceServer, EmailApi; the other two link this file): an
+// Shared by the local stand-in servers (SmsGateway; LicenceServer, EmailApi and PlacesServer link this file): an
 // HttpListener on 127.0.0.1 that hands each request to the server's handler, one at a time; the SOAP 1.1 envelope
-// helpers; and the command line "--port N --data FOLDER" (stops on Ctrl+C or when standard input closes).
+// helpers; the command line "--port N --data FOLDER" (stops on Ctrl+C or when standard input closes); and the
+// servers' common start and stop (LocalServer).
 using System;
 using System.IO;
 using System.Linq;
@@ -11,6 +12,32 @@ using System.Xml.Linq;
 
 namespace Stubs
 {
+	/// <summary>A local server: its Main runs it from the command line, tests start and stop it in-process.</summary>
+	public abstract class LocalServer
+	{
+		private HttpHost host;
+		protected string data;
+
+		/// <summary>Listens on the prefix (e.g. http://127.0.0.1:8091/) with the data folder (PlacesServer: data file).</summary>
+		public void Start(string prefix, string data)
+		{
+			this.data = data;
+			Open();
+			host = new HttpHost(prefix, Handle);
+		}
+
+		public void Stop()
+		{
+			host?.Stop();
+			host = null;
+		}
+
+		/// <summary>Makes the data folder where the server keeps its files.</summary>
+		protected virtual void Open() { Directory.CreateDirectory(data); }
+
+		protected abstract void Handle(HttpListenerContext context);
+	}
+
 	internal class HttpHost
 	{
 		public static readonly XNamespace SoapNs = "http://schemas.xmlsoap.org/soap/envelope/";

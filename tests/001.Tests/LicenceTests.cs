@@ -5,7 +5,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Microsoft.Win32;
 using Xunit;
 using State = IxviVex.License.License.eLicenseState;
 
@@ -40,7 +39,7 @@ namespace IxviVex.Tests
                 });
                 Assert.Contains("Subscription.php", File.ReadAllText(Path.Combine(data, "requests.log")));
             }
-            finally { server.Stop(); }
+            finally { server.Stop(); if (Directory.Exists(data)) Directory.Delete(data, true); }
         }
 
         [Fact]
@@ -94,42 +93,27 @@ namespace IxviVex.Tests
         [Fact]
         public void TheTrialRunsThirtyDaysFromTheFirstStartAndAnUnverifiedSubscriptionFileDoesNotReplaceIt()
         {
-            // The first start as the trial keeps it (Mono's registry drops a key with its last value: a new handle each time).
-            Func<object, object> firstStart = set =>
-            {
-                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\TrialInformation"))
-                {
-                    if (set == null) key.DeleteValue("FirstTimeOpen", false);
-                    else if (!(set is bool)) key.SetValue("FirstTimeOpen", set);
-                    return key.GetValue("FirstTimeOpen");
-                }
-            };
-            object saved = firstStart(true);
             Session.Run(s =>
             {
                 object checker = Activator.CreateInstance(typeof(ActPlugin).Assembly.GetType("Licensing.SubscriptionChecker"), new ActClass2(s.App), "Quote merge", "");
                 string subscription = (string)Session.Field(checker, "subscriptionFilePath");
                 Func<int?, string> check = daysAgo =>
                 {
-                    firstStart(daysAgo == null ? null : DateTime.Today.AddDays(-daysAgo.Value).ToOADate().ToString());
+                    Session.TrialStart = daysAgo == null ? null : DateTime.Today.AddDays(-daysAgo.Value).ToOADate().ToString();
                     bool passed = (bool)Session.Call(checker, "CheckSubscription", false, null);
                     return passed + " " + checker.GetType().GetField("SubscriptionStatus").GetValue(checker) + " " + Session.Call(checker, "DaysRemaining");
                 };
                 try
                 {
                     Assert.Equal("True valid_trial 30", check(null));
-                    Assert.NotNull(firstStart(true));
+                    Assert.NotNull(Session.TrialStart); // the first start is kept
                     Assert.Equal("True valid_trial 20", check(10));
                     Assert.Equal("False expired_trial ", check(30));
                     Assert.Equal("False expired_trial ", check(-1)); // a first start in the future: the clock was turned back
                     File.WriteAllText(subscription, "activation-token");
                     Assert.Equal("False expired_trial ", check(40));
                 }
-                finally
-                {
-                    File.Delete(subscription);
-                    firstStart(saved);
-                }
+                finally { File.Delete(subscription); }
             });
         }
     }

@@ -20,18 +20,14 @@ namespace IxviVex.Tests
                 var opportunity = s.App.ActFramework.Opportunities.GetOpportunities(null).First(o => o.GetContacts(null).Count > 0);
                 s.App.ShowView(new Act.UI.ActView("Opportunities"));
                 s.App.SelectRecord(opportunity);
-                s.On(f =>
+                Dialog(s, f =>
                 {
-                    if (!(f is frmMailMerge2)) return false;
-                    Session.Find<CheckBox>(f, "chkEmail").Checked = false;
                     Session.Find<CheckBox>(f, "chkDocument").Checked = true;
                     Session.Find<TextBox>(f, "txtTemplate").Text = Path.Combine(s.Templates, "Quote.docx");
                     Session.Find<RadioButton>(f, "rbWord").Checked = true;
                     Session.Find<CheckBox>(f, "chkAttach").Checked = true;
                     Session.Find<ComboBox>(f, "cmbHistoryType").Text = "Document Attached";
                     Session.Find<CheckBox>(f, "chkOpen").Checked = true; // Mono opens no document: quietly passed over
-                    Session.Find<Button>(f, "btnOK").PerformClick();
-                    return true;
                 });
 
                 Assert.True(s.Click(Menu + "|WordMerge"), string.Join(" | ", s.Messages));
@@ -132,27 +128,44 @@ namespace IxviVex.Tests
         }
 
         [Fact]
-        public void CreatesANewTemplateWithTheMergeFieldPicker()
+        public void CreatesANewTemplateAndEditsItWithTheMergeFieldPicker()
         {
             // The picker names the built-in entities and their field lists by hidden texts (markers that do not
             // match each other), so the field is picked from a custom table, whose names the database holds.
             Session.Run(s =>
             {
-                Assert.True(s.Click(Menu + "|WordMerge|NewTemplate"));
-
-                Form picker = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "MergeFieldForm");
-                var fields = (ComboBox)Session.Field(picker, "FieldCmbBx");
-                ((ComboBox)Session.Field(picker, "EntityCmbBx")).SelectedItem = "Quotes";
-                fields.SelectedIndex = fields.Items.Cast<System.ComponentModel.PropertyDescriptor>().ToList().FindIndex(f => f.DisplayName == "Total");
-                ((Button)Session.Field(picker, "Insrt")).PerformClick();
-
-                // The user saves the new document in Word, then closes the picker.
                 string file = Path.Combine(s.Folder, "New template.docx");
-                Session.Call(((WordClass)Session.Field(picker, "page")).doc, "SaveAs", new object[] { file }.Concat(new object[15]).ToArray());
-                picker.Close();
+                // In the picker: the Quotes table's Total inserted at Word's selection; the user saves in Word and
+                // closes the picker.
+                Action pick = () =>
+                {
+                    Form picker = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "MergeFieldForm");
+                    var fields = (ComboBox)Session.Field(picker, "FieldCmbBx");
+                    ((ComboBox)Session.Field(picker, "EntityCmbBx")).SelectedItem = "Quotes";
+                    fields.SelectedIndex = fields.Items.Cast<System.ComponentModel.PropertyDescriptor>().ToList().FindIndex(f => f.DisplayName == "Total");
+                    ((Button)Session.Field(picker, "Insrt")).PerformClick();
+                    Session.Call(((WordClass)Session.Field(picker, "page")).doc, "SaveAs", new object[] { file }.Concat(new object[15]).ToArray());
+                    picker.Close();
+                };
+
+                Assert.True(s.Click(Menu + "|WordMerge|NewTemplate"));
+                pick();
+                Assert.Matches(@"^\{ DOCVARIABLE \S*QUOTE\S*TOTAL \}$", File.ReadAllText(file));
+
+                // Edit: the template chosen in the open-file dialog, a second field inserted.
+                s.On(f =>
+                {
+                    if (f.GetType().Name != "DialogForm") return false;
+                    object dialog = Session.Field(f, "owner");
+                    ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog)).Text = file;
+                    ((Button)typeof(FileDialog).GetField("openSaveButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog)).PerformClick();
+                    return true;
+                });
+                Assert.True(s.Click(Menu + "|WordMerge|EditTemplate"));
+                pick();
 
                 Assert.True(s.Messages.Count == 0, string.Join(" | ", s.Messages));
-                Assert.Matches(@"^\{ DOCVARIABLE \S*QUOTE\S*TOTAL \}$", File.ReadAllText(file));
+                Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(file), @"\{ DOCVARIABLE \S*QUOTE\S*TOTAL \}").Count);
             }, db => db.Replace("</fields>", "<field entity=\"Quote\" table=\"QUOTE\" column=\"TOTAL\" display=\"Total\" type=\"Currency\"/></fields>")
                 .Replace("<records>", "<records><record entity=\"CustomEntity\" id=\"" + Guid.NewGuid() + "\"><value column=\"NAME\">Quote</value><value column=\"DISPLAYNAME\">Quotes</value></record>"));
         }

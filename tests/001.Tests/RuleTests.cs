@@ -11,7 +11,7 @@ namespace IxviVex.Tests
     public class RuleTests
     {
         [Fact]
-        public void PlainTextPreferencesKeepTheWholeHistoryTypeAndTheirDefaults()
+        public void PlainTextPreferencesKeepTheWholeHistoryTypeAndAMissingFileGivesTheDefaults()
         {
             string file = Path.GetTempFileName();
             File.WriteAllText(file, "# comment\nHistoryType=Document Attached\nTaxRate=12.5\nFilenameTemplate_Contact=Q {Contact.Contact}\nQuote for you\n");
@@ -23,15 +23,11 @@ namespace IxviVex.Tests
             Assert.Equal("Q {Contact.Contact}", settings.FilenameTemplate_Contact);
             Assert.Equal("Quote for you", settings.EmailSubject);
             Assert.True(settings.MergeToPDF);
-        }
 
-        [Fact]
-        public void MissingPreferencesFileGivesTheDefaults()
-        {
-            var settings = new Quotes4Act_Settings(Path.Combine(Path.GetTempPath(), "no-such-preferences"));
-            Assert.Null(settings.HistoryType);
-            Assert.Equal(10m, settings.TaxRate);
-            Assert.Equal("Todo", settings.ActivityType);
+            var defaults = new Quotes4Act_Settings(file);
+            Assert.Null(defaults.HistoryType);
+            Assert.Equal(10m, defaults.TaxRate);
+            Assert.Equal("Todo", defaults.ActivityType);
         }
 
         [Fact]

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Act.UI;
+using Microsoft.Win32;
 
 // One host session at a time: the host and Windows Forms keep state per process.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -21,6 +22,7 @@ namespace IxviVex.Tests
         public readonly List<string> Messages = new List<string>();
         private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
         private readonly List<Func<Form, bool>> handlers = new List<Func<Form, bool>>();
+        private readonly string trialBefore;
 
         public Session(Func<string, string> database = null)
         {
@@ -42,9 +44,24 @@ namespace IxviVex.Tests
             Environment.SetEnvironmentVariable("USERPROFILE", Folder);
             Environment.SetEnvironmentVariable("OUTLOOK_OUTBOX", Path.Combine(Folder, "outbox"));
             Environment.SetEnvironmentVariable("OUTLOOK_DRAFTS", Path.Combine(Folder, "drafts"));
+            // The plug-in's first start, as on a machine where it never ran (the machine's own value comes back after).
+            trialBefore = TrialStart;
+            TrialStart = null;
             timer.Tick += (s, e) => Answer();
             timer.Start();
             App = ActHost.Host.Start(Path.Combine(Folder, "sample.xml"), typeof(ActPlugin));
+        }
+
+        /// <summary>HKCU\SOFTWARE\TrialInformation FirstTimeOpen, the trial's first day (OADate) as the plug-in keeps it,
+        /// or null. A new handle each time: Mono's registry drops a key with its last value.</summary>
+        public static string TrialStart
+        {
+            get { using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\TrialInformation")) return key.GetValue("FirstTimeOpen") as string; }
+            set
+            {
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\TrialInformation"))
+                    if (value == null) key.DeleteValue("FirstTimeOpen", false); else key.SetValue("FirstTimeOpen", value);
+            }
         }
 
         public string Templates { get { return Path.Combine(Folder, "sample-workgroup", "Plugins", "Templates"); } }
@@ -105,6 +122,7 @@ namespace IxviVex.Tests
         {
             timer.Stop();
             try { ActHost.Host.Close(App); } catch { }
+            TrialStart = trialBefore;
             try { Directory.Delete(Folder, true); } catch { }
         }
 

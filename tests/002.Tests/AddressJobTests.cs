@@ -172,7 +172,7 @@ namespace IxviVex.Tests
                     Assert.Equal(subscription_status.valid_trial, s.Sub.Sub_Status);
                 });
             }
-            finally { server.Stop(); Directory.Delete(data, true); }
+            finally { server.Stop(); if (Directory.Exists(data)) Directory.Delete(data, true); }
         }
 
         [Theory]

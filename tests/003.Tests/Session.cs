@@ -102,6 +102,17 @@ namespace IxviVex.Tests
                 .Select(h => (h.HistoryType == null ? "" : h.HistoryType.Name) + ": " + h.Regarding + " | " + h.Details).ToList();
         }
 
+        /// <summary>Sends <paramref name="text"/> to the contact's mobile phone through the plug-in's sender, on the
+        /// database set up for SMS; gives the gateway's id of the message (the id a reply names in replies.txt).</summary>
+        public string SendSms(string fullName, string text, string replyTo, out uint id)
+        {
+            Sender.InitialiseDatabase(out _, out _, out _);
+            id = Sender.generateMessageID();
+            var mobile = App.ActFramework.PhoneManager.GetPhoneNumberFieldDescriptor("Mobile Phone");
+            Xunit.Assert.True(Sender.SendSingleSMS(Contact(fullName), mobile, id, text, replyTo, RecordHistory.FullHistoryDetails), string.Join(";", Messages));
+            return (string)System.Xml.Linq.XDocument.Load(Path.Combine(Sms, "sent.xml")).Root.Elements().Last().Attribute("uid");
+        }
+
         public Act.Framework.Contacts.Contact Contact(string fullName)
         {
             return App.ActFramework.Contacts.GetContacts(null).Cast<Act.Framework.Contacts.Contact>().Single(c => c.FullName == fullName);

@@ -23,6 +23,11 @@ namespace IxviVex.Tests
                     Session.Field<Button>(f, "btnSend").PerformClick();
                 });
                 Assert.True(s.Click("SMS"));
+                // The set-up made the SMS activity type with its history types.
+                var sms = s.App.ActFramework.Activities.GetActivityTypes().Single(t => t.Name == "SMS");
+                var types = s.App.ActFramework.Histories.GetHistoryTypes(sms, false, true).Select(h => h.Name).ToList();
+                Assert.Contains("Sent SMS", types);
+                Assert.Contains("SMS Reply", types);
                 Assert.Equal(new[] { "447700900018: Hello {Contact}" }, s.Sent());
                 Assert.Contains(s.Histories("Chris Mallory"), h => h.StartsWith("Sent SMS"));
             }, Session.Account());
@@ -63,14 +68,8 @@ namespace IxviVex.Tests
             {
                 Session.Run(s =>
                 {
-                    var sender = s.Sender;
-                    sender.InitialiseDatabase(out _, out _, out _);
-                    var chris = s.Contact("Chris Mallory");
-                    var mobile = s.App.ActFramework.PhoneManager.GetPhoneNumberFieldDescriptor("Mobile Phone");
                     // The reply address names a group ("{{Sales;"): the reply then goes to the sending user's e-mail.
-                    bool ok = sender.SendSingleSMS(chris, mobile, sender.generateMessageID(), "Can you come?", "{{Sales;", RecordHistory.FullHistoryDetails);
-                    Assert.True(ok, string.Join(";", s.Messages) + string.Join(";", s.Sent()));
-                    string uid = (string)System.Xml.Linq.XDocument.Load(Path.Combine(s.Sms, "sent.xml")).Root.Elements().Single().Attribute("uid");
+                    string uid = s.SendSms("Chris Mallory", "Can you come?", "{{Sales;", out _);
                     File.WriteAllText(Path.Combine(s.Sms, "replies.txt"), "447700900018\tStop\t" + uid + "\n");
                     DataGridView grid = null;
                     s.OnForm("RepliesForm", f =>
@@ -82,7 +81,7 @@ namespace IxviVex.Tests
                     Assert.True(s.Click("Report"));
                     Assert.Equal(1, grid.Rows.Count);
                     Assert.Equal("Stop", grid.Rows[0].Cells[4].Value);
-                    Assert.True(sender.HasOptedOut(s.Contact("Chris Mallory")));
+                    Assert.True(s.Sender.HasOptedOut(s.Contact("Chris Mallory")));
                     Assert.Contains(s.Histories("Chris Mallory"), h => h.StartsWith("SMS Reply") && h.Contains("Stop"));
                     Assert.True(s.WaitFor(() => Directory.Exists(Path.Combine(mail, "new")) && Directory.GetFiles(Path.Combine(mail, "new")).Length > 0), "the reply was not e-mailed");
                     string forwarded = File.ReadAllText(Directory.GetFiles(Path.Combine(mail, "new"))[0]);
@@ -106,10 +105,7 @@ namespace IxviVex.Tests
                 var timer = Session.Field<System.Timers.Timer>(sender, "myTimer"); // started at logon, for 1 minute
                 Assert.True(timer.Enabled);
                 Assert.Equal(60000, timer.Interval);
-                sender.InitialiseDatabase(out _, out _, out _);
-                var mobile = s.App.ActFramework.PhoneManager.GetPhoneNumberFieldDescriptor("Mobile Phone");
-                sender.SendSingleSMS(s.Contact("Dana Whitlock"), mobile, sender.generateMessageID(), "Lunch?", "", RecordHistory.FullHistoryDetails);
-                string uid = (string)System.Xml.Linq.XDocument.Load(Path.Combine(s.Sms, "sent.xml")).Root.Elements().Single().Attribute("uid");
+                string uid = s.SendSms("Dana Whitlock", "Lunch?", "", out _);
                 File.WriteAllText(Path.Combine(s.Sms, "replies.txt"), "447700900022\tYes please\t" + uid + "\n");
                 timer.Interval = 100; // the next tick now, not in a minute
                 Assert.True(s.WaitFor(() => s.Histories("Dana Whitlock").Any(h => h.StartsWith("SMS Reply") && h.Contains("Yes please"))));

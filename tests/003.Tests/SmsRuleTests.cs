@@ -43,9 +43,7 @@ namespace IxviVex.Tests
             Session.Run(s =>
             {
                 var sms = s.Sender;
-                sms.InitialiseDatabase(out _, out _, out _);
-                uint id = sms.generateMessageID();
-                sms.SendSingleSMS(s.Contact("Dana Whitlock"), s.App.ActFramework.PhoneManager.GetPhoneNumberFieldDescriptor("Mobile Phone"), id, "Lunch?", "", RecordHistory.FullHistoryDetails);
+                s.SendSms("Dana Whitlock", "Lunch?", "", out uint id);
                 System.Func<string, string, string> reply = (from, text) =>
                 {
                     var r = new PrinoLio_Reply(System.DateTime.Now, from, text, id, false);
@@ -75,29 +73,23 @@ namespace IxviVex.Tests
             Session.Run(s =>
             {
                 var sms = s.Sender;
-                sms.Settings.Proxy_Server = "proxy.example";
-                sms.Settings.Proxy_Port = 3128;
-                sms.Settings.EmailViaSMTP = true;
-                sms.Settings.Email_Port = 2525;
-                sms.Settings.DefaultCountry = 61;
-                sms.Settings.IncludeCountryCode = false;
-                sms.Settings.trialToken = "t-1";
-                sms.Settings.AutoCheck4Replies = true;
-                sms.Settings.AutoCheck4RepliesWaitMinutes = 7;
+                var set = sms.Settings;
+                set.Proxy_Server = "proxy.example";
+                set.Proxy_Port = 3128;
+                set.EmailViaSMTP = true;
+                set.Email_Port = 2525;
+                set.DefaultCountry = 61;
+                set.IncludeCountryCode = false;
+                set.trialToken = "t-1";
+                set.AutoCheck4Replies = true;
+                set.AutoCheck4RepliesWaitMinutes = 7;
                 string file = Path.Combine(s.Folder, "round.xml");
                 sms.writeXmlConfiguration(file);
+                sms.Settings = new PrinoLio_Settings();
                 sms.readXmlConfiguration(file);
-                Assert.Equal("demo", sms.Settings.Username);
-                Assert.Equal("pw", sms.Settings.Password);
-                Assert.Equal("proxy.example", sms.Settings.Proxy_Server);
-                Assert.Equal(3128, sms.Settings.Proxy_Port);
-                Assert.True(sms.Settings.EmailViaSMTP);
-                Assert.Equal(2525, sms.Settings.Email_Port);
-                Assert.Equal(61, sms.Settings.DefaultCountry);
-                Assert.False(sms.Settings.IncludeCountryCode);
-                Assert.Equal("t-1", sms.Settings.trialToken);
-                Assert.True(sms.Settings.AutoCheck4Replies);
-                Assert.Equal(7, sms.Settings.AutoCheck4RepliesWaitMinutes);
+                set = sms.Settings;
+                Assert.Equal("demo pw proxy.example 3128 True 2525 61 False t-1 True 7", string.Join(" ", set.Username, set.Password, set.Proxy_Server,
+                    set.Proxy_Port, set.EmailViaSMTP, set.Email_Port, set.DefaultCountry, set.IncludeCountryCode, set.trialToken, set.AutoCheck4Replies, set.AutoCheck4RepliesWaitMinutes));
             }, Session.Account());
         }
     }

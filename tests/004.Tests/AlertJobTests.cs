@@ -1,6 +1,6 @@
 // The jobs of the SMS alert program (004 Plugin.exe), each run as a user runs it: mono Plugin.exe <settings> [flags],
-// against a copy of Data/alerts-db.xml, the stand-in SMS gateway (127.0.0.1:8091) and e-mail API (127.0.0.1:8093)
-// that Plugin.exe.config names.
+// against a copy of Data/alerts-db.xml, the stand-in SMS gateway and e-mail API that Plugin.exe.config names (on free
+// ports in the tests' copy of the program).
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -12,9 +12,11 @@ using Xunit;
 
 namespace IxviVex.Tests
 {
+    /// <summary>The stand-in servers on free ports, and a copy of the program whose Plugin.exe.config names them.</summary>
     public sealed class Servers : IDisposable
     {
         public readonly string Root = Path.Combine(Path.GetTempPath(), "004tests-" + Guid.NewGuid().ToString("N"));
+        public readonly string Program;
         private readonly GatewayServer gateway = new GatewayServer();
         private readonly EmailApiServer email = new EmailApiServer();
 
@@ -23,14 +25,28 @@ namespace IxviVex.Tests
             Directory.CreateDirectory(Path.Combine(Root, "sms"));
             File.WriteAllText(Path.Combine(Root, "sms", "accounts.xml"),
                 "<accounts><account userId=\"demo\" password=\"pw\" type=\"prepaid\" creditLimit=\"100\" creditRemaining=\"100\"/></accounts>");
-            gateway.Start("http://127.0.0.1:8091/", Path.Combine(Root, "sms"));
-            email.Start("http://127.0.0.1:8093/", Path.Combine(Root, "email"));
+            string bin = Directory.CreateDirectory(Path.Combine(Root, "bin")).FullName, sms = Address(), mail = Address();
+            foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory)) File.Copy(f, Path.Combine(bin, Path.GetFileName(f)));
+            Program = Path.Combine(bin, "Plugin.exe");
+            File.WriteAllText(Program + ".config", File.ReadAllText(Program + ".config").Replace("http://127.0.0.1:8091/", sms).Replace("http://127.0.0.1:8093/", mail));
+            gateway.Start(sms, Path.Combine(Root, "sms"));
+            email.Start(mail, Path.Combine(Root, "email"));
+        }
+
+        private static string Address()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return "http://127.0.0.1:" + port + "/";
         }
 
         public void Dispose()
         {
             gateway.Stop();
             email.Stop();
+            try { Directory.Delete(Root, true); } catch (IOException) { }
         }
     }
 
@@ -76,7 +92,7 @@ namespace IxviVex.Tests
 
         private int Run(out string output, params string[] args)
         {
-            var info = new ProcessStartInfo("mono", string.Join(" ", new[] { "\"" + Path.Combine(Bin, "Plugin.exe") + "\"" }.Concat(args.Select(a => "\"" + a + "\""))))
+            var info = new ProcessStartInfo("mono", string.Join(" ", new[] { "\"" + servers.Program + "\"" }.Concat(args.Select(a => "\"" + a + "\""))))
             {
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = work,
             };
@@ -90,19 +106,15 @@ namespace IxviVex.Tests
             }
         }
 
-        /// <summary>The recipients of the messages that the gateway got since the test began.</summary>
-        private string[] SentTo(Func<string[]> run)
+        /// <summary>Runs Plugin.exe (exit 0), and gives the recipients of the messages that the gateway got in that run.</summary>
+        private string[] Sent(params string[] args)
         {
             string file = Path.Combine(servers.Root, "sms", "sent.xml");
             Func<XElement[]> sent = () => File.Exists(file) ? XDocument.Load(file).Root.Elements("message").ToArray() : new XElement[0];
             int before = sent().Length;
-            run();
+            string o;
+            Assert.Equal(0, Run(out o, args));
             return sent().Skip(before).Select(m => (string)m.Attribute("recipient")).ToArray();
-        }
-
-        private string[] Sent(params string[] args)
-        {
-            return SentTo(() => { string o; Assert.Equal(0, Run(out o, args)); return null; });
         }
 
         private XDocument Database { get { return XDocument.Load(Path.Combine(work, "alerts-db.xml")); } }
@@ -194,8 +206,11 @@ namespace IxviVex.Tests
         [Fact]
         public void TheWindowIsGivenInTheUsersTimeZone()
         {
-            // A window of an hour around the time it is now in a zone 10 hours from here (5 when that is near midnight).
-            int hours = Enumerable.Range(0, 3).Select(i => new[] { 10, -10, 5 }[i]).First(h => Math.Abs((DateTime.UtcNow.AddHours(h).TimeOfDay - TimeSpan.FromHours(12)).TotalHours) < 11);
+            // A window of an hour around the time it is now in the zone furthest from here whose date is today's (the
+            // program puts the window on today's date) and whose time is an hour or more from its midnight.
+            double here = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalHours;
+            int hours = Enumerable.Range(-12, 27).Where(h => DateTime.UtcNow.AddHours(h).Date == DateTime.Today && DateTime.UtcNow.AddHours(h).Hour >= 1 && DateTime.UtcNow.AddHours(h).Hour < 23)
+                .OrderByDescending(h => Math.Abs(h - here)).First();
             DateTime there = DateTime.UtcNow.AddHours(hours);
             string zone = "Etc/GMT" + (hours > 0 ? "-" : "+") + Math.Abs(hours);
             string window = "<Task_StartTime>" + there.AddMinutes(-30).ToString("HH:mm") + "</Task_StartTime><Task_EndTime>" + there.AddMinutes(30).ToString("HH:mm") + "</Task_EndTime><User_Timezone>" + zone + "</User_Timezone>";

@@ -1,5 +1,5 @@
 // The rules that the alert jobs rest on: when a date field has its anniversary, when the next run of the alert task
-// falls (the end of the span that an activity alert covers), and how a phone number is written for the gateway.
+// falls (the end of the span that an activity alert covers), and how a stored phone number is written for the gateway.
 using System;
 using System.IO;
 using System.Reflection;
@@ -60,15 +60,15 @@ namespace IxviVex.Tests
             Assert.Equal(DateTime.Parse("2024-03-02 08:00"), NextRun("2024-03-01 16:30", 60, "2024-03-01 08:00", "2024-03-01 17:00", false));
         }
 
+        /// <summary>A number stored with its country code, as the alert database keeps them, keeps or loses it (numbers
+        /// without a code, and a default country, are 003's SmsRuleTests: the same method).</summary>
         [Theory]
-        [InlineData("+44 7700 900001", 44, null, true, "447700900001")]
-        [InlineData("+44 7700 900001", 44, null, false, "07700900001")]
-        [InlineData("0412 345 678", 0, 61, true, "61412345678")]
-        [InlineData("412 345 678", 0, 61, false, "0412345678")]
-        public void PhoneNumberForTheGateway(string raw, int countryCode, int? defaultCountry, bool includeCountryCode, string expected)
+        [InlineData(true, "447700900001")]
+        [InlineData(false, "07700900001")]
+        public void PhoneNumberForTheGateway(bool includeCountryCode, string expected)
         {
             var sender = (ActClass_SMS)FormatterServices.GetUninitializedObject(Type.GetType("IxviVex.ActClass_SMS_MessageMedia_SOAP, Plugin", true));
-            Assert.Equal(expected, sender.formatPhoneNumber(new PhoneNumber(raw, raw, null, countryCode), defaultCountry, includeCountryCode));
+            Assert.Equal(expected, sender.formatPhoneNumber(new PhoneNumber("+44 7700 900001", "+44 7700 900001", null, 44), null, includeCountryCode));
         }
     }
 }

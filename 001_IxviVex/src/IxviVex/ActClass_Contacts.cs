@@ -9,6 +9,7 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using IxviVex.Properties;
 using Act.Shared.Collections;
+using Act.Shared.Licensing;
 using Act.Shared.Utilities;
 using Act.Framework;
 using Act.Framework.Activities;
@@ -22,6 +23,8 @@ using Act.Framework.Users;
 using Act.UI;
 using Act.UI.Email;
 using Act.UI.Core;
+using IxviVex.Forms;
+using IxviVex.API;
 using IxviVex.License;
 using Act.Framework.Phones;
 using System.Runtime.CompilerServices;
@@ -1049,7 +1052,7 @@ namespace IxviVex
 			ContactFieldDescriptor contactFieldDescriptor = getFieldDescriptor(_FieldName);
 			return ((object)contactFieldDescriptor != null) ? framework.Lookups.LookupContactsReplace(new Criteria[1]
 			{
-				new Criteria(LogicalOperator.None, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.Equals, _FieldValue)
+				new Criteria(LogicalOperator.End, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.EqualTo, _FieldValue)
 			}, true, true).GetContacts(SortBy_ContactName) : null;
 		}
 
@@ -1059,7 +1062,7 @@ namespace IxviVex
 			ContactFieldDescriptor contactFieldDescriptor = getFieldDescriptor(_FieldName);
 			return ((object)contactFieldDescriptor != null) ? framework.Lookups.LookupContactsReplace(new Criteria[1]
 			{
-				new Criteria(LogicalOperator.None, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.Equals, _FieldValue)
+				new Criteria(LogicalOperator.End, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.EqualTo, _FieldValue)
 			}, true, true).GetContacts(new SortCriteria[1]
 			{
 				new SortCriteria(getFieldDescriptor(_SortByFieldName), ListSortDirection.Ascending)
@@ -1072,7 +1075,7 @@ namespace IxviVex
 			ContactFieldDescriptor contactFieldDescriptor = getFieldDescriptor(_FieldName);
 			return ((object)contactFieldDescriptor != null) ? framework.Lookups.LookupContactsReplace(new Criteria[1]
 			{
-				new Criteria(LogicalOperator.None, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.Contains, _FieldValue)
+				new Criteria(LogicalOperator.End, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.Contains, _FieldValue)
 			}, true, true).GetContacts(SortBy_ContactName) : null;
 		}
 
@@ -1083,7 +1086,7 @@ namespace IxviVex
 			// returns null without querying.
 			return ((object)_FD != null && !string.IsNullOrEmpty(_FieldValue.ToString())) ? framework.Lookups.LookupContactsReplace(new Criteria[1]
 			{
-				new Criteria(LogicalOperator.None, 0, 0, framework.Lookups.GetCriteriaColumn(_FD), OperatorEnum.Equals, _FieldValue)
+				new Criteria(LogicalOperator.End, 0, 0, framework.Lookups.GetCriteriaColumn(_FD), OperatorEnum.EqualTo, _FieldValue)
 			}, true, true).GetContacts(SortBy_ContactName) : null;
 		}
 
@@ -1110,7 +1113,7 @@ namespace IxviVex
 			{
 				criteria = new Criteria[1]
 				{
-					new Criteria(LogicalOperator.None, 0, 0, criteriaColumn, OperatorEnum.Equals, _FromDate.ToShortDateString())
+					new Criteria(LogicalOperator.End, 0, 0, criteriaColumn, OperatorEnum.EqualTo, _FromDate.ToShortDateString())
 				};
 			}
 			else
@@ -1121,13 +1124,13 @@ namespace IxviVex
 						0,
 						0,
 						criteriaColumn,
-						OperatorEnum.GreaterThanOrEqual,
+						OperatorEnum.GreaterOrEqualTo,
 						_FromDate.ToShortDateString()),
-					new Criteria(LogicalOperator.None,
+					new Criteria(LogicalOperator.End,
 						0,
 						0,
 						criteriaColumn,
-						OperatorEnum.LessThanOrEqual,
+						OperatorEnum.LessOrEqualTo,
 						_ToDate.ToShortDateString())
 				};
 			}
@@ -1150,14 +1153,14 @@ namespace IxviVex
 						0,
 						0,
 						framework.Lookups.GetCriteriaColumn(contactFieldDescriptor2),
-						OperatorEnum.Equals,
+						OperatorEnum.EqualTo,
 						_CompanyName),
 					new Criteria(
-						LogicalOperator.None,
+						LogicalOperator.End,
 						0,
 						0,
 						framework.Lookups.GetCriteriaColumn(contactFieldDescriptor),
-						OperatorEnum.Equals,
+						OperatorEnum.EqualTo,
 						_ContactName)
 				}, true, true).GetContacts(SortBy_ContactName);
 				return contactList;
@@ -1187,7 +1190,7 @@ namespace IxviVex
 			ContactFieldDescriptor contactFieldDescriptor = getFieldDescriptor(StringDecoder.Strings.Get(4508));
 			return ((object)contactFieldDescriptor != null) ? framework.Lookups.LookupContactsReplace(new Criteria[1]
 			{
-				new Criteria(LogicalOperator.None, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.GreaterThanOrEqual, _EditDate.ToString(StringDecoder.Strings.Get(4534)))
+				new Criteria(LogicalOperator.End, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.GreaterOrEqualTo, _EditDate.ToString(StringDecoder.Strings.Get(4534)))
 			}, true, true).GetContacts(new SortCriteria[1]
 			{
 				new SortCriteria(contactFieldDescriptor, ListSortDirection.Ascending)
@@ -1200,7 +1203,7 @@ namespace IxviVex
 			ContactFieldDescriptor contactFieldDescriptor = getFieldDescriptor(StringDecoder.Strings.Get(4574));
 			return (((object)contactFieldDescriptor != null) ? true : false) ? framework.Lookups.LookupContactsReplace(new Criteria[1]
 			{
-				new Criteria(LogicalOperator.None, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.GreaterThanOrEqual, _EditDate.ToString())
+				new Criteria(LogicalOperator.End, 0, 0, framework.Lookups.GetCriteriaColumn(contactFieldDescriptor), OperatorEnum.GreaterOrEqualTo, _EditDate.ToString())
 			}, true, true).GetContacts(SortBy_ContactName) : null;
 		}
 

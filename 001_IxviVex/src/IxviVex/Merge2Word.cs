@@ -185,8 +185,8 @@ namespace IxviVex
                 {
                     string mTag = DIRECTORY.Name;
                     // The URN is the parent URN plus the folder name with spaces turned into
-                    // underscores and hyphens removed. Example: "ADMIN:TOOLBAR" with "Price
-                    // Lists-2" gives "ADMIN:TOOLBARPrice_Lists2". Two sibling folders that differ
+                    // underscores and hyphens removed. Example: "Quotes4act!.urn/" with "Price
+                    // Lists-2" gives "Quotes4act!.urn/Price_Lists2". Two sibling folders that differ
                     // only by these characters would get the same URN.
                     string mName = URNBUILD + DIRECTORY.Name.Replace(@" ", "_").Replace(@"-", "");
                     actContext.UserInterface.new_MenuItem(mName, mTag, mTag, null, false);

@@ -2,7 +2,6 @@
 // maintenance) as the plug-ins reach them through ActApplication. Called members only.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows.Forms;
 using Act.Framework.Contacts;
 using Act.UI.Correspondence;
@@ -81,14 +80,6 @@ namespace Act.UI
 
         public event AdjunctQuoteClickHandler OnAdjunctQuoteClick;
         public event QuoteGenerationCompleteHandler OnQuoteGenerationComplete;
-
-        /// <summary>Host side: the user clicks "create quote". Returns true when a plug-in took it over (cancelled
-        /// the built-in quote, which the host does not have).</summary>
-        public bool ClickQuote()
-        {
-            AdjunctQuoteClickHandler handlers = OnAdjunctQuoteClick;
-            return handlers != null && handlers.GetInvocationList().Cast<AdjunctQuoteClickHandler>().Aggregate(false, (cancel, h) => h() || cancel);
-        }
     }
 
     /// <summary>Database maintenance from the user interface.</summary>

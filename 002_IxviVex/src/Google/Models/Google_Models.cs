@@ -8,7 +8,6 @@ namespace IxviVex.Google.Models
     public class Structured_Formatting
     {
         public string main_text { get; set; }
-        public string secondary_text { get; set; }
     }
 
     /// <summary>One autocomplete suggestion.</summary>
@@ -17,7 +16,6 @@ namespace IxviVex.Google.Models
         public string description { get; set; }
         public string place_id { get; set; }
         public Structured_Formatting structured_formatting { get; set; }
-        public List<string> types { get; set; }
         public override string ToString() { return description; }
     }
 
@@ -42,11 +40,7 @@ namespace IxviVex.Google.Models
     /// <summary>A place: a place-details result or a geocoding result.</summary>
     public class Place
     {
-        public string place_id { get; set; }
-        public string name { get; set; }
-        public string formatted_address { get; set; }
         public string formatted_phone_number { get; set; }
-        public string international_phone_number { get; set; }
         public string website { get; set; }
         public List<Address_Component> address_components { get; set; }
         public Geometry geometry { get; set; }

@@ -238,8 +238,6 @@ namespace Act.Framework.Activities
             if (contact != null && !Items.Contains(contact)) Items.Add(contact);
         }
 
-        public void Remove(Contact contact) { Items.Remove(contact); }
-
         public void Clear() { Items.Clear(); }
 
         public IEnumerator<ActivityContact> GetEnumerator() { return Items.Select(c => new ActivityContact(c)).GetEnumerator(); }

@@ -49,8 +49,6 @@ namespace Act.Framework.CustomEntities
 
         public void SetContacts(ContactList contacts) { SetParents(ContactManager.EntityName, contacts); }
         public void SetCompanies(CompanyList companies) { SetParents(CompanyManager.EntityName, companies); }
-        public void SetGroups(GroupList groups) { SetParents(GroupManager.EntityName, groups); }
-        public void SetOpportunities(OpportunityList opportunities) { SetParents(OpportunityManager.EntityName, opportunities); }
         public void ClearContacts() { SetParents(ContactManager.EntityName, null); }
     }
 

@@ -99,7 +99,7 @@ namespace Act.Framework.Database
         public readonly List<FieldDefinition> Fields = new List<FieldDefinition>();
         public readonly List<Record> Records = new List<Record>();
         public readonly List<Link> Links = new List<Link>();
-        /// <summary>Named lists of plain items (pick lists' items are records of entity "PickListItem").</summary>
+        /// <summary>The database's settings by name (settings/setting elements), e.g. SchemaVersion, Subscriber.</summary>
         public readonly Dictionary<string, string> Settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public IEnumerable<FieldDefinition> FieldsOf(string entity)
@@ -171,13 +171,6 @@ namespace Act.Framework.Database
         public void RemoveLink(string kind, Guid from, Guid to)
         {
             Links.RemoveAll(l => l.Kind == kind && l.From == from && l.To == to);
-        }
-
-        public FieldDefinition AddField(string entity, string table, string column, string displayName, FieldDataType type)
-        {
-            FieldDefinition f = new FieldDefinition { Entity = entity, Table = table, Column = column, DisplayName = displayName, Type = type, IsCustom = true };
-            Fields.Add(f);
-            return f;
         }
 
         // ---- the file --------------------------------------------------------------------------------

@@ -99,7 +99,6 @@ namespace Act.Framework.Database
 
         public int Count { get { return items.Count; } }
 
-        public bool Contains(FieldProperty property) { return this[property] != null; }
 
         public IEnumerator<FieldDescriptorAttribute> GetEnumerator() { return items.Select(a => a.Value).GetEnumerator(); }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
@@ -147,7 +146,6 @@ namespace Act.Framework.Database
         public string ColumnName { get { return Definition.Column; } }
         public string TableName { get { return Definition.Table; } }
         public string Table { get { return Definition.Table; } }
-        public string RealName { get { return Definition.Name; } }
         public string Alias { get { return Definition.Alias; } }
         public FieldDataType ACTFieldType { get { return Definition.Type; } }
         public bool IsCustom { get { return Definition.IsCustom; } }

@@ -172,8 +172,6 @@ namespace Act.Framework.Histories
         /// <summary>The activity that this history cleared (empty when none).</summary>
         public Guid ActivityClearedId { get { return Record.GetGuid("ACTIVITYCLEAREDID"); } }
 
-        public Guid CreateUserID { get { return Record.GetGuid("CREATEUSERID"); } }
-
         /// <summary>The user who manages the history.</summary>
         public Guid ManageUserID { get { return Record.GetGuid("MANAGEUSERID"); } set { Record.Set("MANAGEUSERID", value); } }
 
@@ -214,36 +212,14 @@ namespace Act.Framework.Histories
             Framework.Store.Store(Record);
         }
 
-        public void Delete() { Framework.Store.Remove(Record); }
 
         public override string ToString() { return Regarding; }
     }
 
     /// <summary>A list of histories.</summary>
-    public partial class HistoryList : IEnumerable<History>, IList
+    public partial class HistoryList : System.Collections.ObjectModel.ReadOnlyCollection<History>
     {
-        internal readonly List<History> Items;
-        internal HistoryList(IEnumerable<History> items) { Items = items.ToList(); }
-
-        public int Count { get { return Items.Count; } }
-        public History this[int index] { get { return Items[index]; } }
-
-        public IEnumerator<History> GetEnumerator() { return Items.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return Items.GetEnumerator(); }
-
-        object IList.this[int index] { get { return Items[index]; } set { throw new NotSupportedException(); } }
-        bool IList.IsReadOnly { get { return true; } }
-        bool IList.IsFixedSize { get { return true; } }
-        int IList.Add(object value) { throw new NotSupportedException(); }
-        void IList.Clear() { throw new NotSupportedException(); }
-        bool IList.Contains(object value) { return Items.Contains(value as History); }
-        int IList.IndexOf(object value) { return Items.IndexOf(value as History); }
-        void IList.Insert(int index, object value) { throw new NotSupportedException(); }
-        void IList.Remove(object value) { throw new NotSupportedException(); }
-        void IList.RemoveAt(int index) { throw new NotSupportedException(); }
-        bool ICollection.IsSynchronized { get { return false; } }
-        object ICollection.SyncRoot { get { return Items; } }
-        void ICollection.CopyTo(Array array, int index) { ((ICollection)Items).CopyTo(array, index); }
+        internal HistoryList(IEnumerable<History> items) : base(items.ToList()) { }
     }
 
     /// <summary>Reaches the histories and history types of the database.</summary>

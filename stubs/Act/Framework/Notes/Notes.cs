@@ -78,7 +78,6 @@ namespace Act.Framework.Notes
 
         public Guid ID { get { return Record.ID; } }
         public string NoteText { get { return Record.GetString("NOTETEXT"); } set { Record.Set("NOTETEXT", value); } }
-        public DateTime NoteDate { get { return Record.GetDate("NOTEDATE") ?? DateTime.MinValue; } set { Record.Set("NOTEDATE", value); } }
 
         /// <summary>Stores the note, stamping its edit date.</summary>
         public void Update()

@@ -43,8 +43,6 @@ namespace Act.Framework.Opportunities
 
         internal override Opportunity Wrap(Record record) { return new Opportunity(Framework, record); }
 
-        public OpportunityFieldDescriptor[] GetOpportunityFieldDescriptors() { return AllDescriptors(); }
-
         /// <summary>The fields of the given types.</summary>
         public OpportunityFieldDescriptor[] GetOpportunityFieldDescriptors(FieldDataType[] types) { return AllDescriptors().Where(f => types != null && types.Contains(f.ACTFieldType)).ToArray(); }
 
@@ -57,9 +55,6 @@ namespace Act.Framework.Opportunities
         public OpportunityList GetOpportunitiesByID(SortCriteria[] sort, params Guid[] ids) { return new OpportunityList(FetchByID(sort, ids)); }
 
         public OpportunityList GetOpportunityAsOpportunityList(Opportunity item) { return new OpportunityList(item == null ? new Opportunity[0] : new[] { item }); }
-
-        /// <summary>A new opportunity; it is stored when it is updated.</summary>
-        public Opportunity CreateOpportunity() { return Wrap(NewRecord()); }
     }
 }
 

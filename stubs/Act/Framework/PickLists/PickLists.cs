@@ -44,7 +44,6 @@ namespace Act.Framework.PickLists
         public PickListItem this[int index] { get { return (PickListItem)InnerList[index]; } }
         public void Add(PickListItem item) { if (item != null) InnerList.Add(item); }
         public bool Contains(PickListItem item) { return InnerList.Contains(item); }
-        public void Remove(PickListItem item) { InnerList.Remove(item); }
 
         /// <summary>The item whose value is the text (without case when <paramref name="ignoreCase"/>); null when none is.</summary>
         public PickListItem FindByStringValue(string value, bool ignoreCase)

@@ -24,8 +24,6 @@ namespace Act.UI.Core
         }
 
         internal void Add(CommandBar bar) { bars.Add(bar); }
-
-        internal IEnumerable<CommandBar> Bars { get { return bars; } }
     }
 
     /// <summary>A menu bar or tool bar.</summary>
