@@ -110,7 +110,7 @@ namespace IxviVex.Tests
                 timer.Interval = 100; // the next tick now, not in a minute
                 Assert.True(s.WaitFor(() => s.Histories("Dana Whitlock").Any(h => h.StartsWith("SMS Reply") && h.Contains("Yes please"))));
                 Assert.True(s.WaitFor(() => File.Exists(Path.Combine(s.Sms, "confirmed.txt"))));
-                Assert.True(timer.Enabled); // restarted for the next check
+                Assert.True(s.WaitFor(() => timer.Enabled)); // restarted for the next check (once the tick's handler ends)
             }, Session.Account("<Site Check4Replies=\"True\"><Check4RepliesWaitMinutes>1</Check4RepliesWaitMinutes></Site>"));
         }
 
