@@ -18,6 +18,9 @@ namespace IxviVex.Tests
             var server = new Stubs.LicenceServer.LicenceServer();
             string data = Path.Combine(Path.GetTempPath(), "001-licence-" + System.Guid.NewGuid().ToString("N"));
             server.Start("http://127.0.0.1:8092/", data);
+            // Under Mono a library's application settings come from the program's (the test host's) config file.
+            var settings = (System.Configuration.ApplicationSettingsBase)typeof(ActPlugin).Assembly.GetType("IxviVex.Properties.Settings").GetProperty("Default").GetValue(null, null);
+            settings["SubscriptionServiceUrl"] = "http://127.0.0.1:8092";
             try
             {
                 Session.Run(s =>

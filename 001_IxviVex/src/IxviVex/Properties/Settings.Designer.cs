@@ -25,7 +25,7 @@ namespace IxviVex.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8092")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Act")]
         public string SubscriptionServiceUrl {
             get {
                 return ((string)(this["SubscriptionServiceUrl"]));
