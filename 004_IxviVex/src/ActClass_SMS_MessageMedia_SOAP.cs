@@ -544,9 +544,9 @@ namespace IxviVex
 
                         else
                         {
-                            _Log += string.Format("{0} - {1} has opted out of receiving SMS messages.{2}", c.FullName, c.Company, Environment.NewLine);
-                            // The error history says why nothing was sent.
-                            AddHistoryEntry(c, "Opted out", string.Format("{0} - {1} has opted out of receiving SMS messages.{2}", c.FullName, c.Company, ""));
+                            string optedOut = string.Format("{0} - {1} has opted out of receiving SMS messages.", c.FullName, c.Company);
+                            _Log += optedOut + Environment.NewLine;
+                            AddHistoryEntry(c, "Opted out", optedOut); // the error history says why nothing was sent
                         }
                     }
 
@@ -719,9 +719,9 @@ namespace IxviVex
 
                         else
                         {
-                            _Log += string.Format("{0} - {1} has opted out of receiving SMS messages.{2}", c.FullName, c.Company, Environment.NewLine);
-                            // The error history says why nothing was sent.
-                            AddHistoryEntry(c, "Opted out", string.Format("{0} - {1} has opted out of receiving SMS messages.{2}", c.FullName, c.Company, ""));
+                            string optedOut = string.Format("{0} - {1} has opted out of receiving SMS messages.", c.FullName, c.Company);
+                            _Log += optedOut + Environment.NewLine;
+                            AddHistoryEntry(c, "Opted out", optedOut); // the error history says why nothing was sent
                         }
                     }
 
@@ -890,9 +890,9 @@ namespace IxviVex
 
                         else
                         {
-                            _Log += string.Format("Recipient '{0}' - {1} has opted out of receiving SMS messages{2}", c.FullName, c.Company, Environment.NewLine);
-                            // The error history says why nothing was sent.
-                            AddHistoryEntry(c, "Opted out", string.Format("Recipient '{0}' - {1} has opted out of receiving SMS messages{2}", c.FullName, c.Company, ""));
+                            string optedOut = string.Format("Recipient '{0}' - {1} has opted out of receiving SMS messages", c.FullName, c.Company);
+                            _Log += optedOut + Environment.NewLine;
+                            AddHistoryEntry(c, "Opted out", optedOut); // the error history says why nothing was sent
                         }
                     }
 
@@ -1050,9 +1050,9 @@ namespace IxviVex
 
                         else
                         {
-                            _Log += string.Format("Recipient '{0}' - {1} has opted out of receiving SMS messages{2}", c.FullName, c.Company, Environment.NewLine);
-                            // The error history says why nothing was sent.
-                            AddHistoryEntry(c, "Opted out", string.Format("Recipient '{0}' - {1} has opted out of receiving SMS messages{2}", c.FullName, c.Company, ""));
+                            string optedOut = string.Format("Recipient '{0}' - {1} has opted out of receiving SMS messages", c.FullName, c.Company);
+                            _Log += optedOut + Environment.NewLine;
+                            AddHistoryEntry(c, "Opted out", optedOut); // the error history says why nothing was sent
                         }
                     }
 
