@@ -53,7 +53,12 @@ namespace IxviVex.Tests
                     f.Save();
                 });
                 s.Run("mnu_ConfigureAddresses", "");
+                // Reopened, the dialog shows the saved language, and OK untouched keeps it.
+                string shown = null;
+                s.On<frmConfiguration>(f => { shown = Convert.ToString(f.cboLanguage.SelectedItem); f.Save(); });
+                s.Run("mnu_ConfigureAddresses", "");
 
+                Assert.Equal("German", shown);
                 Assert.Equal("de", s.Adr.google.language);
                 var again = new Addresses4act(s.Ui, s.Sub);
                 Assert.Equal("de", again.settings.Language_Code);

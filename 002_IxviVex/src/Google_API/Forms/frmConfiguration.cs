@@ -36,8 +36,6 @@ namespace IxviVex.Google_API.Forms
 
             var languages = CultureInfo.GetCultures(CultureTypes.NeutralCultures).Where(c => c.TwoLetterISOLanguageName.Length == 2 && c.Name.Length == 2)
                 .OrderBy(c => c.EnglishName).Select(c => new Language { Name = c.EnglishName, Code = c.TwoLetterISOLanguageName }).ToList();
-            cboLanguage.DataSource = languages;
-            cboLanguage.SelectedItem = languages.FirstOrDefault(l => l.Code == Settings.Language_Code);
             chkShortNames.Checked = Settings.Use_Short_Name_Results;
             Show_Mappings();
 
@@ -59,6 +57,9 @@ namespace IxviVex.Google_API.Forms
             Controls.Add(top);
             Controls.Add(bottom);
             CancelButton = cancel;
+            // Bound once it stands on the form, so that the box keeps the saved language as its selection.
+            cboLanguage.DataSource = languages;
+            cboLanguage.SelectedItem = languages.FirstOrDefault(l => l.Code == Settings.Language_Code);
         }
 
         private class Language
