@@ -34,7 +34,7 @@ namespace IxviVex.Tests
             Session.Run(() => new Session(), s =>
             {
                 Assert.Contains(ActHost.Host.Plugins(s.App), p => p is IxviVex.Hooks.Events);
-                Assert.Contains(s.Messages, m => m.Contains("CreateMenuItem"));
+                Assert.Contains(s.Messages, m => m.Contains("GetParentURN"));
                 Assert.Null(s.Get<Addresses4act>("adr4act"));
                 ActHost.Host.Close(s.App);
                 Assert.Empty(s.App.HandlerErrors);

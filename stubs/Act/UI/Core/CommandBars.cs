@@ -17,10 +17,15 @@ namespace Act.UI.Core
     {
         private readonly List<CommandBar> bars = new List<CommandBar>();
 
-        /// <summary>The bar of that name, or null when there is none.</summary>
+        /// <summary>The bar of that name, or null when there is none. The menu bar also answers to "Menu" (002 asks
+        /// for it by that name, 001 and 003 by "Menu Bar").</summary>
         public CommandBar this[string name]
         {
-            get { return bars.FirstOrDefault(b => string.Equals(b.Name, name, StringComparison.Ordinal)); }
+            get
+            {
+                if (name == "Menu") name = ActApplication.MenuBarName;
+                return bars.FirstOrDefault(b => string.Equals(b.Name, name, StringComparison.Ordinal));
+            }
         }
 
         internal void Add(CommandBar bar) { bars.Add(bar); }
