@@ -38,7 +38,8 @@ namespace IxviVex.Tests
             File.WriteAllText(Path.Combine(Folder, "sample.xml"), db);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "appdata"));
             Environment.SetEnvironmentVariable("TASKSCHEDULER_DIR", Path.Combine(Folder, "tasks"));
-            // The reply address file is named by a hidden text: under the markers it is "S43432" in the working folder.
+            // The reply address file is named by a hidden text: under the markers it is "S43432" in the working folder
+            // (the README's set-up writes it too; the settings file holds no reply address).
             Environment.CurrentDirectory = Folder;
             File.WriteAllText(Path.Combine(Folder, "S43432"), "chris.mallory@ardent.example");
             if (settings != null)

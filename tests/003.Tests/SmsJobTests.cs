@@ -29,7 +29,8 @@ namespace IxviVex.Tests
                 Assert.Contains("Sent SMS", types);
                 Assert.Contains("SMS Reply", types);
                 Assert.Equal(new[] { "447700900018: Hello {Contact}" }, s.Sent());
-                Assert.Contains(s.Histories("Chris Mallory"), h => h.StartsWith("Sent SMS"));
+                // The reply address is the one the README's set-up writes in the reply-address file (S43432).
+                Assert.Contains(s.Histories("Chris Mallory"), h => h.StartsWith("Sent SMS") && h.Contains("(chris.mallory@ardent.example)"));
             }, Session.Account());
         }
 
