@@ -13,15 +13,16 @@ namespace IxviVex.Tests
         const string Menu = "Quotes4act!.urn/IxviVex";
 
         [Fact]
-        public void MergesTheCurrentOpportunityIntoATemplateAndAttachesTheDocumentToAHistory()
+        public void MergesTheCurrentOpportunityAndThenTheCurrentLookupIntoATemplateAndAttachesTheDocumentsToHistories()
         {
             Session.Run(s =>
             {
                 var opportunity = s.App.ActFramework.Opportunities.GetOpportunities(null).First(o => o.GetContacts(null).Count > 0);
                 s.App.ShowView(new Act.UI.ActView("Opportunities"));
                 s.App.SelectRecord(opportunity);
-                Dialog(s, f =>
+                Action<bool> quote = lookup => Dialog(s, f =>
                 {
+                    Session.Find<RadioButton>(f, lookup ? "rbCurrentLookup" : "rbCurrentRecord").Checked = true;
                     Session.Find<CheckBox>(f, "chkDocument").Checked = true;
                     Session.Find<TextBox>(f, "txtTemplate").Text = Path.Combine(s.Templates, "Quote.docx");
                     Session.Find<RadioButton>(f, "rbWord").Checked = true;
@@ -29,15 +30,28 @@ namespace IxviVex.Tests
                     Session.Find<ComboBox>(f, "cmbHistoryType").Text = "Document Attached";
                     Session.Find<CheckBox>(f, "chkOpen").Checked = true; // Mono opens no document: quietly passed over
                 });
+                Func<string[]> merged = () => s.App.ActFramework.Histories.GetHistories(null, (Act.Framework.IFilterCriteria[])null)
+                    .Where(h => h.Attachment != null).Select(h => h.Attachment.FileName).ToArray();
 
+                quote(false);
                 Assert.True(s.Click(Menu + "|WordMerge"), string.Join(" | ", s.Messages));
 
                 Assert.True(s.Messages.Count == 0, string.Join(" | ", s.Messages));
-                History history = s.App.ActFramework.Histories.GetHistories(null, (Act.Framework.IFilterCriteria[])null).Single(h => h.Attachment != null);
-                string merged = File.ReadAllText(history.Attachment.FileName);
-                Assert.Contains(opportunity.Name, merged);
-                Assert.Contains(opportunity.GetContacts(null)[0].FullName, merged);
-                Assert.EndsWith(".docx", history.Attachment.FileName);
+                string document = File.ReadAllText(merged().Single());
+                Assert.Contains(opportunity.Name, document);
+                Assert.Contains(opportunity.GetContacts(null)[0].FullName, document);
+                Assert.EndsWith(".docx", merged().Single());
+
+                // The current lookup: a document and a history for each of its opportunities.
+                string[] before = merged();
+                quote(true);
+                Assert.True(s.Click(Menu + "|WordMerge"), string.Join(" | ", s.Messages));
+
+                Assert.True(s.Messages.Count == 0, string.Join(" | ", s.Messages));
+                var documents = merged().Except(before).Select(File.ReadAllText).ToList();
+                var lookup = s.App.ApplicationState.CurrentOpportunityList;
+                Assert.Equal(lookup.Count, documents.Count);
+                foreach (var o in lookup) Assert.Single(documents, d => d.Contains(o.Name));
             });
         }
 

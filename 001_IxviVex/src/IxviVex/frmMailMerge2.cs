@@ -287,7 +287,7 @@ namespace IxviVex
             }
         }
 
-        /// <summary>The records to list: the current record of the view and its linked records, or the view's lookup.</summary>
+        /// <summary>The records to list: the current record of the view and its linked records, or the view's lookup, every record of it checked.</summary>
         private void FillRecords()
         {
             foreach (var l in new[] { lstContacts, lstCompanies, lstGroups, lstOpportunities }) l.Items.Clear();
@@ -305,10 +305,10 @@ namespace IxviVex
             }
             if (rbCurrentLookup.Checked && subEntity == null && state != null)
             {
-                if (primary is Contact) Fill(lstContacts, state.CurrentContactList.Cast<MutableEntity>(), primary);
-                else if (primary is Company) Fill(lstCompanies, state.CurrentCompanyList.Cast<MutableEntity>(), primary);
-                else if (primary is Group) Fill(lstGroups, state.CurrentGroupList.Cast<MutableEntity>(), primary);
-                else if (primary is Opportunity) Fill(lstOpportunities, state.CurrentOpportunityList.Cast<MutableEntity>(), primary);
+                if (primary is Contact) Fill(lstContacts, state.CurrentContactList.Cast<MutableEntity>(), null);
+                else if (primary is Company) Fill(lstCompanies, state.CurrentCompanyList.Cast<MutableEntity>(), null);
+                else if (primary is Group) Fill(lstGroups, state.CurrentGroupList.Cast<MutableEntity>(), null);
+                else if (primary is Opportunity) Fill(lstOpportunities, state.CurrentOpportunityList.Cast<MutableEntity>(), null);
                 return;
             }
             if (primary is Contact)

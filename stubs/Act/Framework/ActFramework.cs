@@ -92,7 +92,8 @@ namespace Act.Framework
             return d == null ? null : Descriptor(d);
         }
 
-        /// <summary>A field by name; the name type says which of its names is given (any when unspecified).</summary>
+        /// <summary>A field by name; the name type says which of its names is given (an internal name is "_" and the
+        /// column, e.g. "_CreateDate"; any when unspecified).</summary>
         internal FieldDefinition FindDefinition(string entity, string name, MutableEntities.FieldNameType nameType)
         {
             FieldDefinition d = null;
@@ -112,6 +113,9 @@ namespace Act.Framework
                 case MutableEntities.FieldNameType.SqlColumnName:
                 case MutableEntities.FieldNameType.PhysicalName:
                     d = all.FirstOrDefault(f => string.Equals(f.Column, name, StringComparison.OrdinalIgnoreCase));
+                    break;
+                case MutableEntities.FieldNameType.InternalField:
+                    d = all.FirstOrDefault(f => string.Equals("_" + f.Column, name, StringComparison.OrdinalIgnoreCase));
                     break;
             }
             return d ?? FindDefinition(entity, name);
