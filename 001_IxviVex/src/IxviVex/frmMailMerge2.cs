@@ -99,7 +99,9 @@ namespace IxviVex
             chkInvoices.Visible = CustomFunctionatlity.FenlaVia_Enabled;
 
             var records = new GroupBox { Text = "Records", Location = new Point(8, 8), Size = new Size(420, 500) };
-            records.Controls.Add(Flow(rbCurrentRecord, rbCurrentLookup));
+            var choice = Flow(rbCurrentRecord, rbCurrentLookup);
+            choice.Location = new Point(8, 14);
+            records.Controls.Add(choice);
             AddList(records, "Contacts", lstContacts, 40);
             AddList(records, "Companies", lstCompanies, 155);
             AddList(records, "Groups", lstGroups, 270);
@@ -151,7 +153,7 @@ namespace IxviVex
 
         private static FlowLayoutPanel Flow(params Control[] controls)
         {
-            var f = new FlowLayoutPanel { AutoSize = true, WrapContents = false, Margin = new Padding(0) };
+            var f = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Margin = new Padding(0) };
             f.Controls.AddRange(controls);
             return f;
         }
@@ -356,6 +358,7 @@ namespace IxviVex
         {
             foreach (var item in items)
                 list.Items.Add(item, current == null || item.ID == current.ID);
+            list.Invalidate(); // Mono draws the last item's check only when the list is redrawn
         }
 
         private Guid[] Checked(CheckedListBox list)
