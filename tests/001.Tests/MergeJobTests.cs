@@ -114,6 +114,7 @@ namespace IxviVex.Tests
                     Session.Find<ComboBox>(f, "cmbActivityType").Text = "Call";
                     Session.Find<TextBox>(f, "txtRegarding").Text = "Follow up the quote";
                     Session.Find<TextBox>(f, "txtStartsIn").Text = "2 Days";
+                    Session.Find<ComboBox>(f, "cmbScheduledFor").SelectedItem = "pat"; // the other user, picked from the list
                 });
 
                 Assert.True(s.Click(Menu + "|WordMerge"));
@@ -122,6 +123,7 @@ namespace IxviVex.Tests
                 var activities = s.App.ActFramework.Activities.GetActivitiesForContact(null, null, contact, Act.Framework.Activities.FirstInstanceRestriction.None);
                 var activity = activities.Cast<Act.Framework.Activities.Activity>().Single(a => a.Regarding == "Follow up the quote");
                 Assert.Equal(DateTime.Today.AddDays(2), activity.StartTime.Date);
+                Assert.Equal(s.App.ActFramework.Users.GetUser("pat").ID, activity.ScheduledForUserId);
             });
         }
 

@@ -141,7 +141,7 @@ namespace IxviVex
 
             cmbPriority.Items.AddRange(new object[] { "Low", "Normal", "High" });
             cmbScheduledFor.Items.Add("Current User");
-            try { cmbScheduledFor.Items.AddRange(actContext.Framework.Users.Users.Select(u => (object)u.DisplayName).ToArray()); } catch { }
+            try { cmbScheduledFor.Items.AddRange(actContext.Framework.Users.Users.Select(u => (object)u.UserLogOn).ToArray()); } catch { }
             try { cmbHistoryType.Items.AddRange(actContext.Framework.Histories.GetHistoryTypes(null, false).Select(t => (object)t.Name).ToArray()); } catch { }
             try { cmbActivityType.Items.AddRange(actContext.Framework.Activities.GetActivityTypes().Select(t => (object)t.Name).ToArray()); } catch { }
             ShowSettings(Settings);
