@@ -46,6 +46,7 @@ namespace IxviVex.Trial_Subsciption.Forms
             chkContinue = new CheckBox { Name = "chkContinue", Text = promptNotice, Checked = true, Visible = allowDisablePrompt, AutoSize = true, MaximumSize = new Size(490, 0) };
             layout.Controls.Add(chkContinue);
             var ok = new Button { Name = "btnOK", Text = "OK", DialogResult = DialogResult.OK };
+            ok.Click += (s, e) => Close();
             layout.Controls.Add(ok);
             AcceptButton = ok;
             Controls.Add(layout);
