@@ -147,7 +147,7 @@ namespace IxviVex.Tests
         public void CreatesANewTemplateAndEditsItWithTheMergeFieldPicker()
         {
             // The picker names the built-in entities and their field lists by hidden texts (markers that do not
-            // match each other), so the field is picked from a custom table, whose names the database holds.
+            // match each other), so the field is picked from the sample database's custom table Quotes.
             Session.Run(s =>
             {
                 string file = Path.Combine(s.Folder, "New template.docx");
@@ -182,8 +182,7 @@ namespace IxviVex.Tests
 
                 Assert.True(s.Messages.Count == 0, string.Join(" | ", s.Messages));
                 Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(file), @"\{ DOCVARIABLE \S*QUOTE\S*TOTAL \}").Count);
-            }, db => db.Replace("</fields>", "<field entity=\"Quote\" table=\"QUOTE\" column=\"TOTAL\" display=\"Total\" type=\"Currency\"/></fields>")
-                .Replace("<records>", "<records><record entity=\"CustomEntity\" id=\"" + Guid.NewGuid() + "\"><value column=\"NAME\">Quote</value><value column=\"DISPLAYNAME\">Quotes</value></record>"));
+            });
         }
     }
 }
