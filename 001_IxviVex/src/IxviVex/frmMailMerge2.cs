@@ -99,7 +99,9 @@ namespace IxviVex
             chkInvoices.Visible = CustomFunctionatlity.FenlaVia_Enabled;
 
             var records = new GroupBox { Text = "Records", Location = new Point(8, 8), Size = new Size(420, 500) };
-            records.Controls.Add(Flow(rbCurrentRecord, rbCurrentLookup));
+            var choice = Flow(rbCurrentRecord, rbCurrentLookup);
+            choice.Location = new Point(8, 14);
+            records.Controls.Add(choice);
             AddList(records, "Contacts", lstContacts, 40);
             AddList(records, "Companies", lstCompanies, 155);
             AddList(records, "Groups", lstGroups, 270);
@@ -139,7 +141,7 @@ namespace IxviVex
 
             cmbPriority.Items.AddRange(new object[] { "Low", "Normal", "High" });
             cmbScheduledFor.Items.Add("Current User");
-            try { cmbScheduledFor.Items.AddRange(actContext.Framework.Users.Users.Select(u => (object)u.DisplayName).ToArray()); } catch { }
+            try { cmbScheduledFor.Items.AddRange(actContext.Framework.Users.Users.Select(u => (object)u.UserLogOn).ToArray()); } catch { }
             try { cmbHistoryType.Items.AddRange(actContext.Framework.Histories.GetHistoryTypes(null, false).Select(t => (object)t.Name).ToArray()); } catch { }
             try { cmbActivityType.Items.AddRange(actContext.Framework.Activities.GetActivityTypes().Select(t => (object)t.Name).ToArray()); } catch { }
             ShowSettings(Settings);
@@ -151,7 +153,7 @@ namespace IxviVex
 
         private static FlowLayoutPanel Flow(params Control[] controls)
         {
-            var f = new FlowLayoutPanel { AutoSize = true, WrapContents = false, Margin = new Padding(0) };
+            var f = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Margin = new Padding(0) };
             f.Controls.AddRange(controls);
             return f;
         }
@@ -287,7 +289,7 @@ namespace IxviVex
             }
         }
 
-        /// <summary>The records to list: the current record of the view and its linked records, or the view's lookup.</summary>
+        /// <summary>The records to list: the current record of the view and its linked records, or the view's lookup, every record of it checked.</summary>
         private void FillRecords()
         {
             foreach (var l in new[] { lstContacts, lstCompanies, lstGroups, lstOpportunities }) l.Items.Clear();
@@ -305,10 +307,10 @@ namespace IxviVex
             }
             if (rbCurrentLookup.Checked && subEntity == null && state != null)
             {
-                if (primary is Contact) Fill(lstContacts, state.CurrentContactList.Cast<MutableEntity>(), primary);
-                else if (primary is Company) Fill(lstCompanies, state.CurrentCompanyList.Cast<MutableEntity>(), primary);
-                else if (primary is Group) Fill(lstGroups, state.CurrentGroupList.Cast<MutableEntity>(), primary);
-                else if (primary is Opportunity) Fill(lstOpportunities, state.CurrentOpportunityList.Cast<MutableEntity>(), primary);
+                if (primary is Contact) Fill(lstContacts, state.CurrentContactList.Cast<MutableEntity>(), null);
+                else if (primary is Company) Fill(lstCompanies, state.CurrentCompanyList.Cast<MutableEntity>(), null);
+                else if (primary is Group) Fill(lstGroups, state.CurrentGroupList.Cast<MutableEntity>(), null);
+                else if (primary is Opportunity) Fill(lstOpportunities, state.CurrentOpportunityList.Cast<MutableEntity>(), null);
                 return;
             }
             if (primary is Contact)
@@ -356,6 +358,7 @@ namespace IxviVex
         {
             foreach (var item in items)
                 list.Items.Add(item, current == null || item.ID == current.ID);
+            list.Invalidate(); // Mono draws the last item's check only when the list is redrawn
         }
 
         private Guid[] Checked(CheckedListBox list)
