@@ -124,6 +124,7 @@ namespace IxviVex.Tests
                 var activity = activities.Cast<Act.Framework.Activities.Activity>().Single(a => a.Regarding == "Follow up the quote");
                 Assert.Equal(DateTime.Today.AddDays(2), activity.StartTime.Date);
                 Assert.Equal(s.App.ActFramework.Users.GetUser("pat").ID, activity.ScheduledForUserId);
+                Assert.Equal("Normal", activity.Priority.Name); // the dialog's default
             });
         }
 

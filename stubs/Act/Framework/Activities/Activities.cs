@@ -51,7 +51,7 @@ namespace Act.Framework.Activities
     /// <summary>A priority of an activity.</summary>
     public partial class ActivityPriority
     {
-        internal static readonly string[] Names = { "Low", "Medium", "High" };
+        internal static readonly string[] Names = { "Low", "Normal", "High" };
 
         internal ActivityPriority(int id) { Id = id; }
 
