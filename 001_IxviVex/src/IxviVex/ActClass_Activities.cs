@@ -92,9 +92,8 @@ namespace IxviVex {
             M_ActivityTemplate.Regarding = _Regarding;
             M_ActivityTemplate.Details = _Details;
 
-            // IsTimeless is always set to true here, whatever _isTimeless holds. The same holds
-            // for every overload that sets it.
-            M_ActivityTemplate.IsTimeless = true;
+            // IsTimeless follows _isTimeless here, as in every overload that sets it.
+            M_ActivityTemplate.IsTimeless = _isTimeless;
             M_ActivityTemplate.IsAlarmed = _hasAlarm;
 
             if (_hasAlarm) {
@@ -153,7 +152,7 @@ namespace IxviVex {
             M_ActivityTemplate.Regarding = _Regarding;
             M_ActivityTemplate.Details = _Details;
 
-            M_ActivityTemplate.IsTimeless = true;
+            M_ActivityTemplate.IsTimeless = _isTimeless;
             M_ActivityTemplate.IsAlarmed = _hasAlarm;
 
             if (_hasAlarm) {
@@ -173,7 +172,7 @@ namespace IxviVex {
             M_ActivityTemplate.Regarding = _Regarding;
             M_ActivityTemplate.Details = _Details;
 
-            M_ActivityTemplate.IsTimeless = true;
+            M_ActivityTemplate.IsTimeless = _isTimeless;
             M_ActivityTemplate.IsAlarmed = _hasAlarm;
 
             if (_hasAlarm) {
@@ -207,7 +206,7 @@ namespace IxviVex {
             M_ActivityTemplate.Regarding = _Regarding;
             M_ActivityTemplate.Details = _Details;
 
-            M_ActivityTemplate.IsTimeless = true;
+            M_ActivityTemplate.IsTimeless = _isTimeless;
             M_ActivityTemplate.IsAlarmed = _hasAlarm;
 
             if (_hasAlarm) {
@@ -227,7 +226,7 @@ namespace IxviVex {
             M_ActivityTemplate.Regarding = _Regarding;
             M_ActivityTemplate.Details = _Details;
 
-            M_ActivityTemplate.IsTimeless = true;
+            M_ActivityTemplate.IsTimeless = _isTimeless;
             M_ActivityTemplate.IsAlarmed = _hasAlarm;
 
             if (_hasAlarm) {
@@ -249,7 +248,7 @@ namespace IxviVex {
             M_ActivityTemplate.Regarding = _Regarding;
             M_ActivityTemplate.Details = _Details;
 
-            M_ActivityTemplate.IsTimeless = true;
+            M_ActivityTemplate.IsTimeless = _isTimeless;
             M_ActivityTemplate.IsAlarmed = _hasAlarm;
 
             if (_hasAlarm) {
@@ -280,7 +279,7 @@ namespace IxviVex {
             M_ActivityTemplate.Regarding = _Regarding;
             M_ActivityTemplate.Details = _Details;
 
-            M_ActivityTemplate.IsTimeless = true;
+            M_ActivityTemplate.IsTimeless = _isTimeless;
             M_ActivityTemplate.IsAlarmed = _hasAlarm;
 
             if (_hasAlarm) {
@@ -302,7 +301,7 @@ namespace IxviVex {
             M_ActivityTemplate.Regarding = _Regarding;
             M_ActivityTemplate.Details = _Details;
 
-            M_ActivityTemplate.IsTimeless = true;
+            M_ActivityTemplate.IsTimeless = _isTimeless;
             M_ActivityTemplate.IsAlarmed = _hasAlarm;
 
             if (_hasAlarm) {
@@ -396,7 +395,7 @@ namespace IxviVex {
                             // dropped before the ID goes in. For example, ID "42" turns "\tFollow
                             // up" into "&42\tFollow up", and turns "Follow up" into the same text.
                             if (M_ActivitySeries.Items[i].Regarding.StartsWith("\t")) {
-                                M_ActivitySeries.Items[i].Regarding = String.Format("&{0}{1}", _SeriesID, M_ActivitySeries.Items[i].Regarding.Substring(1));
+                                M_ActivitySeries.Items[i].Regarding = String.Format("&{0}\t{1}", _SeriesID, M_ActivitySeries.Items[i].Regarding.Substring(1));
                             } else {
                                 M_ActivitySeries.Items[i].Regarding = String.Format("&{0}\t{1}", _SeriesID, M_ActivitySeries.Items[i].Regarding);
                             }
@@ -483,9 +482,9 @@ namespace IxviVex {
                 foreach (Activity _Activity in _ActivityList) {
                     if (!_Activity.IsCleared) {
                         // An open, non-cleared activity is deleted when its Regarding starts with
-                        // a tab or with "&". The third test is already covered by the "&" test, so
-                        // this also deletes activities tagged with any other series ID.
-                        if (_Activity.Regarding.StartsWith("\t") || _Activity.Regarding.StartsWith("&") || _Activity.Regarding.StartsWith("&" + _SeriesID + "\t")) {
+                        // "&" + _SeriesID + tab. Activities tagged with any other series ID, or
+                        // untagged ones, are kept.
+                        if (_Activity.Regarding.StartsWith("&" + _SeriesID + "\t")) {
                             this.fwk.Activities.DeleteActivity(_Activity, _As, true);
                         }
                     }
