@@ -193,7 +193,7 @@ namespace IxviVex
                 // non-blank description, the description is returned instead of the stored value;
                 // any pick list error falls back to the raw string.
                 PickList PL = fwk.PickLists.GetPickList(FIELD);
-                if (PL != null)
+                if (_ReturnListDescription && PL != null)
                 {
                     PickListItem PLI = PL.Items.FindByStringValue(StringValue, true);
                     if (PLI != null && !string.IsNullOrWhiteSpace(PLI.Description))
@@ -363,10 +363,10 @@ namespace IxviVex
         public DateTime? getField_DateTimeN(Company _Company, string _FieldName)
         {
             CompanyFieldDescriptor FIELD = getFieldDescriptor(_FieldName);
-            // Unlike the other readers this does not check for DBNull or a null company, and a
+            // Unlike the other readers this does not check for a null company, and a
             // non-DateTime value makes the cast throw.
             var value = FIELD.GetValue(_Company);
-            if (value == null)
+            if (value == null || value == DBNull.Value)
                 return null;
             return (DateTime)value;
         }
@@ -629,7 +629,7 @@ namespace IxviVex
                             if (typeof(decimal) == _FieldValue.GetType())
                                 _FieldDescriptor.SetValue(_Company, _FieldValue);
                             else
-                                _FieldDescriptor.SetValue(_Company, Convert.ToDecimal(StringValue.Replace("$", "").Replace(",", "").TrimEnd('%')));
+                                _FieldDescriptor.SetValue(_Company, Convert.ToDecimal(StringValue.Replace("$", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "").TrimEnd('%')));
 
                             break;
                         }
@@ -815,9 +815,9 @@ namespace IxviVex
 
         public CompanyList getCompaniesEditedAfter(DateTime _EditDate)
         {
-            // The lookup is built on the "Name" field and compares it as text against the date's
+            // The lookup is built on the "Edit Date" field and compares it against the date's
             // string form.
-            CompanyFieldDescriptor LastUpdateField = getFieldDescriptor(@"Name");
+            CompanyFieldDescriptor LastUpdateField = getFieldDescriptor(@"Edit Date");
 
             if (LastUpdateField != null)
             {
