@@ -63,9 +63,9 @@ namespace IxviVex
 		{
 			ContactFieldDescriptor result = null;
 			// A name containing this marker is first looked up directly. An uppercase second
-			// character means a physical name, otherwise a display name. That lookup result is
-			// overwritten, not returned, unless later searches fail and it is replaced again. The
-			// name must be at least two characters long, or _FieldName[1] throws.
+			// character means a physical name, otherwise a display name. A display-name match
+			// below takes precedence over that lookup result, which is returned before the last
+			// lookup runs. The name must be at least two characters long, or _FieldName[1] throws.
 			if (_FieldName.IndexOf(StringDecoder.Strings.Get(4088)) > -1)
 			{
 				result = ((!char.IsUpper(_FieldName[1])) ? framework.Contacts.GetContactFieldDescriptor(_FieldName, FieldNameType.DisplayName) : framework.Contacts.GetContactFieldDescriptor(_FieldName, FieldNameType.PhysicalName));
@@ -86,6 +86,10 @@ namespace IxviVex
 			}
 			catch
 			{
+			}
+			if (result != null)
+			{
+				return result;
 			}
 			try
 			{
@@ -455,10 +459,14 @@ namespace IxviVex
 		{
 			ContactFieldDescriptor contactFieldDescriptor = getFieldDescriptor(_FieldName);
 			string text = getField_String(_Contact, contactFieldDescriptor);
+			if (!_ReturnListDescription)
+			{
+				return text;
+			}
 			try
 			{
-				// If the field has a pick list, the item's description is shown in place of the
-				// stored value. Any failure keeps the raw text.
+				// If a description is requested and the field has a pick list, the item's
+				// description is shown in place of the stored value. Any failure keeps the raw text.
 				PickList pickList = framework.PickLists.GetPickList(contactFieldDescriptor);
 				if ((object)pickList != null)
 				{
@@ -966,8 +974,10 @@ namespace IxviVex
 			});
 			int num = _Default;
 			// When no contact has a numeric value, numbering starts from _Default + 1. For
-			// example, _Default 1000 gives "1001". Two callers running at the same time can read
-			// the same maximum and issue the same number.
+			// example, _Default 1000 gives "1001". Every value is checked and the highest number
+			// is kept, as text IDs sort "9" above "10". Two callers running at the same time can
+			// read the same maximum and issue the same number.
+			bool found = false;
 			if ((contacts != null && contacts.Count > 0) ? true : false)
 			{
 				foreach (Contact contact in contacts)
@@ -975,10 +985,10 @@ namespace IxviVex
 					try
 					{
 						string s = actClass.Contacts.getField_String(contact, _FieldName);
-						if (int.TryParse(s, out int parsed))
+						if (int.TryParse(s, out int parsed) && (!found || parsed > num))
 						{
 							num = parsed;
-							break;
+							found = true;
 						}
 					}
 					catch
