@@ -1205,8 +1205,7 @@ namespace IxviVex
                     object val = getField(e, c.Tag.ToString());
 
                     // A null or empty value sets nothing in this block. The else branch below then
-                    // calls ToString on a possible null, which throws and is swallowed, leaving
-                    // the control unchanged.
+                    // clears the control.
                     if ((val != null) && (val.ToString() != string.Empty))
                     {
                         if (val.GetType() == typeof(DateTime))
@@ -1262,10 +1261,10 @@ namespace IxviVex
 
                                 if (val != null && !string.IsNullOrEmpty(val.ToString()))
                                 {
-                                    // FindString matches the start of an item without regard to
+                                    // FindStringExact matches a whole item without regard to
                                     // case. A stored value not in the pick list is added, so it
                                     // can still be shown as selected.
-                                    int index = cmb.FindString(val.ToString());
+                                    int index = cmb.FindStringExact(val.ToString());
                                     if (index == -1)
                                     {
                                         index = cmb.Items.Add(val.ToString());
@@ -1281,9 +1280,14 @@ namespace IxviVex
                             }
                         }
                     }
-                    else
+                    else if (c.GetType() == typeof(CheckBox))
                     {
-                        c.Text = val.ToString();
+                        if ((val == null) || (val.ToString() == string.Empty))
+                            ((CheckBox)c).Checked = false;
+                    }
+                    else if (!(val is DateTime) && !(val is decimal))
+                    {
+                        c.Text = val != null ? val.ToString() : string.Empty;
                     }
                 }
                 catch
