@@ -147,19 +147,20 @@ namespace IxviVex
         {
             if (lockActDatabase(lockreason))
             {
-                Database.FieldDescriptor df = newField(name, RecordType.Contact, Database.FieldDataType.Character, isPrimary, isTracked, isReadonly);
-                // Character fields need a length attribute. For example, 50 caps stored values at
-                // 50 characters.
-                df.Attributes[Database.FieldProperty.Length] = new Database.LengthAttribute(maxCharacters);
                 try
                 {
+                    Database.FieldDescriptor df = newField(name, RecordType.Contact, Database.FieldDataType.Character, isPrimary, isTracked, isReadonly);
+                    // Character fields need a length attribute. For example, 50 caps stored values at
+                    // 50 characters.
+                    df.Attributes[Database.FieldProperty.Length] = new Database.LengthAttribute(maxCharacters);
                     framework.Fields.Save(df);
                 }
-                catch { }
-                // The unlock runs whether Save succeeded or threw, because the empty catch
-                // swallows Save errors. Anything thrown before the try block, in newField or the
-                // attribute assignment, skips this line and leaves the lock held.
-                framework.Database.UnlockDatabase();
+                finally
+                {
+                    // The unlock runs whether or not newField, the attribute assignment or Save
+                    // threw; an error is passed on to the caller after the lock is released.
+                    framework.Database.UnlockDatabase();
+                }
             }
         }
 
@@ -180,12 +181,11 @@ namespace IxviVex
                 {
                     framework.Fields.Save(df);
                 }
-                catch { }
+                catch { df = null; }
 
                 framework.Database.UnlockDatabase();
 
-                // The descriptor is returned even when Save failed, so a non-null result does not
-                // prove the field exists. Null means only that the lock could not be obtained.
+                // Null is returned when the lock could not be obtained or when Save failed.
                 return df;
             }
             else
@@ -206,14 +206,13 @@ namespace IxviVex
         public Database.FieldDescriptor newField(RecordType type, string name, Database.FieldDataType ft, bool isPrimary, bool isTracked, bool isReadonly)
         {
             // Unlike the contact wrappers, this overload and the two typed ones below save without
-            // locking the database. Save errors are swallowed and the unsaved descriptor is still
-            // returned.
+            // locking the database. Save errors are swallowed and null is returned instead.
             Database.FieldDescriptor ret = newField(name, type, ft, isPrimary, isTracked, isReadonly);
             try
             {
                 framework.Fields.Save(ret);
             }
-            catch { }
+            catch { ret = null; }
 
             return ret;
         }
@@ -234,7 +233,7 @@ namespace IxviVex
             {
                 framework.Fields.Save(df);
             }
-            catch { }
+            catch { df = null; }
 
             return df;
         }
@@ -258,7 +257,7 @@ namespace IxviVex
             {
                 framework.Fields.Save(df);
             }
-            catch { }
+            catch { df = null; }
 
             return df;
         }
