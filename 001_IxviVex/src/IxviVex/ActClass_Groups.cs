@@ -344,9 +344,9 @@ namespace IxviVex
                 if (_result != null && _result is decimal)
                     return Convert.ToInt32((decimal)_result);
 
-                // Any other non-null value is parsed as text. Non-numeric text or DBNull throws
+                // Any other non-null, non-DBNull value is parsed as text. Non-numeric text throws
                 // here, and nothing in this method catches it.
-                if (_result != null)
+                if (_result != null && _result != DBNull.Value)
                     return int.Parse(_result.ToString());
                 
             }
@@ -466,9 +466,10 @@ namespace IxviVex
                         }
                         else
                         {
-                            // Dollar signs, commas and a trailing percent are stripped, so
-                            // "$1,234.50" stores 1234.50. Parsing uses the current culture.
-                            _FieldDescriptor.SetValue(_Group, Convert.ToDecimal(_FieldValueString.Replace("$", "").Replace(",", "").TrimEnd('%')));
+                            // Dollar signs, the current culture's group separators and a trailing
+                            // percent are stripped, so "$1,234.50" stores 1234.50. Parsing uses
+                            // the current culture, so its decimal mark is kept.
+                            _FieldDescriptor.SetValue(_Group, Convert.ToDecimal(_FieldValueString.Replace("$", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "").TrimEnd('%')));
                         }
 
 
@@ -598,8 +599,8 @@ namespace IxviVex
 
             GroupList groups = actFrmwk.Groups.GetGroups(new SortCriteria[] { new SortCriteria(ACT.Groups.getFieldDescriptor(_FieldName), ListSortDirection.Descending) });
 
-            // With no groups, the result is _Default + 1. A failed TryParse resets __val to 0, so
-            // when groups exist but none parses, the result is "1" padded.
+            // With no groups, the result is _Default + 1. When groups exist but none parses, the
+            // result is also _Default + 1.
             int __val = _Default;
 
             if (groups != null && groups.Count > 0)
@@ -612,8 +613,12 @@ namespace IxviVex
                     {
                         var valString = ACT.Groups.getField_String(_Group, _FieldName);
 
-                        if (int.TryParse(valString, out __val))
+                        int __parsed;
+                        if (int.TryParse(valString, out __parsed))
+                        {
+                            __val = __parsed;
                             break;
+                        }
 
                     }
                     catch { }
