@@ -82,13 +82,13 @@ namespace IxviVex
                 oOpportunities = (OpportunityList)manactour.Lookups.LookupOpportunitiesReplace(ValueEnum.NotNull, OperatorEnum.IsNot, _OpportunityField).GetOpportunities(oScField);
             }
             
-            // Only the first record whose number part parses counts. The descending sort is on the
-            // text, so this gives the highest number only when all values share the same padded
-            // width. For example, with "PO_041" first, prefix "PO_", pad '0', length 3 and initial
-            // 1, the result is "PO_042".
+            // Every record whose number part parses is checked and the highest number counts,
+            // whatever its padded width. For example, with "PO_041" highest, prefix "PO_", pad '0',
+            // length 3 and initial 1, the result is "PO_042".
             if (oOpportunities.Count > 0)
             {
                 int intCurrNumber = _InitialNumber;
+                int intHighest = _InitialNumber;
                 foreach (Opportunity oOpportunity in oOpportunities)
                 {
                     string strLastNumber = ACTCLASS.Opportunities.getField_String(oOpportunity, _OpportunityField);
@@ -104,14 +104,11 @@ namespace IxviVex
                         // A parsed number below the initial value leaves the initial value in
                         // place. For example, with initial 100 and a highest value of "PO_007",
                         // the result is "PO_100".
-                        if (intCurrNumber >= _InitialNumber)
+                        if (intCurrNumber >= _InitialNumber && intCurrNumber >= intHighest)
                         {
+                            intHighest = intCurrNumber;
                             strNextNumber = (intCurrNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
                         }
-
-                        // Stops at the first parseable value, even if it was below the initial
-                        // number.
-                        break;
                     }
                 }
 
@@ -165,6 +162,7 @@ namespace IxviVex
             if (oContacts.Count > 0)
             {
                 int intCurrNumber = _InitialNumber;
+                int intHighest = _InitialNumber;
                 foreach (Contact oContact in oContacts)
                 {
                     string strLastNumber = ACTCLASS.Contacts.getField_String(oContact, _ContactField);
@@ -175,12 +173,11 @@ namespace IxviVex
 
                     if (int.TryParse(strLastNumber, out intCurrNumber))
                     {
-                        if (intCurrNumber >= _InitialNumber)
+                        if (intCurrNumber >= _InitialNumber && intCurrNumber >= intHighest)
                         {
+                            intHighest = intCurrNumber;
                             strNextNumber = (intCurrNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
                         }
-
-                        break;
                     }
                 }
 
@@ -235,6 +232,7 @@ namespace IxviVex
             if (oCompanies.Count > 0)
             {
                 int intCurrNumber = _InitialNumber;
+                int intHighest = _InitialNumber;
                 foreach (Company oCompany in oCompanies)
                 {
                     string strLastNumber = ACTCLASS.Companies.getField_String(oCompany, _CompanyField);
@@ -245,12 +243,11 @@ namespace IxviVex
 
                     if (int.TryParse(strLastNumber, out intCurrNumber))
                     {
-                        if (intCurrNumber >= _InitialNumber)
+                        if (intCurrNumber >= _InitialNumber && intCurrNumber >= intHighest)
                         {
+                            intHighest = intCurrNumber;
                             strNextNumber = (intCurrNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
                         }
-
-                        break;
                     }
                 }
 
@@ -287,6 +284,7 @@ namespace IxviVex
             if (oGroups.Count > 0)
             {
                 int intCurrNumber = _InitialNumber;
+                int intHighest = _InitialNumber;
                 foreach (Act.Framework.Groups.Group oGroup in oGroups)
                 {
                     string strLastNumber = ACTCLASS.Groups.getField_String(oGroup, _GroupField);
@@ -297,12 +295,11 @@ namespace IxviVex
 
                     if (int.TryParse(strLastNumber, out intCurrNumber))
                     {
-                        if (intCurrNumber >= _InitialNumber)
+                        if (intCurrNumber >= _InitialNumber && intCurrNumber >= intHighest)
                         {
+                            intHighest = intCurrNumber;
                             strNextNumber = (intCurrNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
                         }
-
-                        break;
                     }
                 }
 
