@@ -455,9 +455,8 @@ namespace IxviVex
         /// </summary>
         public DateTime getProductField_DateTime(OpportunityProduct _OppProduct, string _FieldName)
         {
-            // Resolves the name against opportunity fields, not opportunity-product fields, so the
-            // descriptor must be valid for both entity kinds.
-            MutableEntityFieldDescriptor FIELD_DESC = this.getFieldDescriptor(_FieldName, true);
+            // Resolves the name against opportunity-product fields.
+            MutableEntityFieldDescriptor FIELD_DESC = this.getOpportunityProductFieldDescriptor(_FieldName);
             DateTime RET = getProductField_DateTime(_OppProduct, FIELD_DESC);
             return RET;
         }
@@ -651,9 +650,8 @@ namespace IxviVex
 
                 if (val != DBNull.Value && val != null)
                 {
-                    // Any other non-null value is unboxed as int, which fails for a value of
-                    // another type.
-                    return (int)val;
+                    // Any other non-null value is converted to int, rounding as above.
+                    return Convert.ToInt32(val);
                 }
                 else {
                     return null;
@@ -718,9 +716,8 @@ namespace IxviVex
 
                 if (val != DBNull.Value && val != null)
                 {
-                    // Other non-null values are unboxed as decimal, which fails for a double or
-                    // int.
-                    return ((decimal)val);
+                    // Other non-null values, such as a double or int, are converted to decimal.
+                    return Convert.ToDecimal(val);
                 }
                 else {
                     // An empty field (DBNull) gives zero, not the default value; the default
@@ -751,7 +748,7 @@ namespace IxviVex
 
                 if (val != DBNull.Value && val != null)
                 {
-                    return ((decimal)val);
+                    return Convert.ToDecimal(val);
                 }
                 else {
                     return Decimal.Zero;
@@ -1106,10 +1103,10 @@ namespace IxviVex
                             }
                             else 
                             {
-                                // Dollar signs and thousands separators are removed before
-                                // parsing. Example: "$1,234.50" stores 1234.50. Other currency
-                                // symbols are not removed.
-                                VALUE_STRING = VALUE_STRING.Replace("$", "").Replace(",", "").TrimEnd(new char[1] { '%' });
+                                // Dollar signs and the current culture's thousands separators are
+                                // removed before parsing. Example: "$1,234.50" stores 1234.50.
+                                // Other currency symbols are not removed.
+                                VALUE_STRING = VALUE_STRING.Replace("$", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "").TrimEnd(new char[1] { '%' });
                                 _FieldDescriptor.SetValue(_Product, System.Convert.ToDecimal(VALUE_STRING));
                             }
                             break;
@@ -1682,7 +1679,7 @@ namespace IxviVex
                             }
                             else
                             {
-                                VALUE_STRING = VALUE_STRING.Replace("$", "").Replace(",", "").TrimEnd(new char[1] { '%' });
+                                VALUE_STRING = VALUE_STRING.Replace("$", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "").TrimEnd(new char[1] { '%' });
                                 _FieldDescriptor.SetValue(_Opportunity, System.Convert.ToDecimal(VALUE_STRING));
                             }
                             break;
@@ -1740,9 +1737,8 @@ namespace IxviVex
         {
             Accessor[] ACCESSORS = this.actfw.Opportunities.GetAccessors();
             // Accessors are matched by enum text plus name. Example: a user named "Sam" matches
-            // "AccessorType.User:Sam". This depends on the enum's ToString including the type
-            // prefix.
-            String ACCESSOR_STRING = "AccessorType.User:" + _User.DisplayName;
+            // "User:Sam". This depends on the enum's ToString giving the bare value name.
+            String ACCESSOR_STRING = "User:" + _User.DisplayName;
             for (int ii = 0; ii < ACCESSORS.Length; ii++)
             {
                 string acc_string = ACCESSORS[ii].AccessorType.ToString() + ":" + ACCESSORS[ii].Name;
@@ -1760,7 +1756,7 @@ namespace IxviVex
             if (!string.IsNullOrEmpty(_TeamName))
             {
                 Accessor[] ACCESSORS = this.actfw.Opportunities.GetAccessors();
-                String ACCESSOR_STRING = "AccessorType.Team:" + _TeamName;
+                String ACCESSOR_STRING = "Team:" + _TeamName;
                 for (int ii = 0; ii < ACCESSORS.Length; ii++)
                 {
                     string acc_string = ACCESSORS[ii].AccessorType.ToString() + ":" + ACCESSORS[ii].Name;
@@ -1778,7 +1774,7 @@ namespace IxviVex
             if (_Team != null)
             {
                 Accessor[] ACCESSORS = this.actfw.Opportunities.GetAccessors();
-                String ACCESSOR_STRING = "AccessorType.Team:" + _Team.Name;
+                String ACCESSOR_STRING = "Team:" + _Team.Name;
                 for (int ii = 0; ii < ACCESSORS.Length; ii++)
                 {
                     string acc_string = ACCESSORS[ii].AccessorType.ToString() + ":" + ACCESSORS[ii].Name;
@@ -1966,11 +1962,6 @@ namespace IxviVex
             {
                 object TOP_UI_Controller = ActClass_Reflection.getMember(e.View, "TopUI");
                 ToolStrip tlstrip = ActClass_Reflection.getMember(TOP_UI_Controller, "actTopUI") as ToolStrip;
-                // The toolbar can rebuild its items after the view loads, which would bring back
-                // the stock button; listening for added items lets the swap be repeated once the
-                // stock button turns up again.
-                tlstrip.ItemAdded += tlstrip_ItemAdded;
-
                 ToolStripButton btn = ActClass_Reflection.getMember(TOP_UI_Controller, "btnNew") as ToolStripButton;
                 if (btn != null)
                 {
@@ -1983,6 +1974,11 @@ namespace IxviVex
                     tlstrip.Items.Remove(btn);
                     tlstrip.Items.Add(actBtn);
                 }
+
+                // The toolbar can rebuild its items after the view loads, which would bring back
+                // the stock button; listening for added items lets the swap be repeated once the
+                // stock button turns up again.
+                tlstrip.ItemAdded += tlstrip_ItemAdded;
 
                 // Unhooking after the first opportunity view means later opportunity views are not
                 // patched here; from then on only the ItemAdded handler can replace the button.
