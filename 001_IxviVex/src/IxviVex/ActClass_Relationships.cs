@@ -62,7 +62,7 @@ namespace IxviVex
 				{
 					// for now assume ContactRelationshipField
 					if ((_Association.Fields[StandardField.ContactRelationshipBack] != null) &&
-						((_Association.Fields[StandardField.ContactRelationshipBack].ToString()).Contains(_Role2)))
+						((_Association.Fields[StandardField.ContactRelationshipBack].ToString()).Split(',').Any(r => r.Trim() == _Role2)))
 					{
 						// The first match is returned, and the result is null if EntityTwo is not
 						// a Contact.
