@@ -246,7 +246,7 @@ namespace IxviVex
             if (exists_MenuItem(_URN))
             {
                 // so remove it!
-                remove_Menu(_URN);
+                remove_MenuItem(_URN);
             }
 
             // Find collection for the submenu, which is the parent of the calling sub-menu button.
@@ -413,7 +413,7 @@ namespace IxviVex
         {
             CommandBar theToolbar;
             CommandBarControl.ItemDisplayStyle style = CommandBarControl.ItemDisplayStyle.Text;
-            style = CommandBarControl.ItemDisplayStyle.Image;
+            style = _DisplayStyle;
 
             theToolbar = actdsktp.Explorer.CommandBarCollection[_ToolbarName];
             CommandBarButton newMenuButton = new CommandBarButton(_Text, _Tooltip, null, _Urn, _Icon, style,
@@ -1293,7 +1293,8 @@ namespace IxviVex
                 string vn = actdsktp.CurrentView.InterfaceDisplayName();
                 if (((!string.IsNullOrWhiteSpace(vn))) && (vn.Contains("Opportunity Detail View")))
                 {
-                    if (get_ActiveTAB((Form)actapp.actapp.CurrentView) != "Broadcasting")
+                    string activeTab = get_ActiveTAB((Form)actapp.actapp.CurrentView);
+                    if (activeTab != "Broadcasting" && activeTab != "Document Viewer")
                     {
                         return FilterFiles;
                     }
