@@ -476,6 +476,7 @@ namespace IxviVex
 		
 		private void LoadMetaDataMappings()
 		{
+			_metaDataFieldMappings.Clear();
 			try
 			{
 				// A per-database mappings file takes priority; the shared file is used only when
@@ -541,6 +542,10 @@ namespace IxviVex
 			//this must happen after the creation of the word merge menu
 
 			//create the event handlers to refresh the contacts panel if getField is used
+			_actApp.ViewLoaded                                  -= AppView_Loaded;
+			_actApp.CurrentViewChanged                          -= _actApp_CurrentViewChanged;
+			_actApp.UIOpportunityManager.OnAdjunctQuoteClick    -= UIOpportunityManager_OnAdjunctQuoteClick;
+			_actApp.UIOpportunityManager.OnQuoteGenerationComplete -= UIOpportunityManager_OnQuoteGenerationComplete;
 			_actApp.ViewLoaded                                  += AppView_Loaded;
 			_actApp.CurrentViewChanged                          += _actApp_CurrentViewChanged;
 			_actApp.UIOpportunityManager.OnAdjunctQuoteClick    += UIOpportunityManager_OnAdjunctQuoteClick;
