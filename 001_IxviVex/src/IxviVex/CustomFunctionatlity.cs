@@ -262,9 +262,9 @@ namespace IxviVex
         /// </summary>
         public static Act.Framework.Contacts.Contact GetStaffContact(ActClass2 ac, Opportunity o, string mergeFieldname)
         {
-            if (o != null && !string.IsNullOrWhiteSpace(mergeFieldname) && mergeFieldname.StartsWith("{!stf-"))
+            if (o != null && !string.IsNullOrWhiteSpace(mergeFieldname) && mergeFieldname.StartsWith("{!stf-") && mergeFieldname.Length > 6)
             {
-                char staffNumber = mergeFieldname[5];
+                char staffNumber = mergeFieldname[6];
                 if (char.IsNumber(staffNumber))
                 {
                     string staffName = ac.Opportunities.getField_String(o, string.Format("25_respectives_staff_{0}_oppo", staffNumber), null);
