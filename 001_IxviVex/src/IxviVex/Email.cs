@@ -56,8 +56,7 @@ namespace IxviVex
             string sent_cc = string.Empty;
 
             // A failure while adding recipients or attachments shows a message and stops adding
-            // the rest. The send below is still attempted with whatever was added up to that
-            // point.
+            // the rest. The message is then not sent.
             try
             {
                 // _toNames is read with the same index as _to, so when it is supplied it must be
@@ -104,6 +103,8 @@ namespace IxviVex
             catch (Exception exEmail)
             {
                 MessageBox.Show("Problem in creating the Email. Error Message: " + exEmail.Message, exEmail.GetType().ToString());
+                msgEmail.Dispose();
+                return;
             }
 
             try
@@ -127,6 +128,10 @@ namespace IxviVex
             catch (Exception exc1)
             {
                 MessageBox.Show("Problem in sending Email. Error Message: " + exc1.Message, exc1.GetType().ToString());
+            }
+            finally
+            {
+                msgEmail.Dispose();
             }
         }
 
@@ -172,7 +177,7 @@ namespace IxviVex
             string sent_bcc = string.Empty;
 
             // Same as the shorter overload: any failure here ends recipient and attachment
-            // building, but sending still goes ahead.
+            // building, and the message is not sent.
             try
             {
                 // If _toNames is supplied, it needs at least as many entries as _to, since both
@@ -231,6 +236,8 @@ namespace IxviVex
             catch (Exception exEmail)
             {
                 MessageBox.Show("Problem in creating the Email. Error Message: " + exEmail.Message, exEmail.GetType().ToString());
+                msgEmail.Dispose();
+                return;
             }
 
             try
@@ -251,6 +258,10 @@ namespace IxviVex
             catch (Exception exc1)
             {
                 MessageBox.Show("Problem in sending Email. Error Message: " + exc1.Message, exc1.GetType().ToString());
+            }
+            finally
+            {
+                msgEmail.Dispose();
             }
         }
 
