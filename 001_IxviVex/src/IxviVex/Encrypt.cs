@@ -211,6 +211,8 @@ namespace StringDecryption
 			streamR = new StreamReader(cryptostream);
 
 			returntext = streamR.ReadToEnd();
+			if(returntext.EndsWith(Environment.NewLine))
+				returntext = returntext.Substring(0, returntext.Length - Environment.NewLine.Length);
 
 			streamR.Close();
 			cryptostream.Close();
