@@ -330,14 +330,14 @@ namespace IxviVex
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string getTemplateFileName(string filename, bool checkstartswith)
         {
-            // An exact match on disk is not returned by this overload.
+            // An exact match on disk is returned as is.
             string correctfilename = string.Format(@"{0}\{1}", templatepath, filename);
             if (!System.IO.File.Exists(correctfilename))
             {
                 int dotindex = filename.LastIndexOf('.');
-                // The "__" goes before the last dot, e.g. "Quote.docx" becomes "Quote__.docx"; a
-                // name with no dot becomes "Quote__".
-                string likefilename = ((dotindex <= -1) || (dotindex >= filename.Length)) ? (filename + "__") : (filename.Insert(dotindex, "__"));
+                // The "*" goes before the last dot, e.g. "Quote.docx" becomes "Quote*.docx"; a
+                // name with no dot becomes "Quote*".
+                string likefilename = ((dotindex <= -1) || (dotindex >= filename.Length)) ? (filename + "*") : (filename.Insert(dotindex, "*"));
                 System.IO.DirectoryInfo dirinfo = new System.IO.DirectoryInfo(templatepath);
                 System.IO.FileInfo[] likefilenameresults = dirinfo.GetFiles(likefilename, System.IO.SearchOption.TopDirectoryOnly);
                 if (likefilenameresults.Length > 0)
@@ -348,6 +348,10 @@ namespace IxviVex
                     lresults.Sort(new FileOrdering.FileLastWriteComparer());
                     return lresults[lresults.Count - 1].FullName;
                 }
+            }
+            else
+            {
+                return correctfilename;
             }
             return null;
         }
@@ -714,11 +718,12 @@ namespace IxviVex
                     // Each "$" restarts the number, so only the digits after the last "$" are
                     // returned.
                     numberstring = "";
+                    foundDecimalPoint = false;
                     continue;
                 }
 
-                // Characters after a "$" that are neither digits nor the first point are dropped,
-                // and do not end the scan in this overload.
+                // Characters after a "$" that are neither digits nor the first point go into the
+                // output string, and do not end the scan in this overload.
                 if (foundDollarSign)
                 {
                     if (char.IsDigit(ch))
@@ -734,12 +739,10 @@ namespace IxviVex
                         continue;
                     }
                 }
-                else
-                {
-                    // Only text before the first "$" goes into the output string, e.g. "Widget
-                    // $45.00 each" gives "Widget" and 45.00.
-                    STR_WITHOUTDOLLAR += ch;
-                }
+
+                // All text but the "$" signs and the number goes into the output string, e.g.
+                // "Widget $45.00 each" gives "Widget  each" and 45.00.
+                STR_WITHOUTDOLLAR += ch;
             }
             if (!string.IsNullOrEmpty(STR_WITHOUTDOLLAR))
             {
@@ -929,6 +932,11 @@ namespace IxviVex
             for (int i = 0; i < sArray.Length; i++)
             {
                 string sWord = sArray[i];
+                if (sWord.Length == 0)
+                {
+                    cText += " ";
+                    continue;
+                }
                 cText += char.ToUpper(sWord[0]);
                 // Every word gets a trailing space, so "new south wales" becomes "New South Wales
                 // " with a space at the end.
