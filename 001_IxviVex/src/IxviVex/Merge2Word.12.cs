@@ -592,10 +592,12 @@ namespace IxviVex
             {
                 WriteLog(Strings.s40f52d6569bd4c7f89ad5a359621e813);
             }
-            // settings is used here without the null check above, so a null settings logs its
-            // message and then throws.
-            taxRate = settings.TaxRate;
-            taxType = settings.TaxType;
+            // The tax settings are taken only when settings is given.
+            if (settings != null)
+            {
+                taxRate = settings.TaxRate;
+                taxType = settings.TaxType;
+            }
             // The single record set is wrapped in a list so that merge can take one or many sets.
             List<Merge_Records> r = new List<Merge_Records>();
             r.Add(mergeRecords);
