@@ -363,7 +363,7 @@ namespace IxviVex
                                         //-------------------------------------------------
                                         int FIRSTATTACHED_start = 1;
                                         string FIRSTATTACHED = string.IsNullOrWhiteSpace(preferences.FilenameTemplate) ?
-                                            documentStitch[0] :
+                                            Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName, Path.GetFileName(documentStitch[0])) :
                                             MergeToFile(mergeRecord, preferences.FilenameTemplate, true, preferences.FilenameTemplate, out FIRSTATTACHED_start, BuildAttachmentNames(documentStitch));
                                         newpdf.Save(FIRSTATTACHED);
                                         WriteLog(string.Format(StringDecoder.Strings.Decode(98540), FIRSTATTACHED));
