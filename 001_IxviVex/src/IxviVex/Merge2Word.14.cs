@@ -262,11 +262,11 @@ namespace IxviVex
 										int last_page_position = 1;
 										string destPDFPath;
 										string text5;
-										// Without a filename template the combined PDF overwrites
-										// the first file in the set.
+										// Without a filename template the combined PDF takes the
+										// name of the first file in the set, in a new temp folder.
 										if (string.IsNullOrWhiteSpace(settings.FilenameTemplate))
 										{
-											destPDFPath = list4[0];
+											destPDFPath = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName, Path.GetFileName(list4[0]));
 										}
 										else
 										{
@@ -553,10 +553,9 @@ namespace IxviVex
 			startsInIsSetToTimeless = false;
 			var timeSpan = ParseDuration(activityStartsIn);
 			DateTime result;
-			// Only the minutes component is tested, not TotalMinutes, so a span of whole hours or
-			// whole days with zero leftover minutes (for example 2 hours, or 1 day) falls to the
-			// timeless branch below.
-			if (timeSpan.Minutes != 0)
+			// The hours and minutes components are tested, so only a span of whole days with zero
+			// leftover hours and minutes (for example 1 day) falls to the timeless branch below.
+			if (timeSpan.Hours != 0 || timeSpan.Minutes != 0)
 			{
 				// Timed start keeps the full span, including hours and days, added to the current
 				// local time; 1 day 30 minutes gives this moment tomorrow plus 30 minutes.
