@@ -36,7 +36,7 @@ namespace IxviVex
 			decimal num = 0.0m;
 			List<OpportunityProduct> products = null;
 			List<OpportunityProduct> showproducts = null;
-			Dictionary<string, List<OpportunityProduct>> bundlegroups = null;
+			Dictionary<string, List<OpportunityProduct>> bundlegroups = new Dictionary<string, List<OpportunityProduct>>();
 			List<CustomSubEntity> cl = pp.invoicing;
 			
 			if (wc == null)
@@ -85,6 +85,7 @@ namespace IxviVex
 						string showpricing = null;
 						ActClass_CustomSubEntities showpricinglist = null;
 						bool showpricingloc = false;
+						bool fillingInvoice = false;
 						int cellindex = 1;
 						// Holds one entry per column, and a null entry means the column has no
 						// field. Filling moves the cell index only on non-null names, so named
@@ -104,9 +105,11 @@ namespace IxviVex
 									{
 										// A _RIGHT PRODUCT or EQUIP field hands the whole table to
 										// FillInvoiceTable. That call replaces cl, the list later
-										// marked as sent, and the break stops the column scan.
+										// marked as sent, and the break stops the column scan. A failure
+										// there is not swallowed by the column catch below.
 										if (text.EndsWith("_RIGHT") && (text2 == "PRODUCT" || text2 == "EQUIP"))
 										{
+											fillingInvoice = true;
 											this.FillInvoiceTable(ref table, ref wc, cmyrecord, pp, out cl);
 											break;
 										}
@@ -179,15 +182,19 @@ namespace IxviVex
 								{
 								}
 							}
-							catch
+							catch when (!fillingInvoice)
 							{
 							}
 							// This check runs after every column. If there is no leftover text,
-							// data starts on row 1 and overwrites the field row. Once rowindex has
-							// become 1, later columns cannot set it back to 2.
+							// data starts on row 1 and overwrites the field row. A later column
+							// with leftover text sets it back to 2.
 							if (!showpricingloc && rowindex == 2)
 							{
 								rowindex = 1;
+							}
+							else if (showpricingloc && rowindex == 1)
+							{
+								rowindex = 2;
 							}
 						}
 						// Each lookup failure is swallowed, so the descriptor keeps whatever value
@@ -262,12 +269,12 @@ namespace IxviVex
 								}
 								checked
 								{
-									// This inserts count - rowindex + 1 rows before row end. For
-									// example, rowindex 2 with 4 products adds 3 rows, giving data
-									// rows 2 to 5. Each new row takes the bottom border style as
-									// its top border.
+									// This inserts count - 1 rows before row end. For example,
+									// rowindex 2 with 4 products adds 3 rows, giving data rows 2
+									// to 5. Each new row takes the bottom border style as its top
+									// border.
 									int end = rowindex;
-									while (end <= tempproducts.Count)
+									while (end <= tempproducts.Count + rowindex - 2)
 									{
 										object end2 = table.Rows[end];
 										Row row = table.Rows.Add(ref end2);
@@ -523,9 +530,9 @@ namespace IxviVex
 								checked
 								{
 									int k = rowindex;
-									// This inserts rows the same way as for products, one per
-									// sub-entity from rowindex onward.
-									while (k <= ((Act.Shared.Collections.DataList<CustomSubEntity>)subEntityList).Count)
+									// This inserts one row fewer than there are sub-entities,
+									// so the data rows run from rowindex onward.
+									while (k <= ((Act.Shared.Collections.DataList<CustomSubEntity>)subEntityList).Count + rowindex - 2)
 									{
 										object index2 = table.Rows[k];
 										Row row2 = table.Rows.Add(ref index2);
