@@ -73,7 +73,7 @@ namespace IxviVex
                             {
                                 // A tag without a colon is treated as a PayPac merge tag by
                                 // default.
-                                typeStr = "PayPacMerge";
+                                typeStr = "paypacmerge";
                                 tagStr = mergeArray[0];
                             }
 
