@@ -27,7 +27,7 @@ namespace IxviVex
 
             // The window is sized for 10 steps, but it runs as a marquee and gets one step per
             // field code, so the field count is not limited to 10.
-            ProgressForm progress = new ProgressForm("Loading ...", con.doc.Name, 10);
+            ProgressForm progress = new ProgressForm("Loading ...", con.doc?.Name ?? "", 10);
             progress.progressbar.Style = ProgressBarStyle.Marquee;
             progress.progressbar.MarqueeAnimationSpeed = 1000;
             progress.Show();
@@ -68,9 +68,9 @@ namespace IxviVex
                     {
                         try
                         {
-                            // The first 23 characters are dropped. A code shorter than that
+                            // The first 19 characters are dropped. A code shorter than that
                             // throws, and the empty catch below skips the field.
-                            string nam = fieldcode.Substring(23);
+                            string nam = fieldcode.Substring(19);
                             // Only the first space-separated token is used, so switches such as \*
                             // MERGEFORMAT after the name are ignored.
                             string[] txt = nam.Split(' ');
@@ -145,7 +145,7 @@ namespace IxviVex
                     {
                         try
                         {
-                            // The same 23-character skip is used as for the TEK_Cfc_ codes. A
+                            // A 23-character skip is used here. A
                             // short code throws and is ignored.
                             string nam = fieldcode.Substring(23);
                             string[] txt = nam.Split(' ');
