@@ -74,6 +74,7 @@ namespace IxviVex
 				// too.
 				if (containsFollowupSequence)
 				{
+					containsFollowupSequenceField = true;
 					containsFollowupDateField = true;
 				}
 			}
@@ -310,10 +311,10 @@ namespace IxviVex
 		{
 			int pos;
 
-			// The bound is pOProducts.Length, not rowStart + Length, so rows are only added while
-			// i stays under the product count. Each pass inserts a new row above row i, which
-			// pushes the template row down and leaves it below the added rows.
-			for (int i = rowStart; i <= pOProducts.Length; i++)
+			// One row fewer than the products is added, whatever rowStart is. Each pass inserts
+			// a new row above row i, which pushes the template row down, so the added rows and
+			// the template row below them take one product each.
+			for (int i = rowStart; i < rowStart + pOProducts.Length - 1; i++)
 			{
 				Word.Row beforeRow = table.Rows[i];
 				object oBeforeRow = beforeRow;
@@ -405,9 +406,9 @@ namespace IxviVex
 									}
 									sProductDesc = sProductDesc + sNameSuffix;
                                 }
-
-								cellRange.Text = sProductDesc;
 							}
+
+							cellRange.Text = sProductDesc;
 
 							if (pageLink_As_Name != null && !string.IsNullOrWhiteSpace(pageLink_As_Name as string))
 							{
