@@ -181,7 +181,7 @@ namespace IxviVex
 
                     foreach (var labourLink in LabourLinks)
                     {
-                        var tradespersonValue = LabourLinkActClass_CustomSubEntities.getField_String(labourLink, WageDate);
+                        var tradespersonValue = LabourLinkActClass_CustomSubEntities.getField_String(labourLink, LabourLinkActClass_CustomSubEntities.getFieldDescriptor("Tradesperson"));
                         var OpItem = plist.Items.FindByStringValue(tradespersonValue, true);
                         string tradespersondscrp = OpItem != null ? OpItem.Description : "";
 
