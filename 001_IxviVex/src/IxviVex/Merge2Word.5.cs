@@ -279,7 +279,8 @@ namespace IxviVex
       }
       catch (Exception)
       {
-        // Do nothing with exception
+        // Pass the failure on to the caller so a partly filled table is not used.
+        throw;
       }
     }
 
