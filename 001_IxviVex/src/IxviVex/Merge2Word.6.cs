@@ -178,6 +178,7 @@ namespace IxviVex
                                                 object missing = Type.Missing;
 
                                                 shape.Select(ref missing);
+                                                wc.wordApp.Selection.Delete(ref missing, ref missing);
 
                                                 // We are going to insert the specsheet in the same parent range
                                                 Word.Shape newShape = wc.doc.Shapes.AddPicture(specsheetFile, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref range);
@@ -795,12 +796,15 @@ namespace IxviVex
                                 {
                                 }
                                 // When the tag cell held nothing but the field, data writing
-                                // starts at the tag row itself and overwrites it. This check runs
-                                // only while currentRow is still 2, so the first column without
-                                // text decides it.
+                                // starts at the tag row itself and overwrites it. A later column
+                                // with text sets it back to 2.
                                 if ((!hasCellText) && (currentRow == 2))
                                 {
                                     currentRow = 1;
+                                }
+                                else if ((hasCellText) && (currentRow == 1))
+                                {
+                                    currentRow = 2;
                                 }
                             }
 
@@ -908,8 +912,8 @@ namespace IxviVex
                                         // Each pass inserts one row before the current template
                                         // row. Example: with currentRow 2 and five products, rows
                                         // 2 to 5 give four new rows, which with the template row
-                                        // make the five data rows.
-                                        for (int rowIndex = currentRow; rowIndex <= productRows.Count; rowIndex++)
+                                        // make the five data rows; currentRow 3 gives rows 3 to 6.
+                                        for (int rowIndex = currentRow; rowIndex <= productRows.Count + currentRow - 2; rowIndex++)
                                         {
                                             object beforeRow = table.Rows[rowIndex];
                                             Word.Row newRow = table.Rows.Add(ref beforeRow);
@@ -1198,7 +1202,7 @@ namespace IxviVex
                                 CustomEntityList<CustomSubEntity> subEntities = tableEntities.manager.GetCustomSubEntities(currentEntity, new SortCriteria[] { new SortCriteria(tableEntities.getFieldDescriptor(StringDecoder.Strings.Decode(85694)), System.ComponentModel.ListSortDirection.Ascending) });
                                 if ((subEntities != null) && (subEntities.Count > 0))
                                 {
-                                    for (int rowIndex = currentRow; rowIndex <= subEntities.Count; rowIndex++)
+                                    for (int rowIndex = currentRow; rowIndex <= subEntities.Count + currentRow - 2; rowIndex++)
                                     {
                                         object beforeRow = table.Rows[rowIndex];
                                         Word.Row newRow = table.Rows.Add(ref beforeRow);
