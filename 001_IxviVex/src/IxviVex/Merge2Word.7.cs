@@ -145,12 +145,14 @@ namespace IxviVex
                                             var num4 = textContent.IndexOf("]]");
                                             if (num4 > -1)
                                             {
-                                                // The field name is the text between the first
-                                                // character and the first "]]", with angle-bracketed
-                                                // markup removed. For "[[+product_name]]" this is
-                                                // "[+product_name". The replace below then formats
-                                                // "[[+{0}]]" around that name.
-                                                var text2 = RemoveAngleBracketed(textContent.Substring(1, num4 - 1));
+                                                // The field name is the text between the opening
+                                                // "[[+" (or the first character otherwise) and the
+                                                // first "]]", with angle-bracketed markup removed.
+                                                // For "[[+product_name]]" this is "product_name".
+                                                // The replace below then formats "[[+{0}]]" around
+                                                // that name.
+                                                var num9 = textContent.StartsWith("[[+") ? 3 : 1;
+                                                var text2 = RemoveAngleBracketed(textContent.Substring(num9, num4 - num9));
                                                 var text3 = textContent.Substring(num4 + 1);
                                                 // A "LOOP:" cell marks a header row. The rest of its
                                                 // row is skipped, and data rows then start one row
@@ -177,7 +179,7 @@ namespace IxviVex
                                                 {
                                                     flag = true;
                                                 }
-                                                else if (textContent.ToUpper().StartsWith("[[+PRODUCT_DETAILS]]") || textContent.StartsWith("[[+PRODUCT_EXPANDED_DETAILS]]"))
+                                                else if (textContent.ToUpper().StartsWith("[[+PRODUCT_DETAILS]]") || textContent.ToUpper().StartsWith("[[+PRODUCT_EXPANDED_DETAILS]]"))
                                                 {
                                                     flag2 = true;
                                                 }
@@ -213,6 +215,7 @@ namespace IxviVex
                                     // template instead of the rows already inserted for the
                                     // previous group.
                                     var outerHtml = current.OuterHtml;
+                                    var num10 = num3;
                                     var enumerator4 = products.Keys.GetEnumerator();
                                     try
                                     {
@@ -224,6 +227,10 @@ namespace IxviVex
                                             if (flag4)
                                             {
                                                 num3 = 2;
+                                            }
+                                            else
+                                            {
+                                                num3 = num10;
                                             }
                                             // num5 is that group's subtotal, the sum of Total over
                                             // its products. It is passed in as the total, so
