@@ -44,7 +44,7 @@ namespace IxviVex
                         break;
                 }
 
-                tmpFilename += " - " + "audit_record";
+                tmpFilename = origFileName + " - " + "audit_record";
             }
             else
             {
@@ -105,6 +105,8 @@ namespace IxviVex
                 {
                     FileExists = false;
                     iter = iter + 1;
+                    if (iter == 2 && !newFilename.Contains("%%unique_id%%"))
+                        newFilename = tmpFilename + " %%unique_id%%";
                     // When the second character is a colon, the name is a drive-qualified path and
                     // is checked as it is. Anything else is resolved through the attachments
                     // folder before the check.
