@@ -174,7 +174,7 @@ namespace IxviVex
             // Both the plain and the "x"-suffixed extension are enumerated. Union removes
             // duplicate entries, and the two patterns overlap because a three-letter wildcard
             // extension also matches longer extensions on Windows.
-            IEnumerable<FileInfo> _FILE_ = _DIRECTORY_.EnumerateFiles("*." + _fileExtension, SearchOption.TopDirectoryOnly).Union(_DIRECTORY_.EnumerateFiles("*." + _fileExtension + "x", SearchOption.TopDirectoryOnly));
+            IEnumerable<FileInfo> _FILE_ = _DIRECTORY_.EnumerateFiles("*." + _fileExtension, SearchOption.TopDirectoryOnly).Union(_DIRECTORY_.EnumerateFiles("*." + _fileExtension + "x", SearchOption.TopDirectoryOnly)).GroupBy(f => f.FullName, StringComparer.OrdinalIgnoreCase).Select(g => g.First());
 
             DirectoryInfo[] _SUBDIRECTORY_ = _DIRECTORY_.GetDirectories("*", SearchOption.TopDirectoryOnly);
 
@@ -654,9 +654,11 @@ namespace IxviVex
                             fieldTok1 = fieldTok1.Replace("(", "");
 
                             // The split is limited to two parts so colons inside the second part
-                            // survive. A spec with no colon gives a one-element array, and
-                            // fieldSplit[1] then throws IndexOutOfRangeException.
+                            // survive. A spec with no colon gives a one-element array, and the
+                            // parse then returns false.
                             var fieldSplit = fieldTok1.Split(new char[] { ':' }, 2);
+                            if (fieldSplit.Length < 2)
+                                return false;
 
                             OUTPUTDATABASE = fieldSplit[0];
                             OUTPUTDATABASE_additional = fieldSplit[1];
