@@ -652,15 +652,19 @@ namespace IxviVex
             else
             {
                 // 1) All are Available
-                if (CONTACTS != null && CONTACTS.Count > 0 && COMPANIES != null && COMPANIES.Count > 0 && GROUPS != null && GROUPS.Count > 0 && OPPORTUNITIES != null && OPPORTUNITIES.Count > 0)
+                if (CONTACTS != null && CONTACTS.Count > 0 && COMPANIES != null && COMPANIES.Count > 0 && GROUPS != null && GROUPS.Count > 0)
                 {
-                    // All four lists must be non-empty to reach the four-way product. For example,
-                    // 2 × 2 × 1 × 3 gives 12 combinations.
+                    // Contacts, companies and groups are crossed with the opportunities when there
+                    // are any. For example, 2 × 2 × 1 × 3 gives 12 combinations, and 2 × 2 × 1 with
+                    // no opportunities gives 4.
                     foreach (Act.Framework.Contacts.Contact CONTACT in CONTACTS)
                         foreach (Act.Framework.Companies.Company COMPANY in COMPANIES)
                             foreach (Act.Framework.Groups.Group GROUP in GROUPS)
-                                foreach (Act.Framework.Opportunities.Opportunity OPPORTUNITY in OPPORTUNITIES)
-                                    ReturnList.Add(new Merge_Records(CUSTOMENTITY, CONTACT, COMPANY, GROUP, OPPORTUNITY, null ));
+                                if (OPPORTUNITIES != null && OPPORTUNITIES.Count > 0)
+                                    foreach (Act.Framework.Opportunities.Opportunity OPPORTUNITY in OPPORTUNITIES)
+                                        ReturnList.Add(new Merge_Records(CUSTOMENTITY, CONTACT, COMPANY, GROUP, OPPORTUNITY, null ));
+                                else
+                                    ReturnList.Add(new Merge_Records(CUSTOMENTITY, CONTACT, COMPANY, GROUP, null, null ));
                 }
                 else
                 {
