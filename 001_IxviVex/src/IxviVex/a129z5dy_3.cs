@@ -103,6 +103,7 @@ namespace IxviVex
         public object missing;
         public Microsoft.Office.Interop.Word._Document doc;
         public Microsoft.Office.Interop.Word.Selection currentSelection;
+        private bool openRetrying;
 
         public WordClass ()
         {
@@ -236,8 +237,7 @@ namespace IxviVex
 
         /// <summary>
         /// On any failure the instance is recreated visible with alerts on and the call repeated.
-        /// The retry drops open_readonly, and a failure that keeps recurring recurses without
-        /// limit.
+        /// The retry drops open_readonly and is made only once; a second failure is rethrown.
         /// </summary>
         public void Open (object filename, object open_as_template, object visible, bool open_readonly = false)
         {
@@ -268,10 +268,19 @@ namespace IxviVex
             }
             catch
             {
+                if (openRetrying) throw;
                 NewWordApplication ();
                 wordApp.Visible = true;
                 wordApp.DisplayAlerts = Microsoft.Office.Interop.Word.WdAlertLevel.wdAlertsAll;
-                Open ( filename, open_as_template, visible );
+                openRetrying = true;
+                try
+                {
+                    Open ( filename, open_as_template, visible );
+                }
+                finally
+                {
+                    openRetrying = false;
+                }
             }
         }
 
