@@ -235,14 +235,20 @@ namespace IxviVex
 		private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 
-			// An empty or null message closes the form silently; the box is also skipped when
-			// there is no interactive user, such as in a service.
-			if (completionMessage != null && completionMessage != string.Empty)
+			// An empty or null message, or a cancelled job, closes the form silently; the boxes are
+			// also skipped when there is no interactive user, such as in a service.
+			if (e.Error != null)
+			{
+				if (Environment.UserInteractive)
+					MessageBox.Show(e.Error.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+			else if (!e.Cancelled && completionMessage != null && completionMessage != string.Empty)
 			{
 				if (Environment.UserInteractive)
 					MessageBox.Show(completionMessage, "", MessageBoxButtons.OK, MessageBoxIcon.Information);
 			}
-			// Closes even if the worker faulted or was cancelled; e.Error is not inspected.
+			// Closes even if the worker faulted or was cancelled; a fault shows its message instead
+			// of the completion message, and a cancellation shows neither.
 			Close();
 		}
 
