@@ -72,7 +72,7 @@ namespace MailDispatch
 					fieldId = Guid.Empty;
 					address = actClass.MutableEntities.getField_String(contact, company, group, opportunity, field, out fieldId);
 					toList = toList + address + StringResources.Strings.FJXR3KWvpK(25572);
-					oSafeItem4.Recipients.Add(address);
+					if (!string.IsNullOrWhiteSpace(address)) oSafeItem4.Recipients.Add(address);
 				}
 			}
 			Boolean hasCc;
@@ -89,6 +89,10 @@ namespace MailDispatch
 					fieldId = Guid.Empty;
 					address = actClass.MutableEntities.getField_String(contact, company, group, opportunity, field, out fieldId);
 					ccList = ccList + address + StringResources.Strings.FJXR3KWvpK(25578);
+				}
+				if (!string.IsNullOrWhiteSpace(ccList))
+				{
+					oMailItem4.CC = ccList;
 				}
 			}
 			// EMBEDDEDFILES must not be null here, because it is enumerated without a check.
