@@ -582,12 +582,17 @@ namespace WordMergeFields
 
             try
             {
-                // No PreferredWidthType is set here, unlike the other builders, so these numbers
-                // are in Word's default width unit. The five widths add up to 100.
+                // The widths are percentages, as in the other builders. The five widths add up
+                // to 100.
+                tbl.Columns[1].PreferredWidthType = WdPreferredWidthType.wdPreferredWidthPercent;
                 tbl.Columns[1].PreferredWidth = 8;
+                tbl.Columns[2].PreferredWidthType = WdPreferredWidthType.wdPreferredWidthPercent;
                 tbl.Columns[2].PreferredWidth = 10;
+                tbl.Columns[3].PreferredWidthType = WdPreferredWidthType.wdPreferredWidthPercent;
                 tbl.Columns[3].PreferredWidth = 52;
+                tbl.Columns[4].PreferredWidthType = WdPreferredWidthType.wdPreferredWidthPercent;
                 tbl.Columns[4].PreferredWidth = 13;
+                tbl.Columns[5].PreferredWidthType = WdPreferredWidthType.wdPreferredWidthPercent;
                 tbl.Columns[5].PreferredWidth = 17;
             }
             catch (Exception ex)
@@ -1031,9 +1036,9 @@ namespace WordMergeFields
             var webPic1Path = cls.getPluginsFileName(StringResources.Strings.FJXR3KWvpK(51082));
 
 
-            // Unlike cmd03_Click, this checks only that the file exists, not the trust flag. The
-            // trust message can still appear when the file is missing.
-            if (File.Exists(webPic1Path))
+            // As in cmd03_Click, the picture is added only when pictures are trusted and the file
+            // exists. Otherwise each failed check shows its own message.
+            if (picdir_is_trusted && File.Exists(webPic1Path))
             {
                 Object Unite1 = false;
                 Object Unite2 = true; //imageLink
