@@ -152,6 +152,7 @@ namespace IxviVex {
             #region Scripted
             String sReturnValue;
             TimeSpan tOffSet;
+            if (myTimezone == null) myTimezone = TimeZoneInfo.Local;
             switch (fieldName) {
                 case "Type of activity":{
                     sReturnValue = activity.Type.Name;
@@ -606,8 +607,7 @@ namespace IxviVex {
             _At.SetCompanies(ac.actfwk.Companies.GetCompanyAsCompanyList(_C));
             _At.Regarding = _Regarding;
             _At.Details = _Details;
-            // IsTimeless is always true here and _isTimeless is not used.
-            _At.IsTimeless = true;
+            _At.IsTimeless = _isTimeless;
             _At.IsAlarmed = _hasAlarm;
             if (_hasAlarm){
                 _At.LeadMinutes = _AlarmLeadMinutes;
@@ -641,8 +641,7 @@ namespace IxviVex {
             }
             _At.Regarding = _Regarding;
             _At.Details = _Details;
-            // IsTimeless is always true here.
-            _At.IsTimeless = true;
+            _At.IsTimeless = _isTimeless;
             _At.IsAlarmed = _hasAlarm;
             if (_hasAlarm){
                 _At.LeadMinutes = _AlarmLeadMinutes;
@@ -664,8 +663,7 @@ namespace IxviVex {
             _At.ActivityContacts.Add(_C);
             _At.Regarding = _Regarding;
             _At.Details = _Details;
-            // IsTimeless is always true here.
-            _At.IsTimeless = true;
+            _At.IsTimeless = _isTimeless;
             _At.IsAlarmed = _hasAlarm;
             if (_hasAlarm){
                 _At.LeadMinutes = _AlarmLeadMinutes;
@@ -747,8 +745,7 @@ namespace IxviVex {
             if (_hasAlarm){
                 _At.LeadMinutes = _AlarmLeadMinutes;
             }
-            // IsTimeless is always true here.
-            _At.IsTimeless = true;
+            _At.IsTimeless = _isTimeless;
             _At.ActivityContacts.Add(_C);
             _At.Regarding = _Regarding;
             _At.Details = _Details;
@@ -772,8 +769,7 @@ namespace IxviVex {
             }
             _At.Regarding = _Regarding;
             _At.Details = _Details;
-            // IsTimeless is always true here.
-            _At.IsTimeless = true;
+            _At.IsTimeless = _isTimeless;
             _At.IsAlarmed = _hasAlarm;
             if (_hasAlarm){
                 _At.LeadMinutes = _AlarmLeadMinutes;
@@ -798,8 +794,7 @@ namespace IxviVex {
             _At.SetGroups(actfwk.Groups.GetGroupAsGroupList(_G));
             _At.Regarding = _Regarding;
             _At.Details = _Details;
-            // IsTimeless is always true here.
-            _At.IsTimeless = true;
+            _At.IsTimeless = _isTimeless;
             _At.IsAlarmed = _hasAlarm;
             if (_hasAlarm){
                 _At.LeadMinutes = _AlarmLeadMinutes;
