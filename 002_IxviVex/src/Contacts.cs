@@ -144,8 +144,8 @@ namespace IxviVex
 					try
 					{
 						string value = getField_String(curContact, _FieldName, (string)null, "");
-						// TryParse sets id to 0 on failure, so if no contact parses, id ends as 0
-						// rather than _Default whenever at least one contact was tried.
+						// TryParse sets id to 0 on failure, so if no contact parses, _Default is
+						// used below instead of id.
 						bRes = int.TryParse(value, out id);
 						if (bRes)
 						{
@@ -157,7 +157,7 @@ namespace IxviVex
 					}
 				}
 			}
-			int nextID = id + 1;
+			int nextID = (bRes ? id : _Default) + 1;
 			// PadLeft only adds characters and never truncates. For example, id 41 with padding 6
 			// and '0' gives "000042", while 1234567 stays as it is.
 			return nextID.ToString().PadLeft(_PaddingCount, _PaddingCharacter);
@@ -284,13 +284,14 @@ namespace IxviVex
 				}
 				else if (fromDate.HasValue && toDate.HasValue)
 				{
-					// When both dates fall on the same day, a single equality criterion on the
-					// day's start is used instead of a two-sided range.
+					// When both dates fall on the same day, the range covers that whole day from
+					// its start through its last millisecond.
 					if (fromDate.Value.Date == toDate.Value.Date)
 					{
-						criterias = new Criteria[1]
+						criterias = new Criteria[2]
 						{
-							new Criteria((LogicalOperator)0, (byte)0, (byte)0, criteriaColumn, (OperatorEnum)3, fromDate.Value.ToString("yyyy-MM-dd 00:00:00.000"))
+							new Criteria((LogicalOperator)1, (byte)0, (byte)0, criteriaColumn, (OperatorEnum)10, fromDate.Value.ToString("yyyy-MM-dd 00:00:00.000")),
+							new Criteria((LogicalOperator)0, (byte)0, (byte)0, criteriaColumn, (OperatorEnum)11, fromDate.Value.ToString("yyyy-MM-dd 23:59:59.999"))
 						};
 					}
 					else
