@@ -132,10 +132,12 @@ namespace IxviVex
 					{
 						string lastIdString = getField_String(group, fieldName, null, "");
 
-						bool result = Int32.TryParse(lastIdString, out lastIdNumber);
+						int parsedNumber;
+						bool result = Int32.TryParse(lastIdString, out parsedNumber);
 
 						if (result)
 						{
+							lastIdNumber = parsedNumber;
 							break;
 						}
 					}
@@ -263,33 +265,33 @@ namespace IxviVex
 			{
 				criteria = new Criteria[]
 				{
-					new Criteria(LogicalOperator.And, 0, 0, criteriaColumn, OperatorEnum.LessThanOrEqual, fromDate.Value.ToString())
+					new Criteria(LogicalOperator.And, 0, 0, criteriaColumn, OperatorEnum.GreaterThanOrEqual, fromDate.Value.ToString())
 				};
 			}
 			else if (fromDate == null && toDate != null)
 			{
 				criteria = new Criteria[]
 				{
-					new Criteria(LogicalOperator.None, 0, 0, criteriaColumn, OperatorEnum.GreaterThanOrEqual, toDate.Value.ToString())
+					new Criteria(LogicalOperator.None, 0, 0, criteriaColumn, OperatorEnum.LessThanOrEqual, toDate.Value.ToString())
 				};
 			}
 			else if (fromDate != null && toDate != null)
 			{
-				// When both dates fall on the same calendar day, a single Equals criterion built
-				// from fromDate is used instead of a range.
+				// When both dates fall on the same calendar day, the range is that whole day.
 				if (fromDate.Value.Date == toDate.Value.Date)
 				{
 					criteria = new Criteria[]
 					{
-						new Criteria(LogicalOperator.None, 0, 0, criteriaColumn, OperatorEnum.Equals, fromDate.Value.ToString())
+						new Criteria(LogicalOperator.And, 0, 0, criteriaColumn, OperatorEnum.GreaterThanOrEqual, fromDate.Value.ToString("yyyy-MM-dd 00:00:00.000")),
+						new Criteria(LogicalOperator.None, 0, 0, criteriaColumn, OperatorEnum.LessThanOrEqual, fromDate.Value.ToString("yyyy-MM-dd 23:59:59.999"))
 					};
 				}
 				else
 				{
 					criteria = new Criteria[]
 					{
-						new Criteria(LogicalOperator.And, 0, 0, criteriaColumn, OperatorEnum.LessThanOrEqual, fromDate.Value.ToString()),
-						new Criteria(LogicalOperator.None, 0, 0, criteriaColumn, OperatorEnum.GreaterThanOrEqual, toDate.Value.ToString())
+						new Criteria(LogicalOperator.And, 0, 0, criteriaColumn, OperatorEnum.GreaterThanOrEqual, fromDate.Value.ToString()),
+						new Criteria(LogicalOperator.None, 0, 0, criteriaColumn, OperatorEnum.LessThanOrEqual, toDate.Value.ToString())
 					};
 				}
 			}
