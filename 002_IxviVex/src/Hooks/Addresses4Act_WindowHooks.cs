@@ -84,9 +84,9 @@ namespace IxviVex.Hooks
                                             // subscription, but every copy only sets the same
                                             // flag.
                                             frm.FormClosing += new FormClosingEventHandler(Frm_FormClosing_Duplicate);
-                                            // Returning here skips the Addhandlers call at the end
-                                            // of this method.
-                                            return;
+                                            // Leaving the switch here still reaches the Addhandlers
+                                            // call at the end of this method.
+                                            break;
 
                                     }
                                 }
