@@ -23,7 +23,7 @@ namespace IxviVex
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Display?.GetHashCode() ?? 0;
         }
 
         /// <summary>
