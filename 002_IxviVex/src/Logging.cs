@@ -86,7 +86,7 @@ namespace IxviVex
         {
             string name = Path.GetFileNameWithoutExtension(filename);
             string extension = Path.GetExtension(filename);
-            string directory = Path.GetDirectoryName(filename);
+            string directory = Path.GetDirectoryName(Path.GetFullPath(filename));
 
             // make sure the directory exists
             if (!Directory.Exists(directory))
