@@ -94,9 +94,9 @@ namespace IxviVex
 
     public RecordType GetRecordType(string recordTypeName)
     {
-      // The comparison is exact and case sensitive; only lower-case names match, and anything
-      // else, including "Company" or null, resolves to Contact.
-      string lower = recordTypeName;
+      // The name is lower-cased before the comparison; anything unrecognised, or null, resolves
+      // to Contact.
+      string lower = recordTypeName == null ? null : recordTypeName.ToLower();
       RecordType recordType;
       if (lower == "company")
         recordType = RecordType.Company;
@@ -1261,9 +1261,8 @@ namespace IxviVex
       Act.Framework.Database.PickListAttribute dropdownList)
     {
       FieldDescriptor descriptor = this.newFieldDescriptor(fieldName, fieldAlias, fieldType, allowBlank, isPrimaryField, generateHistory);
-      // Precision and default are only set for the Decimal type, so Currency fields created
-      // through here get neither, nor the picklist.
-      if (fieldType == Act.Framework.Database.FieldDataType.Decimal)
+      // Precision, default and picklist are only set for the Decimal and Currency types.
+      if (fieldType == Act.Framework.Database.FieldDataType.Decimal || fieldType == Act.Framework.Database.FieldDataType.Currency)
       {
         descriptor.Attributes[Act.Framework.Database.FieldProperty.Precision] = (Act.Framework.Database.FieldDescriptorAttribute) new Act.Framework.Database.DecimalPrecisionAttribute(leftPrecision, rightPrecision);
         descriptor.Attributes[Act.Framework.Database.FieldProperty.DefaultValue] = (Act.Framework.Database.FieldDescriptorAttribute) new Act.Framework.Database.DefaultValueAttribute((object) defaultValue);
@@ -1305,10 +1304,10 @@ namespace IxviVex
     {
       if (!string.IsNullOrEmpty(teamName))
       {
-        // Accessors are matched on the text "Type:Name", e.g. "Team:Sales", against "Team " plus
+        // Accessors are matched on the text "Type:Name", e.g. "Team:Sales", against "Team:" plus
         // the name.
         Accessor[] accessors = this.actfwk.Contacts.GetAccessors();
-        string str1 = "Team " + teamName;
+        string str1 = "Team:" + teamName;
         for (int index = 0; index < accessors.Length; ++index)
         {
           AccessorType accessorType = accessors[index].AccessorType;
@@ -1335,7 +1334,7 @@ namespace IxviVex
     public Accessor getAccessor_ForUser(string userName)
     {
       Accessor[] accessors = this.actfwk.Contacts.GetAccessors();
-      string str1 = "User " + userName;
+      string str1 = "User:" + userName;
       for (int index = 0; index < accessors.Length; ++index)
       {
         AccessorType accessorType = accessors[index].AccessorType;
