@@ -227,9 +227,10 @@ namespace IxviVex
             decimal result;
             try
             {
-                // Minus signs are stripped before parsing, so the stored amount is never negative
-                // even when the text shows "-".
-                currencyvalue = currencyvalue.Replace("-", "");
+                // When negatives are not allowed, minus signs are stripped before parsing, so the
+                // stored amount is then never negative even when the text shows "-".
+                if (!allowNegatives)
+                    currencyvalue = currencyvalue.Replace("-", "");
                 result = decimal.Parse(currencyvalue, NumberStyles.Currency, NumberFormatInfo.CurrentInfo);
             }
             catch (Exception)
