@@ -235,7 +235,7 @@ namespace IxviVex
                         decimal decNumber = (decimal)fieldValue;
                         // The custom pattern is applied to the decimal value as it stands. Any
                         // other value type falls through to ToString.
-                        result = decNumber.ToString("##-###-###-####");
+                        result = decNumber.ToString("0.00");
                     }
                     else
                     {
@@ -375,9 +375,8 @@ namespace IxviVex
                         return result;
                     }
                 }
-                // The unboxing cast to int? only succeeds for a boxed Int32. Any other non-null,
-                // non-DBNull type throws InvalidCastException here.
-                result = ((fieldValue != null) && (fieldValue != System.DBNull.Value)) ? (int?)fieldValue : null;
+                // Any other non-null, non-DBNull value is converted to int, rounding as above.
+                result = ((fieldValue != null) && (fieldValue != System.DBNull.Value)) ? (int?)System.Convert.ToInt32(fieldValue) : null;
                 return result;
             }
             else
@@ -449,7 +448,7 @@ namespace IxviVex
                 }
 
                 // field is null or of another type
-                result = ((fieldValue != null) && (fieldValue != System.DBNull.Value)) ? (decimal)fieldValue : Decimal.Zero;
+                result = ((fieldValue != null) && (fieldValue != System.DBNull.Value)) ? Convert.ToDecimal(fieldValue) : Decimal.Zero;
                 return result;
             }
             else
@@ -487,7 +486,7 @@ namespace IxviVex
                 }
 
                 // field is null or of another type
-                result = ((fieldValue != null) && (fieldValue != System.DBNull.Value)) ? (decimal)fieldValue : Decimal.Zero;
+                result = ((fieldValue != null) && (fieldValue != System.DBNull.Value)) ? Convert.ToDecimal(fieldValue) : Decimal.Zero;
                 return result;
             }
             else // opportunity product is null or field descriptor is null
