@@ -209,7 +209,7 @@ namespace Act.Client.Storage
         public System.Guid GetGuid(System.Data.DataRow row, string columnName)
         {
             object value = row[columnName];
-            if (value == null)
+            if (value == null || value == System.DBNull.Value)
             {
                 return System.Guid.Empty;
             }
