@@ -56,7 +56,7 @@ namespace ActDataAccess {
 			#region Connection String for Access MDB
 
 			// Load this, despite if the application fails to load...
-			if (!string.IsNullOrEmpty(this.parent.Settings.OleDatabase)) {
+			if (string.IsNullOrEmpty(this.parent.Settings.OleDatabase)) {
 				this.parent.Settings.OleDatabase = this.parent.Context.actfwk.ActDatabase.DatabasePath.Replace(StringTable.StringTable.WBPbIhuf66(76868), StringTable.StringTable.WBPbIhuf66(76880));
 			}
 
@@ -131,6 +131,8 @@ namespace ActDataAccess {
 						this.parent.Settings.OlePassword = details.txtPassword.Text;
 						this.parent.Settings.OleDatabase = details.txtDatabase.Text;
 						prompt = true;
+					} else {
+						throw;
 					}
 				}
 				// Try until we're able to login....
