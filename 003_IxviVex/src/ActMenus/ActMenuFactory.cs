@@ -106,8 +106,8 @@ namespace ActMenus
             for (int index = 0; index < DibBar.Items.Count; index++)
             {
                 ButtonItem item = DibBar.Items[index] as ButtonItem;
-                // Matching is by display text only, so any item captioned "SMS" is removed.
-                if (item.Text == sMenuSMS)
+                // Matching is by display text only, so any button item captioned "SMS" is removed.
+                if (item != null && item.Text == sMenuSMS)
                 {
                     matchingIndexes.Add(index);
                 }
