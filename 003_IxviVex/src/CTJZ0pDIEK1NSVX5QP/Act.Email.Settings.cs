@@ -55,9 +55,8 @@ namespace CTJZ0pDIEK1NSVX5QP
             }
             else if (!IsStringEmpty(ProxyHostBox.Text))
             {
-                // The port goes through Int16, so a value above 32767 throws OverflowException
-                // here.
-                WebProxy proxy = new WebProxy(ProxyHostBox.Text, (int)Convert.ToInt16(ProxyPortInput.Value));
+                // The port goes through Int32, so any valid port number is accepted here.
+                WebProxy proxy = new WebProxy(ProxyHostBox.Text, Convert.ToInt32(ProxyPortInput.Value));
                 if (UseProxyCheck.Checked)
                 {
                     proxy.UseDefaultCredentials = true;
@@ -143,6 +142,7 @@ namespace CTJZ0pDIEK1NSVX5QP
                     ShowMessage(Strings.WBPbIhuf66(91672), Strings.WBPbIhuf66(92434), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     DialogResult = DialogResult.Cancel;
                     Close();
+                    return;
                 }
 
                 Act.Framework.Users.User currentUser = ActApp.Context.actfwk.CurrentUser;
@@ -152,6 +152,7 @@ namespace CTJZ0pDIEK1NSVX5QP
                     ShowMessage(Strings.WBPbIhuf66(92454), Strings.WBPbIhuf66(93216), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     DialogResult = DialogResult.Cancel;
                     Close();
+                    return;
                 }
 
                 // Loading from the database needs the user's OK; Cancel closes the form with a
