@@ -295,8 +295,8 @@ namespace ContactSignup
                                                 profile.SetWebsite(lastNameTextBox.Text);
                                                 profile.Email = emailTextBox.Text;
                                                 profile.Phone = phoneTextBox.Text;
-                                                profile.Country = industryComboBox.Text;
-                                                profile.Industry = countryTextBox.Text;
+                                                profile.Country = countryTextBox.Text;
+                                                profile.Industry = industryComboBox.Text;
                                                 profile.SetNotes(dateTextBox.Text);
                                                 profile.SaveToXml();
                                             }
