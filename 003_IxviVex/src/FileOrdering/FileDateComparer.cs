@@ -22,9 +22,13 @@ namespace FileOrdering
 			{
 				result = -1;
 			}
+			else if (x == null && y == null)
+			{
+				result = 0;
+			}
 			else
 			{
-				// If both arguments are null, this line dereferences null.
+				// Both arguments are non-null here.
 				result = x.LastWriteTimeUtc.CompareTo(y.LastWriteTimeUtc);
 			}
 			return result;
