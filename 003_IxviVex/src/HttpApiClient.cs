@@ -8,6 +8,8 @@ namespace k9x9vkWS94RyUyACi8
 {
 internal class HttpApiClient
 {
+	private static readonly HttpClient sharedHttpClient = new HttpClient();
+
 	public static async Task<HttpResponseMessage> GetResponse(string url)
 	{
 		HttpResponseMessage httpResponseMessage = await HttpApiClient.SendGet(url, null, null, null);
@@ -28,7 +30,7 @@ internal class HttpApiClient
 
 	private static async Task<HttpResponseMessage> SendGet(string url, AuthenticationHeaderValue authHeader, string additionalHeader = null, string additionalHeaderValue = null)
 	{
-		HttpClient httpClient = new HttpClient();
+		HttpClient httpClient = HttpApiClient.sharedHttpClient;
 		ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 		HttpRequestMessage httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, url);
 		httpRequestMessage.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue(StringTable.StringTable.WBPbIhuf66(128280)));
@@ -59,7 +61,7 @@ internal class HttpApiClient
 
 	public static async Task<HttpResponseMessage> PostWithAuthHeader(string url, AuthenticationHeaderValue authHeader, string content, string contentType = "application/json", string additionalHeader = null, string additionalHeaderValue = null)
 	{
-		HttpClient httpClient = new HttpClient();
+		HttpClient httpClient = HttpApiClient.sharedHttpClient;
 		HttpRequestMessage httpRequestMessage = new HttpRequestMessage(HttpMethod.Post, url);
 		if (authHeader != null)
 		{
@@ -93,7 +95,7 @@ internal class HttpApiClient
 
 	private static async Task<HttpResponseMessage> Put(string url, AuthenticationHeaderValue authHeader, string content, string contentType = "application/json", string additionalHeader = null, string additionalHeaderValue = null)
 	{
-		HttpClient httpClient = new HttpClient();
+		HttpClient httpClient = HttpApiClient.sharedHttpClient;
 		HttpRequestMessage httpRequestMessage = new HttpRequestMessage(HttpMethod.Put, url);
 		if (authHeader != null)
 		{
