@@ -70,7 +70,7 @@ namespace IxviVex {
             // Every schedule_Activity overload here sets the same fields in the same order and
             // calls Update last. A change to one overload should be mirrored in the others so they
             // keep behaving alike.
-            activity.IsTimeless = true;
+            activity.IsTimeless = _isTimeless;
             activity.IsAlarmed = _hasAlarm;
             // LeadMinutes is written only when an alarm is requested. Without an alarm, the value
             // the activity was created with is kept.
@@ -109,7 +109,7 @@ namespace IxviVex {
             activity.ActivityContacts.Add(_C);
             activity.Regarding = _Regarding;
             activity.Details = _Details;
-            activity.IsTimeless = true;
+            activity.IsTimeless = _isTimeless;
             activity.IsAlarmed = _hasAlarm;
             if (_hasAlarm) {
                 activity.LeadMinutes = _AlarmLeadMinutes;
@@ -124,7 +124,7 @@ namespace IxviVex {
             activity.SetCompanies(_actClass.actfwk.Companies.GetCompanyAsCompanyList(_C));
             activity.Regarding = _Regarding;
             activity.Details = _Details;
-            activity.IsTimeless = true;
+            activity.IsTimeless = _isTimeless;
             activity.IsAlarmed = _hasAlarm;
             if (_hasAlarm) {
                 activity.LeadMinutes = _AlarmLeadMinutes;
@@ -148,7 +148,7 @@ namespace IxviVex {
             }
             activity.Regarding = _Regarding;
             activity.Details = _Details;
-            activity.IsTimeless = true;
+            activity.IsTimeless = _isTimeless;
             activity.IsAlarmed = _hasAlarm;
             if (_hasAlarm) {
                 activity.LeadMinutes = _AlarmLeadMinutes;
@@ -162,7 +162,7 @@ namespace IxviVex {
             activity.ActivityContacts.Add(_C);
             activity.Regarding = _Regarding;
             activity.Details = _Details;
-            activity.IsTimeless = true;
+            activity.IsTimeless = _isTimeless;
             activity.IsAlarmed = _hasAlarm;
             if (_hasAlarm) {
                 activity.LeadMinutes = _AlarmLeadMinutes;
@@ -177,7 +177,7 @@ namespace IxviVex {
             activity.ActivityContacts.Add(_C);
             activity.Regarding = _Regarding;
             activity.Details = _Details;
-            activity.IsTimeless = true;
+            activity.IsTimeless = _isTimeless;
             activity.IsAlarmed = _hasAlarm;
             if (_hasAlarm) {
                 activity.LeadMinutes = _AlarmLeadMinutes;
@@ -197,7 +197,7 @@ namespace IxviVex {
             }
             activity.Regarding = _Regarding;
             activity.Details = _Details;
-            activity.IsTimeless = true;
+            activity.IsTimeless = _isTimeless;
             activity.IsAlarmed = _hasAlarm;
             if (_hasAlarm) {
                 activity.LeadMinutes = _AlarmLeadMinutes;
@@ -211,7 +211,7 @@ namespace IxviVex {
             activity.SetGroups(_framework.Groups.GetGroupAsGroupList(_G));
             activity.Regarding = _Regarding;
             activity.Details = _Details;
-            activity.IsTimeless = true;
+            activity.IsTimeless = _isTimeless;
             activity.IsAlarmed = _hasAlarm;
             if (_hasAlarm) {
                 activity.LeadMinutes = _AlarmLeadMinutes;
