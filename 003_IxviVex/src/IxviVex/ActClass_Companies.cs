@@ -284,11 +284,11 @@ namespace IxviVex
 
 			try
 			{
-				// If the field has a pick list and the stored value matches an item with a
-				// description, the description is returned instead of the stored value. Pick-list
-				// errors are ignored and the plain value is kept.
+				// If the description is asked for, the field has a pick list and the stored value
+				// matches an item with a description, the description is returned instead of the
+				// stored value. Pick-list errors are ignored and the plain value is kept.
 				PickList pickList = _actfwk.PickLists.GetPickList((DBFieldDescriptor)R);
-				if (pickList != null)
+				if (_ReturnListDescription && pickList != null)
 				{
 					PickListItem item = pickList.Items.FindByStringValue(Temp, true);
 					if (item != null && !string.IsNullOrWhiteSpace(item.Description))
@@ -503,8 +503,8 @@ namespace IxviVex
 
 			object val = R.GetValue(_Company);
 
-			// Only a plain null maps to null here.
-			DateTime? I = (val == null) ? (DateTime?)null : ((Nullable<DateTime>)val);
+			// Null and DBNull map to null here.
+			DateTime? I = (val == null || val == System.DBNull.Value) ? (DateTime?)null : ((Nullable<DateTime>)val);
 
 			return I;
 		}
@@ -868,9 +868,9 @@ namespace IxviVex
 					}
 					else
 					{
-						// Dollar signs, commas and a trailing percent sign are removed. For
+						// Dollar signs, the culture's group separators and a trailing percent sign are removed. For
 						// example, "$1,234.50" gives 1234.50.
-						_FieldDescriptor.SetValue(_Company, System.Convert.ToDecimal(str_FieldValue.Replace("$", "").Replace(",", "").TrimEnd(new char[] { '%' })));
+						_FieldDescriptor.SetValue(_Company, System.Convert.ToDecimal(str_FieldValue.Replace("$", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "").TrimEnd(new char[] { '%' })));
 					}
 					break;
 
@@ -937,9 +937,11 @@ namespace IxviVex
 					{
 						string aN = a2.Companies.getField_String(a, _FieldName, (string)null);
 
-						bool b = int.TryParse(aN, out nextNumber);
+						int parsedNumber;
+						bool b = int.TryParse(aN, out parsedNumber);
 						if (b)
 						{
+							nextNumber = parsedNumber;
 							break;
 						}
 					}
