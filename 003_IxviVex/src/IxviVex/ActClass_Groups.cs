@@ -281,7 +281,7 @@ namespace IxviVex
                     }
                     else if (((DBFieldDescriptor)_FieldDescriptor).ACTFieldType == FieldDataType.Currency && _Val is decimal)
                     {
-                        strVal = ((decimal)_Val).ToString("CURRENCY_FORMAT");
+                        strVal = ((decimal)_Val).ToString("C");
                     }
                     else
                     {
@@ -427,7 +427,7 @@ namespace IxviVex
                 }
                 else
                 {
-                    if (_Val != null)
+                    if (_Val != null && _Val != DBNull.Value)
                     {
                         if (_Val is decimal)
                         {
@@ -437,8 +437,8 @@ namespace IxviVex
                         }
                         else
                         {
-                            // Any other non-null value must parse as an int. Text such as ""
-                            // (DBNull's string) or "12.5" makes int.Parse throw, and the exception
+                            // Any other non-null, non-DBNull value must parse as an int. Text
+                            // such as "" or "12.5" makes int.Parse throw, and the exception
                             // reaches the caller.
                             ret_val = int.Parse(_Val.ToString());
                         }
@@ -572,9 +572,10 @@ namespace IxviVex
                         }
                         else
                         {
-                            // Dollar signs, commas and trailing percent signs are removed before
-                            // conversion, so "$1,234.50" stores 1234.50.
-                            _FieldDescriptor.SetValue(_Group, Convert.ToDecimal(strVal.Replace("$","").Replace(",", "").TrimEnd(new Char[] { '%' })));
+                            // Dollar signs, the current culture's group separators and trailing
+                            // percent signs are removed before conversion, so "$1,234.50" stores
+                            // 1234.50.
+                            _FieldDescriptor.SetValue(_Group, Convert.ToDecimal(strVal.Replace("$","").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "").TrimEnd(new Char[] { '%' })));
                         }
 
                         break;
@@ -1024,7 +1025,7 @@ namespace IxviVex
             Act.Framework.MutableEntities.Accessor _RetVal = null;
             // Each accessor is matched on its type text, ".", and name. Only an exact string match
             // counts.
-            string username = string.Concat("User-", _User.DisplayName);
+            string username = string.Concat("User.", _User.DisplayName);
 
             //get the accessors
             Act.Framework.MutableEntities.Accessor[] _Accessors = this.act.Groups.GetAccessors();
@@ -1063,7 +1064,7 @@ namespace IxviVex
             {
                 Act.Framework.MutableEntities.Accessor[] _Accessors = this.act.Groups.GetAccessors();
 
-                var username = string.Concat("Team-", _TeamName);
+                var username = string.Concat("Team.", _TeamName);
 
                 for (int i = 0; i < _Accessors.Length; i++)
                 {
@@ -1103,7 +1104,7 @@ namespace IxviVex
                 Act.Framework.MutableEntities.Accessor[] _Accessors = this.act.Groups.GetAccessors();
 
 
-                string username = string.Concat("Team-", (string)_Team.Name);
+                string username = string.Concat("Team.", (string)_Team.Name);
 
                 for (int i = 0; i < _Accessors.Length; i++)
                 {
