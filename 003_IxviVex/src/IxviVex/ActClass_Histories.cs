@@ -232,8 +232,8 @@ namespace IxviVex
                 }
 
                 // Only this overload checks for a null attachment; if none is created, the history
-                // is returned without one. The no-attachment branch below never calls Update on
-                // the history.
+                // is returned without one. The no-attachment branch below saves the history
+                // directly.
                 if (att != null)
                 {
                     bHistory.Attachment = (Attachment)att;
@@ -246,6 +246,7 @@ namespace IxviVex
             else
             {
                 bHistory = actfwk.Histories.CreateHistory(_Contact, System.Guid.Empty, _HistoryType, false, _DateTime, _DateTime.AddMinutes(Convert.ToDouble(_DurationMinutes)), _Regarding, _Details);
+                bHistory.Update();
                 return bHistory;
             }
         }
@@ -287,8 +288,12 @@ namespace IxviVex
                 }
                 bHistory.Attachment = att;
 
-                // Update is only called when an attachment is added. Without one, the history is
-                // returned just as CreateHistory left it.
+                // The history is saved here with its attachment, or in the else branch without
+                // one.
+                bHistory.Update();
+            }
+            else
+            {
                 bHistory.Update();
             }
 
@@ -921,6 +926,7 @@ namespace IxviVex
             // the order contacts, groups, companies, opportunities, which differs from this
             // method's own parameter order.
             History bHistory = this.actfwk.Histories.CreateHistory(CONTACTS, GROUPS, COMPANIES, OPPORTUNITIES, System.Guid.Empty, HISTORYTYPE, false, DATE, DATE.AddMinutes(MINUTES), REGARDING, DETAILS, ATTACHMENT, this.actfwk.CurrentUser.ID, this.actfwk.CurrentUser.ID);
+            bHistory.Update();
             return bHistory;
         }
         #endregion "Create History Functions"
