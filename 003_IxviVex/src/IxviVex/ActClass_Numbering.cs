@@ -43,6 +43,7 @@ namespace IxviVex
             if (found)
             {
                 int num = _InitialNumber;
+                int highest = _InitialNumber;
                 foreach (Act.Framework.Opportunities.Opportunity _opp in oppList)
                 {
                     string OppIDNo = ActClass.Opportunities.getField_String(_opp, _OpportunityField);
@@ -56,14 +57,12 @@ namespace IxviVex
                         // A stored number below the start value is ignored and the padded start
                         // value stands, so raising the start value moves the sequence forward but
                         // lowering it has no effect once higher numbers exist.
-                        if (num >= _InitialNumber)
+                        if (num >= _InitialNumber && num >= highest)
                         {
+                            highest = num;
                             int tmpNum = (num + 1);
                             NextOppNumber = tmpNum.ToString().PadLeft(_ValueLength, _PadChar);
                         }
-                        // Only the first parseable value counts; records further down the list are
-                        // never read.
-                        break;
                     }
                 }
             }
@@ -121,6 +120,7 @@ namespace IxviVex
                 if (found)
                 {
                     int num = _InitialNumber;
+                    int highest = _InitialNumber;
                     foreach (Act.Framework.Contacts.Contact _contact in contactList)
                     {
                         string ContactIDNo = ActClass.Contacts.getField_String(_contact, _ContactField);
@@ -129,12 +129,12 @@ namespace IxviVex
                         bool result = int.TryParse(ContactIDNo, out num);
                         if (result)
                         {
-                            if (num >= _InitialNumber)
+                            if (num >= _InitialNumber && num >= highest)
                             {
+                                highest = num;
                                 int tmpNum = (num + 1);
                                 NextContactNumber = tmpNum.ToString().PadLeft(_ValueLength, _PadChar);
                             }
-                            break;
                         }
                     }
                 }
@@ -188,6 +188,7 @@ namespace IxviVex
                 if (found)
                 {
                     int num = _InitialNumber;
+                    int highest = _InitialNumber;
                     foreach (Act.Framework.Companies.Company _company in companies)
                     {
                         string CompanyIDNo = ActClass.Companies.getField_String(_company, _CompanyField);
@@ -196,12 +197,12 @@ namespace IxviVex
                         bool result = int.TryParse(CompanyIDNo, out num);
                         if (result)
                         {
-                            if (num >= _InitialNumber)
+                            if (num >= _InitialNumber && num >= highest)
                             {
+                                highest = num;
                                 int tmpNum = (num + 1);
                                 NextCompanyNumber = tmpNum.ToString().PadLeft(_ValueLength, _PadChar);
                             }
-                            break;
                         }
                     }
                 }
@@ -236,6 +237,7 @@ namespace IxviVex
                 if (found)
                 {
                     int num = _InitialNumber;
+                    int highest = _InitialNumber;
                     foreach (Act.Framework.Groups.Group _group in groups)
                     {
                         string GroupIDNo = ActClass.Groups.getField_String(_group, _GroupField);
@@ -244,12 +246,12 @@ namespace IxviVex
                         bool result = int.TryParse(GroupIDNo, out num);
                         if (result)
                         {
-                            if (num >= _InitialNumber)
+                            if (num >= _InitialNumber && num >= highest)
                             {
+                                highest = num;
                                 int tmpNum = (num + 1);
                                 NextGroupNumber = tmpNum.ToString().PadLeft(_ValueLength, _PadChar);
                             }
-                            break;
                         }
                     }
                 }
@@ -278,8 +280,8 @@ namespace IxviVex
                 // does when counting.
                 while (i >= 0)
                 {
-                    // A 'Z' becomes 'A' and the carry keeps going to the left, so "AZ" gives "BA".
-                    if (CURRENTREV[i] == 'Z')
+                    // A 'Z' reached by the carry becomes 'A' and the carry keeps going to the left, so "AZ" gives "BA".
+                    if (carry && CURRENTREV[i] == 'Z')
                     {
                         nextRevision = "A" + nextRevision;
                         // When the leftmost character is also a 'Z', "AA" is added in front of the
