@@ -50,7 +50,7 @@ namespace IxviVex
    		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public DateTime getProductField_DateTime(OpportunityProduct _OppProduct, string _FieldName)
 		{
-			MutableEntityFieldDescriptor fieldDescriptor = getFieldDescriptor(_FieldName, true);
+			MutableEntityFieldDescriptor fieldDescriptor = getOpportunityProductFieldDescriptor(_FieldName);
 			DateTime resultProduct = getProductField_DateTime(_OppProduct, fieldDescriptor);
 			return resultProduct;
 		}
@@ -274,7 +274,7 @@ namespace IxviVex
 
 				if (lvValue != DBNull.Value && lvValue != null)
 				{
-					return (int)lvValue;
+					return Convert.ToInt32( lvValue );
 				}
 			}
 			
@@ -348,7 +348,7 @@ namespace IxviVex
 
 						if (lvValue != DBNull.Value && lvValue != null)
 						{
-							return (decimal)lvValue;
+							return Convert.ToDecimal(lvValue);
 						}
 						else
 						{	
@@ -397,7 +397,7 @@ namespace IxviVex
 
 						if (lvValue != DBNull.Value && lvValue != null)
 						{
-							return (decimal)lvValue;
+							return Convert.ToDecimal(lvValue);
 						}
 						else
 						{	
