@@ -215,7 +215,7 @@ namespace IxviVex
                     // equals the username in the loaded default settings, or is on the blocked
                     // list. The blocked-list check compares in lower case, so "User.One" also
                     // matches.
-                    if (string.IsNullOrWhiteSpace(Settings.Username) || (loadedSettings != null && Settings.Username == loadedSettings.Username) || blockedUserNames.Contains(Settings.Username.ToLower()))
+                    if (Settings == null || string.IsNullOrWhiteSpace(Settings.Username) || (loadedSettings != null && Settings.Username == loadedSettings.Username) || blockedUserNames.Contains(Settings.Username.ToLower()))
                     {
                         // The alerts file is named per database, for example
                         // "<folder>\UserSettings\Alerts_<database>.txt", where the folder is the
