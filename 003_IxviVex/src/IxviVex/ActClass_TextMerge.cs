@@ -471,9 +471,9 @@ namespace IxviVex
                                         {
                                             if (items[1] == "")
                                             {
-                                                // This uses recordManager, not MY_RECORD, and
-                                                // recordManager is null whenever CONTACT is null.
-                                                newText = newText + recordManager.ID.ToString("");
+                                                // This uses the own record passed in as
+                                                // MY_RECORD.
+                                                newText = newText + MY_RECORD.ID.ToString("");
                                             }
                                             else
                                             {
@@ -679,7 +679,7 @@ namespace IxviVex
                                                         case "group":
                                                                 if (items[1] == "")
                                                                 {
-                                                                        fieldText += _MyRecord.ID.ToString("");
+                                                                        fieldText += _Group.ID.ToString("");
                                                                 }
                                                                 else
                                                                 {
@@ -724,7 +724,7 @@ namespace IxviVex
                                                             }
                                                             else
                                                             {
-                                                                fieldText += this.ActClass2.Contacts.getField_String(this.ActClass2.Users.MyRecord, this.ActClass2.Contacts.getFieldDescriptor_ByDisplayName(items[1]), specialFormat);
+                                                                fieldText += this.ActClass2.Contacts.getField_String(_MyRecord ?? this.ActClass2.Users.MyRecord, this.ActClass2.Contacts.getFieldDescriptor_ByDisplayName(items[1]), specialFormat);
                                                             }
 
                                                             break;
