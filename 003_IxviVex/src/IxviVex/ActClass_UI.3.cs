@@ -213,9 +213,9 @@ namespace IxviVex
 		public bool new_MenuItem(string _URN, string _MenuText, string _ToolTip, CommandHandler _Handler, bool _IncludeSeparatorAbove, Icon _Icon, bool _Enabled = true, int? _Position = default(int?))
 		{
 			// Clears an existing entry so that running setup again does not stack duplicate items.
-			if(exists_MenuItem(_URN))
+			if(exists_MenuItem(_URN) || GetMenuItem(_URN) != null)
 			{
-				remove_Menu(_URN);
+				remove_MenuItem(_URN);
 			}
 			CommandBarControl _Parent = m_ActiveApplication.Explorer.CommandBarCollection[StringTable.StringTable.Get(58526)].ControlCollection[get_ParentURN(_URN)];
 			if(_Parent != null)
@@ -364,11 +364,11 @@ namespace IxviVex
 			return true;
 		}
 		/// <summary>
-		/// The display style argument is not read; the button always gets style 2.
+		/// The button gets the display style passed in.
 		/// </summary>
 		public virtual bool new_ToolBarButton(string _Urn, string _ToolbarName, string _Text, string _Tooltip, bool _IncludeSeparator, Icon _Icon, CommandBarControl.ItemDisplayStyle _DisplayStyle)
 		{
-			CommandBarControl.ItemDisplayStyle _Style = (CommandBarControl.ItemDisplayStyle)2;
+			CommandBarControl.ItemDisplayStyle _Style = _DisplayStyle;
 			CommandBar _Toolbar = m_ActiveApplication.Explorer.CommandBarCollection[_ToolbarName];
 			CommandBarButton _Button = new CommandBarButton(_Text, _Tooltip, (EventHandler)null, _Urn, _Icon, _Style, _IncludeSeparator);
 			if(_Toolbar == null)
