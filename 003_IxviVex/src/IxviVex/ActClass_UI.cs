@@ -215,7 +215,7 @@ namespace IxviVex
 			// Clears an existing entry so that running setup again does not stack duplicate items.
 			if(exists_MenuItem(_URN))
 			{
-				remove_Menu(_URN);
+				remove_MenuItem(_URN);
 			}
 			CommandBarControl _Parent = m_ActiveApplication.Explorer.CommandBarCollection[StringTable.StringTable.Get(58526)].ControlCollection[get_ParentURN(_URN)];
 			if(_Parent != null)
@@ -364,11 +364,11 @@ namespace IxviVex
 			return true;
 		}
 		/// <summary>
-		/// The display style argument is not read; the button always gets style 2.
+		/// The button gets the display style passed in.
 		/// </summary>
 		public virtual bool new_ToolBarButton(string _Urn, string _ToolbarName, string _Text, string _Tooltip, bool _IncludeSeparator, Icon _Icon, CommandBarControl.ItemDisplayStyle _DisplayStyle)
 		{
-			CommandBarControl.ItemDisplayStyle _Style = (CommandBarControl.ItemDisplayStyle)2;
+			CommandBarControl.ItemDisplayStyle _Style = _DisplayStyle;
 			CommandBar _Toolbar = m_ActiveApplication.Explorer.CommandBarCollection[_ToolbarName];
 			CommandBarButton _Button = new CommandBarButton(_Text, _Tooltip, (EventHandler)null, _Urn, _Icon, _Style, _IncludeSeparator);
 			if(_Toolbar == null)
