@@ -132,17 +132,21 @@ namespace IxviVex
             bool ok = lockActDatabase(lockreason);
             if (ok)
             {
-                FieldDescriptor fd = newField(name, RecordType.Contact, Act.Framework.Database.FieldDataType.Character, isPrimary, isTracked, isReadonly);
-                fd.Attributes[FieldProperty.Length] = new Act.Framework.Database.LengthAttribute(maxCharacters);
                 try
                 {
-                    // A save failure is discarded silently, so the caller cannot tell whether the
-                    // field now exists.
+                    FieldDescriptor fd = newField(name, RecordType.Contact, Act.Framework.Database.FieldDataType.Character, isPrimary, isTracked, isReadonly);
+                    fd.Attributes[FieldProperty.Length] = new Act.Framework.Database.LengthAttribute(maxCharacters);
+                    // A failure to build or save the field is passed on to the caller after the
+                    // lock is released.
                     actfwk.Fields.Save(fd);
                 }
-                catch { }
-                // The unlock runs after the save whether or not it threw, because the catch
-                // swallows every error; a failed save still releases the lock.
+                catch
+                {
+                    actfwk.Database.UnlockDatabase();
+                    throw;
+                }
+                // The unlock runs here after a successful save; a failed save releases the lock
+                // in the catch before rethrowing.
                 actfwk.Database.UnlockDatabase();
             }
         }
@@ -159,10 +163,12 @@ namespace IxviVex
                 {
                     actfwk.Fields.Save(fd);
                 }
-                catch { }
+                catch
+                {
+                    fd = null;
+                }
 
-                // The descriptor is returned even when its save failed; null is returned only when
-                // the lock was not obtained.
+                // null is returned when the save failed or when the lock was not obtained.
                 actfwk.Database.UnlockDatabase();
                 return fd;
             }
@@ -173,7 +179,7 @@ namespace IxviVex
         
         /// <summary>
         /// This overload saves without taking the database lock, so the caller must already hold
-        /// it; errors from the save are discarded.
+        /// it; null is returned when the save fails.
         /// </summary>
         public FieldDescriptor newField(RecordType type, string name, FieldDataType ft, bool isPrimary, bool isTracked, bool isReadonly)
         {
@@ -185,6 +191,7 @@ namespace IxviVex
             }
             catch
             {
+                fd = null;
             }
 
             return fd;
@@ -206,6 +213,7 @@ namespace IxviVex
             }
             catch
             {
+                fd = null;
             }
             return fd;
         }
@@ -223,6 +231,7 @@ namespace IxviVex
             }
             catch
             {
+                fd = null;
             }
             return fd;
         }
