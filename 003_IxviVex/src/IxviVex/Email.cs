@@ -81,20 +81,30 @@ namespace IxviVex
             {
                 // Any bad address or missing file is rethrown with the original as inner
                 // exception; the message text is joined to the prefix with no separator.
+                email.Dispose();
                 throw new Exception("Error while sending mail" + ex.Message, ex);
             }
             //Send our email
-            SmtpClient smtp = new SmtpClient();
-            smtp.Host = server;
-            smtp.Port = port;
-            smtp.EnableSsl = ssl;
-            // Without a username no credentials are set and the client keeps its defaults.
-            if (!string.IsNullOrEmpty(username))
+            try
             {
-                smtp.UseDefaultCredentials = false;
-                smtp.Credentials = new System.Net.NetworkCredential(username, password);
+                using (SmtpClient smtp = new SmtpClient())
+                {
+                    smtp.Host = server;
+                    smtp.Port = port;
+                    smtp.EnableSsl = ssl;
+                    // Without a username no credentials are set and the client keeps its defaults.
+                    if (!string.IsNullOrEmpty(username))
+                    {
+                        smtp.UseDefaultCredentials = false;
+                        smtp.Credentials = new System.Net.NetworkCredential(username, password);
+                    }
+                    smtp.Send(email);
+                }
             }
-            smtp.Send(email);
+            finally
+            {
+                email.Dispose();
+            }
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void sendEmail(string _subject, string _body, bool htmlBody, string _from, string _fromName, string[] _to, string[] _toNames, string[] _cc, string[] _ccNames, string[] _bcc, string[] _bccNames, string[] attachments, string server, string username, string password, int port, bool ssl)
@@ -155,29 +165,38 @@ namespace IxviVex
             }
             catch (Exception ex)
             {
-                // After a failure while adding recipients or attachments, sending still goes ahead
-                // with whatever was added before the error.
+                // After a failure while adding recipients or attachments, the error is shown when
+                // interactive and then passed on to the caller; nothing is sent.
                 if (Environment.UserInteractive)
                     MessageBox.Show("Error while sending mail:" + ex.Message, ex.GetType().ToString());
+                email.Dispose();
+                throw;
             }
             //Send our email
             try
             {
-                SmtpClient smtp = new SmtpClient();
-                smtp.Host = server;
-                smtp.Port = port;
-                smtp.EnableSsl = ssl;
-                // UseDefaultCredentials is not cleared here, only Credentials is set.
-                if (!string.IsNullOrEmpty(username))
+                using (SmtpClient smtp = new SmtpClient())
                 {
-                    smtp.Credentials = new System.Net.NetworkCredential(username, password);
+                    smtp.Host = server;
+                    smtp.Port = port;
+                    smtp.EnableSsl = ssl;
+                    // UseDefaultCredentials is not cleared here, only Credentials is set.
+                    if (!string.IsNullOrEmpty(username))
+                    {
+                        smtp.Credentials = new System.Net.NetworkCredential(username, password);
+                    }
+                    smtp.Send(email);
                 }
-                smtp.Send(email);
             }
             catch (Exception ex)
             {
                 if (Environment.UserInteractive)
                     MessageBox.Show("Error while sending mail:" + ex.Message, ex.GetType().ToString());
+                throw;
+            }
+            finally
+            {
+                email.Dispose();
             }
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
