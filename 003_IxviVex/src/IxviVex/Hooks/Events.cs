@@ -82,7 +82,7 @@ namespace IxviVex.Hooks
             // subscribers hear of each change of active window only once.
             if (ActiveWindowHandle != e.Handle)
             {
-                LocalACTHook.CbtEventHandler activatedHandler = ACTWindowActivatedEvent;
+                LocalACTHook.CbtEventHandler activatedHandler = ACTWindowActivatedEvent + ACTWindowActivated;
                 if (activatedHandler != null)
                 {
                     activatedHandler(RuntimeHelpers.GetObjectValue(sender), e);
@@ -101,7 +101,7 @@ namespace IxviVex.Hooks
             {
                 // Copied to a local before the null check, so the field cannot turn null between
                 // the check and the call.
-                LocalACTHook.CbtEventHandler createdHandler = ACTWindowCreatedEvent;
+                LocalACTHook.CbtEventHandler createdHandler = ACTWindowCreatedEvent + ACTWindowCreated;
                 if (createdHandler != null)
                 {
                     createdHandler(RuntimeHelpers.GetObjectValue(sender), e);
@@ -121,7 +121,7 @@ namespace IxviVex.Hooks
         {
             try
             {
-                LocalACTHook.CbtEventHandler destroyedHandler = ACTWindowDestroyedEvent;
+                LocalACTHook.CbtEventHandler destroyedHandler = ACTWindowDestroyedEvent + ACTWindowDestroyed;
                 if (destroyedHandler != null)
                 {
                     destroyedHandler(RuntimeHelpers.GetObjectValue(sender), e);
@@ -144,7 +144,7 @@ namespace IxviVex.Hooks
         {
             try
             {
-                LocalACTHook.CbtEventHandler setFocusHandler = ACTWindowSetFocusEvent;
+                LocalACTHook.CbtEventHandler setFocusHandler = ACTWindowSetFocusEvent + ACTWindowSetFocus;
                 if (setFocusHandler != null)
                 {
                     setFocusHandler(RuntimeHelpers.GetObjectValue(sender), e);
