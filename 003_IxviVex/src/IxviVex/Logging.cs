@@ -149,6 +149,8 @@ namespace IxviVex
 			var logname = Path.GetFileNameWithoutExtension(filename);
 			var extension = Path.GetExtension(filename);
 			var dir = Path.GetDirectoryName(filename);
+			if (string.IsNullOrEmpty(dir))
+				dir = ".";
 			if (!Directory.Exists(dir))
 				Directory.CreateDirectory(dir);
 			string str;
