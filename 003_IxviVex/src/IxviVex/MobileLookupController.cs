@@ -40,14 +40,15 @@ namespace IxviVex
         public List<ReplyEmailItem> readReplyQueue()
         {
             List<ReplyEmailItem> retVal = new List<ReplyEmailItem>();
-            // A missing file, a parse failure or any exception gives an empty list; the caller
-            // cannot tell these apart from an empty queue.
+            // A missing or empty file gives an empty list; a read or parse failure is passed to the caller.
             if (System.IO.File.Exists(fn))
             {
                 try
                 {
                     string Error;
                     DataSet file = ParseTextToDataSet.ProcessFile(fn, "mobileReplies", '\t', true, out Error);
+                    if (file == null && new System.IO.FileInfo(fn).Length > 0)
+                        throw new System.IO.IOException(string.IsNullOrEmpty(Error) ? fn : Error);
                     if (file != null)
                     {
                         foreach (DataRow row in file.Tables["mobileReplies"].Rows)
@@ -69,7 +70,7 @@ namespace IxviVex
                 }
                 catch
                 {
-
+                    throw;
                 }
             }
             return retVal;
@@ -86,9 +87,9 @@ namespace IxviVex
             foreach (ReplyEmailItem r in emailQ)
             {
 
-                // Tabs or line breaks inside SendTo, the subject, the body or the error would
-                // shift or split the columns on the next read.
-                sw.WriteLine("{0}\t{1}\t{2}\t{3}\t{4}", r.LastAttempt.ToString("MM yyyy HH:mm"), r.SendTo, r.EmailSubject, r.EmailBody, r.Error);
+                // Tabs or line breaks inside SendTo, the subject, the body or the error are
+                // written as spaces so the columns stay intact on the next read.
+                sw.WriteLine("{0}\t{1}\t{2}\t{3}\t{4}", r.LastAttempt.ToString("yyyy-MM-dd HH:mm", System.Globalization.CultureInfo.InvariantCulture), Flat(r.SendTo), Flat(r.EmailSubject), Flat(r.EmailBody), Flat(r.Error));
 
             }
 
@@ -97,6 +98,12 @@ namespace IxviVex
 
 
 
+        }
+
+        private static string Flat(string s)
+        {
+            if (s == null) return s;
+            return s.Replace('\t', ' ').Replace('\r', ' ').Replace('\n', ' ');
         }
     }
 
@@ -129,6 +136,8 @@ namespace IxviVex
                 {
                     string Error;
                     DataSet file = ParseTextToDataSet.ProcessFile(fn, "mobileReplies", '\t', true, out Error);
+                    if (file == null && new System.IO.FileInfo(fn).Length > 0)
+                        throw new System.IO.IOException(string.IsNullOrEmpty(Error) ? fn : Error);
                     if (file != null)
                     {
                         foreach (DataRow row in file.Tables["mobileReplies"].Rows)
@@ -149,7 +158,7 @@ namespace IxviVex
                 }
                 catch
                 {
-
+                    throw;
                 }
             }
             return retVal;
@@ -174,12 +183,11 @@ namespace IxviVex
         public void LockQueue()
         {
             // fNew records whether the file was absent before this call; it must be read before
-            // the FileStream below, because FileMode.Create makes the file exist and empties it.
+            // the FileStream below, because FileMode.OpenOrCreate makes the file exist.
             fNew = !System.IO.File.Exists(fn);
-            // FileMode.Create truncates any existing file, so calling this after readReplyQueue
-            // has loaded rows but before writeQueue leaves an empty file on disk.
+            // FileMode.OpenOrCreate keeps the contents of any existing file.
             // FileShare.ReadWrite lets other handles still open the same file.
-            lockfs = new System.IO.FileStream(fn, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
+            lockfs = new System.IO.FileStream(fn, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
         }
 
         public void unLockQueue()
