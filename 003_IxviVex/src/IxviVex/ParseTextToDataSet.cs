@@ -297,11 +297,10 @@ namespace IxviVex
             if (row.Table.Columns.Contains(columnName))
             {
                 object o = row[columnName];
-                // The Int32 check is followed by an unboxing cast to uint. Unboxing requires the
-                // exact boxed type, so this branch throws InvalidCastException for any Int32 cell
-                // rather than converting it.
-                if (o.GetType() == typeof(System.Int32))
-                    return (uint)o;
+                // A non-negative Int32 is unboxed as int and then converted to uint. Negative
+                // values fall through to text parsing, which yields no value.
+                if (o.GetType() == typeof(System.Int32) && (int)o >= 0)
+                    return (uint)(int)o;
                 else
                 {
                     uint value;
@@ -426,14 +425,13 @@ namespace IxviVex
         /// <returns></returns>
         public static string ReadData_String(System.Data.DataRow row, int columnIndex)
         {
-            // Despite the summary, row[int] is 0-based. columnIndex equal to Columns.Count passes
-            // this check and then throws IndexOutOfRangeException, and a negative index also
-            // throws. Nothing here catches it.
+            // row[int] is 0-based, so the 1-based columnIndex is shifted down by one. An index
+            // below 1 throws IndexOutOfRangeException. Nothing here catches it.
             bool col = (columnIndex <= row.Table.Columns.Count);
             object o;
             if (col)
             {
-                o = row[columnIndex];
+                o = row[columnIndex - 1];
                 if (o != null)
                     return o.ToString().Trim();
             }
@@ -525,7 +523,7 @@ namespace IxviVex
                     for (int i = 0; i < dgv.Columns.Count; i++)
                     {
                         if (dgv.Columns[i].Name != "ETA_STATUS")
-                            strbld.Append(string.Format("\"{0}\"{1}", dr.Cells[i].Value, (i == dgv.Columns.Count - 1 ? "" : ",")));
+                            strbld.Append(string.Format("\"{0}\"{1}", Convert.ToString(dr.Cells[i].Value).Replace("\"", "\"\""), (i == dgv.Columns.Count - 1 ? "" : ",")));
                     }
                     strbld.Append(Environment.NewLine);//Adding End Of Line (EOL),5
                 }
@@ -559,7 +557,7 @@ namespace IxviVex
             {
                 sb2 = new StringBuilder();
                 foreach (DataColumn col in TABLE.Columns)
-                    sb2.AppendFormat(",\"{0}\"", dr[col]);
+                    sb2.AppendFormat(",\"{0}\"", dr[col].ToString().Replace("\"", "\"\""));
                 sb.AppendLine(sb2.ToString().Substring(1));
             }
             OBJstreamWriter = new System.IO.StreamWriter(EXPORT_FILENAME);
@@ -582,7 +580,7 @@ namespace IxviVex
             }
             sb2 = new StringBuilder();
             foreach (DataColumn col in r.Table.Columns)
-                sb2.AppendFormat(",\"{0}\"", r[col]);
+                sb2.AppendFormat(",\"{0}\"", r[col].ToString().Replace("\"", "\"\""));
             sb.AppendLine(sb2.ToString().Substring(1));
             OBJstreamWriter = new System.IO.StreamWriter(filename, true);
             OBJstreamWriter.Write(sb.ToString());
@@ -592,16 +590,15 @@ namespace IxviVex
         {
             StringBuilder sb = new StringBuilder();
             foreach (DataColumn col in r.Table.Columns)
-                sb.AppendFormat(",\"{0}\"", r[col]);
+                sb.AppendFormat(",\"{0}\"", r[col].ToString().Replace("\"", "\"\""));
             return sb.ToString().Substring(1);
         }
         public static String exportDataHeadings2CSV(System.Data.DataRow r)
         {
             StringBuilder sb = new StringBuilder();
             foreach (DataColumn col in r.Table.Columns)
-                sb.AppendFormat("{0},", col.ColumnName);
-            // The trailing comma stays, and Substring(1) drops the first character of the first
-            // column name instead.
+                sb.AppendFormat(",{0}", col.ColumnName);
+            // Each name is prefixed with a comma, and Substring(1) removes the leading one.
             return sb.ToString().Substring(1);
         }
         public static void exportDataTable(System.Data.DataTable dt, string filename, char delimiter, bool removeRTF)
@@ -611,9 +608,9 @@ namespace IxviVex
             System.IO.StreamWriter OBJstreamWriter = null;
 
             foreach (DataColumn dc in dt.Columns)
-                sb2.AppendFormat("\"{0}\"{1}", dc.ColumnName, delimiter);
-            // Here the delimiter follows each field, so Substring(1) removes the opening quote of
-            // the first field while the trailing delimiter stays on every line.
+                sb2.AppendFormat("{1}\"{0}\"", dc.ColumnName, delimiter);
+            // Here the delimiter precedes each field, so Substring(1) removes the leading
+            // delimiter from every line.
             sb.AppendLine(sb2.ToString().Substring(1));
 
             foreach (DataRow dr in dt.Rows)
@@ -631,7 +628,7 @@ namespace IxviVex
                         // The two-character sequence of a quote followed by "*" is also removed.
                         v = v.Replace(delimiter.ToString(), "").Replace("\"*", "");
                     }
-                    sb2.AppendFormat("\"{0}\"{1}", v, delimiter);
+                    sb2.AppendFormat("{1}\"{0}\"", v.Replace("\"", "\"\""), delimiter);
                 }
                 sb.AppendLine(sb2.ToString().Substring(1));
             }
@@ -650,13 +647,13 @@ namespace IxviVex
             {
                 sb2 = new StringBuilder();
                 foreach (DataColumn dc in r.Table.Columns)
-                    sb2.AppendFormat("\"{0}\"{1}", dc.ColumnName, delimiter);
+                    sb2.AppendFormat("{1}\"{0}\"", dc.ColumnName, delimiter);
                 sb.AppendLine(sb2.ToString().Substring(1));
             }
             
             sb2 = new StringBuilder();
             foreach (DataColumn dc in r.Table.Columns)
-                sb2.AppendFormat("\"{0}\"{1}", r[dc], delimiter);
+                sb2.AppendFormat("{1}\"{0}\"", r[dc].ToString().Replace("\"", "\"\""), delimiter);
             sb.AppendLine(sb2.ToString().Substring(1));
  
             OBJstreamWriter = new System.IO.StreamWriter(filename, true);
