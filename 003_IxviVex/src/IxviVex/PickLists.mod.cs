@@ -275,15 +275,18 @@ namespace IxviVex {
 				try {
 					// Descriptions are compared as whole numbers, so "2" sorts before "10".
 					// Convert.ToInt16 throws for text, empty strings or values beyond
-					// -32768..32767, and then the pair counts as equal, so lists with non-numeric
-					// descriptions keep no reliable order.
+					// -32768..32767, and then numbers sort before text and two texts compare as
+					// strings, so lists with non-numeric descriptions are ordered by their text.
 					int sngX = Convert.ToInt16(x.Description);
 					int sngY = Convert.ToInt16(y.Description);
 
 					returnValue = sngX.CompareTo(sngY);
 				}
 				catch {
-					returnValue = 0;
+					short n;
+					bool xNum = short.TryParse(x.Description, out n);
+					bool yNum = short.TryParse(y.Description, out n);
+					returnValue = xNum == yNum ? string.Compare(x.Description, y.Description, StringComparison.CurrentCulture) : (xNum ? -1 : 1);
 				}
 
 				return returnValue;
