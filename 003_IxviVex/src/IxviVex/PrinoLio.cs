@@ -121,10 +121,8 @@ namespace IxviVex
                 else
                     return false;
 
-                // This retry sends to the current Act contact and list, not to the arguments
-                // passed in. This call then returns false whatever the retry does.
-                SendSMS();
-                return false;
+                // Retry with the same contact, list and text, and return the retry's result.
+                return SendSMS(CONTACT, CONTACT_LIST, MESSAGES_TEXT);
             }
 
             SmsSending.SmsComposeForm f2 = new SmsSending.SmsComposeForm((SmsGateway.SmsSender)mySMS, CONTACT, CONTACT_LIST, MESSAGES_TEXT);
@@ -178,10 +176,8 @@ namespace IxviVex
                 else
                     return false;
 
-                // The retry uses the current contact, not the activity. This call returns false
-                // either way.
-                SendSMS();
-                return false;
+                // Retry with the same activity and text, and return the retry's result.
+                return SendSMS(ACTIVITY, MESSAGE_TEXT);
             }
 
             SmsSending.SmsComposeForm f2 = new SmsSending.SmsComposeForm((SmsGateway.SmsSender)mySMS, ACTIVITY, MESSAGE_TEXT);
