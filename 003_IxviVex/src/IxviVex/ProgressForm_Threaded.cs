@@ -70,9 +70,17 @@ namespace IxviVex
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void worker_Completed(object sender, RunWorkerCompletedEventArgs e)
 		{
-			// The message box is skipped when no message is given or the process is not
-			// interactive, so the form closes without waiting for the user.
-			if (completionMessage != null && completionMessage != string.Empty && Environment.UserInteractive)
+			// The completion message box is skipped when no message is given, the job failed or was
+			// cancelled, or the process is not interactive, so the form closes without waiting for
+			// the user; a failed job shows its error instead when the process is interactive.
+			if (e.Error != null)
+			{
+				if (Environment.UserInteractive)
+				{
+					MessageBox.Show(e.Error.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}
+			}
+			else if (!e.Cancelled && completionMessage != null && completionMessage != string.Empty && Environment.UserInteractive)
 			{
 				MessageBox.Show(completionMessage, "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 			}
