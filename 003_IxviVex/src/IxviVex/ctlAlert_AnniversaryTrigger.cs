@@ -35,9 +35,8 @@ namespace IxviVex
 				rv.Task_EndTime = this.dpEndTime.Text;
 				rv.Task_StartTime = this.dpStartTime.Text;
 				// SelectedItem is cast to TimeZoneInfo, so the combo must be filled with
-				// TimeZoneInfo objects and have an item selected; otherwise the cast or the Id
-				// access throws.
-				rv.User_Timezone = ((TimeZoneInfo)this.cboTimeZone.SelectedItem).Id;
+				// TimeZoneInfo objects; with no item selected the local time zone is given.
+				rv.User_Timezone = this.cboTimeZone.SelectedItem == null ? TimeZoneInfo.Local.Id : ((TimeZoneInfo)this.cboTimeZone.SelectedItem).Id;
 				rv.Trigger_FieldNames = this.cboModDate.Text;
                 // The lead time is stored as the combo text, such as "30 Days", and is not parsed
                 // here.
@@ -235,6 +234,7 @@ namespace IxviVex
 			this.cboTrigger_Offset = new System.Windows.Forms.ComboBox();
             this.errorProvider1 = new System.Windows.Forms.ErrorProvider(this.components);
             this.cboModDate = new System.Windows.Forms.ComboBox();
+            this.ckbUsers = new Act.Shared.Windows.Forms.CheckedComboBox();
             ((System.ComponentModel.ISupportInitialize)(this.errorProvider1)).BeginInit();
             this.SuspendLayout();
             // 
