@@ -77,7 +77,7 @@ namespace IxviVex
                 var settings = new IxviVex.SMS.Alert_Settings();
                 settings.Template = tbTemplate.Text;
                 settings.Lead_Time_String = cbSendTime.Text;
-                settings.Users = cbUsers.Text;
+                settings.Users = cbUsers != null ? cbUsers.Text : string.Empty;
                 settings.SMS_Username = tbSMS_Username.Text;
                 settings.SMS_Password = tbPassword.Text;
                 settings.Task_EndTime = dtSendEnd_Time.Text;
