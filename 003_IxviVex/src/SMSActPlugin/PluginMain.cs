@@ -213,9 +213,16 @@ namespace SMSActPlugin
             if (SMSSettingsForm.ShowDialog() != DialogResult.OK)
                 return;
 
-            // The old sender is replaced without disabling its automatic reply check, so a timer
-            // it started may keep running under the previous instance.
+            // The old sender's automatic reply check is stopped before it is replaced, and is
+            // started on the new sender when its settings enable it.
+            try
+            {
+                pluginCore.disableAutoCheck4Replies();
+            }
+            catch { }
             pluginCore = new SmsGateway.SmsSender(actclass, SMSSettingsForm.ActApp.Settings);
+            if (pluginCore.Settings.AutoCheck4Replies)
+                pluginCore.enableAutoCheck4Replies(pluginCore.Settings.AutoCheck4RepliesWaitMinutes);
 
             // Menus are only ever enabled here, never disabled. Turning activation off in settings
             // leaves them enabled until the next logon.
@@ -225,8 +232,7 @@ namespace SMSActPlugin
             }
 
             SharedState.tVVbsaIefW = pluginCore;
-            // Only the on-to-off transition stops the timer here. Off-to-on and a changed wait
-            // time are not applied until the next logon, when AfterLogon reads the settings again.
+            // The on-to-off transition leaves the timer stopped.
             if (backupGeneralInfo && !pluginCore.Settings.AutoCheck4Replies)
             {
                 try
