@@ -99,10 +99,9 @@ namespace SettingsDialogs
 
 		private void openButton_Click(object sender, EventArgs e)
 		{
-			// The prompt result is ignored here, so choosing Cancel still continues to the open
-			// dialog.
-			if (isDirty)
-				PromptSave();
+			// Choosing Cancel at the prompt stops here, before the open dialog.
+			if (isDirty && !PromptSave())
+				return;
 
 			OpenFileDialog dialog = new OpenFileDialog();
 			dialog.InitialDirectory = ixviVex.templatepath;
@@ -173,9 +172,9 @@ namespace SettingsDialogs
 					SaveAs();
 				else
 					SaveFile();
-				// Returns true even when SaveAs was cancelled in its dialog, so a close can
-				// proceed with the text unsaved.
-				return true;
+				// Returns false when SaveAs was cancelled in its dialog, so the text stays
+				// unsaved and the caller does not proceed.
+				return !isDirty;
 			}
 			if (result == DialogResult.No)
 				return true;
@@ -206,8 +205,9 @@ namespace SettingsDialogs
 				}
 				fieldComboBox.DisplayMember = string.Empty;
 				fieldComboBox.Sorted = true;
-				// Throws if no non-empty custom field exists, since index 0 is then out of range.
-				fieldComboBox.SelectedIndex = 0;
+				// Leaves nothing selected if no non-empty custom field exists.
+				if (fieldComboBox.Items.Count > 0)
+					fieldComboBox.SelectedIndex = 0;
 				return;
 			}
 
