@@ -12,6 +12,7 @@ partial class SettingsForm : Form
     private Boolean SaveSettings(String path)
     {
         Boolean configChanged = false;
+        Boolean autoCheckWasOn = ActApp.Settings.AutoCheck4Replies;
 
         #region "check user name and activation"
 
@@ -94,7 +95,7 @@ partial class SettingsForm : Form
 
         if (ActApp.Settings.Email_Port != ProxyPortInput.Value)
         {
-            ActApp.Settings.Email_Port = Convert.ToInt16(ProxyPortInput.Value);
+            ActApp.Settings.Email_Port = Convert.ToInt32(ProxyPortInput.Value);
             configChanged = true;
         }
 
@@ -216,11 +217,11 @@ partial class SettingsForm : Form
             configChanged = true;
         }
 
-        if (ActApp.Settings.AutoCheck4Replies == true && autoCheckRepliesCheckBox.Checked == false)
+        if (autoCheckWasOn == true && autoCheckRepliesCheckBox.Checked == false)
         {
             ActApp.disableAutoCheck4Replies();
         }
-        else if (ActApp.Settings.AutoCheck4Replies == false && autoCheckRepliesCheckBox.Checked == true)
+        else if (autoCheckWasOn == false && autoCheckRepliesCheckBox.Checked == true)
         {
             ActApp.enableAutoCheck4Replies(Convert.ToInt16(autoCheckMinutesUpDown.Value));
         }
@@ -380,7 +381,7 @@ partial class SettingsForm : Form
         // Ticking the default-proxy option locks the manual proxy fields. Unticking it makes them
         // editable again.
         ProxyHostBox.Enabled       = !UseProxyCheck.Checked;
-        ProxyPortInput.ReadOnly    = !UseProxyCheck.Checked;
+        AmountInput.ReadOnly       = !UseProxyCheck.Checked;
         proxyDomainTextBox.Enabled = !UseProxyCheck.Checked;
         ProxyPasswordBox.Enabled   = !UseProxyCheck.Checked;
         ProxyUserBox.Enabled       = !UseProxyCheck.Checked;
