@@ -164,7 +164,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
                 return;
             }     
         }
-        catch(Exception) { }
+        catch(Exception ex) { System.Windows.Forms.MessageBox.Show("Could not update the schedule because of the following error(s)\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Stop); }
     }
 
 
