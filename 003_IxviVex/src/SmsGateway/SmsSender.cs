@@ -453,6 +453,7 @@ namespace SmsGateway
 				// The reply queue is saved before rethrowing so that items already queued survive
 				// the failure; the e-mail queue is only written on the normal path.
 				Q.writeQueue();
+				if (outp != null) outp.Close();
 				// Only the message is kept, with the stack trace added in debug mode; the original
 				// exception type and inner exception are dropped.
 				throw new Exception(err.Message + (Settings.DebugMode ? err.StackTrace : ""));	//this will at least give a half decent exception description to ensure no activiy is missed
@@ -464,8 +465,7 @@ namespace SmsGateway
 			Q.writeQueue();
 
 			#region REPLY LOG
-			// On the exception path the writer is never closed, so the log file stays open until
-			// the writer is collected.
+			// On the exception path the writer is closed in the catch block before rethrowing.
 			if (Settings.ReplyLogging)
 			{
 				outp.WriteLine(Environment.NewLine + Environment.NewLine + String.Format("Ended CheckForReplies at {0}", System.DateTime.Now.ToString("HH:mm:ss")));
@@ -858,7 +858,7 @@ namespace SmsGateway
 				Contact me = ac.Users.get_MyRecord(us);
 				// A template containing {OLD} is a file path pattern; after merging with '.' it
 				// names a file whose contents become the message.
-				Boolean old = _Template.Contains("{OLD}");
+				Boolean old = !String.IsNullOrEmpty(_Template) && _Template.Contains("{OLD}");
 
 				foreach (Contact contact in mergedContacts)
 				{
@@ -1511,10 +1511,11 @@ namespace SmsGateway
 			// The second argument is the append flag, so with ReplyLogging off each tick truncates
 			// the log and writes only this tick's entries; the path is fixed and does not follow
 			// RepliesLogFilename.
-			System.IO.StreamWriter writer = new System.IO.StreamWriter(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\RepliesLog.txt", Settings.ReplyLogging);
-			writer.AutoFlush = true;
+			System.IO.StreamWriter writer = null;
 			try
 			{
+				writer = new System.IO.StreamWriter(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\RepliesLog.txt", Settings.ReplyLogging);
+				writer.AutoFlush = true;
 				try
 				{
 					processEmailQueue();
@@ -1595,7 +1596,7 @@ namespace SmsGateway
 			}
 			finally
 			{
-				writer.Close();
+				if (writer != null) writer.Close();
 				// The restart is needed because AutoReset is false; without it the timer would
 				// fire only once.
 				myTimer.Start();
