@@ -716,10 +716,8 @@ namespace IxviVex
             double remainder = 0.0d;
             DateTime fullMonthStmp = startDateTime;
 
-            // The strict comparison means an exact one-month gap is never counted as a full month.
-            // The final month is left in the remainder instead, so 1 Jan to 1 Feb gives 0 + 31/28
-            // when February has 28 days.
-            while (endDateTime > fullMonthStmp.AddMonths(1))
+            // An exact one-month gap is counted as a full month, so 1 Jan to 1 Feb gives 1.
+            while (endDateTime >= fullMonthStmp.AddMonths(1))
             {
                 fullMonths += 1;
                 fullMonthStmp = fullMonthStmp.AddMonths(1);
@@ -927,9 +925,10 @@ namespace IxviVex
                 {
                     // Every new '$' discards the digits gathered so far, so the last dollar amount
                     // wins. Example: "$5 fee $12.50" gives 12.50 with "fee" as the leftover text.
-                    // Text after a '$' is never added back into STR_WITHOUTDOLLAR.
+                    // Text that follows a dollar amount is added back into STR_WITHOUTDOLLAR.
                     tString = "";
                     dollarflag = true;
+                    dotflag = false;
                 }
                 else
                 {
@@ -941,6 +940,10 @@ namespace IxviVex
                         {
                             tString += c.ToString();
                             dotflag = true;
+                        }
+                        else
+                        {
+                            STR_WITHOUTDOLLAR += c.ToString();
                         }
                     }
                     else
@@ -1194,9 +1197,14 @@ namespace IxviVex
 
             for (x = 0; x < words.Length; x++)
             {
-                // An empty word, from a double space or an empty string, throws
-                // IndexOutOfRangeException at [0]. Each word is followed by a space, so the result
+                // An empty word, from a double space or an empty string, is kept as a single
+                // space. Each word is followed by a space, so the result
                 // has a trailing space.
+                if (words[x].Length == 0)
+                {
+                    textToConvert += @" ";
+                    continue;
+                }
                 textToConvert += (char.ToUpper(words[x][0]).ToString());
                 textToConvert += (words[x].Substring(1, words[x].Length - 1) + @" ");
             }
