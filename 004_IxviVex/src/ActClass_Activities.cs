@@ -92,8 +92,8 @@ namespace IxviVex
 			}
 			activityTemplate.Regarding = _Regarding;
 			activityTemplate.Details = _Details;
-			// Timeless is set to true whatever _isTimeless holds.
-			activityTemplate.IsTimeless = true;
+			// Timeless follows _isTimeless.
+			activityTemplate.IsTimeless = _isTimeless;
 
 			activityTemplate.IsAlarmed = _hasAlarm;
 
@@ -159,7 +159,7 @@ namespace IxviVex
 			activityTemplate.ActivityContacts.Add(_C);
 			activityTemplate.Regarding = _Regarding;
 			activityTemplate.Details = _Details;
-			activityTemplate.IsTimeless = true;
+			activityTemplate.IsTimeless = _isTimeless;
 
 			activityTemplate.IsAlarmed = _hasAlarm;
 
@@ -182,7 +182,7 @@ namespace IxviVex
 			activityTemplate.SetCompanies( ac.actfwk.Companies.GetCompanyAsCompanyList(_C) );
 			activityTemplate.Regarding = _Regarding;
 			activityTemplate.Details = _Details;
-			activityTemplate.IsTimeless = true;
+			activityTemplate.IsTimeless = _isTimeless;
 
 			activityTemplate.IsAlarmed = _hasAlarm;
 
@@ -219,7 +219,7 @@ namespace IxviVex
 			}
 			activityTemplate.Regarding = _Regarding;
 			activityTemplate.Details = _Details;
-			activityTemplate.IsTimeless = true;
+			activityTemplate.IsTimeless = _isTimeless;
 
 			activityTemplate.IsAlarmed = _hasAlarm;
 
@@ -239,7 +239,7 @@ namespace IxviVex
 			activityTemplate.ActivityContacts.Add(_C);
 			activityTemplate.Regarding = _Regarding;
 			activityTemplate.Details = _Details;
-			activityTemplate.IsTimeless = true;
+			activityTemplate.IsTimeless = _isTimeless;
 
 			activityTemplate.IsAlarmed = _hasAlarm;
 
@@ -260,7 +260,7 @@ namespace IxviVex
 			activityTemplate.ActivityContacts.Add(_C);
 			activityTemplate.Regarding = _Regarding;
 			activityTemplate.Details = _Details;
-			activityTemplate.IsTimeless = true;
+			activityTemplate.IsTimeless = _isTimeless;
 
 			activityTemplate.IsAlarmed = _hasAlarm;
 
@@ -286,7 +286,7 @@ namespace IxviVex
 			}
 			activityTemplate.Regarding = _Regarding;
 			activityTemplate.Details = _Details;
-			activityTemplate.IsTimeless = true;
+			activityTemplate.IsTimeless = _isTimeless;
 
 			activityTemplate.IsAlarmed = _hasAlarm;
 
@@ -306,7 +306,7 @@ namespace IxviVex
 			activityTemplate.SetGroups( this.actfwk.Groups.GetGroupAsGroupList(_G) );
 			activityTemplate.Regarding = _Regarding;
 			activityTemplate.Details = _Details;
-			activityTemplate.IsTimeless = true;
+			activityTemplate.IsTimeless = _isTimeless;
 
 			activityTemplate.IsAlarmed = _hasAlarm;
 
@@ -421,9 +421,9 @@ namespace IxviVex
 							if (seriesTemplate.Items[i].Regarding.StartsWith("Qbrc-\""))
 							{
 								// Builds the new text from the series ID and the old Regarding
-								// minus its first character. For ID 7 and Regarding "Qbrc-\"X",
-								// the result is "Qbrc-\"7" + "brc-\"X".
-								seriesTemplate.Items[i].Regarding = string.Format("Qbrc-\"{0}{1}", _SeriesID, seriesTemplate.Items[i].Regarding.Substring(1));
+								// minus its prefix. For ID 7 and Regarding "Qbrc-\"X",
+								// the result is "Qbrc-\"7\"" + "X".
+								seriesTemplate.Items[i].Regarding = string.Format("Qbrc-\"{0}\"{1}", _SeriesID, seriesTemplate.Items[i].Regarding.Substring("Qbrc-\"".Length));
 							}
 							else
 							{
