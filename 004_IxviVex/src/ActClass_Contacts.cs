@@ -105,6 +105,8 @@ namespace IxviVex
             }
             catch { }
 
+            if (cfd != null) return cfd;
+
             try
             {
                 cfd = actfwk.Contacts.GetContactFieldDescriptor(_FieldName, FieldNameType.MemberName);
@@ -525,6 +527,7 @@ namespace IxviVex
             string s, r;
             c = getFieldDescriptor(_FieldName);
             s = getField_String(_Contact, c, null);
+            if (!_ReturnListDescription) return s;
             PickList p;
             try
             {
@@ -940,7 +943,7 @@ namespace IxviVex
                         // Pound signs, thousands separators and a trailing '%' are removed before
                         // conversion, so "£1,250.00" stores 1250.00 and "15%" stores 15. Any other
                         // currency symbol makes Convert throw.
-                        _FieldDescriptor.SetValue(_Contact, Convert.ToDecimal(_FieldValueStr.Replace("£", "").Replace(",", "").TrimEnd(new char[] { '%' })));
+                        _FieldDescriptor.SetValue(_Contact, Convert.ToDecimal(_FieldValueStr.Replace("£", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "").TrimEnd(new char[] { '%' })));
                     }
                     break;
                 case FieldDataType.Boolean:
@@ -1065,24 +1068,28 @@ namespace IxviVex
             int contactID;
             int nextContactID;
             string sContactID;
-            // Contacts are sorted descending on the ID field and the first value that parses as an
-            // int is used. Because the sort is on the stored field, text IDs order as strings, so
-            // "9" sorts above "10".
+            // Contacts are sorted descending on the ID field and every value is checked, so the
+            // highest that parses as an int is used even though text IDs order as strings, with
+            // "9" sorting above "10".
             dtCont = actfwk.Contacts.GetContacts(new SortCriteria[] { new SortCriteria(ac.Contacts.getFieldDescriptor(_FieldName), System.ComponentModel.ListSortDirection.Descending) });
             contactID = _Default;
             if (dtCont != null)
             {
                 if (dtCont.Count > 0)
                 {
+                    bool foundID = false;
                     foreach (Contact c in dtCont)
                     {
                         try
                         {
                             string id = ac.Contacts.getField_String(c, _FieldName, null);
-                            // A failed TryParse sets contactID to 0, so if no contact's ID parses
-                            // the result is 1, not _Default + 1. _Default survives only when there
-                            // are no contacts at all.
-                            if (int.TryParse(id, out contactID)) break;
+                            // The highest ID that parses is kept, and _Default is used when no
+                            // contact's ID parses.
+                            if (int.TryParse(id, out int parsedID) && (!foundID || parsedID > contactID))
+                            {
+                                contactID = parsedID;
+                                foundID = true;
+                            }
                         }
                         catch { }
                     }
@@ -1242,8 +1249,8 @@ namespace IxviVex
             if (_Field != null)
             {
                 cricol = actfwk.Lookups.GetCriteriaColumn(_Field);
-                // A same-day range is an exact match on the short date. Otherwise both ends are
-                // exclusive, so From 1 Mar to 5 Mar matches only 2 to 4 Mar. Dates are passed as
+                // A same-day range is an exact match on the short date. Otherwise both dates are
+                // included, so From 1 Mar to 5 Mar matches 1 to 5 Mar. Dates are passed as
                 // current-culture short-date strings.
                 singleDay = (_FromDate.Date == _ToDate.Date);
                 if (singleDay)
@@ -1258,9 +1265,9 @@ namespace IxviVex
                 {
                     criteria = new Criteria[]{
                     new Criteria(LogicalOperator.And, 0, 0, cricol,
-                             OperatorEnum.GreaterThan, _FromDate.ToShortDateString()),
+                             OperatorEnum.GreaterThanOrEqual, _FromDate.ToShortDateString()),
                      new Criteria(LogicalOperator.None, 0, 0, cricol,
-                             OperatorEnum.LessThan, _ToDate.ToShortDateString())};
+                             OperatorEnum.LessThan, _ToDate.AddDays(1).ToShortDateString())};
                 }
                 contacts = (ContactList)actfwk.Lookups.LookupContactsReplace(criteria, true, true).
                     GetContacts(ac.Contacts.SortBy_ContactName);
