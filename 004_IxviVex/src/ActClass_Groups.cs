@@ -385,8 +385,8 @@ namespace IxviVex
             }
 
             // Decimals go through Convert.ToInt32, which rounds to even, so 2.5 becomes 2. Other
-            // non-null values go through Int32.Parse, which throws on text such as "" or "abc" and
-            // on DBNull.
+            // non-null values go through Int32.Parse, which throws on text such as "" or "abc".
+            // DBNull gives 0.
             if (_FieldDescriptor.ACTFieldType == FieldDataType.Number && value != null &&
                 value.GetType() == typeof(System.Int32))
             {
@@ -396,7 +396,7 @@ namespace IxviVex
             {
                 result = Convert.ToInt32((decimal)value);
             }
-            else if (value != null)
+            else if (value != null && value != System.DBNull.Value)
             {
                 result = Int32.Parse(value.ToString());
             }
@@ -503,11 +503,10 @@ namespace IxviVex
                     }
                     else
                     {
-                        // Group separators "," and the current currency symbol are stripped, along
-                        // with any trailing '%'. Convert.ToDecimal still parses with the current
-                        // culture, so in a locale that uses "," as the decimal mark, "1,5" becomes
-                        // 15.
-                        _FieldDescriptor.SetValue(_Group, Convert.ToDecimal(sFieldValue.Replace(",", "")
+                        // The current culture's group separator and currency symbol are stripped,
+                        // along with any trailing '%'. Convert.ToDecimal parses with the current
+                        // culture, so its decimal mark is kept.
+                        _FieldDescriptor.SetValue(_Group, Convert.ToDecimal(sFieldValue.Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "")
                             .Replace(System.Globalization.NumberFormatInfo.CurrentInfo.CurrencySymbol, "")
                             .TrimEnd(new char[] { '%' })));
                     }
@@ -644,10 +643,12 @@ namespace IxviVex
                     try
                     {
                         string sField = ac.Groups.getField_String(group, _FieldName);
-                        // TryParse writes 0 to intMax when it fails, so if no group parses, the
-                        // result is 1 and not _Default + 1.
-                        if (isint = int.TryParse(sField, out intMax))
+                        // A failed TryParse leaves intMax unchanged, so if no group parses, the
+                        // result is _Default + 1.
+                        int parsed;
+                        if (isint = int.TryParse(sField, out parsed))
                         {
+                            intMax = parsed;
                             break;
                         }
                     }
