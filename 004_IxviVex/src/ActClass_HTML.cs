@@ -66,7 +66,7 @@ namespace IxviVex
                 result = Regex.Replace(result, "&#8221;", "\"", RegexOptions.IgnoreCase);
                 result = Regex.Replace(result, "&rdquo;", "'", RegexOptions.IgnoreCase);
                 result = Regex.Replace(result, "&#8216;", "\'", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&#8217;", "\" ", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&#8217;", "'", RegexOptions.IgnoreCase);
 
                 result = Regex.Replace(result, $"{Environment.NewLine}>", string.Empty, RegexOptions.IgnoreCase);
                 // Every ">" left at this point becomes a line break, which the blank-line
