@@ -922,12 +922,11 @@ namespace IxviVex
             oFD.IsPrimary = _IsPrimary;
 
             FieldDataType = _FieldType;
-            // Precision, default and picklist are applied only to the Decimal type, so a Currency
-            // field created through addField_Currency is saved without the 16/2 precision or its
-            // default.
+            // Precision, default and picklist are applied only to the Decimal and Currency types.
             switch (FieldDataType)
             {
                 case Act.Framework.Database.FieldDataType.Decimal:
+                case Act.Framework.Database.FieldDataType.Currency:
                     oFD.Attributes[Act.Framework.Database.FieldProperty.DecimalPrecision] = new Act.Framework.Database.DecimalPrecisionAttribute(_LeftPrecision, _RightPrecision);
                     oFD.Attributes[Act.Framework.Database.FieldProperty.DefaultValue] = new Act.Framework.Database.DefaultValueAttribute(_DefaultValue);
                     if (_DropdownAttribute != null)
