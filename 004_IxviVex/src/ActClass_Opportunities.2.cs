@@ -102,7 +102,7 @@ namespace IxviVex
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DateTime getProductField_DateTime(Act.Framework.Opportunities.OpportunityProduct _OppProduct, string _FieldName)
 		{
-			Act.Framework.MutableEntities.MutableEntityFieldDescriptor _FieldDescriptor = this.getFieldDescriptor(_FieldName, true);
+			Act.Framework.MutableEntities.MutableEntityFieldDescriptor _FieldDescriptor = this.getOpportunityProductFieldDescriptor(_FieldName);
 			return this.getProductField_DateTime(_OppProduct, _FieldDescriptor);
 		}
 
@@ -352,7 +352,7 @@ namespace IxviVex
 						return Convert.ToInt32(retval);
 					}
 				}
-				if (retval != DBNull.Value && retval != null) { return (int)retval; } else { return default(int?); }
+				if (retval != DBNull.Value && retval != null) { decimal dv; if (decimal.TryParse(Convert.ToString(retval), out dv)) { return Convert.ToInt32(dv); } return default(int?); } else { return default(int?); }
 			}
 			return default(int?);
 		}
@@ -410,7 +410,7 @@ namespace IxviVex
 				}
 				else if (retval != null)
 				{
-					returnDecimal = (decimal)retval;
+					returnDecimal = Convert.ToDecimal(retval);
 				}
 				else
 				{
