@@ -53,7 +53,7 @@ namespace IxviVex
                 }
                 else if (!((object)RuntimeHelpers.GetObjectValue(oValue) == RuntimeHelpers.GetObjectValue(DBNull.Value)) && oValue is not null)
                 {
-                    result = (decimal)oValue;
+                    result = Convert.ToDecimal(oValue);
                 }
                 else
                 {
