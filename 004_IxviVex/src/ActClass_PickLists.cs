@@ -438,7 +438,7 @@ namespace IxviVex
                     try
                     {
                         // Any description that is not a whole number from -32768 to 32767, for
-                        // example "abc" or "40000", makes the pair compare as equal.
+                        // example "abc" or "40000", makes the pair compare by the rules below.
                         short v1 = Convert.ToInt16(x.Description);
                         short v2 = Convert.ToInt16(y.Description);
                         result = v1.CompareTo(v2);
@@ -446,9 +446,11 @@ namespace IxviVex
                     catch
                     {
 
-                        // An equal result for unparseable pairs can break the ordering rules Sort
-                        // expects, so lists that mix numbers and text sort in no set order.
-                        result = 0;
+                        // Numbers sort before text, and two texts compare as strings.
+                        short n;
+                        bool xNum = short.TryParse(x.Description, out n);
+                        bool yNum = short.TryParse(y.Description, out n);
+                        result = xNum == yNum ? string.Compare(x.Description, y.Description) : (xNum ? -1 : 1);
                     }
                     break;
                 }
