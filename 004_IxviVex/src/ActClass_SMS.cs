@@ -39,7 +39,7 @@ namespace IxviVex
         public string OptOut_FieldName;
         public string OptOut_Message = "STOP 2 End";
 
-		List<string> Refresh_Accounts;
+		List<string> Refresh_Accounts = new List<string>();
 
 		string replyAddress = null;
 
@@ -358,7 +358,7 @@ namespace IxviVex
 
                     bool REFRESH_ACCOUNT;
 
-                    if (string.IsNullOrWhiteSpace(Settings.Username))
+                    if (Settings == null || string.IsNullOrWhiteSpace(Settings.Username))
                         REFRESH_ACCOUNT = true;
                     else if (default_settings == null || Settings.Username != default_settings.Username)
                         REFRESH_ACCOUNT = Refresh_Accounts.Contains(Settings.Username.ToLower());
@@ -1588,6 +1588,7 @@ namespace IxviVex
 
 			#region		PARSE LIST FROM WEBPAGE
 			List<Country> countryList = ac.getCountryPhoneCodes_All(DISPLAY_LOAD_PROGRESS);
+			clc = countryList;
 			#endregion
 
 			#region		SAVE TO CACHE
