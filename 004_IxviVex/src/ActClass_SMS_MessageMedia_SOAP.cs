@@ -448,9 +448,9 @@ namespace IxviVex
                 User _User = myFramework.Users.getUser(_Activity.OrganizeUserId);
                 string _ReplyEmailAddress = GetReplyEmailAddress(_User);
                 Contact contUser = (Contact)myFramework.Users.get_MyRecord(_User);
-                // This throws when _TemplateFilename is null. The other activity alert guards
-                // against that first.
-                bool templateUsesPrinoLioMerge = _TemplateFilename.Contains(Constants.DocumentMergePrefix);
+                // A null or empty _TemplateFilename means no template file, as in the other
+                // activity alert.
+                bool templateUsesPrinoLioMerge = !string.IsNullOrEmpty(_TemplateFilename) && _TemplateFilename.Contains(Constants.DocumentMergePrefix);
 
                 foreach (Contact c in _Contacts)
                 {
