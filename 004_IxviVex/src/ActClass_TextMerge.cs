@@ -682,7 +682,7 @@ namespace IxviVex
                                         if (fieldNameSplit[1] == "id")
                                             fieldValue += myRecord.ID.ToString("D");
                                         else
-                                            fieldValue += ac.Contacts.getField_String(ac.Users.get_MyRecord(), ac.Contacts.getFieldDescriptor_ByDisplayName(fieldNameSplit[1]), fieldFormat);
+                                            fieldValue += ac.Contacts.getField_String(myRecord ?? ac.Users.get_MyRecord(), ac.Contacts.getFieldDescriptor_ByDisplayName(fieldNameSplit[1]), fieldFormat);
                                         break;
 
                                     case "co":
