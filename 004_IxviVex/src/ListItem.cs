@@ -25,12 +25,12 @@ namespace IxviVex
         }
 
         /// <summary>
-        /// The hash stays per instance, so two items equal by name can still land in different hash
-        /// buckets.
+        /// The hash follows the display name, so two items equal by name land in the same hash
+        /// bucket.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Display == null ? 0 : Display.GetHashCode();
         }
 
         /// <summary>
