@@ -35,8 +35,8 @@ namespace IxviVex {
 			//use _InitialNumber when no previous used number is found
 			string next = _InitialNumber.ToString().PadLeft(_ValueLength, _PadChar);
 
-			// Descending sort puts the highest stored value first, so the loop can stop at the
-			// first entry that parses as a number.
+			// Descending sort orders the stored values as text, so every entry that parses as a
+			// number is checked for the highest one.
 			SortCriteria[] sc = new SortCriteria[] {new SortCriteria(_OpportunityField, ListSortDirection.Descending)};
 			// With no prefix every record with any text in the field is looked up. With a prefix,
 			// only values that begin with it are looked up, which is why the loop can cut the
@@ -46,10 +46,11 @@ namespace IxviVex {
 			//try to determine the last number used
 			if(ol.Count > 0) {
 				// This starting value is always overwritten by TryParse, which sets 0 on failure.
-				// The value that matters is the one from the first successful parse.
+				// The value that matters is highest, the largest number parsed.
 				int lastNumber = _InitialNumber;
+				long highest = (long)_InitialNumber - 1;
 
-				// Loop through all alerts, until a number is found
+				// Loop through all alerts to find the highest number
 				foreach(Opportunity o in ol) {
 					
 					//Get the value for the defined field on the Alert
@@ -60,19 +61,19 @@ namespace IxviVex {
 					if((_Prefix != string.Empty))
 						sNumber = sNumber.Substring(_Prefix.Length);
 					
-					// The first value that parses ends the search, whether or not it was used.
-					// Because the list is sorted descending by the field as text, that value is
-					// the largest as text, which matches the largest number only when stored
-					// values share the same padded length.
+					// Every value that parses is compared, because the text ordering of the list
+					// matches the numeric ordering only when stored values share the same
+					// padded length.
 					if (int.TryParse(sNumber, out lastNumber)) {
-						// A parsed value below _InitialNumber leaves next at the padded initial
-						// number. Example: initial 100, last found 42, so the result is 100, not
-						// 43.
-						if ((lastNumber >= _InitialNumber))
-						next = (lastNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
-						break;
+						if (lastNumber > highest)
+							highest = lastNumber;
 					}
 				}
+				// A highest value below _InitialNumber leaves next at the padded initial
+				// number. Example: initial 100, highest found 42, so the result is 100, not
+				// 43.
+				if ((highest >= _InitialNumber))
+				next = (highest + 1).ToString().PadLeft(_ValueLength, _PadChar);
 			}
 			// The prefix is added after padding, so _ValueLength counts only the numeric part.
 			// Example: prefix "OP-", pad '0', length 5, last "OP-00041" gives "OP-00042".
@@ -132,8 +133,9 @@ namespace IxviVex {
 			//try to determine the last number used
 			if (cl.Count > 0) {
 				int lastNumber = _InitialNumber;
+				int highest = _InitialNumber;
 
-				// Loop through all contacts, until a number is found
+				// Loop through all contacts to find the highest number
 				foreach(Contact c in cl) {
 					
 					//Get the value for the defined field on the contact					
@@ -147,10 +149,10 @@ namespace IxviVex {
 					if (int.TryParse(sNumber, out lastNumber)) {
 						// Same floor as the other versions: numbers below _InitialNumber are
 						// ignored and the padded initial number is kept.
-						if (lastNumber >= _InitialNumber) {
+						if (lastNumber >= _InitialNumber && lastNumber >= highest) {
+							highest = lastNumber;
 							next = (lastNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
 						}
-						break;
 					}
 				}
 			}
@@ -217,8 +219,9 @@ namespace IxviVex {
             //try to determine the last number used
             if(cl.Count > 0) {
 				int lastNumber = _InitialNumber;
+				int highest = _InitialNumber;
 
-				// Loop through all companies, until a number is found
+				// Loop through all companies to find the highest number
 				foreach(Company c in cl) {
 				
 					string sNumber = ac.Companies.getField_String(c, _CompanyField);				
@@ -229,10 +232,10 @@ namespace IxviVex {
 						sNumber = sNumber.Substring(_Prefix.Length);
 					
 					if (int.TryParse(sNumber, out lastNumber)) {
-						if (lastNumber >= _InitialNumber) {
+						if (lastNumber >= _InitialNumber && lastNumber >= highest) {
+							highest = lastNumber;
 							next = (lastNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
 						}
-						break;
 					}
 				}
             }
@@ -268,8 +271,9 @@ namespace IxviVex {
             //try to determine the last number used
             if (gl.Count > 0) {
 				int lastNumber = _InitialNumber;
+				int highest = _InitialNumber;
 
-				// Loop through all Groups, until a number is found
+				// Loop through all Groups to find the highest number
 				foreach(Group grp in gl) {
 				
 					string sNumber = ac.Groups.getField_String(grp, _GroupField);
@@ -280,10 +284,10 @@ namespace IxviVex {
 						sNumber = sNumber.Substring(_Prefix.Length);
 
 					if (int.TryParse(sNumber, out lastNumber)) {
-						if (lastNumber >= _InitialNumber) {
+						if (lastNumber >= _InitialNumber && lastNumber >= highest) {
+							highest = lastNumber;
 							next = (lastNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
 						}
-						break;
 					}
 				}
             }
