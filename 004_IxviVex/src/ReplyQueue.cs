@@ -51,10 +51,10 @@ namespace IxviVex
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void LockQueue()
 		{
-			// Checked before the stream is opened, because FileMode.Create makes the file exist,
+			// Checked before the stream is opened, because FileMode.OpenOrCreate makes the file exist,
 			// so afterwards the check would always be false.
 			this.addHeader = !File.Exists(this.filename);
-			this.Q = new FileStream(this.filename, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
+			this.Q = new FileStream(this.filename, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
