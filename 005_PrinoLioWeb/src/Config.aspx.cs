@@ -68,20 +68,29 @@ namespace PrinoLio.Web
 			IxviVex.PrinoLio SMS = new IxviVex.PrinoLio(((SessionManager)ACTSessionManager).Framework, txtUsername.Text, password);
 			ListItem item = ddPhoneNumbers.SelectedItem;
 			System.Diagnostics.EventLog hLog = new System.Diagnostics.EventLog();
-			if (!System.Diagnostics.EventLog.SourceExists("SMS4Web"))
-				System.Diagnostics.EventLog.CreateEventSource("SMS4Web", "Application");
-			hLog.Source = "SMS4Web";
-			hLog.WriteEntry(string.Format("{0}-{1}", item.Text, item.Value), System.Diagnostics.EventLogEntryType.Information, 8);
+			bool logOk = true;
+			try
+			{
+				if (!System.Diagnostics.EventLog.SourceExists("SMS4Web"))
+					System.Diagnostics.EventLog.CreateEventSource("SMS4Web", "Application");
+				hLog.Source = "SMS4Web";
+				hLog.WriteEntry(string.Format("{0}-{1}", item.Text, item.Value), System.Diagnostics.EventLogEntryType.Information, 8);
+			}
+			catch
+			{
+				logOk = false;
+			}
 			hLog.Close();
 
 			if (SMS.SendSMS_Immediately(currentContact, item.Value, txtMessage.Text, replyto))
 			{
-				hLog = new System.Diagnostics.EventLog();
-				if (!System.Diagnostics.EventLog.SourceExists("SMS4Web"))
-					System.Diagnostics.EventLog.CreateEventSource("SMS4Web", "Application");
-				hLog.Source = "SMS4Web";
-				hLog.WriteEntry(string.Format(@"Send Successful"), System.Diagnostics.EventLogEntryType.Information, 8);
-				hLog.Close();
+				if (logOk)
+				{
+					hLog = new System.Diagnostics.EventLog();
+					hLog.Source = "SMS4Web";
+					hLog.WriteEntry(string.Format(@"Send Successful"), System.Diagnostics.EventLogEntryType.Information, 8);
+					hLog.Close();
+				}
 				SMS.SaveWebCredentials(txtUsername.Text, password, replyto);
 				ScriptManager.RegisterStartupScript(this, this.GetType(), "closePage", "closePopup();", true);
 			}
