@@ -150,20 +150,30 @@ namespace PrinoLio.Web
 				// Personalise Message with information from Username
 				if (!string.IsNullOrWhiteSpace(message))
 					message = message.Replace(@"[USERNAME]", SMS_Username);
-				if (!System.Diagnostics.EventLog.SourceExists("SMS4Web"))
-					System.Diagnostics.EventLog.CreateEventSource("SMS4Web", "Application");
-				hLog.Source = "SMS4Web";
-				hLog.WriteEntry(string.Format("{0}-{1}\n{2}", item.Text, item.Value,txtMessage.Text), System.Diagnostics.EventLogEntryType.Information, 8);
+				bool logOk = true;
+				try
+				{
+					if (!System.Diagnostics.EventLog.SourceExists("SMS4Web"))
+						System.Diagnostics.EventLog.CreateEventSource("SMS4Web", "Application");
+					hLog.Source = "SMS4Web";
+					hLog.WriteEntry(string.Format("{0}-{1}\n{2}", item.Text, item.Value,txtMessage.Text), System.Diagnostics.EventLogEntryType.Information, 8);
+				}
+				catch
+				{
+					logOk = false;
+				}
 				if (SMS.SendSMS_Immediately(currentContact, item.Value, message, replyto))
 				{
-					hLog.WriteEntry(string.Format(@"Send successful"), System.Diagnostics.EventLogEntryType.Information, 8);
+					if (logOk)
+						hLog.WriteEntry(string.Format(@"Send successful"), System.Diagnostics.EventLogEntryType.Information, 8);
 					ScriptManager.RegisterStartupScript(this, typeof(string), "Send Successful", @"alert('Message sent succcessfully');", true);
 					ScriptManager.RegisterStartupScript(this, typeof(System.Web.UI.Page), "closePage", "window.close();", true);
 					txtMessage.Text = "";
 				}
 				else
 				{
-					hLog.WriteEntry(string.Format(@"Send unsuccessful"), System.Diagnostics.EventLogEntryType.Information, 8);
+					if (logOk)
+						hLog.WriteEntry(string.Format(@"Send unsuccessful"), System.Diagnostics.EventLogEntryType.Information, 8);
 					ScriptManager.RegisterStartupScript(this, typeof(string), "Send Unsuccessful", @"alert('Message send failed');", true);
 				}
 			}
