@@ -97,6 +97,9 @@ namespace IxviVex
             {
             }
 
+         if (fd != null)
+            return fd;
+
          // Last resort is the designer name. Only when every step yields nothing is an exception
          // thrown, regardless of ignoreMissingFields.
          try
@@ -531,10 +534,12 @@ namespace IxviVex
          String ColumnName;
          ColumnName = _FieldName;
          ContactFieldDescriptor desc = this.getFieldDescriptor(ColumnName);
-         // The raw string is fetched first. If the field has a pick list, an item matching the
-         // string case-insensitively with a non-blank description replaces it. Pick-list errors
-         // leave the raw string.
+         // The raw string is fetched first. If the description is asked for and the field has a
+         // pick list, an item matching the string case-insensitively with a non-blank description
+         // replaces it. Pick-list errors leave the raw string.
          RtnVal = this.getField_String(_Contact, desc, null);
+         if (!_ReturnListDescription)
+            return RtnVal;
          try
             {
             PickList List = this.actfwk.PickLists.GetPickList(desc);
@@ -1038,20 +1043,21 @@ namespace IxviVex
          int tmpIDInt;
          int parsedID;
          string Temp;
-         // Contacts are sorted descending on the ID field. The first value that parses as an int
-         // is taken as the highest, and non-numeric values are skipped. The sort follows the
-         // field's stored type, so on a text field "9" sorts above "10".
+         // Contacts are sorted descending on the ID field. Every value that parses as an int is
+         // checked and the highest is kept, and non-numeric values are skipped. The sort follows
+         // the field's stored type, so on a text field "9" sorts above "10".
          tmpContacts = this.actfwk.Contacts.GetContacts(new SortCriteria[] { new SortCriteria(General.Contacts.getFieldDescriptor(_FieldName), ListSortDirection.Descending) });
          tmpIDInt = _Default;
+         bool found = false;
          if ((tmpContacts != null) && (tmpContacts.Count > 0))
             foreach (Contact c in tmpContacts)
                try
                   {
                   var s = General.Contacts.getField_String(c, _FieldName);
-                  if (int.TryParse(s, out parsedID))
+                  if (int.TryParse(s, out parsedID) && (!found || parsedID > tmpIDInt))
                      {
                      tmpIDInt = parsedID;
-                     break;
+                     found = true;
                      }
                   }
                catch
