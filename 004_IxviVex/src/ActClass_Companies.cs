@@ -221,7 +221,7 @@ namespace IxviVex
             try
             {
                 PickList PickList = actfwk.PickLists.GetPickList(FIELD);
-                if (PickList != null && PickList.Items.FindByStringValue(result, true) is PickListItem picklistitem && !string.IsNullOrWhiteSpace(picklistitem.Description))
+                if (_ReturnListDescription && PickList != null && PickList.Items.FindByStringValue(result, true) is PickListItem picklistitem && !string.IsNullOrWhiteSpace(picklistitem.Description))
                     return picklistitem.Description;
             }
             catch { }
