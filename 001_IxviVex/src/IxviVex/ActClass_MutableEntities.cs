@@ -553,9 +553,8 @@ namespace IxviVex
 
         public void addField_Currency(Act.Framework.RecordType _RecordType, string _FieldName)
         {
-            // This passes MonetaryWEmbedded, while addField_Decimal sets precision and default
-            // only for MonetaryWExternal. A currency field created here gets neither the 16/2
-            // precision nor the 0 default.
+            // This passes MonetaryWEmbedded, for which addField_Decimal sets the 16/2 precision
+            // and the 0 default.
             addField_Decimal(_RecordType, _FieldName, Act.Framework.Database.FieldDataType.MonetaryWEmbedded, true, false, false, 0M, 16, 2, null);
         }
 
@@ -598,8 +597,10 @@ namespace IxviVex
             fieldDescriptor.IsTracked = _GenerateHistory;
             switch(_FieldType)
             {
-                // Precision, default and pick list are applied only to MonetaryWExternal fields.
+                // Precision, default and pick list are applied only to MonetaryWExternal and
+                // MonetaryWEmbedded fields.
                 case FieldDataType.MonetaryWExternal:
+                case FieldDataType.MonetaryWEmbedded:
                     fieldDescriptor.Attributes[Act.Framework.Database.FieldProperty.Precision] = new Act.Framework.Database.DecimalPrecisionAttribute(_LeftPrecision, _RightPrecision);
                     fieldDescriptor.Attributes[Act.Framework.Database.FieldProperty.DefaultValue] = new Act.Framework.Database.DefaultValueAttribute(_DefaultValue);
                     if(_DropdownAttribute != null) { fieldDescriptor.Attributes[Act.Framework.Database.FieldProperty.PickList] = _DropdownAttribute; }
