@@ -590,9 +590,8 @@ namespace IxviVex
 			fieldDescriptor.AllowEmpty = _AllowEmpty;
 			fieldDescriptor.IsPrimary = _IsPrimary;
 			fieldDescriptor.IsTracked = _GenerateHistory;
-			// Precision, default value and drop-down are set only for non-currency decimals. A
-			// currency field gets none of these attributes here.
-			if (_FieldType == FieldDataType.DecimalNonCurrency)
+			// Precision, default value and drop-down are set only for decimal and currency fields.
+			if (_FieldType == FieldDataType.DecimalNonCurrency || _FieldType == FieldDataType.DecimalCurrency)
 			{
 				fieldDescriptor.Attributes[FieldProperty.DecimalPrecision] = new DecimalPrecisionAttribute(_LeftPrecision, _RightPrecision);
 				fieldDescriptor.Attributes[FieldProperty.DefaultValue] = new DefaultValueAttribute(_DefaultValue);
