@@ -170,9 +170,9 @@ namespace IxviVex
                 if (attachment != null)
                 {
                     history.Attachment = attachment;
-                    history.Update();
                 }
             }
+            history.Update();
             return history;
         }
         /// <summary>
@@ -195,8 +195,8 @@ namespace IxviVex
                     attachment = this.actFramework.SupplementalFileManager.CreateAttachment(AttachmentMate.History, _AttachmentFilename, fileInfo.Name, false);
                 }
                 history.Attachment = attachment;
-                history.Update();
             }
+            history.Update();
             return history;
         }
 
@@ -722,6 +722,7 @@ namespace IxviVex
             // The end time is DATE plus MINUTES, so a MINUTES of 0 gives equal start and end
             // times.
             History history = this.actFramework.Histories.CreateHistory(CONTACTS, GROUPS, COMPANIES, OPPORTUNITIES, Guid.Empty, HISTORYTYPE, false, DATE, DATE.AddMinutes(MINUTES), REGARDING, DETAILS, ATTACHMENT, this.actFramework.CurrentUser.ID, this.actFramework.CurrentUser.ID);
+            history.Update();
             return history;
         }
     }
