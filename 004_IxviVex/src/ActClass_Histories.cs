@@ -154,10 +154,10 @@ namespace IxviVex
 				if (attach != null)
 				{
 					h.Attachment = attach;
-					h.Update();
 				}
 			}
 
+			h.Update();
 			return h;
 		}
 
@@ -176,9 +176,9 @@ namespace IxviVex
 				if (_AttachAsShortcut) { attach = actfwk.SupplementalFileManager.CreateShortcutAttachment(Act.Framework.SupplementalFiles.AttachmentMate.History, _AttachmentFilename, f.Name, false); } else { attach = actfwk.SupplementalFileManager.CreateAttachment(Act.Framework.SupplementalFiles.AttachmentMate.History, _AttachmentFilename, f.Name, false); }
 
 				h.Attachment = attach;
-				h.Update();
 			}
 
+			h.Update();
 			return h;
 		}
 
@@ -555,8 +555,9 @@ namespace IxviVex
 
 			// The arguments follow the framework overload's order, with groups before companies.
 			// Both the creator and the record manager are set to the current user. The history is
-			// returned without a further Update call.
+			// saved before it is returned.
 			h = actfwk.Histories.CreateHistory(CONTACTS, GROUPS, COMPANIES, OPPORTUNITIES, Guid.Empty, HISTORYTYPE, false, DATE, DATE.AddMinutes(MINUTES), (System.String)(REGARDING), (System.String)(DETAILS), ATTACHMENT, actfwk.CurrentUser.ID, actfwk.CurrentUser.ID);
+			h.Update();
 
 			return h;
 		}
