@@ -59,11 +59,11 @@ namespace IxviVex
                 Association assoc = myAssociations[i];
                 try
                 {
-                    // This is a substring match, so a role of "Manager" also matches "Assistant
-                    // Manager". Any exception on an entry skips it. Only the first match is
-                    // returned, and null means none matched.
+                    // A role matches when one of its ';' separated items equals _Role2, so
+                    // "Manager" does not match "Assistant Manager". Any exception on an entry
+                    // skips it. Only the first match is returned, and null means none matched.
                     if (assoc.Fields[StandardField.Role] != null
-                        && assoc.Fields[StandardField.Role].ToString().Contains(_Role2))
+                        && Array.Exists(assoc.Fields[StandardField.Role].ToString().Split(';'), r => r.Trim() == _Role2))
                     {
                         // EntityTwo may not be a Contact, and in that case this returns null even
                         // though a match was found.
