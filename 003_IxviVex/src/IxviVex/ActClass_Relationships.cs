@@ -98,9 +98,9 @@ namespace IxviVex
                 association = allAssociations[i];
              if (association.Fields[Act.Framework.Associations.StandardField.RoleEntity1] != null)
                  {
-                     // Substring match, unlike relationshipExists: _Role2 "Own" also matches a
-                     // role of "Owner". An empty _Role2 matches any non-null role.
-                     bool isone = association.Fields[Act.Framework.Associations.StandardField.RoleEntity1].ToString().Contains(_Role2);
+                     // A role matches when one of its "&" or "," separated items equals _Role2,
+                     // so _Role2 "Own" does not match a role of "Owner".
+                     bool isone = Array.Exists(association.Fields[Act.Framework.Associations.StandardField.RoleEntity1].ToString().Split('&', ','), r => r.Trim() == _Role2);
                      if (isone == true)
                      {
                         // Returns the first match in the order GetAssociations gives; if EntityTwo
