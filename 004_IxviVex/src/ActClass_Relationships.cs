@@ -61,11 +61,11 @@ namespace IxviVex
                 Association _association = mAssociations[i];
                 try
                 {
-                    // Plain substring match: a role of "Co-Owner" satisfies "Owner". Only the
-                    // first match in the returned order is used, and null comes back when none
-                    // matches.
+                    // A role matches when one of its "," separated items equals _Role2, so a
+                    // role of "Co-Owner" does not satisfy "Owner". Only the first match in the
+                    // returned order is used, and null comes back when none matches.
                     if (_association.Fields[StandardField.AssociationRole] != null &&
-                        _association.Fields[StandardField.AssociationRole].ToString().Contains(_Role2))
+                        Array.Exists(_association.Fields[StandardField.AssociationRole].ToString().Split(','), r => r.Trim() == _Role2))
                     {
                         // EntityTwo is cast with "as", so a non-contact entity yields null. A
                         // match on such an entry returns null at once, with no further search.
