@@ -156,7 +156,7 @@ namespace IxviVex
                         // stripped before conversion. For example, "$1,234.50" becomes 1234.50.
                         // Text that is still not a number makes Convert.ToDecimal throw, and
                         // nothing here catches it.
-                        str = str.Replace("$", "").Replace(",", "").TrimEnd(new char[] { '%' });
+                        str = str.Replace("$", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "").TrimEnd(new char[] { '%' });
                         this.setFieldValueAsString(_FieldDescriptor, _Opportunity, Convert.ToDecimal(str));
                     }
                     break;
