@@ -141,7 +141,7 @@ namespace IxviVex
                                 // sign are stripped, so "$1,234.50%" is written as 1234.50; other
                                 // non-numeric text makes Convert.ToDecimal throw, and nothing here
                                 // catches it.
-                                s = s.Replace("$", "").Replace(",", "");
+                                s = s.Replace("$", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "");
                                 s = s.TrimEnd(new char[] { '%' });
                                 _FieldDescriptor.SetValue(_Product, Convert.ToDecimal(s));
                             }
