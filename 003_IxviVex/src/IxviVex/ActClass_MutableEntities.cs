@@ -408,7 +408,7 @@ namespace IxviVex
 				{
 					// Currency symbols, thousands separators and a trailing '%' are removed first,
 					// so "$1,234.50" stores 1234.50. Parsing uses the current culture.
-					_FieldDescriptor.SetValue(_Entity, Convert.ToDecimal(_FieldValue1.Replace("$", "").Replace(",", "").TrimEnd(new char[] { '%' })));
+					_FieldDescriptor.SetValue(_Entity, Convert.ToDecimal(_FieldValue1.Replace("$", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "").TrimEnd(new char[] { '%' })));
 				}
 			}
 			else if (aCTFieldType == FieldDataType.DateTime || aCTFieldType == FieldDataType.DateTimeLegacy || aCTFieldType == FieldDataType.DateTimeAlternative)
