@@ -970,7 +970,7 @@ namespace IxviVex
                if (typeof(Decimal) == _FieldValue.GetType())
                   _FieldDescriptor.SetValue(_Contact, _FieldValue);
                else
-                  _FieldDescriptor.SetValue(_Contact, Convert.ToDecimal(val.Replace("$", "").Replace(",", "").TrimEnd(new char[1] { '%' })));
+                  _FieldDescriptor.SetValue(_Contact, Convert.ToDecimal(val.Replace("$", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "").TrimEnd(new char[1] { '%' })));
                break;
             case FieldDataType.DateOnly:
             case FieldDataType.DateAndTime:
