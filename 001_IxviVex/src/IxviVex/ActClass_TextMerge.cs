@@ -563,15 +563,16 @@ namespace IxviVex
 										break;
 
 									case "<myrecordfield>":
-										// Unlike <myrecordinfo>, the field value comes from the
-										// current user's record, while "<ID>" gives the resolved
-										// _GeneralTabUser. There is no null check on that user
-										// here, so a failure ends up in the catch below and merges
-										// to nothing.
+										// Unlike <myrecordinfo>, the field is found by its display
+										// name. Both the field value and "<ID>" come from the
+										// resolved _GeneralTabUser, the field value falling back to
+										// the current user's record. There is no null check on that
+										// user for "<ID>", so a failure ends up in the catch below
+										// and merges to nothing.
 										if (_FieldDescriptor[1] == "<ID>")
 											_Format += _GeneralTabUser.ID.ToString("B");
 										else
-											_Format += ActClass2.Contacts.getField_String(ActClass2.Users.get_MyRecord(), ActClass2.Contacts.getFieldDescriptor_ByDisplayName(_FieldDescriptor[1]), _FieldFormat);
+											_Format += ActClass2.Contacts.getField_String(_GeneralTabUser ?? ActClass2.Users.get_MyRecord(), ActClass2.Contacts.getFieldDescriptor_ByDisplayName(_FieldDescriptor[1]), _FieldFormat);
 										break;
 
 									case "<groupfield>":
