@@ -276,9 +276,13 @@ namespace IxviVex
 					_Result = _X.CompareTo(_Y);
 				}
 				catch
-				{ _Result = 0; }
-				// Any non-numeric, out-of-range or null description makes the pair compare equal,
-				// so mixed lists come out in no defined order.
+				{
+					// Numbers sort before text, and two texts compare as strings.
+					short _N;
+					bool _ANum = short.TryParse(_A.Description, out _N);
+					bool _BNum = short.TryParse(_B.Description, out _N);
+					_Result = _ANum == _BNum ? string.Compare(_A.Description, _B.Description) : (_ANum ? -1 : 1);
+				}
 				return _Result;
 			}
 		}
