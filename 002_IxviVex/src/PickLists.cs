@@ -302,14 +302,18 @@ namespace IxviVex
                     // Descriptions are compared as 16-bit integers, so "9" sorts before "10",
                     // unlike string order. A description that is not numeric or lies outside
                     // -32768..32767 (e.g. "40000") makes the comparison throw, and the pair is
-                    // then treated as equal.
+                    // then compared by the rules below.
                     Int16 ix = Convert.ToInt16(x.Description);
                     Int16 iy = Convert.ToInt16(y.Description);
                     rv = ix.CompareTo(iy);
                 }
                 catch
                 {
-                    rv = 0;
+                    // Numbers sort before text, and two texts compare as strings.
+                    Int16 n;
+                    bool xNum = Int16.TryParse(x.Description, out n);
+                    bool yNum = Int16.TryParse(y.Description, out n);
+                    rv = xNum == yNum ? string.Compare(x.Description, y.Description) : (xNum ? -1 : 1);
                 }
                 return rv;
             }
