@@ -38,7 +38,12 @@ namespace IxviVex
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (completion != String.Empty && completion != null)
+            if (e.Error != null)
+            {
+                if (Environment.UserInteractive)
+                    MessageBox.Show(e.Error.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            else if (!e.Cancelled && completion != String.Empty && completion != null)
             {
                 if (Environment.UserInteractive)
                 {
