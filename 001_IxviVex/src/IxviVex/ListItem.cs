@@ -76,7 +76,7 @@ namespace IxviVex
         /// See .NET help.
         /// </summary>
         /// <returns></returns>
-        public override int GetHashCode() { return base.GetHashCode(); }
+        public override int GetHashCode() { return Display == null ? 0 : Display.GetHashCode(); }
 
         /// <summary>
         /// See .NET help.
