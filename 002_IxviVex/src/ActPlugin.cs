@@ -135,7 +135,9 @@ namespace IxviVex
                         this.Listener_Refresh_Timer.Tick += this.Listener_Refresh_Timer_Tick;
                         this.adr4act.Add_FieldChanged_Listeners();
                         IxviVex.Hooks.Addresses4Act_WindowHooks.Addhandlers();
+                        this.actapp.ViewLoaded -= this.actapp_ViewLoaded;
                         this.actapp.ViewLoaded += this.actapp_ViewLoaded;
+                        this.actapp.CurrentContactChanged -= Actapp_CurrentContactChanged;
                         this.actapp.CurrentContactChanged += Actapp_CurrentContactChanged;
                     }
                 }
