@@ -1,5 +1,5 @@
 // The rules the merge jobs rest on: the settings files, the Word HTML clean-up of e-mail bodies, the field values
-// merged into content controls, and the names of the merged files.
+// merged into content controls, the names of the merged files, and the activities and IDs that ActClass2 makes.
 using System;
 using System.IO;
 using System.Linq;
@@ -94,6 +94,69 @@ namespace IxviVex.Tests
                 Assert.Equal(temp + "\\Letter.docx", first);
                 Assert.Matches(@"Letter [0-9a-f-]{36}\.docx$", second);
                 Assert.True(File.Exists(first) && File.Exists(second));
+            });
+        }
+
+        [Fact]
+        public void AnActivityScheduledAsTimedKeepsItsStartAndEnd()
+        {
+            Session.Run(s =>
+            {
+                var ac = new ActClass2(s.App);
+                var fw = s.App.ActFramework;
+                var contact = fw.Contacts.GetContacts(null).First(c => c.FullName == "Chris Mallory");
+                var type = ac.Activities.get_ActivityType(Act.Framework.Activities.StandardActivityType.Call);
+                DateTime start = DateTime.Today.AddDays(3).AddHours(9);
+
+                ac.Activities.schedule_Activity(contact, type, start, 30, "Timed call", "", fw.CurrentUser, false, false, 0);
+                ac.Activities.schedule_Activity(fw.Contacts.GetContactAsContactList(contact), type, start, 30, "Timed call for a list", "", fw.CurrentUser, false, false, 0);
+
+                var activities = fw.Activities.GetActivitiesForContact(null, null, contact, Act.Framework.Activities.FirstInstanceRestriction.None).Cast<Act.Framework.Activities.Activity>();
+                foreach (string regarding in new[] { "Timed call", "Timed call for a list" })
+                {
+                    var activity = activities.Single(a => a.Regarding == regarding);
+                    Assert.False(activity.IsTimeless, regarding);
+                    Assert.Equal(start, activity.StartTime);
+                }
+            });
+        }
+
+        [Fact]
+        public void ClearingASeriesDeletesOnlyTheOpenActivitiesTaggedWithItsID()
+        {
+            Session.Run(s =>
+            {
+                var ac = new ActClass2(s.App);
+                var fw = s.App.ActFramework;
+                var contact = fw.Contacts.GetContacts(null).First(c => c.FullName == "Chris Mallory");
+                var type = ac.Activities.get_ActivityType(Act.Framework.Activities.StandardActivityType.Call);
+                foreach (string regarding in new[] { "&7\tFirst call", "&8\tOther series", "\tUntagged", "Plain call" })
+                    ac.Activities.schedule_Activity(contact, type, DateTime.Today.AddDays(3), 30, regarding, "", fw.CurrentUser, false, false, 0);
+
+                ac.Activities.clear_ActivitySeriesActivities(fw.Contacts.GetContactAsContactList(contact), "7");
+
+                var left = fw.Activities.GetActivitiesForContact(null, null, contact, Act.Framework.Activities.FirstInstanceRestriction.None)
+                    .Cast<Act.Framework.Activities.Activity>().Select(a => a.Regarding).ToList();
+                Assert.DoesNotContain("&7\tFirst call", left);
+                Assert.Contains("&8\tOther series", left);
+                Assert.Contains("\tUntagged", left);
+                Assert.Contains("Plain call", left);
+            });
+        }
+
+        [Fact]
+        public void TheNextContactIDFollowsTheHighestNumberEvenWhenIDsSortAsText()
+        {
+            Session.Run(s =>
+            {
+                var ac = new ActClass2(s.App);
+                var contacts = s.App.ActFramework.Contacts.GetContacts(null).Cast<Act.Framework.Contacts.Contact>().ToList();
+                var field = ac.Contacts.getFieldDescriptor("Department");
+                foreach (var c in contacts) { field.SetValue(c, ""); c.Update(); }
+                field.SetValue(contacts[0], "9"); contacts[0].Update();
+                field.SetValue(contacts[1], "10"); contacts[1].Update();
+
+                Assert.Equal("0011", ac.Contacts.nextID("Department", 100, 4, '0'));
             });
         }
     }
