@@ -159,5 +159,19 @@ namespace IxviVex.Tests
                 Assert.Equal("0011", ac.Contacts.nextID("Department", 100, 4, '0'));
             });
         }
+
+        [Fact]
+        public void ARelatedContactIsFoundByItsWholeRoleOnly()
+        {
+            Session.Run(s =>
+            {
+                var ac = new ActClass2(s.App);
+                var contact = s.App.ActFramework.Contacts.GetContacts(null).First(c => c.FullName == "Chris Mallory");
+
+                Assert.Equal("Dana Whitlock", ac.Relationships.getRelatedContact(contact, "Assistant").FullName);
+                Assert.Null(ac.Relationships.getRelatedContact(contact, "Assist"));
+            });
+        }
+
     }
 }
