@@ -172,6 +172,21 @@ namespace IxviVex.Tests
                 Assert.Null(ac.Relationships.getRelatedContact(contact, "Assist"));
             });
         }
+        [Fact]
+        public void SequentialNumbersGoOnFromTheHighestNumberOnceTheyOutgrowThePaddedWidth()
+        {
+            Session.Run(s =>
+            {
+                var ac = new ActClass2(s.App);
+                var field = ac.Opportunities.getFieldDescriptor("User 1", true);
+                var opportunities = s.App.ActFramework.Opportunities.GetOpportunities(null).ToList();
+                field.SetValue(opportunities[0], "999");
+                opportunities[0].Update();
+                field.SetValue(opportunities[1], "1000");
+                opportunities[1].Update();
 
+                Assert.Equal("1001", ac.Numbering.nextSequentialNumber(field, "", '0', 3, 1));
+            });
+        }
     }
 }
