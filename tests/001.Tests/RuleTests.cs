@@ -172,6 +172,7 @@ namespace IxviVex.Tests
                 Assert.Null(ac.Relationships.getRelatedContact(contact, "Assist"));
             });
         }
+
         [Fact]
         public void SequentialNumbersGoOnFromTheHighestNumberOnceTheyOutgrowThePaddedWidth()
         {
@@ -186,6 +187,17 @@ namespace IxviVex.Tests
                 opportunities[1].Update();
 
                 Assert.Equal("1001", ac.Numbering.nextSequentialNumber(field, "", '0', 3, 1));
+            });
+        }
+
+        [Fact]
+        public void AGroupIdFollowsTheDefaultWhenNoGroupHoldsANumber()
+        {
+            Session.Run(s =>
+            {
+                var ac = new ActClass2(s.App);
+
+                Assert.Equal("0101", ac.Groups.nextID("Description", 100, 4, '0'));
             });
         }
     }
