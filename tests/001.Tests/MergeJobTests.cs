@@ -129,6 +129,31 @@ namespace IxviVex.Tests
         }
 
         [Fact]
+        public void AFollowUpStartingInWholeHoursIsTimedFromNow()
+        {
+            Session.Run(s =>
+            {
+                var contact = WithEmail(s);
+                Dialog(s, f =>
+                {
+                    Session.Find<CheckBox>(f, "chkActivity").Checked = true;
+                    Session.Find<ComboBox>(f, "cmbActivityType").Text = "Call";
+                    Session.Find<TextBox>(f, "txtRegarding").Text = "Call back";
+                    Session.Find<TextBox>(f, "txtStartsIn").Text = "2 Hours";
+                });
+                DateTime before = DateTime.Now;
+
+                Assert.True(s.Click(Menu + "|WordMerge"));
+
+                Assert.True(s.Messages.Count == 0, string.Join(" | ", s.Messages));
+                var activities = s.App.ActFramework.Activities.GetActivitiesForContact(null, null, contact, Act.Framework.Activities.FirstInstanceRestriction.None);
+                var activity = activities.Cast<Act.Framework.Activities.Activity>().Single(a => a.Regarding == "Call back");
+                Assert.False(activity.IsTimeless);
+                Assert.InRange(activity.StartTime, before.AddHours(2).AddMinutes(-1), DateTime.Now.AddHours(2).AddMinutes(1));
+            });
+        }
+
+        [Fact]
         public void RunsASavedMergeSettingsFileFromItsMenuItem()
         {
             Session.Run(s =>
