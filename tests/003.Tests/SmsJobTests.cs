@@ -116,6 +116,44 @@ namespace IxviVex.Tests
         }
 
         [Fact]
+        public void SettingsTurnTheReplyTimerOnAndOff()
+        {
+            // Ticked in the settings: the plug-in's sender (the one the settings dialog leaves in place) checks on its timer.
+            Session.Run(s =>
+            {
+                s.Answer("OK"); // set up the database for SMS
+                var before = s.Sender;
+                s.OnForm("SettingsForm", f =>
+                {
+                    Session.Field<CheckBox>(f, "autoCheckRepliesCheckBox").Checked = true;
+                    Session.Field<NumericUpDown>(f, "autoCheckMinutesUpDown").Value = 1;
+                    Session.Field<Button>(f, "applyButton").PerformClick();
+                });
+                Assert.True(s.Click("Process"));
+                Assert.NotSame(before, s.Sender);
+                var timer = Session.Field<System.Timers.Timer>(s.Sender, "myTimer");
+                Assert.True(timer != null && timer.Enabled, string.Join(";", s.Messages));
+                Assert.Equal(60000, timer.Interval);
+                var old = Session.Field<System.Timers.Timer>(before, "myTimer");
+                Assert.True(old == null || !old.Enabled); // the replaced sender checks no more
+            }, Session.Account());
+            // Unticked: the timer started at logon stops.
+            Session.Run(s =>
+            {
+                s.Answer("OK");
+                var timer = Session.Field<System.Timers.Timer>(s.Sender, "myTimer");
+                Assert.True(timer.Enabled);
+                s.OnForm("SettingsForm", f =>
+                {
+                    Session.Field<CheckBox>(f, "autoCheckRepliesCheckBox").Checked = false;
+                    Session.Field<Button>(f, "applyButton").PerformClick();
+                });
+                Assert.True(s.Click("Process"));
+                Assert.False(timer.Enabled, string.Join(";", s.Messages));
+            }, Session.Account("<Site Check4Replies=\"True\"><Check4RepliesWaitMinutes>1</Check4RepliesWaitMinutes></Site>"));
+        }
+
+        [Fact]
         public void TemplateEditorInsertsAFieldAndSaves()
         {
             Session.Run(s =>
