@@ -98,6 +98,39 @@ namespace IxviVex.Tests
         }
 
         [Fact]
+        public void AReplyEmailThatFailedIsSentWholeOnTheNextCheck()
+        {
+            string mail = Path.Combine(Path.GetTempPath(), "003-mail-" + Guid.NewGuid().ToString("N"));
+            System.Diagnostics.Process smtp = null;
+            try
+            {
+                Session.Run(s =>
+                {
+                    string uid = s.SendSms("Chris Mallory", "Can you come?", "{{Sales;", out _);
+                    File.WriteAllText(Path.Combine(s.Sms, "replies.txt"), "447700900018\tSee you at ten\t" + uid + "\n");
+                    // No mail server yet: the reply's e-mail (a text of several lines) fails and is queued.
+                    s.OnForm("RepliesForm", f => { Session.Field<Button>(f, "checkButton").PerformClick(); f.Close(); });
+                    Assert.True(s.Click("Report"));
+                    smtp = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/python3",
+                        "-m aiosmtpd -n -l 127.0.0.1:18126 -c aiosmtpd.handlers.Mailbox " + mail) { UseShellExecute = false });
+                    Assert.True(s.WaitFor(() => { try { using (new System.Net.Sockets.TcpClient("127.0.0.1", 18126)) return true; } catch { return false; } }));
+                    // The next check sends the queued e-mail, with the reply's text.
+                    s.OnForm("RepliesForm", f => { Session.Field<Button>(f, "checkButton").PerformClick(); f.Close(); });
+                    Assert.True(s.Click("Report"));
+                    Assert.True(s.WaitFor(() => Directory.Exists(Path.Combine(mail, "new")) && Directory.GetFiles(Path.Combine(mail, "new")).Length > 0), "the queued reply was not e-mailed");
+                    string forwarded = File.ReadAllText(Directory.GetFiles(Path.Combine(mail, "new"))[0]);
+                    Assert.Contains("To: chris.mallory@ardent.example", forwarded);
+                    Assert.Contains("See you at ten", forwarded);
+                }, Session.Account("<Sender><EmailViaSMTP>True</EmailViaSMTP><EmailReplies>True</EmailReplies><Email_Server>127.0.0.1</Email_Server><Email_Port>18126</Email_Port><Email_Username>sms@ardent.example</Email_Username></Sender>"));
+            }
+            finally
+            {
+                if (smtp != null) smtp.Kill();
+                try { Directory.Delete(mail, true); } catch { }
+            }
+        }
+
+        [Fact]
         public void RepliesAreCheckedOnTheTimer()
         {
             Session.Run(s =>
