@@ -69,6 +69,7 @@ namespace IxviVex.Tests
             {
                 Session.Run(s =>
                 {
+                    Assert.True(s.WaitFor(() => { try { using (new System.Net.Sockets.TcpClient("127.0.0.1", 18125)) return true; } catch { return false; } }));
                     // The reply address names a group ("{{Sales;"): the reply then goes to the sending user's e-mail.
                     string uid = s.SendSms("Chris Mallory", "Can you come?", "{{Sales;", out _);
                     File.WriteAllText(Path.Combine(s.Sms, "replies.txt"), "447700900018\tStop\t" + uid + "\n");
