@@ -69,6 +69,7 @@ namespace IxviVex.Tests
             {
                 Session.Run(s =>
                 {
+                    Assert.True(s.WaitFor(() => { try { using (new System.Net.Sockets.TcpClient("127.0.0.1", 18125)) return true; } catch { return false; } }));
                     // The reply address names a group ("{{Sales;"): the reply then goes to the sending user's e-mail.
                     string uid = s.SendSms("Chris Mallory", "Can you come?", "{{Sales;", out _);
                     File.WriteAllText(Path.Combine(s.Sms, "replies.txt"), "447700900018\tStop\t" + uid + "\n");
@@ -98,6 +99,39 @@ namespace IxviVex.Tests
         }
 
         [Fact]
+        public void AReplyEmailThatFailedIsSentWholeOnTheNextCheck()
+        {
+            string mail = Path.Combine(Path.GetTempPath(), "003-mail-" + Guid.NewGuid().ToString("N"));
+            System.Diagnostics.Process smtp = null;
+            try
+            {
+                Session.Run(s =>
+                {
+                    string uid = s.SendSms("Chris Mallory", "Can you come?", "{{Sales;", out _);
+                    File.WriteAllText(Path.Combine(s.Sms, "replies.txt"), "447700900018\tSee you at ten\t" + uid + "\n");
+                    // No mail server yet: the reply's e-mail (a text of several lines) fails and is queued.
+                    s.OnForm("RepliesForm", f => { Session.Field<Button>(f, "checkButton").PerformClick(); f.Close(); });
+                    Assert.True(s.Click("Report"));
+                    smtp = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/python3",
+                        "-m aiosmtpd -n -l 127.0.0.1:18126 -c aiosmtpd.handlers.Mailbox " + mail) { UseShellExecute = false });
+                    Assert.True(s.WaitFor(() => { try { using (new System.Net.Sockets.TcpClient("127.0.0.1", 18126)) return true; } catch { return false; } }));
+                    // The next check sends the queued e-mail, with the reply's text.
+                    s.OnForm("RepliesForm", f => { Session.Field<Button>(f, "checkButton").PerformClick(); f.Close(); });
+                    Assert.True(s.Click("Report"));
+                    Assert.True(s.WaitFor(() => Directory.Exists(Path.Combine(mail, "new")) && Directory.GetFiles(Path.Combine(mail, "new")).Length > 0), "the queued reply was not e-mailed");
+                    string forwarded = File.ReadAllText(Directory.GetFiles(Path.Combine(mail, "new"))[0]);
+                    Assert.Contains("To: chris.mallory@ardent.example", forwarded);
+                    Assert.Contains("See you at ten", forwarded);
+                }, Session.Account("<Sender><EmailViaSMTP>True</EmailViaSMTP><EmailReplies>True</EmailReplies><Email_Server>127.0.0.1</Email_Server><Email_Port>18126</Email_Port><Email_Username>sms@ardent.example</Email_Username></Sender>"));
+            }
+            finally
+            {
+                if (smtp != null) smtp.Kill();
+                try { Directory.Delete(mail, true); } catch { }
+            }
+        }
+
+        [Fact]
         public void RepliesAreCheckedOnTheTimer()
         {
             Session.Run(s =>
@@ -112,6 +146,44 @@ namespace IxviVex.Tests
                 Assert.True(s.WaitFor(() => s.Histories("Dana Whitlock").Any(h => h.StartsWith("SMS Reply") && h.Contains("Yes please"))));
                 Assert.True(s.WaitFor(() => File.Exists(Path.Combine(s.Sms, "confirmed.txt"))));
                 Assert.True(s.WaitFor(() => timer.Enabled)); // restarted for the next check (once the tick's handler ends)
+            }, Session.Account("<Site Check4Replies=\"True\"><Check4RepliesWaitMinutes>1</Check4RepliesWaitMinutes></Site>"));
+        }
+
+        [Fact]
+        public void SettingsTurnTheReplyTimerOnAndOff()
+        {
+            // Ticked in the settings: the plug-in's sender (the one the settings dialog leaves in place) checks on its timer.
+            Session.Run(s =>
+            {
+                s.Answer("OK"); // set up the database for SMS
+                var before = s.Sender;
+                s.OnForm("SettingsForm", f =>
+                {
+                    Session.Field<CheckBox>(f, "autoCheckRepliesCheckBox").Checked = true;
+                    Session.Field<NumericUpDown>(f, "autoCheckMinutesUpDown").Value = 1;
+                    Session.Field<Button>(f, "applyButton").PerformClick();
+                });
+                Assert.True(s.Click("Process"));
+                Assert.NotSame(before, s.Sender);
+                var timer = Session.Field<System.Timers.Timer>(s.Sender, "myTimer");
+                Assert.True(timer != null && timer.Enabled, string.Join(";", s.Messages));
+                Assert.Equal(60000, timer.Interval);
+                var old = Session.Field<System.Timers.Timer>(before, "myTimer");
+                Assert.True(old == null || !old.Enabled); // the replaced sender checks no more
+            }, Session.Account());
+            // Unticked: the timer started at logon stops.
+            Session.Run(s =>
+            {
+                s.Answer("OK");
+                var timer = Session.Field<System.Timers.Timer>(s.Sender, "myTimer");
+                Assert.True(timer.Enabled);
+                s.OnForm("SettingsForm", f =>
+                {
+                    Session.Field<CheckBox>(f, "autoCheckRepliesCheckBox").Checked = false;
+                    Session.Field<Button>(f, "applyButton").PerformClick();
+                });
+                Assert.True(s.Click("Process"));
+                Assert.False(timer.Enabled, string.Join(";", s.Messages));
             }, Session.Account("<Site Check4Replies=\"True\"><Check4RepliesWaitMinutes>1</Check4RepliesWaitMinutes></Site>"));
         }
 

@@ -408,7 +408,7 @@ namespace IxviVex
 				{
 					// Currency symbols, thousands separators and a trailing '%' are removed first,
 					// so "$1,234.50" stores 1234.50. Parsing uses the current culture.
-					_FieldDescriptor.SetValue(_Entity, Convert.ToDecimal(_FieldValue1.Replace("$", "").Replace(",", "").TrimEnd(new char[] { '%' })));
+					_FieldDescriptor.SetValue(_Entity, Convert.ToDecimal(_FieldValue1.Replace("$", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "").TrimEnd(new char[] { '%' })));
 				}
 			}
 			else if (aCTFieldType == FieldDataType.DateTime || aCTFieldType == FieldDataType.DateTimeLegacy || aCTFieldType == FieldDataType.DateTimeAlternative)
@@ -590,9 +590,8 @@ namespace IxviVex
 			fieldDescriptor.AllowEmpty = _AllowEmpty;
 			fieldDescriptor.IsPrimary = _IsPrimary;
 			fieldDescriptor.IsTracked = _GenerateHistory;
-			// Precision, default value and drop-down are set only for non-currency decimals. A
-			// currency field gets none of these attributes here.
-			if (_FieldType == FieldDataType.DecimalNonCurrency)
+			// Precision, default value and drop-down are set only for decimal and currency fields.
+			if (_FieldType == FieldDataType.DecimalNonCurrency || _FieldType == FieldDataType.DecimalCurrency)
 			{
 				fieldDescriptor.Attributes[FieldProperty.DecimalPrecision] = new DecimalPrecisionAttribute(_LeftPrecision, _RightPrecision);
 				fieldDescriptor.Attributes[FieldProperty.DefaultValue] = new DefaultValueAttribute(_DefaultValue);
