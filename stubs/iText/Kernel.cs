@@ -1,6 +1,6 @@
 // Stand-in for iText 7's kernel (iText.Kernel.Pdf: PdfReader, PdfWriter, WriterProperties, PdfDocument;
 // iText.Kernel.Utils: PdfMerger), which NuGet does not serve here. Only the members that 001's
-// Merge2Word.7.cs (EncryptPdf, MergePdfs) calls; the work is handed on to PDFsharp 6.2.4.
+// Merge2Word.HtmlMerge.cs (EncryptPdf, MergePdfs) calls; the work is handed on to PDFsharp 6.2.4.
 // A document opened with a reader and a writer is the reader's file saved to the writer's path (with the
 // writer's encryption); one opened with a writer alone starts empty and takes the pages merged into it.
 using System;

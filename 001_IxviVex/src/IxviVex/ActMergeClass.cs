@@ -1,4 +1,4 @@
-// ActMergeClass: the names of the invoice-total merge fields (the class is missing; written from Merge2Word.17,
+// ActMergeClass: the names of the invoice-total merge fields (the class is missing; written from Merge2Word.HtmlMergeForRecord,
 // which matches a field's name against these constants).
 namespace IxviVex
 {

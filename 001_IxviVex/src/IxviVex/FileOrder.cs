@@ -1,5 +1,5 @@
 // FileOrder: the dialog in which the user puts the selected documents in the order they are attached or joined
-// (the form is missing; written from its callers in Merge2Word.13/.14 and ActPlugin: ctor(files), ShowDialog,
+// (the form is missing; written from its callers in Merge2Word.MergeEntity/.MergeRecordsAndFollowUp and ActPlugin: ctor(files), ShowDialog,
 // ordered_files).
 using System.Collections.Generic;
 using System.Drawing;

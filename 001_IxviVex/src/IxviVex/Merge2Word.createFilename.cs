@@ -1,5 +1,5 @@
 // Merge2Word: the step after a merge that no file held (the method is missing; written from its seven callers in
-// Merge2Word.13, where it is createFilename, and three in Merge2Word.14, where the same method is called
+// Merge2Word.MergeEntity, where it is createFilename, and three in Merge2Word.MergeRecordsAndFollowUp, where the same method is called
 // Merged2Word_CreateHistoryActivityGetMergedDocumentPath): the merged document open in Word is saved as DOCX or
 // PDF (a PDF with its password), attached to a new history of the merged records, and its path returned.
 // Also the two values that the settings menu and the invoice table read and no file set.

@@ -1,4 +1,4 @@
-// frmMailMerge2: the merge selection dialog (the form is missing; written from Merge2Word.13, which shows it and
+// frmMailMerge2: the merge selection dialog (the form is missing; written from Merge2Word.MergeEntity, which shows it and
 // reads its Settings, the selected contacts, companies, groups and opportunities, the merge records and the
 // invoicing records). It shows the records of the current view (the current record with its linked records, or
 // the current lookup), the output (document, PDF, history, e-mail) and the follow-up activity; OK builds the merge

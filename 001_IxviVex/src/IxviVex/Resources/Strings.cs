@@ -1,5 +1,5 @@
 // IxviVex.Resources.Strings: the plug-in's string resources (the .resx and its designer class are missing; written
-// from the keys that ActClass_CustomSubEntities and Merge2Word.12 read, in their plainest form). Callers name it also
+// from the keys that ActClass_CustomSubEntities and Merge2Word.HtmlAndFileHelpers read, in their plainest form). Callers name it also
 // as IxviVex.Quotes4act.Resources.Strings and as bare Strings: those point here.
 namespace IxviVex.Resources
 {
@@ -29,7 +29,7 @@ namespace IxviVex.Resources
         internal static string partnerNumberNotFoundMessage_part1 { get { return ": no number was found in the field \""; } }
         internal static string partnerNumberNotFoundMessage_part2 { get { return "\"."; } }
 
-        // Word HTML handling (Merge2Word.12): temp file extensions, Word-only markup to strip, image references
+        // Word HTML handling (Merge2Word.HtmlAndFileHelpers): temp file extensions, Word-only markup to strip, image references
         internal static string mergeprocess_GetTempFileName_HTM { get { return ".htm"; } }
         internal static string mergeprocess_GetTempFileName_HTML { get { return ".html"; } }
         internal static string mergeprocess_FilterWordDocHTML_find { get { return "\r\n"; } }
