@@ -1,5 +1,5 @@
 // IxviVex.ActClassString and IxviVex.ActClassSQL: the missing texts that ActClass_SMS.getSentHistory (003
-// ActClass_SMS.5.cs) uses to find the sent SMS that a reply answers. The history look-ups match the regarding
+// ActClass_SMS.SentHistoryLookup.cs) uses to find the sent SMS that a reply answers. The history look-ups match the regarding
 // text that Format_HistoryRegarding writes ("SMS #<id> to <number> ..."). The SQL texts are not known: with no
 // SQL text the SQL look-up (used only when SQLConnectionStr is set) finds nothing.
 namespace IxviVex

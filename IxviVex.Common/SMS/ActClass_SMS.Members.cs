@@ -1,6 +1,6 @@
 // The members of IxviVex.ActClass_SMS that its 003 parts (IxviVex/ActClass_SMS*.cs) call and that no file holds.
 // The framework class is kept in Context, the reply and e-mail queues in PendingReplies and PendingEmails; 003's
-// SmsSender and ActClass_SMS.3.cs read them as ac, Q and EQ (the 004 names).
+// SmsSender and ActClass_SMS.ActivationAndDatabaseSetup.cs read them as ac, Q and EQ (the 004 names).
 using System;
 using IxviVex.SMS;
 

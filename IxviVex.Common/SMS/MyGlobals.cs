@@ -1,6 +1,6 @@
 // IxviVex.MyGlobals: the missing names of the nodes and attributes of the SMS settings file that
 // ActClass_SMS.LoadSettings (003 ActClass_SMS_Settings.cs) reads; they are the names that its writer,
-// ActClass_SMS.writeXmlConfiguration (003 ActClass_SMS.2.cs), writes. The root name of older files is not known.
+// ActClass_SMS.writeXmlConfiguration (003 ActClass_SMS.XmlConfiguration.cs), writes. The root name of older files is not known.
 namespace IxviVex
 {
     internal static class MyGlobals

@@ -1,4 +1,4 @@
-// IxviVex.constants: the missing class of names that 003's ActClass_SMS (ActClass_SMS.3.cs) reads. The activity
+// IxviVex.constants: the missing class of names that 003's ActClass_SMS (ActClass_SMS.ActivationAndDatabaseSetup.cs) reads. The activity
 // type and the reply/error history type names are those that 005 (Config.aspx.cs Initialise_Database) creates.
 namespace IxviVex
 {
