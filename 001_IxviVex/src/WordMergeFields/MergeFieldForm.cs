@@ -437,7 +437,7 @@ namespace WordMergeFields
 
                     CustomEntityManager<CustomSubEntity> cem = cls.Framework.CustomEntities.GetSubEntityManager<CustomSubEntity>(CustomDescriptor);
                     var cols = new List<CustomEntityFieldDescriptor>(cem.GetCustomEntityFieldDescriptors());
-                    cols.Sort(new mPMh4AOb2DfSgvMDay.CustomEntityFieldComparer());
+                    cols.Sort(new EntityFieldOrdering.CustomEntityFieldComparer());
                     FieldCmbBx.DataSource = cols;
                 }
                 catch

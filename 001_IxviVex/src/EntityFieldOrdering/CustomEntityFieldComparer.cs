@@ -1,4 +1,4 @@
-namespace mPMh4AOb2DfSgvMDay
+namespace EntityFieldOrdering
 {
     using Act.Framework.CustomEntities;
     using System;
