@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace IxviVex
 {
-    // The OLE message filter interface (ole32) that MessageFilter (001 a129z5dy_3.cs, built here) and
+    // The OLE message filter interface (ole32) that MessageFilter (001 ActClass_Users.cs, built here) and
     // IxviVex.Office.MessageFilter (001) implement and pass to CoRegisterMessageFilter; no file held it.
     [ComImport, Guid("00000016-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IOleMessageFilter
