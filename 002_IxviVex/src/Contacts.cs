@@ -172,16 +172,16 @@ namespace IxviVex
 			return contact;
 		}
 
-		public ContactList GetContacts(ContactFieldDescriptor searchField, object searchValue, OperatorEnum searchOperation = (OperatorEnum)3, Act.Shared.Collections.SortCriteria[] sortCriterias = null, bool includeUsers = true)
+		public ContactList GetContacts(ContactFieldDescriptor searchField, object searchValue, OperatorEnum searchOperation = OperatorEnum.Equals, Act.Shared.Collections.SortCriteria[] sortCriterias = null, bool includeUsers = true)
 		{
 			ContactList results = actfwk.Lookups.LookupContactsReplace(new Criteria[1]
 			{
-				new Criteria((LogicalOperator)0, (byte)0, (byte)0, GetCriteriaColumn((MutableEntityFieldDescriptor)searchField), searchOperation, searchValue)
+				new Criteria(LogicalOperator.None, 0, 0, GetCriteriaColumn((MutableEntityFieldDescriptor)searchField), searchOperation, searchValue)
 			}, true, includeUsers).GetContacts(sortCriterias);
 			return results;
 		}
 
-		public ContactList GetContacts(ContactFieldDescriptor searchField, object[] searchValues, OperatorEnum searchOperation = (OperatorEnum)3, Act.Shared.Collections.SortCriteria[] sortCriterias = null, bool includeUsers = true)
+		public ContactList GetContacts(ContactFieldDescriptor searchField, object[] searchValues, OperatorEnum searchOperation = OperatorEnum.Equals, Act.Shared.Collections.SortCriteria[] sortCriterias = null, bool includeUsers = true)
 		{
 			List<Criteria> list = new List<Criteria>();
 			CriteriaColumn searchColumn = GetCriteriaColumn((MutableEntityFieldDescriptor)searchField);
@@ -191,11 +191,11 @@ namespace IxviVex
 				object searchValue = array[i];
 				// Every criterion is built with operator 2, and then the last one is switched to
 				// 0. This builds one chain across all values with the chain closed at the end.
-				list.Add(new Criteria((LogicalOperator)2, (byte)0, (byte)0, searchColumn, searchOperation, searchValue));
+				list.Add(new Criteria(LogicalOperator.Or, 0, 0, searchColumn, searchOperation, searchValue));
 			}
 			if (list.Count > 0)
 			{
-				list[list.Count - 1].LogicalOperator = (LogicalOperator)0;
+				list[list.Count - 1].LogicalOperator = LogicalOperator.None;
 			}
 			else
 			{
@@ -207,7 +207,7 @@ namespace IxviVex
 			return results;
 		}
 
-		public Contact GetContact(ContactFieldDescriptor searchField, object searchValue, OperatorEnum searchOperation = (OperatorEnum)3, Act.Shared.Collections.SortCriteria[] sortCriterias = null, bool includeUsers = true)
+		public Contact GetContact(ContactFieldDescriptor searchField, object searchValue, OperatorEnum searchOperation = OperatorEnum.Equals, Act.Shared.Collections.SortCriteria[] sortCriterias = null, bool includeUsers = true)
 		{
 			ContactList contacts = GetContacts(searchField, searchValue, searchOperation, sortCriterias, includeUsers);
 			Contact contact = ((contacts != null && contacts.Count > 0) ? contacts[0] : null);
@@ -231,12 +231,12 @@ namespace IxviVex
 			return GetContactBy_Id(new Guid(idStr));
 		}
 
-		public ContactList lookupContacts(string fieldName, object fieldValue, OperatorEnum operater = (OperatorEnum)3, string sortByFieldName = null)
+		public ContactList lookupContacts(string fieldName, object fieldValue, OperatorEnum operater = OperatorEnum.Equals, string sortByFieldName = null)
 		{
 			return lookupContacts(GetContactFieldDescriptor(fieldName), fieldValue, operater, sortByFieldName);
 		}
 
-		public ContactList lookupContacts(ContactFieldDescriptor fd, object fieldValue, OperatorEnum operater = (OperatorEnum)3, string sortByFieldName = null)
+		public ContactList lookupContacts(ContactFieldDescriptor fd, object fieldValue, OperatorEnum operater = OperatorEnum.Equals, string sortByFieldName = null)
 		{
 			// Returns null instead of throwing when the field has no descriptor.
 			if (fd == null)
@@ -245,7 +245,7 @@ namespace IxviVex
 			}
 			Criteria[] criterias = new Criteria[1]
 			{
-				new Criteria((LogicalOperator)0, (byte)0, (byte)0, actfwk.Lookups.GetCriteriaColumn(fd), operater, fieldValue)
+				new Criteria(LogicalOperator.None, 0, 0, actfwk.Lookups.GetCriteriaColumn(fd), operater, fieldValue)
 			};
 			ContactList list = actfwk.Lookups.LookupContactsReplace(criterias, true, true).GetContacts((sortByFieldName != null) ? new Act.Shared.Collections.SortCriteria[1]
 			{
@@ -270,7 +270,7 @@ namespace IxviVex
 				{
 					criterias = new Criteria[1]
 					{
-						new Criteria((LogicalOperator)1, (byte)0, (byte)0, criteriaColumn, (OperatorEnum)10, fromDate.Value.ToString("yyyy-MM-dd 00:00:00.000"))
+						new Criteria(LogicalOperator.And, 0, 0, criteriaColumn, OperatorEnum.GreaterThanOrEqual, fromDate.Value.ToString("yyyy-MM-dd 00:00:00.000"))
 					};
 				}
 				else if (!fromDate.HasValue && toDate.HasValue)
@@ -279,7 +279,7 @@ namespace IxviVex
 					// that day.
 					criterias = new Criteria[1]
 					{
-						new Criteria((LogicalOperator)0, (byte)0, (byte)0, criteriaColumn, (OperatorEnum)11, toDate.Value.ToString("yyyy-MM-dd 23:59:59.999"))
+						new Criteria(LogicalOperator.None, 0, 0, criteriaColumn, OperatorEnum.LessThanOrEqual, toDate.Value.ToString("yyyy-MM-dd 23:59:59.999"))
 					};
 				}
 				else if (fromDate.HasValue && toDate.HasValue)
@@ -290,16 +290,16 @@ namespace IxviVex
 					{
 						criterias = new Criteria[2]
 						{
-							new Criteria((LogicalOperator)1, (byte)0, (byte)0, criteriaColumn, (OperatorEnum)10, fromDate.Value.ToString("yyyy-MM-dd 00:00:00.000")),
-							new Criteria((LogicalOperator)0, (byte)0, (byte)0, criteriaColumn, (OperatorEnum)11, fromDate.Value.ToString("yyyy-MM-dd 23:59:59.999"))
+							new Criteria(LogicalOperator.And, 0, 0, criteriaColumn, OperatorEnum.GreaterThanOrEqual, fromDate.Value.ToString("yyyy-MM-dd 00:00:00.000")),
+							new Criteria(LogicalOperator.None, 0, 0, criteriaColumn, OperatorEnum.LessThanOrEqual, fromDate.Value.ToString("yyyy-MM-dd 23:59:59.999"))
 						};
 					}
 					else
 					{
 						criterias = new Criteria[2]
 						{
-							new Criteria((LogicalOperator)1, (byte)0, (byte)0, criteriaColumn, (OperatorEnum)10, fromDate.Value.ToString("yyyy-MM-dd 00:00:00.000")),
-							new Criteria((LogicalOperator)0, (byte)0, (byte)0, criteriaColumn, (OperatorEnum)11, toDate.Value.ToString("yyyy-MM-dd 23:59:59.999"))
+							new Criteria(LogicalOperator.And, 0, 0, criteriaColumn, OperatorEnum.GreaterThanOrEqual, fromDate.Value.ToString("yyyy-MM-dd 00:00:00.000")),
+							new Criteria(LogicalOperator.None, 0, 0, criteriaColumn, OperatorEnum.LessThanOrEqual, toDate.Value.ToString("yyyy-MM-dd 23:59:59.999"))
 						};
 					}
 				}
@@ -342,8 +342,8 @@ namespace IxviVex
 			// by contact name otherwise.
 			Criteria[] criterias = new Criteria[2]
 			{
-				new Criteria((LogicalOperator)1, (byte)0, (byte)0, actfwk.Lookups.GetCriteriaColumn(cfdCompanyName), (OperatorEnum)3, (object)companyName),
-				new Criteria((LogicalOperator)0, (byte)0, (byte)0, actfwk.Lookups.GetCriteriaColumn(cfdContactName), (OperatorEnum)3, (object)contactName)
+				new Criteria(LogicalOperator.And, 0, 0, actfwk.Lookups.GetCriteriaColumn(cfdCompanyName), OperatorEnum.Equals, (object)companyName),
+				new Criteria(LogicalOperator.None, 0, 0, actfwk.Lookups.GetCriteriaColumn(cfdContactName), OperatorEnum.Equals, (object)contactName)
 			};
 			ContactList list = actfwk.Lookups.LookupContactsReplace(criterias, true, true).GetContacts((sortByFieldName != null) ? new Act.Shared.Collections.SortCriteria[1]
 			{

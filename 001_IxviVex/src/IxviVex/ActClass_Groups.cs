@@ -545,7 +545,7 @@ namespace IxviVex
 
             GroupList results = 
                 (_Prefix == string.Empty)
-                ?actFrmwk.Lookups.LookupGroupsReplace((ValueEnum)100, (OperatorEnum)100, _GroupField).GetGroups(sortOrder)
+                ?actFrmwk.Lookups.LookupGroupsReplace(ValueEnum.AnyValue, OperatorEnum.AnyValue, _GroupField).GetGroups(sortOrder)
                 :actFrmwk.Lookups.LookupGroupsReplace(_Prefix, OperatorEnum.StartsWith, _GroupField).GetGroups(sortOrder);
 
 
