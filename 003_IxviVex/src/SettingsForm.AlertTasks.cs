@@ -22,7 +22,7 @@ internal partial class SettingsForm : Form
             ActUsernameBox.Text = AlertSettings.Act_Username;
             ActPasswordBox.Text = AlertSettings.Act_Password;
 
-            Foea8DCujE.Text = AlertSettings.Task_Name;
+            taskStatusBox.Text = AlertSettings.Task_Name;
             mondayCheckBox.Checked = AlertSettings.Task_Monday;
             tuesdayCheckBox.Checked = AlertSettings.Task_Tuesday;
             wednesdayCheckBox.Checked = AlertSettings.Task_Wednesday;
@@ -36,7 +36,7 @@ internal partial class SettingsForm : Form
 
             // Cleared first so that loading twice does not leave the controls from the earlier
             // load in the panel.
-            XUbafA44E6.Controls.Clear();
+            panelsFlow.Controls.Clear();
 
             foreach (IxviVex.SMS.Alert_Settings alert in AlertSettings.Alerts)
             {
@@ -51,7 +51,7 @@ internal partial class SettingsForm : Form
                 else
                     new_Alert = new IxviVex.ctlAlert(ActApp.Context, alert);
 
-                XUbafA44E6.Controls.Add(new_Alert);
+                panelsFlow.Controls.Add(new_Alert);
             }
 
             // These groups are made visible only after every alert control has been built; an
@@ -68,7 +68,7 @@ internal partial class SettingsForm : Form
 
     private void UpdateTaskName()
     {
-        Foea8DCujE.Text = string.Format(StringTable.StringTable.WBPbIhuf66(95662), AlertSettings.Act_DatabaseName);
+        taskStatusBox.Text = string.Format(StringTable.StringTable.WBPbIhuf66(95662), AlertSettings.Act_DatabaseName);
     }
 
     private void OnDatabaseNameChanged(object sender, EventArgs e)
@@ -89,12 +89,12 @@ internal partial class SettingsForm : Form
     private void OnCreateTaskClick(object sender, EventArgs e)
     {
         // Same as the run handler except for the final flag, which is false here and true there.
-        SetTaskEnabled(Foea8DCujE.Text, false);
+        SetTaskEnabled(taskStatusBox.Text, false);
     }
 
     private void OnCreateAndRunTaskClick(object sender, EventArgs e)
     {
-        SetTaskEnabled(Foea8DCujE.Text, true);
+        SetTaskEnabled(taskStatusBox.Text, true);
     }
 
     private void OnLaunchAppClick(object sender, EventArgs e)
@@ -124,7 +124,7 @@ internal partial class SettingsForm : Form
     private ISelectable GetSelectedAlert()
     {
         ISelectable current_ctl = null;
-        foreach (ISelectable tmp in XUbafA44E6.Controls)
+        foreach (ISelectable tmp in panelsFlow.Controls)
         {
             if (tmp.isSelected)
             {
@@ -164,7 +164,7 @@ internal partial class SettingsForm : Form
         // field trigger.
         IxviVex.ctlAlert new_Alert = new IxviVex.ctlAlert(ActApp.Context, settings);
 
-        XUbafA44E6.Controls.Add(new_Alert);
+        panelsFlow.Controls.Add(new_Alert);
     }
 
     /// <summary>
@@ -185,7 +185,7 @@ internal partial class SettingsForm : Form
 
             // Checked only after the login and schedule comparisons find no difference; the first
             // edited alert ends the search.
-            foreach (ISelectable alert in XUbafA44E6.Controls)
+            foreach (ISelectable alert in panelsFlow.Controls)
                 if (alert.Edited)
                     return true;
 
@@ -199,7 +199,7 @@ internal partial class SettingsForm : Form
         // never offered for saving.
         if (hasPendingChanges && HasPendingChanges)
         {
-            foreach (ISelectable alert in XUbafA44E6.Controls)
+            foreach (ISelectable alert in panelsFlow.Controls)
                 if (!alert.Valid)
                 {
                     MessageBox.Show(StringTable.StringTable.WBPbIhuf66(96112), StringTable.StringTable.WBPbIhuf66(96200), MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -234,7 +234,7 @@ internal partial class SettingsForm : Form
             Microsoft.Win32.TaskScheduler.TaskService ts = new Microsoft.Win32.TaskScheduler.TaskService();
             try
             {
-                Microsoft.Win32.TaskScheduler.Task task = ts.GetTask(Foea8DCujE.Text);
+                Microsoft.Win32.TaskScheduler.Task task = ts.GetTask(taskStatusBox.Text);
                 return task != null;
             }
             finally
@@ -252,7 +252,7 @@ internal partial class SettingsForm : Form
         {
             Microsoft.Win32.TaskScheduler.Task task = null;
             // A lookup failure is treated like a missing task, so every task menu is disabled.
-            try { task = ts.GetTask(Foea8DCujE.Text); }
+            try { task = ts.GetTask(taskStatusBox.Text); }
             catch { }
             if (task != null)
             {
@@ -289,13 +289,13 @@ internal partial class SettingsForm : Form
         try
         {
             Microsoft.Win32.TaskScheduler.TaskService ts = new Microsoft.Win32.TaskScheduler.TaskService();
-            Microsoft.Win32.TaskScheduler.Task task = ts.GetTask(Foea8DCujE.Text);
+            Microsoft.Win32.TaskScheduler.Task task = ts.GetTask(taskStatusBox.Text);
 
             // Without a task there is no confirmation prompt and nothing is deleted.
             bool valid = (task != null);
 
             if (valid)
-                valid = MessageBox.Show(StringTable.StringTable.WBPbIhuf66(96406) + Foea8DCujE.Text + StringTable.StringTable.WBPbIhuf66(96458), StringTable.StringTable.WBPbIhuf66(96530), MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK;
+                valid = MessageBox.Show(StringTable.StringTable.WBPbIhuf66(96406) + taskStatusBox.Text + StringTable.StringTable.WBPbIhuf66(96458), StringTable.StringTable.WBPbIhuf66(96530), MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK;
 
             if (valid)
             {
@@ -308,7 +308,7 @@ internal partial class SettingsForm : Form
                 // The status text changes only after the delete call returns. Any exception in
                 // this handler, including from the lookup, is swallowed, so a failed delete leaves
                 // the status unchanged.
-                fekace3R11.Text = StringTable.StringTable.WBPbIhuf66(96550);
+                toggleTaskButton.Text = StringTable.StringTable.WBPbIhuf66(96550);
             }
         }
         catch

@@ -19,7 +19,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
 
         // Saving needs at least one alert control. With none, the user is warned and false is
         // returned.
-        if (XUbafA44E6.Controls.Count == 0)
+        if (panelsFlow.Controls.Count == 0)
         {
             System.Windows.Forms.MessageBox.Show("Please create at least one alert before saving.", "Unable to proceed", MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
@@ -28,7 +28,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
             schedName = BuildConnectionName();
             parms = new SMSAlerts_Settings();
 
-            parms.Task_Name = Foea8DCujE.Text;
+            parms.Task_Name = taskStatusBox.Text;
             parms.Act_DatabaseName = ActApp.Context.actfwk.CurrentDatabase;
             parms.Act_DatabaseHost = ActApp.Context.actfwk.CurrentHost;
             parms.Act_Password = ActPasswordBox.Text;
@@ -50,7 +50,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
             parms.Alerts = new List<Alert_Settings>();
             // Every child of this container must implement ISelectable, or the cast throws. Alerts
             // are saved in the order of the controls.
-            foreach (ISelectable c in this.XUbafA44E6.Controls)
+            foreach (ISelectable c in this.panelsFlow.Controls)
             {
                 parms.Alerts.Add(c.AlertSettings);
             }
@@ -69,7 +69,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
         UserControl selAlert = null;
 
         // Only the first selected alert is taken, even if several report being selected.
-        foreach (UserControl c in XUbafA44E6.Controls)
+        foreach (UserControl c in panelsFlow.Controls)
         {
             bool IsSel = ((ISelectable)c).isSelected;
             if (IsSel)
@@ -91,7 +91,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
             return;
         }
 
-        XUbafA44E6.Controls.Remove(selAlert);
+        panelsFlow.Controls.Remove(selAlert);
     }
     private void OpenSettingsDialog(object sender, EventArgs e)
     {
@@ -110,7 +110,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
             {
                 // Lookup failures are swallowed so that t stays null, and null is what lets the
                 // Create branch go on to build a new task.
-                t = ts.GetTask(Foea8DCujE.Text);
+                t = ts.GetTask(taskStatusBox.Text);
             }
 
             catch { }
@@ -118,7 +118,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
             // The button caption holds the state of the toggle. Each branch sets the caption for
             // the next click, so the prefixes Create, Disable and Enable must match the text set
             // here.
-            if (fekace3R11.Text.StartsWith("Create"))
+            if (toggleTaskButton.Text.StartsWith("Create"))
             {
                 if (t == null)
                 {
@@ -127,7 +127,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
                     t = CreateWeeklyTask();
                     if (t != null)
                     {
-                        fekace3R11.Text = "Disable Service";
+                        toggleTaskButton.Text = "Disable Service";
                     }
                 }
 
@@ -135,7 +135,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
                 return;
             }
 
-            if(fekace3R11.Text.StartsWith("Disable"))
+            if(toggleTaskButton.Text.StartsWith("Disable"))
             {
                 // The task is disabled before it is stopped so that its trigger cannot start a new
                 // run while the current one ends. Stop errors, such as the task not running, are
@@ -149,17 +149,17 @@ internal partial class SettingsForm : System.Windows.Forms.Form
                 catch { }
 
                   
-                fekace3R11.Text = "Enable Service";
+                toggleTaskButton.Text = "Enable Service";
 
                 return;
             }
 
 
-            if (fekace3R11.Text.StartsWith("Enable"))
+            if (toggleTaskButton.Text.StartsWith("Enable"))
             {
                 t.Enabled = true;
 
-                fekace3R11.Text = "Disable Service";
+                toggleTaskButton.Text = "Disable Service";
 
                 return;
             }     
@@ -223,7 +223,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
         bool createNewTask = false;
         using (TaskService taskService = new TaskService())
         {
-            Task task = taskService.GetTask(this.Foea8DCujE.Text);
+            Task task = taskService.GetTask(this.taskStatusBox.Text);
             task.Definition.Triggers.Clear();
 
             DaysOfTheWeek weekDays = GetSelectedDays().Value;
@@ -243,7 +243,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
 
             if (createNewTask)
             {
-                taskService.RootFolder.RegisterTaskDefinition(this.Foea8DCujE.Text, task.Definition);
+                taskService.RootFolder.RegisterTaskDefinition(this.taskStatusBox.Text, task.Definition);
             }
             else
             {
@@ -259,7 +259,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
                         {
                             // TaskLogonType.Password stores the given account's password so that
                             // the task can run without that user being logged on.
-                            taskService.RootFolder.RegisterTaskDefinition(this.Foea8DCujE.Text, task.Definition, TaskCreation.CreateOrUpdate, dlg.Username, dlg.Password, TaskLogonType.Password, "");
+                            taskService.RootFolder.RegisterTaskDefinition(this.taskStatusBox.Text, task.Definition, TaskCreation.CreateOrUpdate, dlg.Username, dlg.Password, TaskLogonType.Password, "");
                             break;
                         }
                         catch (Exception e)
@@ -304,7 +304,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
 
             if (createNewRec)
             {
-                return taskService.RootFolder.RegisterTaskDefinition(this.Foea8DCujE.Text, task);
+                return taskService.RootFolder.RegisterTaskDefinition(this.taskStatusBox.Text, task);
             }
 
             while (true)
@@ -317,7 +317,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
                     {
                          // CreateOrUpdate replaces any task that is already registered under the
                          // same name.
-                         return  taskService.RootFolder.RegisterTaskDefinition(this.Foea8DCujE.Text, task, TaskCreation.CreateOrUpdate, dlg.Username, dlg.Password, TaskLogonType.Password, "");
+                         return  taskService.RootFolder.RegisterTaskDefinition(this.taskStatusBox.Text, task, TaskCreation.CreateOrUpdate, dlg.Username, dlg.Password, TaskLogonType.Password, "");
                     }
                     catch (Exception e)
                     {

@@ -29,15 +29,12 @@ namespace CTJZ0pDIEK1NSVX5QP
                 StartWorker(registrationWorker);
         }
 
-        // The layout creates the close button, the alerts panel, the task name box and the task button under these
-        // names; the declarations and handlers name them okButton, panelsFlow / XUbafA44E6, Foea8DCujE and fekace3R11.
+        // The layout creates the close button and the alerts panel under these names; the declarations and handlers
+        // name them okButton and panelsFlow.
         private Button closeButton { get { return okButton; } set { okButton = value; } }
         private FlowLayoutPanel alertsFlowPanel { get { return panelsFlow; } set { panelsFlow = value; } }
-        private FlowLayoutPanel XUbafA44E6 { get { return panelsFlow; } }
         private TextBox taskStatusBox;
-        private TextBox Foea8DCujE { get { return taskStatusBox; } }
         private Button toggleTaskButton;
-        private Button fekace3R11 { get { return toggleTaskButton; } }
         private Label proxyNoteLabel;
         private Label trialNoteLabel;
 

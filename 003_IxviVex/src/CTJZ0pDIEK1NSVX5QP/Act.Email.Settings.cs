@@ -237,7 +237,7 @@ namespace CTJZ0pDIEK1NSVX5QP
             settings_alert.User_Timezone = (string)GetTimeZoneId(TimeZoneInfo.Local);
 
             ctlAlert alert = new ctlAlert(ActApp.Context, settings_alert);
-            XUbafA44E6.Controls.Add(alert);
+            panelsFlow.Controls.Add(alert);
         }
 
         private void LoadAlertSettings(object sender, EventArgs e)
@@ -274,9 +274,9 @@ namespace CTJZ0pDIEK1NSVX5QP
             AlertSettings.Task_Frequency = 5;
             // Existing alert controls are removed so none remain bound to the replaced settings
             // object.
-            XUbafA44E6.Controls.Clear();
+            panelsFlow.Controls.Clear();
             // This label text later forms part of the file name built in BuildConnectionName.
-            Foea8DCujE.Text = string.Concat(Strings.WBPbIhuf66(94088), AlertSettings.Act_DatabaseName);
+            taskStatusBox.Text = string.Concat(Strings.WBPbIhuf66(94088), AlertSettings.Act_DatabaseName);
             DatabaseGroup.Text = string.Format(Strings.WBPbIhuf66(94124), AlertSettings.Act_DatabaseHost, AlertSettings.Act_DatabaseName);
         }
 
@@ -296,7 +296,7 @@ namespace CTJZ0pDIEK1NSVX5QP
         {
             // The name is the SMS data folder plus the label text set in LoadAlertSettings plus a
             // fixed suffix, so it changes with the database name.
-            string path = GetSmsDataDirectory() + Foea8DCujE.Text + Strings.WBPbIhuf66(94246);
+            string path = GetSmsDataDirectory() + taskStatusBox.Text + Strings.WBPbIhuf66(94246);
             return path;
         }
 

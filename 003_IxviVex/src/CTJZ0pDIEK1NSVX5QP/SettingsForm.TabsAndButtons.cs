@@ -44,7 +44,7 @@ namespace CTJZ0pDIEK1NSVX5QP
                     {
                         // The task is looked up by the name shown in that control, so the status
                         // reflects whatever name the control currently holds.
-                        Task task = service.GetTask((string)GetControlText(Foea8DCujE));
+                        Task task = service.GetTask((string)GetControlText(taskStatusBox));
                         // A null task means no task by that name exists; the label then shows the
                         // not-found text and the exit item stays as it was.
                         if (task != null)
@@ -55,13 +55,13 @@ namespace CTJZ0pDIEK1NSVX5QP
                             // label.
                             bool disabled = task.State == TaskState.Disabled;
                             if (disabled)
-                                SetControlText(fekace3R11, StringTable.StringTable.WBPbIhuf66(96612));
+                                SetControlText(toggleTaskButton, StringTable.StringTable.WBPbIhuf66(96612));
                             else if (GetTaskState(task) != TaskState.Disabled)
-                                SetControlText(fekace3R11, StringTable.StringTable.WBPbIhuf66(96672));
+                                SetControlText(toggleTaskButton, StringTable.StringTable.WBPbIhuf66(96672));
                         }
                         else
                         {
-                            fekace3R11.Text = StringTable.StringTable.WBPbIhuf66(96730);
+                            toggleTaskButton.Text = StringTable.StringTable.WBPbIhuf66(96730);
                         }
                     }
                     catch { }
@@ -173,7 +173,7 @@ namespace CTJZ0pDIEK1NSVX5QP
             s.Task_EndTime = StringTable.StringTable.WBPbIhuf66(97314);
             s.User_Timezone = System.TimeZoneInfo.Local.Id;
             ctlAlert p = new ctlAlert(ActApp.Context, s);
-            XUbafA44E6.Controls.Add(p);
+            panelsFlow.Controls.Add(p);
         }
 
         private void OnAddFieldTriggerClicked(object sender, EventArgs e)
@@ -186,7 +186,7 @@ namespace CTJZ0pDIEK1NSVX5QP
             s.Task_EndTime = StringTable.StringTable.WBPbIhuf66(97354);
             s.User_Timezone = System.TimeZoneInfo.Local.Id;
             ctlAlert_FieldTrigger ft = new ctlAlert_FieldTrigger(ActApp.Context, s);
-            XUbafA44E6.Controls.Add(ft);
+            panelsFlow.Controls.Add(ft);
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace CTJZ0pDIEK1NSVX5QP
             s.Task_EndTime = StringTable.StringTable.WBPbIhuf66(97410);
             s.User_Timezone = System.TimeZoneInfo.Local.Id;
             ctlAlert_AnniversaryTrigger ft = new ctlAlert_AnniversaryTrigger(ActApp.Context, s);
-            XUbafA44E6.Controls.Add(ft);
+            panelsFlow.Controls.Add(ft);
         }
 
         private void OnReservedClicked(object sender, EventArgs e)
