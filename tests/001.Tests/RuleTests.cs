@@ -64,6 +64,7 @@ namespace IxviVex.Tests
                 Assert.Equal("12", Session.Call(merge, "FormatAmount", 12.00m, false, ""));
                 Assert.Equal("12.50", Session.Call(merge, "FormatAmount", 12.50m, false, ""));
                 Assert.Equal("100 pcs", Session.Call(merge, "FormatAmount", 100m, false, " pcs"));
+                merge.CloseLog(); // as a merge does at its end: the next merge opens the log file anew
             });
         }
 
@@ -94,6 +95,7 @@ namespace IxviVex.Tests
                 Assert.Equal(temp + "\\Letter.docx", first);
                 Assert.Matches(@"Letter [0-9a-f-]{36}\.docx$", second);
                 Assert.True(File.Exists(first) && File.Exists(second));
+                merge.CloseLog();
             });
         }
 
