@@ -149,7 +149,7 @@ namespace IxviVex {
 					if (int.TryParse(sNumber, out lastNumber)) {
 						// Same floor as the other versions: numbers below _InitialNumber are
 						// ignored and the padded initial number is kept.
-						if (lastNumber >= _InitialNumber && lastNumber >= highest) {
+						if (lastNumber >= highest) {
 							highest = lastNumber;
 							next = (lastNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
 						}
@@ -232,7 +232,7 @@ namespace IxviVex {
 						sNumber = sNumber.Substring(_Prefix.Length);
 					
 					if (int.TryParse(sNumber, out lastNumber)) {
-						if (lastNumber >= _InitialNumber && lastNumber >= highest) {
+						if (lastNumber >= highest) {
 							highest = lastNumber;
 							next = (lastNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
 						}
@@ -284,7 +284,7 @@ namespace IxviVex {
 						sNumber = sNumber.Substring(_Prefix.Length);
 
 					if (int.TryParse(sNumber, out lastNumber)) {
-						if (lastNumber >= _InitialNumber && lastNumber >= highest) {
+						if (lastNumber >= highest) {
 							highest = lastNumber;
 							next = (lastNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
 						}

@@ -104,7 +104,7 @@ namespace IxviVex
                         // A parsed number below the initial value leaves the initial value in
                         // place. For example, with initial 100 and a highest value of "PO_007",
                         // the result is "PO_100".
-                        if (intCurrNumber >= _InitialNumber && intCurrNumber >= intHighest)
+                        if (intCurrNumber >= intHighest)
                         {
                             intHighest = intCurrNumber;
                             strNextNumber = (intCurrNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
@@ -173,7 +173,7 @@ namespace IxviVex
 
                     if (int.TryParse(strLastNumber, out intCurrNumber))
                     {
-                        if (intCurrNumber >= _InitialNumber && intCurrNumber >= intHighest)
+                        if (intCurrNumber >= intHighest)
                         {
                             intHighest = intCurrNumber;
                             strNextNumber = (intCurrNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
@@ -243,7 +243,7 @@ namespace IxviVex
 
                     if (int.TryParse(strLastNumber, out intCurrNumber))
                     {
-                        if (intCurrNumber >= _InitialNumber && intCurrNumber >= intHighest)
+                        if (intCurrNumber >= intHighest)
                         {
                             intHighest = intCurrNumber;
                             strNextNumber = (intCurrNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);
@@ -295,7 +295,7 @@ namespace IxviVex
 
                     if (int.TryParse(strLastNumber, out intCurrNumber))
                     {
-                        if (intCurrNumber >= _InitialNumber && intCurrNumber >= intHighest)
+                        if (intCurrNumber >= intHighest)
                         {
                             intHighest = intCurrNumber;
                             strNextNumber = (intCurrNumber + 1).ToString().PadLeft(_ValueLength, _PadChar);

@@ -57,7 +57,7 @@ namespace IxviVex
                         // A stored number below the start value is ignored and the padded start
                         // value stands, so raising the start value moves the sequence forward but
                         // lowering it has no effect once higher numbers exist.
-                        if (num >= _InitialNumber && num >= highest)
+                        if (num >= highest)
                         {
                             highest = num;
                             int tmpNum = (num + 1);
@@ -129,7 +129,7 @@ namespace IxviVex
                         bool result = int.TryParse(ContactIDNo, out num);
                         if (result)
                         {
-                            if (num >= _InitialNumber && num >= highest)
+                            if (num >= highest)
                             {
                                 highest = num;
                                 int tmpNum = (num + 1);
@@ -197,7 +197,7 @@ namespace IxviVex
                         bool result = int.TryParse(CompanyIDNo, out num);
                         if (result)
                         {
-                            if (num >= _InitialNumber && num >= highest)
+                            if (num >= highest)
                             {
                                 highest = num;
                                 int tmpNum = (num + 1);
@@ -246,7 +246,7 @@ namespace IxviVex
                         bool result = int.TryParse(GroupIDNo, out num);
                         if (result)
                         {
-                            if (num >= _InitialNumber && num >= highest)
+                            if (num >= highest)
                             {
                                 highest = num;
                                 int tmpNum = (num + 1);
