@@ -640,7 +640,7 @@ namespace IxviVex
                                         WriteLog(string.Format(StringDecoder.Strings.Decode(99900), documentStitch.Count));
                                         int FIRSTATTACHED_start = 1;
                                         string FIRSTATTACHED = string.IsNullOrWhiteSpace(preferences.FilenameTemplate) ?
-                                                documentStitch[0] :
+                                                Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName, Path.GetFileName(documentStitch[0])) :
                                                 GenerateOutputName(mergeRecord, preferences.FilenameTemplate, true, preferences.FilenameTemplate, out FIRSTATTACHED_start, BuildAttachmentNames(documentStitch));
                                         // MergePdfs builds the combined file here, unlike the
                                         // invoicing branch, which stitches inline.
