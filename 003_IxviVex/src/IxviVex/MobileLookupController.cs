@@ -100,7 +100,7 @@ namespace IxviVex
 
         }
 
-        private static string Flat(string s)
+        internal static string Flat(string s)
         {
             if (s == null) return s;
             return s.Replace('\t', ' ').Replace('\r', ' ').Replace('\n', ' ');
@@ -173,7 +173,7 @@ namespace IxviVex
             {
                 // ToShortDateString uses the current culture and drops the time, so ReplyDate
                 // loses its time of day on each save-and-reload cycle.
-                sw.WriteLine("{0}\t{1}\t{2}\t{3}", r.reply.ReplyDate.ToShortDateString(), r.reply.MessageID, r.reply.MessageText, r.reply.PhoneNumber);
+                sw.WriteLine("{0}\t{1}\t{2}\t{3}", r.reply.ReplyDate.ToShortDateString(), r.reply.MessageID, EmailQueue.Flat(r.reply.MessageText), EmailQueue.Flat(r.reply.PhoneNumber));
             }
             sw.Flush();
 
