@@ -448,7 +448,7 @@ namespace IxviVex
                 // missing column.
                 if (col)
                 {
-                    o = row[columnIndex];
+                    o = row[columnIndex - 1];
                     if (o != null)
                     {
                         s = o.ToString().Trim();
