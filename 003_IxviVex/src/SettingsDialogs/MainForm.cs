@@ -122,6 +122,8 @@ namespace SettingsDialogs
 
 		private void newButton_Click(object sender, EventArgs e)
 		{
+			if (isDirty && !PromptSave())
+				return;
 			isNewDocument = true;
 			templateTextBox.Text = string.Empty;
 			isDirty = false;
