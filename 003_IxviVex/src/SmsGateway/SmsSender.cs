@@ -276,22 +276,31 @@ namespace SmsGateway
 
 			if (ReceiveMessages)
 			{
-				Logging.WriteLine("Items in Email Inbox queue...", null, true, false);
-				string res = processEmailQueue(); //try and process email inbox
-				if ((Settings.ReplyLogging) && (!String.IsNullOrWhiteSpace(res)))
+				try
 				{
-					outp.WriteLine(res);
-				}
+					Logging.WriteLine("Items in Email Inbox queue...", null, true, false);
+					string res = processEmailQueue(); //try and process email inbox
+					if ((Settings.ReplyLogging) && (!String.IsNullOrWhiteSpace(res)))
+					{
+						outp.WriteLine(res);
+					}
 
-				#region Process ReplyBox
-				string replyresult = "";
-				Logging.WriteLine("Items in Reply Box...", null, true, false);
-				results1 = processReplyQueue(out replyresult);
-				if ((Settings.ReplyLogging) && (!String.IsNullOrWhiteSpace(replyresult)))
-				{
-					outp.WriteLine(replyresult);
+					#region Process ReplyBox
+					string replyresult = "";
+					Logging.WriteLine("Items in Reply Box...", null, true, false);
+					results1 = processReplyQueue(out replyresult);
+					if ((Settings.ReplyLogging) && (!String.IsNullOrWhiteSpace(replyresult)))
+					{
+						outp.WriteLine(replyresult);
+					}
+					#endregion Process ReplyBox
 				}
-				#endregion Process ReplyBox
+				catch
+				{
+					// A queue that cannot be read ends the check; the log is closed first.
+					if (outp != null) outp.Close();
+					throw;
+				}
 			}
 
 			// Copies the list, so later Adds go to a new list and do not touch the one returned by
