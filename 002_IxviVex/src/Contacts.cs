@@ -130,9 +130,9 @@ namespace IxviVex
 		{
 			bool bRes = false;
 			int id = _Default;
-			// Sorts the ID field descending and takes the first value that parses as an int, so
-			// the result is one past the highest numeric value seen. Non-numeric values are
-			// skipped; if none parse, the result is _Default + 1.
+			// Sorts the ID field descending and checks every value, so the result is one past the
+			// highest numeric value even though text IDs sort "9" above "10". Non-numeric values
+			// are skipped; if none parse, the result is _Default + 1.
 			ContactList ctList = actfwk.Contacts.GetContacts(new Act.Shared.Collections.SortCriteria[1]
 			{
 				new Act.Shared.Collections.SortCriteria((PropertyDescriptor)getFieldDescriptor(_FieldName), ListSortDirection.Descending)
@@ -144,12 +144,11 @@ namespace IxviVex
 					try
 					{
 						string value = getField_String(curContact, _FieldName, (string)null, "");
-						// TryParse sets id to 0 on failure, so if no contact parses, _Default is
-						// used below instead of id.
-						bRes = int.TryParse(value, out id);
-						if (bRes)
+						int parsed;
+						if (int.TryParse(value, out parsed) && (!bRes || parsed > id))
 						{
-							break;
+							id = parsed;
+							bRes = true;
 						}
 					}
 					catch
