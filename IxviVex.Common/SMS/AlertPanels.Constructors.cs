@@ -31,7 +31,9 @@ namespace IxviVex
             Check(users, alert.Users);
             if (activityTypes != null) Check(activityTypes, alert.Activity_Types);
             string zone = string.IsNullOrEmpty(alert.User_Timezone) ? TimeZoneInfo.Local.Id : alert.User_Timezone;
-            int index = timeZones.Items.Cast<TimeZoneInfo>().ToList().FindIndex(z => z.Id == zone || z.Id == TimeZoneInfo.Local.Id);
+            var zones = timeZones.Items.Cast<TimeZoneInfo>().ToList();
+            int index = zones.FindIndex(z => z.Id == zone);
+            if (index < 0) index = zones.FindIndex(z => z.Id == TimeZoneInfo.Local.Id);
             timeZones.SelectedIndex = index;
         }
 
