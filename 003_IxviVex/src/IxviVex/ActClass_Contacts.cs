@@ -1410,9 +1410,8 @@ namespace IxviVex
             for (I = 0; I <= Accessors.Length - 1; I++)
                {
                var t = Accessors[I].AccessorType;
-               // This overload joins type and name with "." but compares against a " - " key, so
-               // it differs from the string overload above.
-               var s = t + "." + Accessors[I].Name;
+               // Type and name are joined with " - ", as in the key and the string overload above.
+               var s = t + " - " + Accessors[I].Name;
                TmpComplete = s == TmpA;
                if (TmpComplete)
                   {
