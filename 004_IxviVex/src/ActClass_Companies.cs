@@ -369,7 +369,7 @@ namespace IxviVex
         {
             CompanyFieldDescriptor fd = this.getFieldDescriptor(_FieldName);
             object val = fd.GetValue(_Company);
-            if (val == null) return null;
+            if (val == null || val == DBNull.Value) return null;
             return (DateTime)val;
         }
         /// <summary>
