@@ -111,7 +111,7 @@ internal partial class SettingsForm : System.Windows.Forms.Form
                         bool flag14 = !System.String.IsNullOrEmpty(ProxyHostBox.Text);
                         if (flag14)
                         {
-                            System.Net.WebProxy webProxy = new System.Net.WebProxy(ProxyHostBox.Text, System.Convert.ToInt32(ProxyPortInput.Value));
+                            System.Net.WebProxy webProxy = new System.Net.WebProxy(ProxyHostBox.Text, (int)DecimalToInt16(ProxyPortInput.Value));
                             bool isChecked = UseProxyCheck.Checked;
                             if (isChecked)
                             {

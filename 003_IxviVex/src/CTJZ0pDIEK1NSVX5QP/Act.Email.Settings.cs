@@ -55,8 +55,9 @@ namespace CTJZ0pDIEK1NSVX5QP
             }
             else if (!IsStringEmpty(ProxyHostBox.Text))
             {
-                // The port goes through Int32, so any valid port number is accepted here.
-                WebProxy proxy = new WebProxy(ProxyHostBox.Text, Convert.ToInt32(ProxyPortInput.Value));
+                // The port goes through Int16, so a value above 32767 throws OverflowException
+                // here.
+                WebProxy proxy = new WebProxy(ProxyHostBox.Text, (int)Convert.ToInt16(ProxyPortInput.Value));
                 if (UseProxyCheck.Checked)
                 {
                     proxy.UseDefaultCredentials = true;
