@@ -1272,11 +1272,14 @@ namespace IxviVex
 
                                     cmb.SelectedIndex = index;
                                 }
+                                else
+                                {
+                                    cmb.SelectedIndex = -1;
+                                }
                             }
                             else
                             {
-                                if (val != null)
-                                    c.Text = val.ToString();
+                                c.Text = val != null ? val.ToString() : string.Empty;
                             }
                         }
                     }
