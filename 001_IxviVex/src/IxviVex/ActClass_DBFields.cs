@@ -176,9 +176,10 @@ namespace IxviVex
         {
             if (lockActDatabase("Creating contact field:" + name))
             {
-                Database.FieldDescriptor df = newField(name, RecordType.Contact, ft, isPrimary, isTracked, isReadonly);
+                Database.FieldDescriptor df = null;
                 try
                 {
+                    df = newField(name, RecordType.Contact, ft, isPrimary, isTracked, isReadonly);
                     framework.Fields.Save(df);
                 }
                 catch { df = null; }
