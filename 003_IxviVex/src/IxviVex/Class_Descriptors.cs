@@ -157,10 +157,11 @@ namespace IxviVex
 
             if (ok)
             {
-                FieldDescriptor fd = newField(name, RecordType.Contact, ft, isPrimary, isTracked, isReadonly);
+                FieldDescriptor fd = null;
 
                 try
                 {
+                    fd = newField(name, RecordType.Contact, ft, isPrimary, isTracked, isReadonly);
                     actfwk.Fields.Save(fd);
                 }
                 catch
