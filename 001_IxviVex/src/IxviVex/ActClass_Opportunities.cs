@@ -2008,8 +2008,8 @@ namespace IxviVex
             ToolStrip tlstrip = ActClass_Reflection.getMember(TOP_UI_Controller, "actTopUI") as ToolStrip;
 
             // Items other than the stock button also raise this event; while the stock button is
-            // not found the handler stays attached and waits for a later addition.
-            if (btn != null)
+            // not found in the toolbar the handler stays attached and waits for a later addition.
+            if (btn != null && tlstrip.Items.Contains(btn))
             {
                 // Unhooked before the swap because adding the replacement button raises ItemAdded
                 // again and would otherwise re-enter this handler.
