@@ -126,6 +126,7 @@ namespace IxviVex
 					if (JavaScriptMergeFunctionLicensed)
 						//only add the events if the client is licensed to use the function
 					{
+						_actApp.CurrentContactChanged -= _actApp_CurrentContactChanged;
 						_actApp.CurrentContactChanged += _actApp_CurrentContactChanged;
 					}
 
