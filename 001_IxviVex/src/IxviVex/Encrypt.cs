@@ -73,7 +73,10 @@ namespace IxviVex
 
 				StringDecryptor decrypt = new StringDecryptor(_algorithm, btmp);
 
-				return decrypt.Decrypt(leftText, PrivateKey);
+				string decoded = decrypt.Decrypt(leftText, PrivateKey);
+				if(decoded.EndsWith(Environment.NewLine))
+					decoded = decoded.Substring(0, decoded.Length - Environment.NewLine.Length);
+				return decoded;
 
 			} catch (System.Exception _ex)
 			{
@@ -211,8 +214,6 @@ namespace StringDecryption
 			streamR = new StreamReader(cryptostream);
 
 			returntext = streamR.ReadToEnd();
-			if(returntext.EndsWith(Environment.NewLine))
-				returntext = returntext.Substring(0, returntext.Length - Environment.NewLine.Length);
 
 			streamR.Close();
 			cryptostream.Close();
