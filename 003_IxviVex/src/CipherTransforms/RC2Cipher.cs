@@ -191,8 +191,6 @@ namespace Decryption
             var cs = new CryptoStream(ms, builder.BuildTransform(), CryptoStreamMode.Read);
             var sr = new StreamReader(cs);
             string strRes = sr.ReadToEnd();
-            if (strRes.EndsWith(System.Environment.NewLine))
-                strRes = strRes.Substring(0, strRes.Length - System.Environment.NewLine.Length);
             sr.Close();
             cs.Close();
             ms.Close();

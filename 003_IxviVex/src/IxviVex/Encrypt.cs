@@ -75,6 +75,8 @@ namespace IxviVex
                     byte[] arrByte = Convert.FromBase64String(ecnStr);
                     var Decrypt = new Decryptor(tmpAlgo, arrByte);
                     Decoded = Decrypt.Decrypt(evalstr, PrivateKey);
+                    if (Decoded.EndsWith(Environment.NewLine))
+                        Decoded = Decoded.Substring(0, Decoded.Length - Environment.NewLine.Length);
                 }
                 catch (Exception ex)
                 {
