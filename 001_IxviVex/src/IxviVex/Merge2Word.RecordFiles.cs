@@ -241,7 +241,7 @@ namespace IxviVex
 				FileName += "_" + record.Payer.Name;			    
 				// With no whole-name pattern, the saved name uses the [%NONAME%] placeholder,
 				// filled below from email_noname.
-				full_fileName += "_[%NONAME%]";
+				full_fileName = FileName + "_[%NONAME%]";
 			}
 			else
 			{
