@@ -1036,9 +1036,9 @@ namespace WordMergeFields
             var webPic1Path = cls.getPluginsFileName(StringResources.Strings.FJXR3KWvpK(51082));
 
 
-            // As in cmd03_Click, the picture is added only when pictures are trusted and the file
-            // exists. Otherwise each failed check shows its own message.
-            if (picdir_is_trusted && File.Exists(webPic1Path))
+            // Unlike cmd03_Click, this checks only that the file exists, not the trust flag. The
+            // trust message can still appear when the file is missing.
+            if (File.Exists(webPic1Path))
             {
                 Object Unite1 = false;
                 Object Unite2 = true; //imageLink
