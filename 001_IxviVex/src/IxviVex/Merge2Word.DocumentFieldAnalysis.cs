@@ -38,6 +38,7 @@ namespace IxviVex
             // C# requires.
             if (doc == null)
             {
+                progress.Close();
                 MessageBox.Show("Unable to read the form.");
                 nonchoices = false; mkt = false; oc = false; sugar = false; other = false; pyp = false; extraform = false;
                 eip = false; cfc = false;
