@@ -110,7 +110,8 @@ namespace IxviVex
 										if (text.EndsWith("_RIGHT") && (text2 == "PRODUCT" || text2 == "EQUIP"))
 										{
 											fillingInvoice = true;
-											this.FillInvoiceTable(ref table, ref wc, cmyrecord, pp, out cl);
+											try { this.FillInvoiceTable(ref table, ref wc, cmyrecord, pp, out cl); }
+											catch { f.Close(); throw; }
 											break;
 										}
 										// In a BUNDLE table the real fields sit in row 2, so the
