@@ -87,9 +87,7 @@ namespace IxviVex
 			{
 				// for now assume ContactRelationshipField
 				if ((_Association.Fields[StandardField.ContactRelationshipBack] != null) &&
-					(((_Association.Fields[StandardField.ContactRelationshipBack].ToString()) == _Role2)
-					|| ((_Association.Fields[StandardField.ContactRelationshipBack].ToString()).Contains("," + _Role2))
-					|| ((_Association.Fields[StandardField.ContactRelationshipBack].ToString()).Contains(_Role2 + ","))))
+					((_Association.Fields[StandardField.ContactRelationshipBack].ToString()).Split(',').Any(r => r.Trim() == _Role2)))
 				{
 					// A non-Contact EntityTwo is added as null.
 					_Contacts.Add(_Association.EntityTwo as Contact);
@@ -111,9 +109,7 @@ namespace IxviVex
 			{
 				// for now assume ContactRelationshipField
 				if ((_Association.Fields[StandardField.ContactRelationshipBack] != null) &&
-					(((_Association.Fields[StandardField.ContactRelationshipBack].ToString()) == _Role2)
-					|| ((_Association.Fields[StandardField.ContactRelationshipBack].ToString()).Contains("," + _Role2))
-					|| ((_Association.Fields[StandardField.ContactRelationshipBack].ToString()).Contains(_Role2 + ","))))
+					((_Association.Fields[StandardField.ContactRelationshipBack].ToString()).Split(',').Any(r => r.Trim() == _Role2)))
 				{
 					_Associations2.Add(_Association);
 				}
