@@ -147,7 +147,7 @@ namespace IxviVex
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DateTime getProductField_DateTime(Act.Framework.Opportunities.OpportunityProduct _OppProduct, string _FieldName)
         {
-            Act.Framework.MutableEntities.MutableEntityFieldDescriptor fieldDescriptor = getFieldDescriptor(_FieldName);
+            Act.Framework.MutableEntities.MutableEntityFieldDescriptor fieldDescriptor = getOpportunityProductFieldDescriptor(_FieldName);
             DateTime result = getProductField_DateTime(_OppProduct, fieldDescriptor);
             return result;
         }
