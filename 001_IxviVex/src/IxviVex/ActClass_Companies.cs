@@ -684,10 +684,9 @@ namespace IxviVex
         /// </summary>
         public string nextID(string _FieldName, int _Default, int _PaddingCount, char _PaddingCharacter )
         {
-            // Companies are sorted on the ID field in descending order so the first record whose
-            // value parses as an int is taken as the current maximum. Because the sort is on the
-            // stored value, a field holding unpadded text sorts "9" above "10", so padding keeps
-            // the order numeric.
+            // Companies are sorted on the ID field in descending order. Because the sort is on the
+            // stored value, text sorts "9" above "10", so every value is checked and the highest
+            // int is kept.
             CompanyList C = fwk.Companies.GetCompanies(
                 new SortCriteria[] { new SortCriteria(ParentClass.Companies.getFieldDescriptor(_FieldName), ListSortDirection.Descending) }
                 );
@@ -695,20 +694,20 @@ namespace IxviVex
             // With no companies, or none holding an integer, numbering starts from _Default; the
             // result is always one more than the base, so a default of 1000 yields "1001".
             int newInt = _Default;
+            bool found = false;
             if (C != null && C.Count > 0)
             {
-                // The loop stops at the first parseable value, so blank or non-numeric IDs at the
-                // top of the sort are skipped rather than ending the search.
-                foreach (Company p in C)  // only as many as needed until INT value can be found.  
+                // Blank or non-numeric IDs are skipped.
+                foreach (Company p in C)
                 {
                     try
                     {
                         string s = ParentClass.Companies.getField_String(p, _FieldName);
                         int parsed;
-                        if (int.TryParse(s, out parsed))
+                        if (int.TryParse(s, out parsed) && (!found || parsed > newInt))
                         {
                             newInt = parsed;
-                            break;
+                            found = true;
                         }
                     }
                     catch { }
