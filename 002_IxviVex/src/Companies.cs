@@ -42,11 +42,12 @@ namespace IxviVex
         /// </summary>
         public string nextID(string fieldName, int defaultValue, int paddingCount, char paddingCharacter)
         {
-            // Companies are sorted descending on the numbering field, so the first record whose
-            // value parses as an integer is taken as the current highest. If the field is stored
-            // as text, the sort order is by string, not number.
+            // Companies are sorted descending on the numbering field. If the field is stored as
+            // text, the sort order is by string, not number, so every value is checked and the
+            // highest integer is kept.
             CompanyList companies = actfwk.Companies.GetCompanies(new SortCriteria[] { new SortCriteria((PropertyDescriptor)ac.Companies.getCompanyFieldDescriptor(fieldName), ListSortDirection.Descending) });
 
+            bool found = false;
             if (companies != null && companies.Count > 0)
             {
                 // Records with an empty or non-numeric value are skipped. If none parses,
@@ -58,10 +59,10 @@ namespace IxviVex
                         string idStr = ac.Companies.getField_String(c, fieldName, null, "");
                         int val = 0;
 
-                        if (int.TryParse(idStr, out val))
+                        if (int.TryParse(idStr, out val) && (!found || val > defaultValue))
                         {
                             defaultValue = val;
-                            break;
+                            found = true;
                         }
                     }
                     catch { }
