@@ -922,12 +922,13 @@ namespace IxviVex
 
 		public string nextID(string _FieldName, int _Default, int _PaddingCount, char _PaddingCharacter)
 		{
-			// Companies are sorted descending on the ID field, and the first value that parses as
-			// an int is taken as the current highest.
+			// Companies are sorted descending on the ID field. A text field sorts "9" above "10",
+			// so every value is checked and the highest int is kept.
 			CompanyList companies = _actfwk.Companies.GetCompanies(new SortCriteria[1] { new SortCriteria(a2.Companies.getFieldDescriptor(_FieldName), ListSortDirection.Descending) });
 
 			int nextNumber = _Default;
 			string nextNumber_Str = null;
+			bool found = false;
 
 			if (companies != null && companies.Count > 0)
 			{
@@ -939,10 +940,10 @@ namespace IxviVex
 
 						int parsedNumber;
 						bool b = int.TryParse(aN, out parsedNumber);
-						if (b)
+						if (b && (!found || parsedNumber > nextNumber))
 						{
 							nextNumber = parsedNumber;
-							break;
+							found = true;
 						}
 					}
 					catch { }
