@@ -650,16 +650,18 @@ namespace IxviVex
 
         #region "func_nextID"
         /// <summary>
-        /// Reads the field from companies sorted descending on it and takes the first value that
-        /// parses as an int, then adds one and left-pads. With 41 found, padding 5 and '0', the
-        /// result is "00042". No companies or no parsable value gives _Default + 1. PadLeft never
-        /// truncates, so longer numbers come out longer than the padding.
+        /// Reads the field from companies sorted descending on it and takes the highest value that
+        /// parses as an int (a text sort puts "9" above "10", so every value is checked), then
+        /// adds one and left-pads. With 41 highest, padding 5 and '0', the result is "00042". No
+        /// companies or no parsable value gives _Default + 1. PadLeft never truncates, so longer
+        /// numbers come out longer than the padding.
         /// </summary>
         public string nextID(string _FieldName,int _Default,int _PaddingCount, char _PaddingCharacter)
         {
             CompanyList l;
             int id;
             bool parsed;
+            bool found = false;
             string result;
             int newId;
             l = actfwk.Companies.GetCompanies(new SortCriteria[]{
@@ -673,10 +675,10 @@ namespace IxviVex
                     {
                         string num = ac.Companies.getField_String(company, _FieldName, null);
                         parsed = int.TryParse(num, out int parsedId);
-                        if (parsed == true)
+                        if (parsed == true && (!found || parsedId > id))
                         {
                             id = parsedId;
-                            break;
+                            found = true;
                         }
                     }
                     catch { }
