@@ -591,8 +591,8 @@ namespace IxviVex
         }
 
         /// <summary>
-        /// The sort is descending, so the first value that parses is the highest. That value is
-        /// incremented. For example, "0041" with padding 4 and '0' gives "0042".
+        /// Every value is checked and the highest that parses is incremented, as a text sort puts
+        /// "9" above "10". For example, "0041" with padding 4 and '0' gives "0042".
         /// </summary>
         public string nextID(string _FieldName, int _Default, int _PaddingCount, char _PaddingCharacter)
         {
@@ -602,6 +602,7 @@ namespace IxviVex
             // With no groups, the result is _Default + 1. When groups exist but none parses, the
             // result is also _Default + 1.
             int __val = _Default;
+            bool __found = false;
 
             if (groups != null && groups.Count > 0)
             {
@@ -614,10 +615,10 @@ namespace IxviVex
                         var valString = ACT.Groups.getField_String(_Group, _FieldName);
 
                         int __parsed;
-                        if (int.TryParse(valString, out __parsed))
+                        if (int.TryParse(valString, out __parsed) && (!__found || __parsed > __val))
                         {
                             __val = __parsed;
-                            break;
+                            __found = true;
                         }
 
                     }
