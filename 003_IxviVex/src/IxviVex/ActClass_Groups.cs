@@ -734,8 +734,9 @@ namespace IxviVex
             string _Value = string.Empty;
 
             int _ID = 0;
-            // All groups are sorted descending by the field, and the first value that parses as an
-            // int is taken as the current highest.
+            bool _Found = false;
+            // All groups are sorted descending by the field. A text field sorts "9" above "10", so
+            // every value is checked and the highest int is kept.
             GroupList _Groups = act.Groups.GetGroups(new SortCriteria[] { new SortCriteria(ixviVex.Groups.getFieldDescriptor(_FieldName), ListSortDirection.Descending) });
 
             _ID = _Default;
@@ -750,10 +751,10 @@ namespace IxviVex
                         int _ExistantID;
                         // Unparseable values and read errors are skipped, and the search moves on
                         // to the next group.
-                        if (int.TryParse(_ExistantValue, out _ExistantID))
+                        if (int.TryParse(_ExistantValue, out _ExistantID) && (!_Found || _ExistantID > _ID))
                         {
                             _ID = _ExistantID;
-                            break;
+                            _Found = true;
                         }
                     }
                     catch
