@@ -629,11 +629,12 @@ namespace IxviVex
             GroupList groups;
             int intMax;
             bool isint;
+            bool found = false;
             string result;
 
             intMax = _Default;
-            // Groups are sorted descending on the field, so the first value that parses is taken
-            // as the current maximum.
+            // Groups are sorted descending on the field. A text field sorts "9" above "10", so
+            // every value is checked and the highest that parses is kept.
             groups = actfwk.Groups.GetGroups(new SortCriteria[] { new SortCriteria(ac.Groups.getFieldDescriptor(_FieldName),
             System.ComponentModel.ListSortDirection.Descending) });
             if (groups != null && groups.Count > 0)
@@ -646,10 +647,10 @@ namespace IxviVex
                         // A failed TryParse leaves intMax unchanged, so if no group parses, the
                         // result is _Default + 1.
                         int parsed;
-                        if (isint = int.TryParse(sField, out parsed))
+                        if ((isint = int.TryParse(sField, out parsed)) && (!found || parsed > intMax))
                         {
                             intMax = parsed;
-                            break;
+                            found = true;
                         }
                     }
                     catch { /* EMPTY */ }
