@@ -46,9 +46,9 @@ namespace IxviVex
 
 		/// <summary>
 		/// Builds the next ID after the highest existing value of fd, returned with prefix in
-		/// front. Candidates are sorted descending by fd, and the first value that parses as an
-		/// integer decides the result. Example: prefix "G", padChar '0', valueLength 4,
-		/// initialNumber 1, highest "G0042" gives "G0043".
+		/// front. Candidates are sorted descending by fd as text ("9" above "10"), so every value
+		/// is checked and the highest integer decides the result. Example: prefix "G", padChar
+		/// '0', valueLength 4, initialNumber 1, highest "G0042" gives "G0043".
 		/// </summary>
 		public string nextId(GroupFieldDescriptor fd, string prefix, char padChar, int valueLength, int initialNumber)
 		{
@@ -79,6 +79,7 @@ namespace IxviVex
 			if (groupsFound)
 			{
 				int lastIdNumber = initialNumber;
+				int highestNumber = initialNumber;
 
 				foreach (Group group in groups)
 				{
@@ -95,15 +96,13 @@ namespace IxviVex
 
 					if (result)
 					{
-						if (lastIdNumber >= initialNumber)
+						if (lastIdNumber >= highestNumber)
 						{
+							highestNumber = lastIdNumber;
 							int nextNumber = lastIdNumber + 1;
 
 							id = nextNumber.ToString().PadLeft(valueLength, padChar);
 						}
-						// Only the first parseable value is used, because the descending sort
-						// places the highest value first.
-						break;
 					}
 				}
 			}
@@ -122,6 +121,7 @@ namespace IxviVex
 		{
 			GroupList groups = actfwk.Groups.GetGroups(new SortCriteria[] { new SortCriteria(getFieldDescriptor(fieldName), ListSortDirection.Descending) });
 			int lastIdNumber = defaultValue;
+			bool found = false;
 			if (groups != null && groups.Count > 0)
 			{
 				foreach (Group group in groups)
@@ -135,10 +135,10 @@ namespace IxviVex
 						int parsedNumber;
 						bool result = Int32.TryParse(lastIdString, out parsedNumber);
 
-						if (result)
+						if (result && (!found || parsedNumber > lastIdNumber))
 						{
 							lastIdNumber = parsedNumber;
-							break;
+							found = true;
 						}
 					}
 					catch { }
