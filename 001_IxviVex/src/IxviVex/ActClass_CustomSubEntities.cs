@@ -1354,9 +1354,8 @@ namespace IxviVex
             if (_Field == null)
                 throw new Exception(descriptor.DisplayName + Resources.Strings.partnerNumberNotFoundMessage_part1 + _Field.DisplayName + Resources.Strings.partnerNumberNotFoundMessage_part2);
 
-            // The records are sorted descending by the field itself, so the first entry with this
-            // prefix should hold the highest number. The sort is on the stored text, though, so
-            // "Q-9" comes before "Q-10".
+            // The records are sorted descending by the field itself. The sort is on the stored
+            // text, so "Q-9" comes before "Q-10", and every entry is checked.
             Act.Shared.Collections.SortCriteria[] sortAry = new Act.Shared.Collections.SortCriteria[]
             {
                 new Act.Shared.Collections.SortCriteria(_Field, System.ComponentModel.ListSortDirection.Descending)
@@ -1364,10 +1363,9 @@ namespace IxviVex
 
             CustomEntityList<CustomSubEntity> Lst = manager.GetCustomEntities(sortAry);
             int i;
-            // Only the first entry in descending order whose value starts with the prefix and a
-            // digit decides the result, and the loop stops there. Records without the prefix, or
-            // whose text after the prefix does not start with a digit, are skipped, so they never
-            // block the count.
+            // The highest number among entries whose value starts with the prefix and a digit
+            // decides the result. Records without the prefix, or whose text after the prefix does
+            // not start with a digit, are skipped.
             if (Lst.Count > 0)
             {
                 foreach (CustomSubEntity ent in Lst)
@@ -1403,12 +1401,7 @@ namespace IxviVex
                             if (i >= intNextNumber)
                             {
                                 intNextNumber = i + 1;
-                                break;
                             }
-
-                            // Once a parsable number is found the search ends, even if that number
-                            // is below the starting value.
-                            break;
                         }
                     }
                 }
