@@ -549,14 +549,15 @@ namespace IxviVex
                 :actFrmwk.Lookups.LookupGroupsReplace(_Prefix, OperatorEnum.StartsWith, _GroupField).GetGroups(sortOrder);
 
 
-            // The first value that parses decides the result. Values that are not numbers are
-            // skipped. If the top parsed value is at least the initial number, it is incremented.
-            // Otherwise the padded initial number is kept. For example, prefix "Q", pad '0',
-            // length 5 and top "Q00041" give "Q00042".
+            // Every value that parses is checked, as the text sort puts "Q9" above "Q10". Values
+            // that are not numbers are skipped. If the highest is at least the initial number, it
+            // is incremented. Otherwise the padded initial number is kept. For example, prefix
+            // "Q", pad '0', length 5 and highest "Q00041" give "Q00042".
             if(results.Count > 0)
             {
 
                 int _CurrentNumber = _InitialNumber;
+                int _Highest = _InitialNumber;
                 foreach(Group g in results)
                 {
 
@@ -568,17 +569,13 @@ namespace IxviVex
 
                     if(int.TryParse(sNumber, out _CurrentNumber))
                     {
-                        if(_CurrentNumber >= _InitialNumber)
+                        if(_CurrentNumber >= _Highest)
                         {
+                            _Highest = _CurrentNumber;
                             //increment the number.
                             _CurrentNumber += 1;
                             r = _CurrentNumber.ToString().PadLeft(_ValueLength, _PadChar);
-                            break;
                         }
-                        else
-                        {
-                            break;
-                        } 
                     }
                 }
             }
