@@ -648,9 +648,8 @@ namespace IxviVex
 
             if (_GroupField != null)
             {
-                // Descending sort on the field's value, so the first group with a parseable number
-                // is taken as the highest. The sort is on the stored value, so numbers need equal
-                // padding to order as numbers.
+                // Descending sort on the field's value. The sort is on the stored value, so
+                // numbers of unequal width do not order as numbers, and every group is checked.
                 SortCriteria[] _SortCriteria = new SortCriteria[] { new SortCriteria(_GroupField, System.ComponentModel.ListSortDirection.Descending) };
 
                 //lookup the groups and get the highest value field
@@ -670,6 +669,7 @@ namespace IxviVex
                 {
 
                     int sequenceNumber = _InitialNumber;
+                    int highest = _InitialNumber;
 
                     foreach (Group g in gl)
                     {
@@ -680,19 +680,19 @@ namespace IxviVex
                             strVal = strVal.Substring(_Prefix.Length);
                         }
 
-                        // The loop stops at the first numeric value. A value below _InitialNumber
+                        // The highest numeric value counts. A value below _InitialNumber
                         // leaves the default in place. For example, with prefix "INV", top value
                         // "INV001005", initial 1000 and length 6, the result is "INV001006".
                         if (int.TryParse(strVal, out sequenceNumber))
                         {
                             //we found a real int value for the invoice number
-                            if (sequenceNumber >= _InitialNumber)
+                            if (sequenceNumber >= highest)
                             {
+                                highest = sequenceNumber;
                                 //the _return number should be the 1001, 2001, 0001, 2501 ,whatever it is + the padding
                                 int _return = sequenceNumber + 1;
                                 ret_val = _return.ToString().PadLeft(_ValueLength, _PadChar);
                             }
-                            break;
                         }
                     }
 
