@@ -596,8 +596,9 @@ namespace IxviVex
             if (groups.Count > 0)
             {
                 num = _InitialNumber;
-                // Only the first group whose remainder parses as an int is used, and the loop
-                // stops there even when that number is below _InitialNumber. Example: prefix
+                int highest = _InitialNumber;
+                // Every group whose remainder parses as an int is checked, and the highest at or
+                // above _InitialNumber is used. Example: prefix
                 // "INV", values sorted descending "INV0042", "INV0041"; "0042" parses to 42, so
                 // with pad '0', length 4 and initial 1 the result is "INV0043".
                 foreach (Group group in groups)
@@ -608,12 +609,12 @@ namespace IxviVex
                     if (_Prefix != String.Empty) s = s.Substring(_Prefix.Length);
                     if (int.TryParse(s, out num))
                     {
-                        if (num >= _InitialNumber)
+                        if (num >= highest)
                         {
+                            highest = num;
                             int nextnum = num + 1;
                             value = nextnum.ToString().PadLeft(_ValueLength, _PadChar);
                         }
-                        break;
                     }
                 }
             }
