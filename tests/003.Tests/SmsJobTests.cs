@@ -218,15 +218,17 @@ namespace IxviVex.Tests
             }, Session.Account());
         }
 
-        /// <summary>Opens the settings' alert set-up tab (on a database set up for SMS) and runs <paramref name="act"/> there.</summary>
-        private static void OnAlertTab(Session s, Action<Form, string> act)
+        /// <summary>Opens the settings' alert set-up tab (on a database set up for SMS, with the set-up that <paramref name="saved"/> writes, if any) and runs <paramref name="act"/> there.</summary>
+        private static void OnAlertTab(Session s, Action<Form, string> act, Action<Form, string> saved = null)
         {
             s.Sender.InitialiseDatabase(out _, out _, out _);
             s.OnForm("SettingsForm", f =>
             {
-                Session.Field<TabControl>(f, "mainTabs").SelectedTab = Session.Field<TabPage>(f, "advancedTab");
                 // The alert settings file: the plug-ins' data folder and the task's name (hidden texts around them).
-                string file = (string)f.GetType().GetMethod("BuildConnectionName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, null);
+                Func<string> named = () => (string)f.GetType().GetMethod("BuildConnectionName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, null);
+                saved?.Invoke(f, named()); // the set-up that the tab loads when it opens
+                Session.Field<TabControl>(f, "mainTabs").SelectedTab = Session.Field<TabPage>(f, "advancedTab");
+                string file = named();
                 try { act(f, file); }
                 finally
                 {
@@ -265,6 +267,28 @@ namespace IxviVex.Tests
                 Assert.False(string.IsNullOrEmpty(alerts[2].Anniversary));
                 foreach (var alert in alerts) // the times are read as Plugin.exe reads them
                     Assert.True(DateTime.Parse(alert.Task_StartTime) < DateTime.Parse(alert.Task_EndTime));
+            }, Session.Account());
+        }
+
+        [Fact]
+        public void AnAlertKeepsItsTimeZoneWhenTheSetUpIsSavedAgain()
+        {
+            Session.Run(s =>
+            {
+                // Not the local zone, which the panels list first.
+                string zone = TimeZoneInfo.GetSystemTimeZones().Last(z => z.Id != TimeZoneInfo.Local.Id).Id;
+                string kept = null;
+                OnAlertTab(s, (f, file) =>
+                {
+                    Session.Field<ToolStripButton>(f, "deleteToolButton").PerformClick(); // save
+                    kept = IxviVex.SMS.SMSAlerts_Settings.Load_Settings(file).Alerts.Single().User_Timezone;
+                }, (f, file) => IxviVex.SMS.SMSAlerts_Settings.save_Settings(new IxviVex.SMS.SMSAlerts_Settings
+                {
+                    Task_Name = Session.Field<TextBox>(f, "taskStatusBox").Text, // the file's name is made from it
+                    Act_DatabaseName = "Sample", Act_Username = "chris", Act_Password = "secret",
+                    Alerts = new System.Collections.Generic.List<IxviVex.SMS.Alert_Settings> { new IxviVex.SMS.Alert_Settings { Anniversary = "Birth Date", User_Timezone = zone } }
+                }, file));
+                Assert.Equal(zone, kept);
             }, Session.Account());
         }
 
