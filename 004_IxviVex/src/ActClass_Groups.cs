@@ -596,8 +596,9 @@ namespace IxviVex
             if (groups.Count > 0)
             {
                 num = _InitialNumber;
-                // Only the first group whose remainder parses as an int is used, and the loop
-                // stops there even when that number is below _InitialNumber. Example: prefix
+                int highest = _InitialNumber;
+                // Every group whose remainder parses as an int is checked, and the highest at or
+                // above _InitialNumber is used. Example: prefix
                 // "INV", values sorted descending "INV0042", "INV0041"; "0042" parses to 42, so
                 // with pad '0', length 4 and initial 1 the result is "INV0043".
                 foreach (Group group in groups)
@@ -608,12 +609,12 @@ namespace IxviVex
                     if (_Prefix != String.Empty) s = s.Substring(_Prefix.Length);
                     if (int.TryParse(s, out num))
                     {
-                        if (num >= _InitialNumber)
+                        if (num >= highest)
                         {
+                            highest = num;
                             int nextnum = num + 1;
                             value = nextnum.ToString().PadLeft(_ValueLength, _PadChar);
                         }
-                        break;
                     }
                 }
             }
@@ -629,11 +630,12 @@ namespace IxviVex
             GroupList groups;
             int intMax;
             bool isint;
+            bool found = false;
             string result;
 
             intMax = _Default;
-            // Groups are sorted descending on the field, so the first value that parses is taken
-            // as the current maximum.
+            // Groups are sorted descending on the field. A text field sorts "9" above "10", so
+            // every value is checked and the highest that parses is kept.
             groups = actfwk.Groups.GetGroups(new SortCriteria[] { new SortCriteria(ac.Groups.getFieldDescriptor(_FieldName),
             System.ComponentModel.ListSortDirection.Descending) });
             if (groups != null && groups.Count > 0)
@@ -646,10 +648,10 @@ namespace IxviVex
                         // A failed TryParse leaves intMax unchanged, so if no group parses, the
                         // result is _Default + 1.
                         int parsed;
-                        if (isint = int.TryParse(sField, out parsed))
+                        if ((isint = int.TryParse(sField, out parsed)) && (!found || parsed > intMax))
                         {
                             intMax = parsed;
-                            break;
+                            found = true;
                         }
                     }
                     catch { /* EMPTY */ }

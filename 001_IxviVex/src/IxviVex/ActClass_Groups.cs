@@ -549,14 +549,15 @@ namespace IxviVex
                 :actFrmwk.Lookups.LookupGroupsReplace(_Prefix, OperatorEnum.StartsWith, _GroupField).GetGroups(sortOrder);
 
 
-            // The first value that parses decides the result. Values that are not numbers are
-            // skipped. If the top parsed value is at least the initial number, it is incremented.
-            // Otherwise the padded initial number is kept. For example, prefix "Q", pad '0',
-            // length 5 and top "Q00041" give "Q00042".
+            // Every value that parses is checked, as the text sort puts "Q9" above "Q10". Values
+            // that are not numbers are skipped. If the highest is at least the initial number, it
+            // is incremented. Otherwise the padded initial number is kept. For example, prefix
+            // "Q", pad '0', length 5 and highest "Q00041" give "Q00042".
             if(results.Count > 0)
             {
 
                 int _CurrentNumber = _InitialNumber;
+                int _Highest = _InitialNumber;
                 foreach(Group g in results)
                 {
 
@@ -568,17 +569,13 @@ namespace IxviVex
 
                     if(int.TryParse(sNumber, out _CurrentNumber))
                     {
-                        if(_CurrentNumber >= _InitialNumber)
+                        if(_CurrentNumber >= _Highest)
                         {
+                            _Highest = _CurrentNumber;
                             //increment the number.
                             _CurrentNumber += 1;
                             r = _CurrentNumber.ToString().PadLeft(_ValueLength, _PadChar);
-                            break;
                         }
-                        else
-                        {
-                            break;
-                        } 
                     }
                 }
             }
@@ -591,8 +588,8 @@ namespace IxviVex
         }
 
         /// <summary>
-        /// The sort is descending, so the first value that parses is the highest. That value is
-        /// incremented. For example, "0041" with padding 4 and '0' gives "0042".
+        /// Every value is checked and the highest that parses is incremented, as a text sort puts
+        /// "9" above "10". For example, "0041" with padding 4 and '0' gives "0042".
         /// </summary>
         public string nextID(string _FieldName, int _Default, int _PaddingCount, char _PaddingCharacter)
         {
@@ -602,6 +599,7 @@ namespace IxviVex
             // With no groups, the result is _Default + 1. When groups exist but none parses, the
             // result is also _Default + 1.
             int __val = _Default;
+            bool __found = false;
 
             if (groups != null && groups.Count > 0)
             {
@@ -614,10 +612,10 @@ namespace IxviVex
                         var valString = ACT.Groups.getField_String(_Group, _FieldName);
 
                         int __parsed;
-                        if (int.TryParse(valString, out __parsed))
+                        if (int.TryParse(valString, out __parsed) && (!__found || __parsed > __val))
                         {
                             __val = __parsed;
-                            break;
+                            __found = true;
                         }
 
                     }
