@@ -80,9 +80,7 @@ namespace IxviVex
 					{
 						this.WriteLog(string.Format((string)"Merging: {0}.", (object)mergeable_document_path));
 
-						bool flag4 = this.doMerge(mergeable_document_path, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, current.CUSTOMENTITY, settings.DisplayHiddenProducts, ref word_Base, last_page_position_in_document);
-
-						if (flag4)
+						if (this.doMerge(mergeable_document_path, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, current.CUSTOMENTITY, settings.DisplayHiddenProducts, ref word_Base, last_page_position_in_document))
 						{
 							bool attachDocument = settings.AttachDocument;
 							if (attachDocument)
@@ -117,8 +115,7 @@ namespace IxviVex
 						{
 							flag5 = true;
 						}
-						bool flag6 = flag5;
-						if (flag6)
+						if (flag5)
 						{
 							List<string> list2 = new List<string>();
 							string text3 = "";
@@ -187,8 +184,7 @@ namespace IxviVex
 										{
 											flag7 = false;
 										}
-										bool flag8 = flag7;
-										if (flag8)
+										if (flag7)
 										{
 											// One Word instance is reused across conversions and
 											// records; it is created lazily on the first file that
@@ -235,8 +231,7 @@ namespace IxviVex
 											{
 												flag9 = false;
 											}
-											bool flag10 = flag9;
-											if (flag10)
+											if (flag9)
 											{
 												list4.Add(current2);
 											}
@@ -255,8 +250,7 @@ namespace IxviVex
 									{
 										flag11 = false;
 									}
-									bool flag12 = flag11;
-									if (flag12)
+									if (flag11)
 									{
 										this.WriteLog(string.Format((string)"Combining {0} document(s) into one.", (object)list4.Count));
 										int last_page_position = 1;
@@ -277,8 +271,7 @@ namespace IxviVex
 										this.WriteLog(string.Format((string)"Combined {0} document(s) into one.", (object)text5));
 										// Encryption has to run after combining, so the password
 										// covers the final merged file.
-										bool flag13 = !string.IsNullOrWhiteSpace(text2);
-										if (flag13)
+										if (!string.IsNullOrWhiteSpace(text2))
 										{
 											this.WriteLog((string)"Adding document password.");
 											this.EncryptPdf(text5, text2);
@@ -302,8 +295,7 @@ namespace IxviVex
 							{
 								flag14 = false;
 							}
-							bool flag15 = flag14;
-							if (flag15)
+							if (flag14)
 							{
 								// Additional attachments from the settings are added for every
 								// record, after the selected documents.
@@ -322,12 +314,10 @@ namespace IxviVex
 							{
 								flag17 = false;
 							}
-							bool flag18 = flag17;
-							if (flag18)
+							if (flag17)
 							{
 								this.WriteLog(string.Format((string)"QUOTES. Merging Attachment Document to Word. {0}.", (object)text6));
-								bool flag19 = doMerge(text6, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, current.CUSTOMENTITY, settings.DisplayHiddenProducts, ref word_Base, last_page_position_in_document);
-								if (flag19)
+								if (doMerge(text6, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, current.CUSTOMENTITY, settings.DisplayHiddenProducts, ref word_Base, last_page_position_in_document))
 								{
 									this.WriteLog((string)"QUOTES Merged Attachment Document to Word.");
 									list2.Add(Merged2Word_CreateHistoryActivityGetMergedDocumentPath(ref word_Base, current, text6, settings.AttachDocument, historyType, settings.AttachAsPDF, settings.OpenDocument, settings.FilenameTemplate, text2, "", copyTo, true));
@@ -342,8 +332,7 @@ namespace IxviVex
 							{
 								flag20 = false;
 							}
-							bool flag21 = flag20;
-							if (flag21)
+							if (flag20)
 							{
 								bool flag22;
 								// The extension is checked on the unmerged template setting, not
@@ -356,13 +345,10 @@ namespace IxviVex
 								{
 									flag22 = true;
 								}
-								bool flag23 = flag22;
-								if (flag23)
+								if (flag22)
 								{
 									this.WriteLog(string.Format((string)"QUOTES. Merging HTML EmailBody Document to Word. {0}.", (object)text7));
-									bool flag24 = doMerge_HTML(text7, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, settings.DisplayHiddenProducts, out string text8, out List<ActClass_Outlook_EmbeddedItem> list5, last_page_position_in_document);
-
-									if (flag24)
+									if (doMerge_HTML(text7, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, settings.DisplayHiddenProducts, out string text8, out List<ActClass_Outlook_EmbeddedItem> list5, last_page_position_in_document))
 									{
 										// Subject source falls back to the body template when no
 										// attachment template is set.
@@ -372,9 +358,7 @@ namespace IxviVex
 								else
 								{
 									this.WriteLog(string.Format((string)"QUOTES. Merging Email Document to Word. {0}.", (object)text7));
-									bool flag25 = doMerge(text7, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, current.CUSTOMENTITY, settings.DisplayHiddenProducts, ref word_Base, last_page_position_in_document);
-
-									if (flag25)
+									if (doMerge(text7, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, current.CUSTOMENTITY, settings.DisplayHiddenProducts, ref word_Base, last_page_position_in_document))
 									{
 										Act.Framework.Contacts.Contact contacter;
 										if (current.CUSTOMENTITY == null)
@@ -426,8 +410,7 @@ namespace IxviVex
 				{
 					flag28 = false;
 				}
-				bool flag29 = flag28;
-				if (flag29)
+				if (flag28)
 				{
 					try
 					{
@@ -450,8 +433,7 @@ namespace IxviVex
 				{
 					flag26 = false;
 				}
-				bool flag27 = flag26 && openDocument;
-				if (flag27)
+				if (flag26 && openDocument)
 				{
 					IEnumerator<string> enumerator5 = list.GetEnumerator();
 					try
