@@ -27,8 +27,8 @@ namespace IxviVex
 				// overwritten so later steps see the fallback name.
 				if (historyType == null)
 				{
-					historyType = this.actContext.Histories.get_HistoryType((string)"{CONTACT}");
-					settings.HistoryType = (string)"Toprocess";
+					historyType = this.actContext.Histories.get_HistoryType("{CONTACT}");
+					settings.HistoryType = "Toprocess";
 				}
 				bool mergeToEmail = settings.MergeToEmail;
 				bool openDocument = settings.OpenDocument;
@@ -38,7 +38,7 @@ namespace IxviVex
 				// unavailable instead of failing the whole merge.
 				try
 				{
-					this.amountField = this.actContext.Opportunities.getFieldDescriptor((string)"{_StockPriceWhole}", true);
+					this.amountField = this.actContext.Opportunities.getFieldDescriptor("{_StockPriceWhole}", true);
 				}
 				catch
 				{
@@ -46,7 +46,7 @@ namespace IxviVex
 				}
 				bool documentShown = false;
 				Merge2Word merge2Word = this;
-				string format = (string)"{0}\\r\\nMerging Records...";
+				string format = "{0}\\r\\nMerging Records...";
 				int part_of_document;
 				// The count only feeds the log line; the loop below still enumerates the list, so
 				// a null list throws there and is reported by the outer handler.
@@ -58,17 +58,17 @@ namespace IxviVex
 				{
 					part_of_document = combinations.Count;
 				}
-				merge2Word.WriteLog(string.Format(format, (object)part_of_document));
+				merge2Word.WriteLog(string.Format(format, part_of_document));
 				foreach (Merge_Records current in combinations)
 				{
 					string copyTo = this.GetCopyTo(current.CONTACT, settings);
-					this.WriteLog(string.Format((string)"\r\nGetting Template Mergeable Document ({0}).", (object)copyTo));
+					this.WriteLog(string.Format("\r\nGetting Template Mergeable Document ({0}).", copyTo));
 					string mergeable_document_path = string.IsNullOrEmpty(settings.DocumentTemplate) ? "" : this.MergeFilePathText(settings.DocumentTemplate, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, null);
 					int last_page_position_in_document = 0;
 					// The PDF flag is set when either the main output or the attachments must be
 					// PDF, so the output name gets the matching extension.
 					string text = this.GenerateOutputName(current, mergeable_document_path, settings.MergeToPDF || settings.AttachAsPDF, settings.FilenameTemplate, out last_page_position_in_document, "");
-					this.WriteLog(string.Format((string)"\r\nTemplate Mergeable Document: {0}.", (object)text));
+					this.WriteLog(string.Format("\r\nTemplate Mergeable Document: {0}.", text));
 
 					// The password template is merged per record, so each record can get its own
 					// document password; blank means no protection.
@@ -78,20 +78,20 @@ namespace IxviVex
 
 					if (mergeToDocument)
 					{
-						this.WriteLog(string.Format((string)"Merging: {0}.", (object)mergeable_document_path));
+						this.WriteLog(string.Format("Merging: {0}.", mergeable_document_path));
 
 						if (this.doMerge(mergeable_document_path, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, current.CUSTOMENTITY, settings.DisplayHiddenProducts, ref word_Base, last_page_position_in_document))
 						{
 							bool attachDocument = settings.AttachDocument;
 							if (attachDocument)
 							{
-								this.WriteLog(string.Format((string)"Merged: {0}.", (object)mergeable_document_path));
+								this.WriteLog(string.Format("Merged: {0}.", mergeable_document_path));
 								// Merged documents are collected so they can be opened together
 								// after the loop, once Word has been closed.
 								string merged_document_path = this.Merged2Word_CreateHistoryActivityGetMergedDocumentPath(ref word_Base, current, mergeable_document_path, settings.AttachDocument, historyType, settings.MergeToPDF, settings.OpenDocument, settings.FilenameTemplate, text2, "", copyTo, true);
 
 								list.Add(merged_document_path);
-								this.WriteLog(string.Format((string)"QUOTES. Merged Document Path. {0}.", (object)merged_document_path));
+								this.WriteLog(string.Format("QUOTES. Merged Document Path. {0}.", merged_document_path));
 							}
 							else
 							{
@@ -133,13 +133,13 @@ namespace IxviVex
 								}, out list3);
 								if (selectedDocuments.Count > 0 || list3.Count > 0)
 								{
-									this.WriteLog(string.Format((string)"Collected {0} document(s) from selected entities.", (object)selectedDocuments.Count));
+									this.WriteLog(string.Format("Collected {0} document(s) from selected entities.", selectedDocuments.Count));
 									// Ordering is only needed for two or more files; cancelling
 									// the order dialog abandons the whole merge run, not just this
 									// record.
 									if (list3.Count > 1)
 									{
-										this.WriteLog(string.Format((string)"Collected {0} documents for ordering.", (object)list3.Count));
+										this.WriteLog(string.Format("Collected {0} documents for ordering.", list3.Count));
 
 										FileOrder fileOrder = new FileOrder(list3);
 										if (fileOrder.ShowDialog() == DialogResult.OK)
@@ -148,7 +148,7 @@ namespace IxviVex
 										}
 										else
 										{
-											this.WriteLog((string)"No documents will be attached.");
+											this.WriteLog("No documents will be attached.");
 											return;
 										}
 									}
@@ -165,7 +165,7 @@ namespace IxviVex
 									foreach (string current2 in list3)
 									{
 										progressForm.stepprogresbar(current2);
-										this.WriteLog(string.Format((string)"Adding selected document: {0}.", (object)current2));
+										this.WriteLog(string.Format("Adding selected document: {0}.", current2));
 										bool flag7;
 										// Only when attachments must be PDF are files with the
 										// listed extensions opened in Word and converted.
@@ -191,23 +191,23 @@ namespace IxviVex
 											// needs it.
 											if (word_Base == null)
 											{
-												this.WriteLog((string)"WordApp is null.");
+												this.WriteLog("WordApp is null.");
 												word_Base = new WordClass(current2, true, false, true);
-												this.WriteLog((string)"Opened new WordApp to convert document to PDF.");
+												this.WriteLog("Opened new WordApp to convert document to PDF.");
 											}
 											else
 											{
-												this.WriteLog((string)"Using exisiting WordApp to convert document to PDF.");
+												this.WriteLog("Using exisiting WordApp to convert document to PDF.");
 												word_Base.Open(current2, true, false, true);
-												this.WriteLog((string)"Opened file.");
+												this.WriteLog("Opened file.");
 											}
 											word_Base.setVisible(true);
-											string tempFileName = this.actContext.getTempFileName((string)".pdf");
+											string tempFileName = this.actContext.getTempFileName(".pdf");
 											// When combining, the per-file password is withheld
 											// because the combined PDF is encrypted once after
 											// merging.
 											string text4 = this.Merged2Word_CreateHistoryActivityGetMergedDocumentPath(ref word_Base, current, current2, false, historyType, true, false, tempFileName, settings.CombineDocuments ? "" : text2, "", copyTo, false);
-											this.WriteLog(string.Format((string)"Converted document to PDF: {0}.", (object)text4));
+											this.WriteLog(string.Format("Converted document to PDF: {0}.", text4));
 											if (settings.CombineDocuments)
 											{
 												list4.Add(text4);
@@ -252,7 +252,7 @@ namespace IxviVex
 									}
 									if (flag11)
 									{
-										this.WriteLog(string.Format((string)"Combining {0} document(s) into one.", (object)list4.Count));
+										this.WriteLog(string.Format("Combining {0} document(s) into one.", list4.Count));
 										int last_page_position = 1;
 										string destPDFPath;
 										string text5;
@@ -268,15 +268,15 @@ namespace IxviVex
 										}
 										text5 = destPDFPath;
 										this.MergePdfs(text5, list4);
-										this.WriteLog(string.Format((string)"Combined {0} document(s) into one.", (object)text5));
+										this.WriteLog(string.Format("Combined {0} document(s) into one.", text5));
 										// Encryption has to run after combining, so the password
 										// covers the final merged file.
 										if (!string.IsNullOrWhiteSpace(text2))
 										{
-											this.WriteLog((string)"Adding document password.");
+											this.WriteLog("Adding document password.");
 											this.EncryptPdf(text5, text2);
 
-											this.WriteLog((string)"Added document password.");
+											this.WriteLog("Added document password.");
 										}
 										list2.Add(text5);
 										// The attachment names are passed to the email so it can
@@ -316,10 +316,10 @@ namespace IxviVex
 							}
 							if (flag17)
 							{
-								this.WriteLog(string.Format((string)"QUOTES. Merging Attachment Document to Word. {0}.", (object)text6));
+								this.WriteLog(string.Format("QUOTES. Merging Attachment Document to Word. {0}.", text6));
 								if (doMerge(text6, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, current.CUSTOMENTITY, settings.DisplayHiddenProducts, ref word_Base, last_page_position_in_document))
 								{
-									this.WriteLog((string)"QUOTES Merged Attachment Document to Word.");
+									this.WriteLog("QUOTES Merged Attachment Document to Word.");
 									list2.Add(Merged2Word_CreateHistoryActivityGetMergedDocumentPath(ref word_Base, current, text6, settings.AttachDocument, historyType, settings.AttachAsPDF, settings.OpenDocument, settings.FilenameTemplate, text2, "", copyTo, true));
 								}
 							}
@@ -347,7 +347,7 @@ namespace IxviVex
 								}
 								if (flag22)
 								{
-									this.WriteLog(string.Format((string)"QUOTES. Merging HTML EmailBody Document to Word. {0}.", (object)text7));
+									this.WriteLog(string.Format("QUOTES. Merging HTML EmailBody Document to Word. {0}.", text7));
 									if (doMerge_HTML(text7, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, settings.DisplayHiddenProducts, out string text8, out List<ActClass_Outlook_EmbeddedItem> list5, last_page_position_in_document))
 									{
 										// Subject source falls back to the body template when no
@@ -357,7 +357,7 @@ namespace IxviVex
 								}
 								else
 								{
-									this.WriteLog(string.Format((string)"QUOTES. Merging Email Document to Word. {0}.", (object)text7));
+									this.WriteLog(string.Format("QUOTES. Merging Email Document to Word. {0}.", text7));
 									if (doMerge(text7, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, current.CUSTOMENTITY, settings.DisplayHiddenProducts, ref word_Base, last_page_position_in_document))
 									{
 										Act.Framework.Contacts.Contact contacter;
@@ -454,7 +454,7 @@ namespace IxviVex
 			{
 				// Any unhandled failure aborts the remaining records and is shown with its stack
 				// trace.
-				System.Windows.Forms.MessageBox.Show(ex.Message + System.Environment.NewLine + System.Environment.NewLine + ex.StackTrace, (string)"Error: Word Merge", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+				System.Windows.Forms.MessageBox.Show(ex.Message + System.Environment.NewLine + System.Environment.NewLine + ex.StackTrace, "Error: Word Merge", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
 			}
 			finally
 			{
