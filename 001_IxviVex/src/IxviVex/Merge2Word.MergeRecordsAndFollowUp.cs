@@ -45,8 +45,6 @@ namespace IxviVex
 					this.amountField = null;
 				}
 				bool documentShown = false;
-				Merge2Word merge2Word = this;
-				string format = "{0}\\r\\nMerging Records...";
 				int part_of_document;
 				// The count only feeds the log line; the loop below still enumerates the list, so
 				// a null list throws there and is reported by the outer handler.
@@ -58,7 +56,7 @@ namespace IxviVex
 				{
 					part_of_document = combinations.Count;
 				}
-				merge2Word.WriteLog(string.Format(format, part_of_document));
+				this.WriteLog(string.Format("{0}\\r\\nMerging Records...", part_of_document));
 				foreach (Merge_Records current in combinations)
 				{
 					string copyTo = this.GetCopyTo(current.CONTACT, settings);
@@ -255,7 +253,6 @@ namespace IxviVex
 										this.WriteLog(string.Format("Combining {0} document(s) into one.", list4.Count));
 										int last_page_position = 1;
 										string destPDFPath;
-										string text5;
 										// Without a filename template the combined PDF takes the
 										// name of the first file in the set, in a new temp folder.
 										if (string.IsNullOrWhiteSpace(settings.FilenameTemplate))
@@ -266,19 +263,18 @@ namespace IxviVex
 										{
 											destPDFPath = this.GenerateOutputName(current, settings.FilenameTemplate, true, settings.FilenameTemplate, out last_page_position, this.BuildAttachmentNames(list4));
 										}
-										text5 = destPDFPath;
-										this.MergePdfs(text5, list4);
-										this.WriteLog(string.Format("Combined {0} document(s) into one.", text5));
+										this.MergePdfs(destPDFPath, list4);
+										this.WriteLog(string.Format("Combined {0} document(s) into one.", destPDFPath));
 										// Encryption has to run after combining, so the password
 										// covers the final merged file.
 										if (!string.IsNullOrWhiteSpace(text2))
 										{
 											this.WriteLog("Adding document password.");
-											this.EncryptPdf(text5, text2);
+											this.EncryptPdf(destPDFPath, text2);
 
 											this.WriteLog("Added document password.");
 										}
-										list2.Add(text5);
+										list2.Add(destPDFPath);
 										// The attachment names are passed to the email so it can
 										// list what the combined PDF contains.
 										text3 = this.BuildAttachmentNames(list4);
