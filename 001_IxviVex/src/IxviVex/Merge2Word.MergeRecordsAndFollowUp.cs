@@ -20,7 +20,7 @@ namespace IxviVex
 
 			try
 			{
-				List<string> list = new List<string>();
+				List<string> documentsToOpen = new List<string>();
 				HistoryType historyType = this.actContext.Histories.get_HistoryType(settings.HistoryType);
 
 				// An unknown history type name falls back to another type, and the setting is
@@ -45,18 +45,18 @@ namespace IxviVex
 					this.amountField = null;
 				}
 				bool documentShown = false;
-				int part_of_document;
+				int recordCount;
 				// The count only feeds the log line; the loop below still enumerates the list, so
 				// a null list throws there and is reported by the outer handler.
 				if (combinations == null)
 				{
-					part_of_document = 0;
+					recordCount = 0;
 				}
 				else
 				{
-					part_of_document = combinations.Count;
+					recordCount = combinations.Count;
 				}
-				this.WriteLog(string.Format("{0}\\r\\nMerging Records...", part_of_document));
+				this.WriteLog(string.Format("{0}\\r\\nMerging Records...", recordCount));
 				foreach (Merge_Records current in combinations)
 				{
 					string copyTo = this.GetCopyTo(current.CONTACT, settings);
@@ -65,12 +65,12 @@ namespace IxviVex
 					int last_page_position_in_document = 0;
 					// The PDF flag is set when either the main output or the attachments must be
 					// PDF, so the output name gets the matching extension.
-					string text = this.GenerateOutputName(current, mergeable_document_path, settings.MergeToPDF || settings.AttachAsPDF, settings.FilenameTemplate, out last_page_position_in_document, "");
-					this.WriteLog(string.Format("\r\nTemplate Mergeable Document: {0}.", text));
+					string outputName = this.GenerateOutputName(current, mergeable_document_path, settings.MergeToPDF || settings.AttachAsPDF, settings.FilenameTemplate, out last_page_position_in_document, "");
+					this.WriteLog(string.Format("\r\nTemplate Mergeable Document: {0}.", outputName));
 
 					// The password template is merged per record, so each record can get its own
 					// document password; blank means no protection.
-					string text2 = string.IsNullOrWhiteSpace(settings.DocumentPassword) ? "" : this.MergeTemplateText(settings.DocumentPassword, "", current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, null, "");
+					string documentPassword = string.IsNullOrWhiteSpace(settings.DocumentPassword) ? "" : this.MergeTemplateText(settings.DocumentPassword, "", current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, null, "");
 
 					bool mergeToDocument = settings.MergeToDocument;
 
@@ -86,9 +86,9 @@ namespace IxviVex
 								this.WriteLog(string.Format("Merged: {0}.", mergeable_document_path));
 								// Merged documents are collected so they can be opened together
 								// after the loop, once Word has been closed.
-								string merged_document_path = this.Merged2Word_CreateHistoryActivityGetMergedDocumentPath(ref word_Base, current, mergeable_document_path, settings.AttachDocument, historyType, settings.MergeToPDF, settings.OpenDocument, settings.FilenameTemplate, text2, "", copyTo, true);
+								string merged_document_path = this.Merged2Word_CreateHistoryActivityGetMergedDocumentPath(ref word_Base, current, mergeable_document_path, settings.AttachDocument, historyType, settings.MergeToPDF, settings.OpenDocument, settings.FilenameTemplate, documentPassword, "", copyTo, true);
 
-								list.Add(merged_document_path);
+								documentsToOpen.Add(merged_document_path);
 								this.WriteLog(string.Format("QUOTES. Merged Document Path. {0}.", merged_document_path));
 							}
 							else
@@ -115,12 +115,12 @@ namespace IxviVex
 						}
 						if (flag5)
 						{
-							List<string> list2 = new List<string>();
-							string text3 = "";
+							List<string> attachments = new List<string>();
+							string combinedAttachmentNames = "";
 							bool attachSelectedDocuments = settings.AttachSelectedDocuments;
 							if (attachSelectedDocuments)
 							{
-								List<string> list3;
+								List<string> documentsToAttach;
 								List<string> selectedDocuments = this.actContext.UserInterface.GetSelectedDocuments(new List<string>
 								{
 									StringDecoder.Strings.FJXR3KWvpK(100704),
@@ -128,21 +128,21 @@ namespace IxviVex
 									StringDecoder.Strings.FJXR3KWvpK(100730),
 									StringDecoder.Strings.FJXR3KWvpK(100742),
 									StringDecoder.Strings.FJXR3KWvpK(100756)
-								}, out list3);
-								if (selectedDocuments.Count > 0 || list3.Count > 0)
+								}, out documentsToAttach);
+								if (selectedDocuments.Count > 0 || documentsToAttach.Count > 0)
 								{
 									this.WriteLog(string.Format("Collected {0} document(s) from selected entities.", selectedDocuments.Count));
 									// Ordering is only needed for two or more files; cancelling
 									// the order dialog abandons the whole merge run, not just this
 									// record.
-									if (list3.Count > 1)
+									if (documentsToAttach.Count > 1)
 									{
-										this.WriteLog(string.Format("Collected {0} documents for ordering.", list3.Count));
+										this.WriteLog(string.Format("Collected {0} documents for ordering.", documentsToAttach.Count));
 
-										FileOrder fileOrder = new FileOrder(list3);
+										FileOrder fileOrder = new FileOrder(documentsToAttach);
 										if (fileOrder.ShowDialog() == DialogResult.OK)
 										{
-											list3 = fileOrder.ordered_files;
+											documentsToAttach = fileOrder.ordered_files;
 										}
 										else
 										{
@@ -153,25 +153,25 @@ namespace IxviVex
 									ProgressForm progressForm = new ProgressForm(StringDecoder.Strings.FJXR3KWvpK(100960), "", selectedDocuments.Count);
 									progressForm.Show();
 									progressForm.Refresh();
-									List<string> list4 = new List<string>();
+									List<string> pdfsToCombine = new List<string>();
 									if (selectedDocuments.Count > 0)
 									{
 										// Documents taken from the selected entities are attached
 										// as they are, without conversion or combining.
-										list2.AddRange(selectedDocuments);
+										attachments.AddRange(selectedDocuments);
 									}
-									foreach (string current2 in list3)
+									foreach (string documentPath in documentsToAttach)
 									{
-										progressForm.stepprogresbar(current2);
-										this.WriteLog(string.Format("Adding selected document: {0}.", current2));
+										progressForm.stepprogresbar(documentPath);
+										this.WriteLog(string.Format("Adding selected document: {0}.", documentPath));
 										bool flag7;
 										// Only when attachments must be PDF are files with the
 										// listed extensions opened in Word and converted.
 										if (settings.AttachAsPDF)
 										{
-											if (!current2.EndsWith(StringDecoder.Strings.FJXR3KWvpK(101084), StringComparison.CurrentCultureIgnoreCase) && !current2.EndsWith(StringDecoder.Strings.FJXR3KWvpK(101096), StringComparison.CurrentCultureIgnoreCase) && !current2.EndsWith(StringDecoder.Strings.FJXR3KWvpK(101108), StringComparison.CurrentCultureIgnoreCase))
+											if (!documentPath.EndsWith(StringDecoder.Strings.FJXR3KWvpK(101084), StringComparison.CurrentCultureIgnoreCase) && !documentPath.EndsWith(StringDecoder.Strings.FJXR3KWvpK(101096), StringComparison.CurrentCultureIgnoreCase) && !documentPath.EndsWith(StringDecoder.Strings.FJXR3KWvpK(101108), StringComparison.CurrentCultureIgnoreCase))
 											{
-												flag7 = current2.EndsWith(StringDecoder.Strings.FJXR3KWvpK(101122), StringComparison.CurrentCultureIgnoreCase);
+												flag7 = documentPath.EndsWith(StringDecoder.Strings.FJXR3KWvpK(101122), StringComparison.CurrentCultureIgnoreCase);
 											}
 											else
 											{
@@ -190,13 +190,13 @@ namespace IxviVex
 											if (word_Base == null)
 											{
 												this.WriteLog("WordApp is null.");
-												word_Base = new WordClass(current2, true, false, true);
+												word_Base = new WordClass(documentPath, true, false, true);
 												this.WriteLog("Opened new WordApp to convert document to PDF.");
 											}
 											else
 											{
 												this.WriteLog("Using exisiting WordApp to convert document to PDF.");
-												word_Base.Open(current2, true, false, true);
+												word_Base.Open(documentPath, true, false, true);
 												this.WriteLog("Opened file.");
 											}
 											word_Base.setVisible(true);
@@ -204,15 +204,15 @@ namespace IxviVex
 											// When combining, the per-file password is withheld
 											// because the combined PDF is encrypted once after
 											// merging.
-											string text4 = this.Merged2Word_CreateHistoryActivityGetMergedDocumentPath(ref word_Base, current, current2, false, historyType, true, false, tempFileName, settings.CombineDocuments ? "" : text2, "", copyTo, false);
-											this.WriteLog(string.Format("Converted document to PDF: {0}.", text4));
+											string convertedPdfPath = this.Merged2Word_CreateHistoryActivityGetMergedDocumentPath(ref word_Base, current, documentPath, false, historyType, true, false, tempFileName, settings.CombineDocuments ? "" : documentPassword, "", copyTo, false);
+											this.WriteLog(string.Format("Converted document to PDF: {0}.", convertedPdfPath));
 											if (settings.CombineDocuments)
 											{
-												list4.Add(text4);
+												pdfsToCombine.Add(convertedPdfPath);
 											}
 											else
 											{
-												list2.Add(text4);
+												attachments.Add(convertedPdfPath);
 											}
 										}
 										else
@@ -223,7 +223,7 @@ namespace IxviVex
 											// attached separately.
 											if (settings.CombineDocuments)
 											{
-												flag9 = current2.EndsWith(StringDecoder.Strings.FJXR3KWvpK(101384), StringComparison.CurrentCultureIgnoreCase);
+												flag9 = documentPath.EndsWith(StringDecoder.Strings.FJXR3KWvpK(101384), StringComparison.CurrentCultureIgnoreCase);
 											}
 											else
 											{
@@ -231,18 +231,18 @@ namespace IxviVex
 											}
 											if (flag9)
 											{
-												list4.Add(current2);
+												pdfsToCombine.Add(documentPath);
 											}
 											else
 											{
-												list2.Add(current2);
+												attachments.Add(documentPath);
 											}
 										}
 									}
 									bool flag11;
 									if (settings.CombineDocuments)
 									{
-										flag11 = (list4.Count > 0);
+										flag11 = (pdfsToCombine.Count > 0);
 									}
 									else
 									{
@@ -250,34 +250,34 @@ namespace IxviVex
 									}
 									if (flag11)
 									{
-										this.WriteLog(string.Format("Combining {0} document(s) into one.", list4.Count));
+										this.WriteLog(string.Format("Combining {0} document(s) into one.", pdfsToCombine.Count));
 										int last_page_position = 1;
 										string destPDFPath;
 										// Without a filename template the combined PDF takes the
 										// name of the first file in the set, in a new temp folder.
 										if (string.IsNullOrWhiteSpace(settings.FilenameTemplate))
 										{
-											destPDFPath = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName, Path.GetFileName(list4[0]));
+											destPDFPath = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName, Path.GetFileName(pdfsToCombine[0]));
 										}
 										else
 										{
-											destPDFPath = this.GenerateOutputName(current, settings.FilenameTemplate, true, settings.FilenameTemplate, out last_page_position, this.BuildAttachmentNames(list4));
+											destPDFPath = this.GenerateOutputName(current, settings.FilenameTemplate, true, settings.FilenameTemplate, out last_page_position, this.BuildAttachmentNames(pdfsToCombine));
 										}
-										this.MergePdfs(destPDFPath, list4);
+										this.MergePdfs(destPDFPath, pdfsToCombine);
 										this.WriteLog(string.Format("Combined {0} document(s) into one.", destPDFPath));
 										// Encryption has to run after combining, so the password
 										// covers the final merged file.
-										if (!string.IsNullOrWhiteSpace(text2))
+										if (!string.IsNullOrWhiteSpace(documentPassword))
 										{
 											this.WriteLog("Adding document password.");
-											this.EncryptPdf(destPDFPath, text2);
+											this.EncryptPdf(destPDFPath, documentPassword);
 
 											this.WriteLog("Added document password.");
 										}
-										list2.Add(destPDFPath);
+										attachments.Add(destPDFPath);
 										// The attachment names are passed to the email so it can
 										// list what the combined PDF contains.
-										text3 = this.BuildAttachmentNames(list4);
+										combinedAttachmentNames = this.BuildAttachmentNames(pdfsToCombine);
 									}
 									progressForm.Close();
 								}
@@ -295,16 +295,16 @@ namespace IxviVex
 							{
 								// Additional attachments from the settings are added for every
 								// record, after the selected documents.
-								list2.AddRange(settings.AdditionalAttachments);
+								attachments.AddRange(settings.AdditionalAttachments);
 							}
-							string text6 = string.IsNullOrEmpty(settings.EmailAttachmentTemplate) ? "" : this.MergeFilePathText(settings.EmailAttachmentTemplate, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, null);
-							string text7 = string.IsNullOrEmpty(settings.EmailBodyTemplate) ? "" : this.MergeFilePathText(settings.EmailBodyTemplate, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, null);
+							string attachmentTemplatePath = string.IsNullOrEmpty(settings.EmailAttachmentTemplate) ? "" : this.MergeFilePathText(settings.EmailAttachmentTemplate, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, null);
+							string bodyTemplatePath = string.IsNullOrEmpty(settings.EmailBodyTemplate) ? "" : this.MergeFilePathText(settings.EmailBodyTemplate, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, null);
 							bool flag17;
-							if (!string.IsNullOrWhiteSpace(text6))
+							if (!string.IsNullOrWhiteSpace(attachmentTemplatePath))
 							{
 								// Attachment and body templates are used only if the merged path
 								// exists on disk; otherwise those steps are skipped silently.
-								flag17 = File.Exists(text6);
+								flag17 = File.Exists(attachmentTemplatePath);
 							}
 							else
 							{
@@ -312,17 +312,17 @@ namespace IxviVex
 							}
 							if (flag17)
 							{
-								this.WriteLog(string.Format("QUOTES. Merging Attachment Document to Word. {0}.", text6));
-								if (doMerge(text6, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, current.CUSTOMENTITY, settings.DisplayHiddenProducts, ref word_Base, last_page_position_in_document))
+								this.WriteLog(string.Format("QUOTES. Merging Attachment Document to Word. {0}.", attachmentTemplatePath));
+								if (doMerge(attachmentTemplatePath, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, current.CUSTOMENTITY, settings.DisplayHiddenProducts, ref word_Base, last_page_position_in_document))
 								{
 									this.WriteLog("QUOTES Merged Attachment Document to Word.");
-									list2.Add(Merged2Word_CreateHistoryActivityGetMergedDocumentPath(ref word_Base, current, text6, settings.AttachDocument, historyType, settings.AttachAsPDF, settings.OpenDocument, settings.FilenameTemplate, text2, "", copyTo, true));
+									attachments.Add(Merged2Word_CreateHistoryActivityGetMergedDocumentPath(ref word_Base, current, attachmentTemplatePath, settings.AttachDocument, historyType, settings.AttachAsPDF, settings.OpenDocument, settings.FilenameTemplate, documentPassword, "", copyTo, true));
 								}
 							}
 							bool flag20;
-							if (!string.IsNullOrWhiteSpace(text7))
+							if (!string.IsNullOrWhiteSpace(bodyTemplatePath))
 							{
-								flag20 = File.Exists(text7);
+								flag20 = File.Exists(bodyTemplatePath);
 							}
 							else
 							{
@@ -343,18 +343,18 @@ namespace IxviVex
 								}
 								if (flag22)
 								{
-									this.WriteLog(string.Format("QUOTES. Merging HTML EmailBody Document to Word. {0}.", text7));
-									if (doMerge_HTML(text7, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, settings.DisplayHiddenProducts, out string text8, out List<ActClass_Outlook_EmbeddedItem> list5, last_page_position_in_document))
+									this.WriteLog(string.Format("QUOTES. Merging HTML EmailBody Document to Word. {0}.", bodyTemplatePath));
+									if (doMerge_HTML(bodyTemplatePath, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, settings.DisplayHiddenProducts, out string htmlBody, out List<ActClass_Outlook_EmbeddedItem> embeddedItems, last_page_position_in_document))
 									{
 										// Subject source falls back to the body template when no
 										// attachment template is set.
-										this.MergeAndSendEmail(settings.EmailSubject, string.IsNullOrEmpty(text6) ? text7 : text6, text8, list2, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, ref word_Base, null, null, settings.ToEmailFieldDescriptors.ToArray(), settings.CCEmailFieldDescriptors.ToArray(), settings.Email_IncludeBCC ? settings.Email_BCC : "", settings.SendImmediately, list5, text3);
+										this.MergeAndSendEmail(settings.EmailSubject, string.IsNullOrEmpty(attachmentTemplatePath) ? bodyTemplatePath : attachmentTemplatePath, htmlBody, attachments, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, ref word_Base, null, null, settings.ToEmailFieldDescriptors.ToArray(), settings.CCEmailFieldDescriptors.ToArray(), settings.Email_IncludeBCC ? settings.Email_BCC : "", settings.SendImmediately, embeddedItems, combinedAttachmentNames);
 									}
 								}
 								else
 								{
-									this.WriteLog(string.Format("QUOTES. Merging Email Document to Word. {0}.", text7));
-									if (doMerge(text7, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, current.CUSTOMENTITY, settings.DisplayHiddenProducts, ref word_Base, last_page_position_in_document))
+									this.WriteLog(string.Format("QUOTES. Merging Email Document to Word. {0}.", bodyTemplatePath));
+									if (doMerge(bodyTemplatePath, contact, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, current.CUSTOMENTITY, settings.DisplayHiddenProducts, ref word_Base, last_page_position_in_document))
 									{
 										Act.Framework.Contacts.Contact contacter;
 										if (current.CUSTOMENTITY == null)
@@ -368,7 +368,7 @@ namespace IxviVex
 											contacter = this.actContext.Users.getUser(current.CUSTOMENTITY.RecordManagerID).Contact;
 										}
 
-										this.MergeAndSendWithDocument(settings.EmailSubject, string.IsNullOrEmpty(text6) ? text7 : text6, list2, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, ref word_Base, null, null, settings.ToEmailFieldDescriptors.ToArray(), settings.CCEmailFieldDescriptors.ToArray(), settings.Email_IncludeBCC ? settings.Email_BCC : "", settings.SendImmediately, text3, contacter);
+										this.MergeAndSendWithDocument(settings.EmailSubject, string.IsNullOrEmpty(attachmentTemplatePath) ? bodyTemplatePath : attachmentTemplatePath, attachments, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, ref word_Base, null, null, settings.ToEmailFieldDescriptors.ToArray(), settings.CCEmailFieldDescriptors.ToArray(), settings.Email_IncludeBCC ? settings.Email_BCC : "", settings.SendImmediately, combinedAttachmentNames, contacter);
 									}
 								}
 							}
@@ -384,7 +384,7 @@ namespace IxviVex
 									contacter = this.actContext.Users.getUser(current.CUSTOMENTITY.RecordManagerID).Contact;
 								}
 
-								this.MergeAndSendWithDocument(settings.EmailSubject, string.IsNullOrEmpty(text6) ? text7 : text6, list2, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, ref word_Base, null, null, settings.ToEmailFieldDescriptors.ToArray(), settings.CCEmailFieldDescriptors.ToArray(), settings.Email_IncludeBCC ? settings.Email_BCC : "", settings.SendImmediately, text3, contacter);
+								this.MergeAndSendWithDocument(settings.EmailSubject, string.IsNullOrEmpty(attachmentTemplatePath) ? bodyTemplatePath : attachmentTemplatePath, attachments, current.CONTACT, current.COMPANY, current.GROUP, current.OPPORTUNITY, ref word_Base, null, null, settings.ToEmailFieldDescriptors.ToArray(), settings.CCEmailFieldDescriptors.ToArray(), settings.Email_IncludeBCC ? settings.Email_BCC : "", settings.SendImmediately, combinedAttachmentNames, contacter);
 							}
 						}
 					}
@@ -431,13 +431,13 @@ namespace IxviVex
 				}
 				if (flag26 && openDocument)
 				{
-					IEnumerator<string> enumerator5 = list.GetEnumerator();
+					IEnumerator<string> enumerator5 = documentsToOpen.GetEnumerator();
 					try
 					{
 						while (enumerator5.MoveNext())
 						{
-							string current3 = enumerator5.Current;
-							ActClass2.open_File_WithDefaultApplication(current3);
+							string documentToOpen = enumerator5.Current;
+							ActClass2.open_File_WithDefaultApplication(documentToOpen);
 						}
 					}
 					finally
