@@ -28,8 +28,7 @@ namespace IxviVex
                 var offset = 0;
                 while (true)
                 {
-                    var num2 = offset;
-                    var num3 = fileStream.Read(result, num2, num - num2);
+                    var num3 = fileStream.Read(result, offset, num - offset);
                     if (num3 <= 0)
                     {
                         break;
@@ -73,22 +72,11 @@ namespace IxviVex
             var @string = Encoding.UTF8.GetString(bytes2);
             var htmlParser = new AngleSharp.Html.Parser.HtmlParser();
             AngleSharp.Html.Dom.IHtmlDocument htmlDocument = htmlParser.ParseDocument(@string);
-            var list = (List<OpportunityProduct>)null;
-            var list2 = (List<OpportunityProduct>)null;
+            List<OpportunityProduct> list;
+            List<OpportunityProduct> list2;
             decimal num;
             Dictionary<string, List<OpportunityProduct>> products;
             CollectProducts(copportunity, displayhiddenproducts, out num, out list, out list2, out products);
-            OpportunityProduct opportunityProduct;
-            if (list == null || list.Count <= 0)
-            {
-                opportunityProduct = null;
-            }
-            else
-            {
-                var list3 = list;
-                opportunityProduct = list3[0];
-            }
-            var cSupplierOrderProduct = opportunityProduct;
             var text = "";
             // Only tables whose markup contains the literal "[[+product_name]]" are expanded, and
             // the match is case-sensitive. Every other table is left to DecodeHtmlEntities as
@@ -153,7 +141,6 @@ namespace IxviVex
                                                 // that name.
                                                 var num9 = textContent.StartsWith("[[+") ? 3 : 1;
                                                 var text2 = RemoveAngleBracketed(textContent.Substring(num9, num4 - num9));
-                                                var text3 = textContent.Substring(num4 + 1);
                                                 // A "LOOP:" cell marks a header row. The rest of its
                                                 // row is skipped, and data rows then start one row
                                                 // later.
@@ -289,10 +276,10 @@ namespace IxviVex
                                                                         var ihtmlTableCellElement = enumerator8.Current;
                                                                         if (num7 < list4.Count)
                                                                         {
-                                                                            var text4 = string.Empty;
+                                                                            string text4;
                                                                             if (TryGetMergeFieldValue(list4[num7], cmyrecord, ccontact, ccompany, cgroup, copportunity, list5[num6], num5, out text4, version_number, key))
                                                                             {
-                                                                                ((AngleSharp.Dom.IElement)ihtmlTableCellElement).InnerHtml = ((AngleSharp.Dom.IElement)ihtmlTableCellElement).InnerHtml.Replace("<SPAN>", text4);
+                                                                                ihtmlTableCellElement.InnerHtml = ihtmlTableCellElement.InnerHtml.Replace("<SPAN>", text4);
                                                                             }
                                                                         }
                                                                         num7++;
@@ -317,7 +304,7 @@ namespace IxviVex
                                                             enumerator7.Dispose();
                                                         }
                                                     }
-                                                    var text5 = DecodeHtmlEntities(((AngleSharp.Dom.IElement)htmlTableElement).OuterHtml, cmyrecord, ccontact, ccompany, cgroup, copportunity, version_number, num5, key);
+                                                    var text5 = DecodeHtmlEntities(htmlTableElement.OuterHtml, cmyrecord, ccontact, ccompany, cgroup, copportunity, version_number, num5, key);
                                                     // Each section's finished table is collected into
                                                     // text with a blank line after it. The original
                                                     // table is swapped for a "<DIV/>" marker, and that
@@ -339,7 +326,7 @@ namespace IxviVex
                                     {
                                         enumerator4.Dispose();
                                     }
-                                    ((AngleSharp.Dom.IElement)current).OuterHtml = "<DIV/>";
+                                    current.OuterHtml = "<DIV/>";
                                 }
                                 // Grouped processing consumes the whole table, so the row loop
                                 // stops here. If there are no groups, the table is left in place
@@ -383,10 +370,10 @@ namespace IxviVex
                                                         var ihtmlTableCellElement2 = enumerator10.Current;
                                                         if (num8 < list4.Count)
                                                         {
-                                                            var text6 = string.Empty;
+                                                            string text6;
                                                             if (TryGetMergeFieldValue(list4[num8], cmyrecord, ccontact, ccompany, cgroup, copportunity, list6[num3 - num2], num, out text6, version_number, ""))
                                                             {
-                                                                ((AngleSharp.Dom.IElement)ihtmlTableCellElement2).InnerHtml = ((AngleSharp.Dom.IElement)ihtmlTableCellElement2).InnerHtml.Replace("<P>", text6);
+                                                                ihtmlTableCellElement2.InnerHtml = ihtmlTableCellElement2.InnerHtml.Replace("<P>", text6);
                                                             }
                                                         }
                                                         num8++;
@@ -455,8 +442,7 @@ namespace IxviVex
 
         private string Identity(string value, string unused)
         {
-            var result = value;
-            return result;
+            return value;
         }
 
         private string DecodeHtmlEntities(string html, Contact myRecord, Contact contact, Company company, Group group,
@@ -467,13 +453,12 @@ namespace IxviVex
             var text2 = string.Empty;
             var flag = false;
             var flag2 = false;
-            var text3 = html;
             // This is a single-pass state machine. flag means an entity such as "&lt;" is being
             // collected in text. flag2 means that text after "&lt;" is being gathered in text2 as
             // a merge-field name until "&gt;" closes it.
-            for (var i = 0; i < text3.Length; i++)
+            for (var i = 0; i < html.Length; i++)
             {
-                var c = text3[i];
+                var c = html[i];
                 if (!flag && c == '&')
                 {
                     // When a new '&' starts before the pending entity has been resolved, the
@@ -536,8 +521,7 @@ namespace IxviVex
                     stringBuilder.Append(c);
                 }
             }
-            var result2 = stringBuilder.ToString();
-            return result2;
+            return stringBuilder.ToString();
         }
 
         private string FormatAmount(decimal amount, bool emptyIfBlank = false, string suffix = "")
@@ -581,7 +565,7 @@ namespace IxviVex
                     var flag = cmergetemplate.EndsWith(".docx");
                     var fileInfo = new FileInfo(cmergetemplate);
                     cmergetemplate = fileInfo.Name.Substring(0, fileInfo.Name.Length - fileInfo.Extension.Length);
-                    var ccomplete_mailMerge = false;
+                    bool ccomplete_mailMerge;
                     text = BuildOutputPath(cmergerecords, cmergetemplate, !csave_folder ? (flag ? ".docx" : ".doc") : ".pdf", outputFolder, out ccomplete_mailMerge, out ncount, nameSuffix);
                 }
             }
