@@ -23,17 +23,17 @@ namespace IxviVex
                 // The whole file is read into a single array sized from the stream length, so
                 // files over int.MaxValue bytes cannot be read. Read returns 0 at end of file,
                 // which ends the loop once every byte has been filled in.
-                var num = (int)fileStream.Length;
-                result = new byte[num];
+                var length = (int)fileStream.Length;
+                result = new byte[length];
                 var offset = 0;
                 while (true)
                 {
-                    var num3 = fileStream.Read(result, offset, num - offset);
-                    if (num3 <= 0)
+                    var bytesRead = fileStream.Read(result, offset, length - offset);
+                    if (bytesRead <= 0)
                     {
                         break;
                     }
-                    offset += num3;
+                    offset += bytesRead;
                 }
             }
             finally
@@ -65,19 +65,19 @@ namespace IxviVex
             progressForm.Show();
             progressForm.Refresh();
             progressForm.stepprogresbar("Loading Word Template");
-            var encoding = Encoding.GetEncoding(1252);
-            var utf = Encoding.UTF8;
+            var windows1252 = Encoding.GetEncoding(1252);
+            var utf8 = Encoding.UTF8;
             var bytes = ReadFileBytes(templatefilename);
-            var bytes2 = Encoding.Convert(encoding, utf, bytes);
-            var @string = Encoding.UTF8.GetString(bytes2);
+            var utf8Bytes = Encoding.Convert(windows1252, utf8, bytes);
+            var templateText = Encoding.UTF8.GetString(utf8Bytes);
             var htmlParser = new AngleSharp.Html.Parser.HtmlParser();
-            AngleSharp.Html.Dom.IHtmlDocument htmlDocument = htmlParser.ParseDocument(@string);
-            List<OpportunityProduct> list;
-            List<OpportunityProduct> list2;
-            decimal num;
+            AngleSharp.Html.Dom.IHtmlDocument htmlDocument = htmlParser.ParseDocument(templateText);
+            List<OpportunityProduct> oppProdListUnGrp;
+            List<OpportunityProduct> oppProdListGrp;
+            decimal totalcost;
             Dictionary<string, List<OpportunityProduct>> products;
-            CollectProducts(copportunity, displayhiddenproducts, out num, out list, out list2, out products);
-            var text = "";
+            CollectProducts(copportunity, displayhiddenproducts, out totalcost, out oppProdListUnGrp, out oppProdListGrp, out products);
+            var groupedSections = "";
             // Only tables whose markup contains the literal "[[+product_name]]" are expanded, and
             // the match is case-sensitive. Every other table is left to DecodeHtmlEntities as
             // ordinary text.
@@ -86,52 +86,52 @@ namespace IxviVex
             {
                 while (enumerator.MoveNext())
                 {
-                    var current = (AngleSharp.Html.Dom.IHtmlTableElement)enumerator.Current;
+                    var table = (AngleSharp.Html.Dom.IHtmlTableElement)enumerator.Current;
                     // Each product table widens the progress bar by one step per product in each
                     // list, or one step for a missing list, so the bar does not overflow while
                     // rows are being filled.
                     progressForm.progressbar.Maximum = progressForm.progressbar.Maximum
-                        + (list != null ? list.Count : 1) + (list2 != null ? list2.Count : 1);
+                        + (oppProdListUnGrp != null ? oppProdListUnGrp.Count : 1) + (oppProdListGrp != null ? oppProdListGrp.Count : 1);
                     progressForm.stepprogresbar("Creating");
-                    // num2 is the index of the first data row. It is 1 by default and becomes 2
-                    // when a "LOOP:" row precedes the field row. num3 tracks the index of the row
+                    // firstDataRow is the index of the first data row. It is 1 by default and becomes 2
+                    // when a "LOOP:" row precedes the field row. rowIndex tracks the index of the row
                     // currently being read.
-                    var num2 = 1;
-                    var num3 = 0;
-                    var flag = false;
-                    var flag2 = false;
-                    var flag3 = false;
-                    var flag4 = false;
-                    var flag5 = false;
-                    var list4 = new List<string>();
-                    var enumerator2 = current.Rows.GetEnumerator();
+                    var firstDataRow = 1;
+                    var rowIndex = 0;
+                    var hasSerialNumberField = false;
+                    var hasDetailsField = false;
+                    var groupedByCondition = false;
+                    var hasLoopRow = false;
+                    var skipLoopRow = false;
+                    var fieldNames = new List<string>();
+                    var enumerator2 = table.Rows.GetEnumerator();
                     try
                     {
                         while (enumerator2.MoveNext())
                         {
-                            var current2 = enumerator2.Current;
-                            var enumerator3 = current2.Cells.GetEnumerator();
+                            var row = enumerator2.Current;
+                            var enumerator3 = row.Cells.GetEnumerator();
                             try
                             {
                                 while (enumerator3.MoveNext())
                                 {
-                                    var current3 = enumerator3.Current;
-                                    var textContent = current3.TextContent;
+                                    var cell = enumerator3.Current;
+                                    var textContent = cell.TextContent;
                                     if (!string.IsNullOrWhiteSpace(textContent))
                                     {
                                         textContent = textContent.Trim();
-                                        // Once any cell contains "[if =", flag3 stays set for the
-                                        // rest of the table, so every later non-blank cell is
+                                        // Once any cell contains "[if =", groupedByCondition stays set
+                                        // for the rest of the table, so every later non-blank cell is
                                         // treated as a field cell and the table goes through the
                                         // grouped-section path.
                                         if (!string.IsNullOrWhiteSpace(textContent) && textContent.Contains("[if ="))
                                         {
-                                            flag3 = true;
+                                            groupedByCondition = true;
                                         }
-                                        if (textContent.ToUpper().StartsWith("[[+") || (textContent.StartsWith("[if <>") && textContent.Contains("]]")) || textContent.StartsWith("[if exists") || textContent.StartsWith("[if <> null") || flag3)
+                                        if (textContent.ToUpper().StartsWith("[[+") || (textContent.StartsWith("[if <>") && textContent.Contains("]]")) || textContent.StartsWith("[if exists") || textContent.StartsWith("[if <> null") || groupedByCondition)
                                         {
-                                            var num4 = textContent.IndexOf("]]");
-                                            if (num4 > -1)
+                                            var closeIndex = textContent.IndexOf("]]");
+                                            if (closeIndex > -1)
                                             {
                                                 // The field name is the text between the opening
                                                 // "[[+" (or the first character otherwise) and the
@@ -139,40 +139,40 @@ namespace IxviVex
                                                 // For "[[+product_name]]" this is "product_name".
                                                 // The replace below then formats "[[+{0}]]" around
                                                 // that name.
-                                                var num9 = textContent.StartsWith("[[+") ? 3 : 1;
-                                                var text2 = RemoveAngleBracketed(textContent.Substring(num9, num4 - num9));
+                                                var nameStart = textContent.StartsWith("[[+") ? 3 : 1;
+                                                var fieldName = RemoveAngleBracketed(textContent.Substring(nameStart, closeIndex - nameStart));
                                                 // A "LOOP:" cell marks a header row. The rest of its
                                                 // row is skipped, and data rows then start one row
                                                 // later.
-                                                if (!string.IsNullOrWhiteSpace(text2) && text2.Contains("LOOP:"))
+                                                if (!string.IsNullOrWhiteSpace(fieldName) && fieldName.Contains("LOOP:"))
                                                 {
-                                                    flag4 = true;
-                                                    flag5 = true;
-                                                    num2 = 2;
+                                                    hasLoopRow = true;
+                                                    skipLoopRow = true;
+                                                    firstDataRow = 2;
                                                     break;
                                                 }
-                                                if (!string.IsNullOrWhiteSpace(text2))
+                                                if (!string.IsNullOrWhiteSpace(fieldName))
                                                 {
-                                                    text2 = text2.Replace("IF EXISTS", "");
-                                                    // The field names in list4 are collected in cell
+                                                    fieldName = fieldName.Replace("IF EXISTS", "");
+                                                    // The field names in fieldNames are collected in cell
                                                     // order across every row scanned. Later, the Nth
                                                     // cell of a data row is filled from the Nth name, so
                                                     // the column order of the template has to match.
-                                                    list4.Add(text2);
+                                                    fieldNames.Add(fieldName);
                                                 }
-                                                var replace = current3.InnerHtml.Replace("<!--", "").Replace(string.Format("[[+{0}]]", text2), "");
-                                                current3.InnerHtml = replace;
+                                                var replace = cell.InnerHtml.Replace("<!--", "").Replace(string.Format("[[+{0}]]", fieldName), "");
+                                                cell.InnerHtml = replace;
                                                 if (textContent.ToUpper().StartsWith("[[+PRODUCT_SERIALNUMBER]]"))
                                                 {
-                                                    flag = true;
+                                                    hasSerialNumberField = true;
                                                 }
                                                 else if (textContent.ToUpper().StartsWith("[[+PRODUCT_DETAILS]]") || textContent.ToUpper().StartsWith("[[+PRODUCT_EXPANDED_DETAILS]]"))
                                                 {
-                                                    flag2 = true;
+                                                    hasDetailsField = true;
                                                 }
                                                 else if (textContent.ToUpper().Contains("[[+PRODUCT_DETAILS]]"))
                                                 {
-                                                    flag3 = true;
+                                                    groupedByCondition = true;
                                                 }
                                             }
                                         }
@@ -188,12 +188,12 @@ namespace IxviVex
                             }
                             // The row that held the "LOOP:" marker is skipped without being
                             // counted as the field row.
-                            if (flag5)
+                            if (skipLoopRow)
                             {
-                                flag5 = false;
+                                skipLoopRow = false;
                                 continue;
                             }
-                            else if (flag3)
+                            else if (groupedByCondition)
                             {
                                 if (products != null && products.Count > 0)
                                 {
@@ -201,88 +201,88 @@ namespace IxviVex
                                     // group. Each section therefore starts from the unfilled
                                     // template instead of the rows already inserted for the
                                     // previous group.
-                                    var outerHtml = current.OuterHtml;
-                                    var num10 = num3;
+                                    var outerHtml = table.OuterHtml;
+                                    var savedRowIndex = rowIndex;
                                     var enumerator4 = products.Keys.GetEnumerator();
                                     try
                                     {
                                         while (enumerator4.MoveNext())
                                         {
-                                            var key = enumerator4.Current;
-                                            var htmlParser2 = new AngleSharp.Html.Parser.HtmlParser();
-                                            var htmlDocument2 = htmlParser2.ParseDocument(outerHtml);
-                                            if (flag4)
+                                            var groupKey = enumerator4.Current;
+                                            var sectionParser = new AngleSharp.Html.Parser.HtmlParser();
+                                            var sectionDocument = sectionParser.ParseDocument(outerHtml);
+                                            if (hasLoopRow)
                                             {
-                                                num3 = 2;
+                                                rowIndex = 2;
                                             }
                                             else
                                             {
-                                                num3 = num10;
+                                                rowIndex = savedRowIndex;
                                             }
-                                            // num5 is that group's subtotal, the sum of Total over
+                                            // groupSubtotal is that group's subtotal, the sum of Total over
                                             // its products. It is passed in as the total, so
                                             // totals inside a section reflect the group and not
                                             // the whole opportunity.
-                                            var num5 = 0m;
-                                            var enumerator5 = products[key].GetEnumerator();
+                                            var groupSubtotal = 0m;
+                                            var enumerator5 = products[groupKey].GetEnumerator();
                                             try
                                             {
                                                 while (enumerator5.MoveNext())
                                                 {
                                                     var cOrderProduct = (IOpportunityProduct)enumerator5.Current;
-                                                    num5 += cOrderProduct.Total;
+                                                    groupSubtotal += cOrderProduct.Total;
                                                 }
                                             }
                                             finally
                                             {
                                                 enumerator5.Dispose();
                                             }
-                                            var enumerator6 = htmlDocument2.All.Where(_element => _element.TagName == "TABLE" && _element.InnerHtml.Contains("[[+product_name]]")).GetEnumerator();
+                                            var enumerator6 = sectionDocument.All.Where(_element => _element.TagName == "TABLE" && _element.InnerHtml.Contains("[[+product_name]]")).GetEnumerator();
                                             try
                                             {
                                                 while (enumerator6.MoveNext())
                                                 {
                                                     var htmlTableElement = (AngleSharp.Html.Dom.IHtmlTableElement)enumerator6.Current;
-                                                    var list5 = products[key];
-                                                    // The template row at num3 is cloned so that the
-                                                    // section has one row per product. When num2 is 2,
+                                                    var groupProducts = products[groupKey];
+                                                    // The template row at rowIndex is cloned so that the
+                                                    // section has one row per product. When firstDataRow is 2,
                                                     // one fewer clone is inserted, because the existing
                                                     // rows already account for one product.
-                                                    var innerHtml = htmlTableElement.Rows[num3].InnerHtml;
-                                                    for (var i = num2; i < list5.Count; i++)
+                                                    var innerHtml = htmlTableElement.Rows[rowIndex].InnerHtml;
+                                                    for (var i = firstDataRow; i < groupProducts.Count; i++)
                                                     {
-                                                        var ihtmlTableRowElement = htmlTableElement.InsertRowAt(num3);
-                                                        ihtmlTableRowElement.InnerHtml = innerHtml;
+                                                        var newRow = htmlTableElement.InsertRowAt(rowIndex);
+                                                        newRow.InnerHtml = innerHtml;
                                                     }
-                                                    num3 = 0;
-                                                    var num6 = 0;
+                                                    rowIndex = 0;
+                                                    var productIndex = 0;
                                                     var enumerator7 = htmlTableElement.Rows.GetEnumerator();
                                                     try
                                                     {
                                                         while (enumerator7.MoveNext())
                                                         {
-                                                            var ihtmlTableRowElement2 = enumerator7.Current;
-                                                            // Rows before num2 are headers. Only rows from num2
-                                                            // onward are filled, one product each, until the
+                                                            var sectionRow = enumerator7.Current;
+                                                            // Rows before firstDataRow are headers. Only rows from
+                                                            // firstDataRow onward are filled, one product each, until the
                                                             // group's list runs out.
-                                                            if (num3 >= num2 && num6 < list5.Count)
+                                                            if (rowIndex >= firstDataRow && productIndex < groupProducts.Count)
                                                             {
-                                                                var num7 = 0;
-                                                                var enumerator8 = ihtmlTableRowElement2.Cells.GetEnumerator();
+                                                                var cellIndex = 0;
+                                                                var enumerator8 = sectionRow.Cells.GetEnumerator();
                                                                 try
                                                                 {
                                                                     while (enumerator8.MoveNext())
                                                                     {
-                                                                        var ihtmlTableCellElement = enumerator8.Current;
-                                                                        if (num7 < list4.Count)
+                                                                        var cell = enumerator8.Current;
+                                                                        if (cellIndex < fieldNames.Count)
                                                                         {
-                                                                            string text4;
-                                                                            if (TryGetMergeFieldValue(list4[num7], cmyrecord, ccontact, ccompany, cgroup, copportunity, list5[num6], num5, out text4, version_number, key))
+                                                                            string cellValue;
+                                                                            if (TryGetMergeFieldValue(fieldNames[cellIndex], cmyrecord, ccontact, ccompany, cgroup, copportunity, groupProducts[productIndex], groupSubtotal, out cellValue, version_number, groupKey))
                                                                             {
-                                                                                ihtmlTableCellElement.InnerHtml = ihtmlTableCellElement.InnerHtml.Replace("<SPAN>", text4);
+                                                                                cell.InnerHtml = cell.InnerHtml.Replace("<SPAN>", cellValue);
                                                                             }
                                                                         }
-                                                                        num7++;
+                                                                        cellIndex++;
                                                                     }
                                                                 }
                                                                 finally
@@ -292,9 +292,9 @@ namespace IxviVex
                                                                         enumerator8.Dispose();
                                                                     }
                                                                 }
-                                                                num6++;
+                                                                productIndex++;
                                                             }
-                                                            num3++;
+                                                            rowIndex++;
                                                         }
                                                     }
                                                     finally
@@ -304,13 +304,13 @@ namespace IxviVex
                                                             enumerator7.Dispose();
                                                         }
                                                     }
-                                                    var text5 = DecodeHtmlEntities(htmlTableElement.OuterHtml, cmyrecord, ccontact, ccompany, cgroup, copportunity, version_number, num5, key);
+                                                    var sectionHtml = DecodeHtmlEntities(htmlTableElement.OuterHtml, cmyrecord, ccontact, ccompany, cgroup, copportunity, version_number, groupSubtotal, groupKey);
                                                     // Each section's finished table is collected into
-                                                    // text with a blank line after it. The original
+                                                    // groupedSections with a blank line after it. The original
                                                     // table is swapped for a "<DIV/>" marker, and that
                                                     // marker is replaced with the collected sections
                                                     // after decoding.
-                                                    text = text + text5 + "<BR/>" + "<BR/>";
+                                                    groupedSections = groupedSections + sectionHtml + "<BR/>" + "<BR/>";
                                                 }
                                             }
                                             finally
@@ -326,57 +326,57 @@ namespace IxviVex
                                     {
                                         enumerator4.Dispose();
                                     }
-                                    current.OuterHtml = "<DIV/>";
+                                    table.OuterHtml = "<DIV/>";
                                 }
                                 // Grouped processing consumes the whole table, so the row loop
                                 // stops here. If there are no groups, the table is left in place
                                 // untouched.
                                 break;
                             }
-                            if ((flag || flag2) && list != null && list.Count > 0)
+                            if ((hasSerialNumberField || hasDetailsField) && oppProdListUnGrp != null && oppProdListUnGrp.Count > 0)
                             {
                                 // Row expansion only happens when the serial-number or details
                                 // field row is row index 1, meaning the second row, just after a
                                 // single header row.
-                                if (num3 == 1)
+                                if (rowIndex == 1)
                                 {
-                                    // A serial-number row iterates list and a details row iterates
-                                    // list2, so the two lists are expected to have their own
+                                    // A serial-number row iterates oppProdListUnGrp and a details row
+                                    // iterates oppProdListGrp, so the two lists are expected to have their own
                                     // product counts.
-                                    var list6 = flag ? list : list2;
-                                    for (var j = 1; j < list6.Count; j++)
+                                    var rowProducts = hasSerialNumberField ? oppProdListUnGrp : oppProdListGrp;
+                                    for (var j = 1; j < rowProducts.Count; j++)
                                     {
-                                        var ihtmlTableRowElement3 = current.InsertRowAt(num3);
-                                        ihtmlTableRowElement3.InnerHtml = current2.InnerHtml;
+                                        var newRow = table.InsertRowAt(rowIndex);
+                                        newRow.InnerHtml = row.InnerHtml;
                                     }
-                                    num3 = 0;
-                                    var enumerator9 = current.Rows.GetEnumerator();
+                                    rowIndex = 0;
+                                    var enumerator9 = table.Rows.GetEnumerator();
                                     try
                                     {
                                         while (enumerator9.MoveNext())
                                         {
-                                            var ihtmlTableRowElement4 = enumerator9.Current;
-                                            // The row at index num2 + k is filled from product k.
-                                            // The upper bound uses list6.Count, so rows that come
+                                            var tableRow = enumerator9.Current;
+                                            // The row at index firstDataRow + k is filled from product k.
+                                            // The upper bound uses rowProducts.Count, so rows that come
                                             // after the inserted block are not filled.
-                                            if (num3 >= num2 && num3 <= list6.Count)
+                                            if (rowIndex >= firstDataRow && rowIndex <= rowProducts.Count)
                                             {
-                                                var num8 = 0;
-                                                var enumerator10 = ihtmlTableRowElement4.Cells.GetEnumerator();
+                                                var cellIndex = 0;
+                                                var enumerator10 = tableRow.Cells.GetEnumerator();
                                                 try
                                                 {
                                                     while (enumerator10.MoveNext())
                                                     {
-                                                        var ihtmlTableCellElement2 = enumerator10.Current;
-                                                        if (num8 < list4.Count)
+                                                        var cell = enumerator10.Current;
+                                                        if (cellIndex < fieldNames.Count)
                                                         {
-                                                            string text6;
-                                                            if (TryGetMergeFieldValue(list4[num8], cmyrecord, ccontact, ccompany, cgroup, copportunity, list6[num3 - num2], num, out text6, version_number, ""))
+                                                            string cellValue;
+                                                            if (TryGetMergeFieldValue(fieldNames[cellIndex], cmyrecord, ccontact, ccompany, cgroup, copportunity, rowProducts[rowIndex - firstDataRow], totalcost, out cellValue, version_number, ""))
                                                             {
-                                                                ihtmlTableCellElement2.InnerHtml = ihtmlTableCellElement2.InnerHtml.Replace("<P>", text6);
+                                                                cell.InnerHtml = cell.InnerHtml.Replace("<P>", cellValue);
                                                             }
                                                         }
-                                                        num8++;
+                                                        cellIndex++;
                                                     }
                                                 }
                                                 finally
@@ -387,7 +387,7 @@ namespace IxviVex
                                                     }
                                                 }
                                             }
-                                            num3++;
+                                            rowIndex++;
                                         }
                                     }
                                     finally
@@ -400,7 +400,7 @@ namespace IxviVex
                                     break;
                                 }
                             }
-                            num3++;
+                            rowIndex++;
                         }
                     }
                     finally
@@ -419,18 +419,18 @@ namespace IxviVex
                     enumerator.Dispose();
                 }
             }
-            var text7 = DecodeHtmlEntities(htmlDocument.DocumentElement.OuterHtml, cmyrecord, ccontact, ccompany, cgroup, copportunity, version_number, num, "");
+            var mergedHtml = DecodeHtmlEntities(htmlDocument.DocumentElement.OuterHtml, cmyrecord, ccontact, ccompany, cgroup, copportunity, version_number, totalcost, "");
             // The "<DIV/>" marker is only replaced when grouped sections were produced. Otherwise
             // any literal "<DIV/>" in the document is left alone.
-            if (!string.IsNullOrWhiteSpace(text) && text7.Contains("<DIV/>"))
+            if (!string.IsNullOrWhiteSpace(groupedSections) && mergedHtml.Contains("<DIV/>"))
             {
-                text7 = text7.Replace("<DIV/>", text);
+                mergedHtml = mergedHtml.Replace("<DIV/>", groupedSections);
             }
             progressForm.Close();
             try
             {
                 var tempFileName = actContext.getTempFileName(Path.GetFileName(templatefilename));
-                HTML = GetHTML_FromHtml(text7, templatefilename, true, "Signature Set", null, out IMAGES);
+                HTML = GetHTML_FromHtml(mergedHtml, templatefilename, true, "Signature Set", null, out IMAGES);
                 return true;
             }
             catch (Exception ex)
