@@ -449,72 +449,72 @@ namespace IxviVex
             Opportunity opportunity, int versionNumber, decimal total, string groupKey)
         {
             var stringBuilder = new StringBuilder();
-            var text = string.Empty;
-            var text2 = string.Empty;
-            var flag = false;
-            var flag2 = false;
-            // This is a single-pass state machine. flag means an entity such as "&lt;" is being
-            // collected in text. flag2 means that text after "&lt;" is being gathered in text2 as
-            // a merge-field name until "&gt;" closes it.
+            var entity = string.Empty;
+            var fieldText = string.Empty;
+            var inEntity = false;
+            var inField = false;
+            // This is a single-pass state machine. inEntity means an entity such as "&lt;" is being
+            // collected in entity. inField means that text after "&lt;" is being gathered in
+            // fieldText as a merge-field name until "&gt;" closes it.
             for (var i = 0; i < html.Length; i++)
             {
                 var c = html[i];
-                if (!flag && c == '&')
+                if (!inEntity && c == '&')
                 {
                     // When a new '&' starts before the pending entity has been resolved, the
                     // pending text is written out as it stands.
-                    if (!string.IsNullOrWhiteSpace(text))
+                    if (!string.IsNullOrWhiteSpace(entity))
                     {
-                        stringBuilder.Append(text);
+                        stringBuilder.Append(entity);
                     }
-                    text = c.ToString();
-                    flag = true;
-                    flag2 = false;
+                    entity = c.ToString();
+                    inEntity = true;
+                    inField = false;
                     continue;
                 }
-                if (flag)
+                if (inEntity)
                 {
-                    text += c.ToString();
+                    entity += c.ToString();
                     if (c == ';')
                     {
-                        if (text == "&lt;")
+                        if (entity == "&lt;")
                         {
-                            if (!string.IsNullOrWhiteSpace(text2))
+                            if (!string.IsNullOrWhiteSpace(fieldText))
                             {
-                                stringBuilder.Append(text2);
+                                stringBuilder.Append(fieldText);
                             }
-                            text2 = string.Empty;
-                            flag2 = true;
-                            flag = false;
-                            text = string.Empty;
+                            fieldText = string.Empty;
+                            inField = true;
+                            inEntity = false;
+                            entity = string.Empty;
                         }
-                        else if (text == "&gt;")
+                        else if (entity == "&gt;")
                         {
                             // For the example "&lt;Contact&gt;", the name "Contact" is looked up
                             // with no product. If the lookup fails, nothing is emitted and the
                             // placeholder disappears from the output.
-                            if (TryGetMergeFieldValue(text2, myRecord, contact, company, group, opportunity, null, total, out var result, versionNumber, groupKey))
+                            if (TryGetMergeFieldValue(fieldText, myRecord, contact, company, group, opportunity, null, total, out var result, versionNumber, groupKey))
                             {
                                 stringBuilder.Append(result);
                             }
-                            text2 = string.Empty;
-                            text = string.Empty;
-                            flag = false;
+                            fieldText = string.Empty;
+                            entity = string.Empty;
+                            inEntity = false;
                         }
                     }
                     // Any four-character entity other than "&lt;", such as "&gt;" outside a field
                     // or "&amp" followed by a further character, is written back unchanged. Longer
                     // entities keep accumulating until they reach four characters or a ';'.
-                    if (!string.IsNullOrWhiteSpace(text) && text.Length == 4)
+                    if (!string.IsNullOrWhiteSpace(entity) && entity.Length == 4)
                     {
-                        stringBuilder.Append(text);
-                        text = string.Empty;
-                        flag = false;
+                        stringBuilder.Append(entity);
+                        entity = string.Empty;
+                        inEntity = false;
                     }
                 }
-                else if (flag2)
+                else if (inField)
                 {
-                    text2 += c.ToString();
+                    fieldText += c.ToString();
                 }
                 else
                 {
@@ -526,54 +526,54 @@ namespace IxviVex
 
         private string FormatAmount(decimal amount, bool emptyIfBlank = false, string suffix = "")
         {
-            // Trailing zeros are trimmed only when the text contains ".00". The flag is set once,
+            // Trailing zeros are trimmed only when the text contains ".00". trimmingZeros is set once,
             // and the first kept character or the '.' clears it, so 12.500 stays "12.500" while
             // 12.00 becomes "12". The culture's decimal separator has to be '.' for this to work.
-            var text = amount.ToString();
-            var text2 = "";
-            var flag = text.Contains(".00");
-            var i = text.Length - 1;
+            var amountText = amount.ToString();
+            var trimmedText = "";
+            var trimmingZeros = amountText.Contains(".00");
+            var i = amountText.Length - 1;
             while (i >= 0)
             {
-                if (text[i] == '.')
+                if (amountText[i] == '.')
                 {
-                    flag = false;
+                    trimmingZeros = false;
                 }
-                if (!(flag && text[i] == '0'))
+                if (!(trimmingZeros && amountText[i] == '0'))
                 {
-                    var ch = text[i];
-                    text2 = ch + text2;
-                    flag = false;
+                    var ch = amountText[i];
+                    trimmedText = ch + trimmedText;
+                    trimmingZeros = false;
                 }
                 i--;
             }
-            text2 = text2.TrimEnd('.');
+            trimmedText = trimmedText.TrimEnd('.');
             // When emptyIfBlank is set, an empty result returns "" without the suffix.
-            return (!emptyIfBlank || !(text2 == "")) ? (text2 + suffix) : "";
+            return (!emptyIfBlank || !(trimmedText == "")) ? (trimmedText + suffix) : "";
         }
 
         private string GenerateOutputName(Merge_Records cmergerecords, string cmergetemplate, bool csave_folder, string outputFolder, out int ncount, string nameSuffix)
         {
             ncount = 0;
-            var text = string.Empty;
+            var outputName = string.Empty;
             try
             {
                 if (!string.IsNullOrWhiteSpace(cmergetemplate))
                 {
                     // The check is case-sensitive on ".docx". Any other template extension
                     // produces ".doc" unless PDF output is chosen.
-                    var flag = cmergetemplate.EndsWith(".docx");
+                    var isDocx = cmergetemplate.EndsWith(".docx");
                     var fileInfo = new FileInfo(cmergetemplate);
                     cmergetemplate = fileInfo.Name.Substring(0, fileInfo.Name.Length - fileInfo.Extension.Length);
                     bool ccomplete_mailMerge;
-                    text = BuildOutputPath(cmergerecords, cmergetemplate, !csave_folder ? (flag ? ".docx" : ".doc") : ".pdf", outputFolder, out ccomplete_mailMerge, out ncount, nameSuffix);
+                    outputName = BuildOutputPath(cmergerecords, cmergetemplate, !csave_folder ? (isDocx ? ".docx" : ".doc") : ".pdf", outputFolder, out ccomplete_mailMerge, out ncount, nameSuffix);
                 }
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "Merge Failed!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
-            return text;
+            return outputName;
         }
 
         private void ProtectPdf(string fileName, string password)
@@ -628,9 +628,9 @@ namespace IxviVex
         {
             // When the only input is the output file itself, the method returns early. Opening a
             // writer on that path would truncate the file before it was read.
-            var flag = pdfDocuments.Count == 1
+            var outputIsOnlyInput = pdfDocuments.Count == 1
                 && outputFile.Equals(pdfDocuments[0], StringComparison.InvariantCultureIgnoreCase);
-            if (flag)
+            if (outputIsOnlyInput)
             {
                 return;
             }
@@ -640,13 +640,13 @@ namespace IxviVex
             {
                 while (enumerator.MoveNext())
                 {
-                    var current = enumerator.Current;
-                    var pdfDocument2 = new iText.Kernel.Pdf.PdfDocument(new iText.Kernel.Pdf.PdfReader(current));
+                    var sourceFile = enumerator.Current;
+                    var sourceDocument = new iText.Kernel.Pdf.PdfDocument(new iText.Kernel.Pdf.PdfReader(sourceFile));
                     // Every page of each source is appended in list order. An empty list still
                     // creates the output file, but with no pages.
-                    pdfMerger.Merge(pdfDocument2, 1, pdfDocument2.GetNumberOfPages());
-                    pdfDocument2.Close();
-                    WriteLog(string.Format("{0}.tmp", current));
+                    pdfMerger.Merge(sourceDocument, 1, sourceDocument.GetNumberOfPages());
+                    sourceDocument.Close();
+                    WriteLog(string.Format("{0}.tmp", sourceFile));
                 }
             }
             pdfDocument.Close();
