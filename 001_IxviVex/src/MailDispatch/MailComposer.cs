@@ -896,12 +896,12 @@ namespace MailDispatch
 			if (isEntityOne)
 			{
 				otherContact = (Contact)association.EntityTwo;
-				relationship = association.Fields[(StandardField)3].ToString();
+				relationship = association.Fields[StandardField.RelationshipOfTwoToOne].ToString();
 			}
 			else
 			{
 				otherContact = (Contact)association.EntityOne;
-				relationship = association.Fields[(StandardField)2].ToString();
+				relationship = association.Fields[StandardField.RelationshipOfOneToTwo].ToString();
 			}
 			Boolean hasRelationshipName = !string.IsNullOrWhiteSpace(relationshipName);
 			// A relationship name passed in by the caller replaces the label read from the
@@ -910,7 +910,7 @@ namespace MailDispatch
 			Boolean hasDetails;
 			// Rich-text formatting is removed and the result trimmed before comparing, so
 			// surrounding markup or spaces do not stop a match.
-			String details = ActClass2.remove_RichTextFormating(association.Fields[(StandardField)4].ToString());
+			String details = ActClass2.remove_RichTextFormating(association.Fields[StandardField.Status].ToString());
 			hasDetails = !string.IsNullOrWhiteSpace(details);
 			if (hasDetails)
 			{
