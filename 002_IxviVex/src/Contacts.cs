@@ -13,7 +13,7 @@ namespace IxviVex
 	{
 		public static string MenuURN;
 
-		public Contacts(ActLibrary actLibrary) : base(actLibrary, (Act.Framework.RecordType)0)
+		public Contacts(ActLibrary actLibrary) : base(actLibrary, Act.Framework.RecordType.Contact)
 		{
 		}
 
