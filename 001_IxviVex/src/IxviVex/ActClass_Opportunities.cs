@@ -1794,7 +1794,7 @@ namespace IxviVex
             if (fd != null)
             {
                 Criteria[] criteria = new Criteria[] { 
-                            new Criteria(LogicalOperator.BeginGroup, (byte)0, (byte)0, actfw.Lookups.GetCriteriaColumn(fd), OperatorEnum.GreaterThanOrEqual, _EditDate.ToString())
+                            new Criteria(LogicalOperator.BeginGroup, 0, 0, actfw.Lookups.GetCriteriaColumn(fd), OperatorEnum.GreaterThanOrEqual, _EditDate.ToString())
                         };
                 return actfw.Lookups.LookupOpportunitiesReplace(criteria).GetOpportunities((SortCriteria[])null);
             }
@@ -1811,7 +1811,7 @@ namespace IxviVex
             if (fd != null)
             {
                 Criteria[] criteria = new Criteria[] { 
-                    new Criteria(LogicalOperator.BeginGroup, (byte)0, (byte)0, actfw.Lookups.GetCriteriaColumn(fd), OperatorEnum.Equals, _SearchValue)
+                    new Criteria(LogicalOperator.BeginGroup, 0, 0, actfw.Lookups.GetCriteriaColumn(fd), OperatorEnum.Equals, _SearchValue)
                 };
                 return this.actfw.Lookups.LookupOpportunitiesReplace(criteria);
             }
