@@ -1,21 +1,9 @@
-#pragma warning disable 1591
-
-#pragma warning restore 1591
-
 namespace IxviVex
 {
     #region using
-    // reference: mscorlib
     using System;
     using System.Collections.Generic;
-    // reference: System.Windows.Forms
-    // reference: Act.UI.Email
     using System.Diagnostics;
-    // reference: System.Web.Services
-    // reference: System
-    // reference: System.Drawing
-    // reference: Act.Framework
-    // reference: Act.UI
     using System.Globalization;
     using System.Management;
     using System.Runtime.CompilerServices;
