@@ -341,8 +341,8 @@ namespace IxviVex
 			// by contact name otherwise.
 			Criteria[] criterias = new Criteria[2]
 			{
-				new Criteria(LogicalOperator.And, 0, 0, actfwk.Lookups.GetCriteriaColumn(cfdCompanyName), OperatorEnum.Equals, (object)companyName),
-				new Criteria(LogicalOperator.None, 0, 0, actfwk.Lookups.GetCriteriaColumn(cfdContactName), OperatorEnum.Equals, (object)contactName)
+				new Criteria(LogicalOperator.And, 0, 0, actfwk.Lookups.GetCriteriaColumn(cfdCompanyName), OperatorEnum.Equals, companyName),
+				new Criteria(LogicalOperator.None, 0, 0, actfwk.Lookups.GetCriteriaColumn(cfdContactName), OperatorEnum.Equals, contactName)
 			};
 			ContactList list = actfwk.Lookups.LookupContactsReplace(criterias, true, true).GetContacts((sortByFieldName != null) ? new Act.Shared.Collections.SortCriteria[1]
 			{

@@ -188,7 +188,7 @@ namespace IxviVex
       }
       // The format arguments are in the order record type, then field name, while the text names
       // the field first.
-      throw new Exception(string.Format("While attempting to obtain the field {0} for record type {1}, Act! was unable to obtain a field descriptor!", (object) this.recordType, (object) fieldName));
+      throw new Exception(string.Format("While attempting to obtain the field {0} for record type {1}, Act! was unable to obtain a field descriptor!", this.recordType, fieldName));
     }
 
     public MutableEntityFieldDescriptor getFieldDescriptor(
@@ -348,7 +348,7 @@ namespace IxviVex
         if (((DBFieldDescriptor) fieldDescriptor).ColumnName.StartsWith(columnName, StringComparison.InvariantCultureIgnoreCase))
           return fieldDescriptor;
       }
-      throw new Exception(string.Format("Could not resolve '{0}' to a valid field descriptor, please double check that the fieldname is correct!", (object) columnName));
+      throw new Exception(string.Format("Could not resolve '{0}' to a valid field descriptor, please double check that the fieldname is correct!", columnName));
     }
 
     /// <summary>
@@ -370,7 +370,7 @@ namespace IxviVex
       MutableEntity entity,
       MutableEntityFieldDescriptor fd)
     {
-      return ((PropertyDescriptor) fd).GetValue((object) entity);
+      return ((PropertyDescriptor) fd).GetValue(entity);
     }
 
     public object getField(MutableEntity entity, string fieldName)
@@ -523,7 +523,7 @@ namespace IxviVex
     {
       if (fd != null && entity != null)
       {
-        object obj = ((PropertyDescriptor) fd).GetValue((object) entity);
+        object obj = ((PropertyDescriptor) fd).GetValue(entity);
         if (obj != null)
         {
           if (obj is Decimal)
@@ -590,7 +590,7 @@ namespace IxviVex
     {
       if (fd != null && entity != null)
       {
-        object obj = ((PropertyDescriptor) fd).GetValue((object) entity);
+        object obj = ((PropertyDescriptor) fd).GetValue(entity);
         if (obj != null)
         {
           if (obj is int)
@@ -624,7 +624,7 @@ namespace IxviVex
       {
         Act.Framework.Phones.PhoneNumberFieldDescriptor numberFieldDescriptor = this.getPhoneNumberFieldDescriptor(fd);
         if (numberFieldDescriptor != null)
-          phoneNumber = (Act.Framework.Phones.PhoneNumber) ((PropertyDescriptor) numberFieldDescriptor).GetValue((object) entity);
+          phoneNumber = (Act.Framework.Phones.PhoneNumber) ((PropertyDescriptor) numberFieldDescriptor).GetValue(entity);
       }
       return phoneNumber;
     }
@@ -1193,9 +1193,9 @@ namespace IxviVex
         case Act.Framework.Database.FieldDataType.File:
         case Act.Framework.Database.FieldDataType.Image:
         case Act.Framework.Database.FieldDataType.Note:
-          descriptor.Attributes[Act.Framework.Database.FieldProperty.Length] = (Act.Framework.Database.FieldDescriptorAttribute) new Act.Framework.Database.LengthAttribute(fieldLength);
-          descriptor.Attributes[Act.Framework.Database.FieldProperty.DefaultValue] = (Act.Framework.Database.FieldDescriptorAttribute) new Act.Framework.Database.DefaultValueAttribute((object) defaultValue);
-          descriptor.Attributes[Act.Framework.Database.FieldProperty.Mask] = (Act.Framework.Database.FieldDescriptorAttribute) new Act.Framework.Database.MaskAttribute(fieldMask);
+          descriptor.Attributes[Act.Framework.Database.FieldProperty.Length] = new Act.Framework.Database.LengthAttribute(fieldLength);
+          descriptor.Attributes[Act.Framework.Database.FieldProperty.DefaultValue] = new Act.Framework.Database.DefaultValueAttribute(defaultValue);
+          descriptor.Attributes[Act.Framework.Database.FieldProperty.Mask] = new Act.Framework.Database.MaskAttribute(fieldMask);
           if (dropdownList != null)
             descriptor.Attributes[Act.Framework.Database.FieldProperty.PickList] = (Act.Framework.Database.FieldDescriptorAttribute) dropdownList;
           break;
@@ -1264,8 +1264,8 @@ namespace IxviVex
       // Precision, default and picklist are only set for the Decimal and Currency types.
       if (fieldType == Act.Framework.Database.FieldDataType.Decimal || fieldType == Act.Framework.Database.FieldDataType.Currency)
       {
-        descriptor.Attributes[Act.Framework.Database.FieldProperty.Precision] = (Act.Framework.Database.FieldDescriptorAttribute) new Act.Framework.Database.DecimalPrecisionAttribute(leftPrecision, rightPrecision);
-        descriptor.Attributes[Act.Framework.Database.FieldProperty.DefaultValue] = (Act.Framework.Database.FieldDescriptorAttribute) new Act.Framework.Database.DefaultValueAttribute((object) defaultValue);
+        descriptor.Attributes[Act.Framework.Database.FieldProperty.Precision] = new Act.Framework.Database.DecimalPrecisionAttribute(leftPrecision, rightPrecision);
+        descriptor.Attributes[Act.Framework.Database.FieldProperty.DefaultValue] = new Act.Framework.Database.DefaultValueAttribute((object) defaultValue);
         if (dropdownList != null)
           descriptor.Attributes[Act.Framework.Database.FieldProperty.PickList] = (Act.Framework.Database.FieldDescriptorAttribute) dropdownList;
       }
@@ -1291,7 +1291,7 @@ namespace IxviVex
       bool defaultValue = false)
     {
       FieldDescriptor descriptor = this.newFieldDescriptor(fieldName, fieldAlias, Act.Framework.Database.FieldDataType.Boolean, allowBlank, isPrimaryField, generateHistory);
-      descriptor.Attributes[Act.Framework.Database.FieldProperty.DefaultValue] = (Act.Framework.Database.FieldDescriptorAttribute) new Act.Framework.Database.DefaultValueAttribute((object) defaultValue);
+      descriptor.Attributes[Act.Framework.Database.FieldProperty.DefaultValue] = new Act.Framework.Database.DefaultValueAttribute((object) defaultValue);
       this.actfwk.Fields.Save(descriptor);
     }
 
@@ -1391,7 +1391,7 @@ namespace IxviVex
       foreach (MutableEntityFieldDescriptor entityFieldDescriptor in primaryFieldDescriptors)
       {
         // Only null counts as empty here, so DBNull or empty strings are not reported.
-        object obj = ((PropertyDescriptor) entityFieldDescriptor).GetValue((object) entity);
+        object obj = ((PropertyDescriptor) entityFieldDescriptor).GetValue(entity);
         if (obj == null)
           emptyFields.Add(((MemberDescriptor) entityFieldDescriptor).DisplayName);
       }

@@ -681,7 +681,7 @@ namespace IxviVex
 
             if ((_FieldValue == null) || (_FieldValue.ToString() == String.Empty))
             {
-                ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)"");
+                ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, "");
                 return;
             }
 
@@ -710,15 +710,15 @@ namespace IxviVex
                     bool isValid = Boolean.TryParse(fieldValue, out blnValue);
                     if (isValid)
                     {
-                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)blnValue);
+                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, blnValue);
                     }
                     else if (fieldValue.ToLower() == "yes")
                     {
-                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)true);
+                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, true);
                     }
                     else
                     {
-                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)false);
+                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, false);
                     }
                     break;
                 case Act.Framework.Database.FieldDataType.Character:
@@ -733,18 +733,18 @@ namespace IxviVex
                     if (isTooLong)
                     {
                         //if string is longer than DB string length then only update str of size DB length
-                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)fieldValue.Substring(0, (int)stringLength.Size));
+                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, fieldValue.Substring(0, (int)stringLength.Size));
                     }
                     else
                     {
-                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)fieldValue);
+                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, fieldValue);
                     }
                     break;
                 case Act.Framework.Database.FieldDataType.Integer:
                     // The literal "<empty>" clears the field.
                     if (fieldValue == "<empty>")
                     {
-                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)"");
+                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, "");
                     }
                     else if (_FieldValue is int)
                     {
@@ -752,31 +752,31 @@ namespace IxviVex
                         // field instead of being stored.
                         if (((int)_FieldValue == int.MinValue) || ((int)_FieldValue == int.MaxValue))
                         {
-                            ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)"");
+                            ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, "");
                         }
                         else
                         {
-                            ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, _FieldValue);
+                            ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, _FieldValue);
                         }
                     }
                     else
                     {
-                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)(int)Convert.ToDecimal(fieldValue.TrimEnd('%')));
+                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, (int)Convert.ToDecimal(fieldValue.TrimEnd('%')));
                     }
                     break;
                 case Act.Framework.Database.FieldDataType.Currency:
                 case Act.Framework.Database.FieldDataType.Double:
                     if (fieldValue == "<empty>")
                     {
-                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)"");
+                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, "");
                     }
                     else if (_FieldValue is decimal)
                     {
-                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, _FieldValue);
+                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, _FieldValue);
                     }
                     else if (_FieldValue is double)
                     {
-                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)Convert.ToDecimal(_FieldValue));
+                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, Convert.ToDecimal(_FieldValue));
                     }
                     else
                     {
@@ -784,7 +784,7 @@ namespace IxviVex
                         // For example, "15%" is stored as 15. Convert.ToDecimal uses the current
                         // culture.
                         string percentString = fieldValue.Replace("%", "").Replace("YES", "").TrimEnd('%');
-                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)Convert.ToDecimal(percentString));
+                        ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, Convert.ToDecimal(percentString));
                     }
                     break;
                 case Act.Framework.Database.FieldDataType.Date:
@@ -799,15 +799,15 @@ namespace IxviVex
                         // parsing below.
                         if ((_FieldValue is DateTime) && ((DateTime)_FieldValue != DateTime.MinValue))
                         {
-                            ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, _FieldValue);
+                            ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, _FieldValue);
                         }
                         else if (_FieldValue is double)
                         {
-                            ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)DateTime.FromOADate((double)_FieldValue));
+                            ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, DateTime.FromOADate((double)_FieldValue));
                         }
                         else if (_FieldValue is decimal)
                         {
-                            ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)DateTime.FromOADate(Convert.ToDouble((decimal)_FieldValue)));
+                            ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, DateTime.FromOADate(Convert.ToDouble((decimal)_FieldValue)));
                         }
                         else
                         {
@@ -815,11 +815,11 @@ namespace IxviVex
                             DateTime? t = ac.parseDate(fieldValue);
                             if (t.HasValue)
                             {
-                                ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)t.Value);
+                                ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, t.Value);
                             }
                             else
                             {
-                                ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)"");
+                                ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, "");
                             }
                         }
                     }
@@ -834,10 +834,10 @@ namespace IxviVex
                     // product.
                     phoneNumberFieldDescriptor = actfwk.PhoneManager.GetPhoneNumberFieldDescriptor(_FieldDescriptor.TableName + "." + _FieldDescriptor.ColumnName);
                     countryName = actfwk.PhoneManager.CountryNameFromEntity(_Product);
-                    ((System.ComponentModel.PropertyDescriptor)phoneNumberFieldDescriptor).SetValue((object)_Product, (object)ac.formatPhone(fieldValue, countryName, false));
+                    ((System.ComponentModel.PropertyDescriptor)phoneNumberFieldDescriptor).SetValue(_Product, ac.formatPhone(fieldValue, countryName, false));
                     break;
                 default:
-                    ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue((object)_Product, (object)fieldValue);
+                    ((System.ComponentModel.PropertyDescriptor)_FieldDescriptor).SetValue(_Product, fieldValue);
                     break;
             }
         }
