@@ -390,8 +390,7 @@ namespace IxviVex
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool isOpportunityStageChange(History _History)
         {
-            bool flag = (_History.HistoryTypeID == 61);
-            return flag;
+            return (_History.HistoryTypeID == 61);
         }
 
         /// <summary>
@@ -434,15 +433,13 @@ namespace IxviVex
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool isAccessChanged(History _History)
         {
-            bool flag = (_History.HistoryTypeID == 18);
-            return flag;
+            return (_History.HistoryTypeID == 18);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool isNewOpportunity(History _History)
         {
-            bool flag = (_History.HistoryTypeID == 59);
-            return flag;
+            return (_History.HistoryTypeID == 59);
         }
 
         /// <summary>
