@@ -9,7 +9,7 @@ namespace IxviVex
     {
         public PrinoLio()
         {
-            mySMS = SharedState.tVVbsaIefW;
+            mySMS = SharedState.Sender;
             parentWM = mySMS == null ? new ActClass2(Act.UI.ActApplication.Instance) : mySMS.Context;
         }
 
@@ -27,11 +27,11 @@ namespace IxviVex
     }
 }
 
-/// <summary>What 003's plug-in shares with the API class: its SMS sender (tVVbsaIefW), and whether the
+/// <summary>What 003's plug-in shares with the API class: its SMS sender (Sender), and whether the
 /// plug-in's SMS jobs are enabled (activated and initialised: EU9bCsKMQY enables, t2jbJaxhoJ disables).</summary>
 internal static class SharedState
 {
-    internal static IxviVex.ActClass_SMS tVVbsaIefW;
+    internal static IxviVex.ActClass_SMS Sender;
     internal static bool Enabled;
 
     internal static void EU9bCsKMQY() { Enabled = true; }

@@ -133,7 +133,7 @@ namespace SMSActPlugin
 
                     // Published to SharedState only after menus are set up. If Settings is null
                     // this block is skipped and SharedState keeps whatever it held before.
-                    SharedState.tVVbsaIefW = pluginCore;
+                    SharedState.Sender = pluginCore;
                 }
             }
             catch (Exception ex)
@@ -231,7 +231,7 @@ namespace SMSActPlugin
                 step2_2enablingMenus(true);
             }
 
-            SharedState.tVVbsaIefW = pluginCore;
+            SharedState.Sender = pluginCore;
             // The on-to-off transition leaves the timer stopped.
             if (backupGeneralInfo && !pluginCore.Settings.AutoCheck4Replies)
             {
