@@ -206,7 +206,7 @@ namespace Decryption
 
 }
 
-namespace Np2Mft6xfd47KorWam
+namespace Encryption
 {
 
     #region "Encrypt RC2 Cipher"

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Decryption;
-using Np2Mft6xfd47KorWam;
+using Encryption;
 
 namespace IxviVex
 {
