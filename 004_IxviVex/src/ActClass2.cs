@@ -1535,7 +1535,7 @@ namespace IxviVex
         /// <param name="_tu"></param>
         /// <returns></returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public timeunits getTimeUnit(string _tu)
+        public TimeUnits getTimeUnit(string _tu)
         {
 
             string _tu_local;
@@ -1543,23 +1543,23 @@ namespace IxviVex
             switch (_tu_local)
             {
                 case "SECONDS":
-                    return timeunits.SECONDS;
+                    return TimeUnits.SECONDS;
                 case "MINUTES":
-                    return timeunits.MINUTES;
+                    return TimeUnits.MINUTES;
                 case "HOURS":
-                    return timeunits.HOURS;
+                    return TimeUnits.HOURS;
                 case "DAYS":
-                    return timeunits.DAYS;
+                    return TimeUnits.DAYS;
                 case "WEEKS":
-                    return timeunits.WEEKS;
+                    return TimeUnits.WEEKS;
                 case "MONTHS":
-                    return timeunits.MONTHS;
+                    return TimeUnits.MONTHS;
                 case "YEARS":
-                    return timeunits.YEARS;
+                    return TimeUnits.YEARS;
                 default:
                     // Unknown or misspelled unit names fall back to DAYS. A null input throws at
                     // ToUpper.
-                    return timeunits.DAYS;
+                    return TimeUnits.DAYS;
             }
         }
         #endregion

@@ -7,7 +7,6 @@ namespace IxviVex
     using System.Globalization;
     using System.Management;
     using System.Runtime.CompilerServices;
-    using timeunits = TimeUnits; // the enum stands in 002 as TimeUnits
     #endregion // using
 
     public class ActClass2
@@ -1188,19 +1187,19 @@ namespace IxviVex
 
         //convert a unit of work act! item to an enum
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public timeunits getTimeUnit(string _tu)
+        public TimeUnits getTimeUnit(string _tu)
         {
             switch (_tu.ToUpper())
             {
-                case "SECONDS": return timeunits.SECONDS;
-                case "MINUTES": return timeunits.MINUTES;
-                case "HOURS": return timeunits.HOURS;
-                case "DAYS": return timeunits.DAYS;
-                case "WEEKS": return timeunits.WEEKS;
-                case "MONTHS": return timeunits.MONTHS;
-                case "YEARS": return timeunits.YEARS;
+                case "SECONDS": return TimeUnits.SECONDS;
+                case "MINUTES": return TimeUnits.MINUTES;
+                case "HOURS": return TimeUnits.HOURS;
+                case "DAYS": return TimeUnits.DAYS;
+                case "WEEKS": return TimeUnits.WEEKS;
+                case "MONTHS": return TimeUnits.MONTHS;
+                case "YEARS": return TimeUnits.YEARS;
                 // Unknown names, in any case, fall back to DAYS.
-                default: return timeunits.DAYS;
+                default: return TimeUnits.DAYS;
             }
         }
 
