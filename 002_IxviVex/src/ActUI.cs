@@ -980,10 +980,10 @@ namespace IxviVex
               // The layout is switched only when the current layout's name differs from the
               // requested one, so asking for the layout that is already active makes no
               // SetCurrentLayout call.
-              bool isCurrentLayout = lfi.layoutName != lv.layoutName;
+              bool isOtherLayout = lfi.layoutName != lv.layoutName;
 
               // This loop also runs at most once because of the break.
-              while (isCurrentLayout)
+              while (isOtherLayout)
               {
                 actapp.UILayoutDesignerManager.SetCurrentLayout(lv);
                 break;
