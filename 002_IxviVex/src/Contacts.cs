@@ -188,8 +188,8 @@ namespace IxviVex
 			for (int i = 0; i < array.Length; i++)
 			{
 				object searchValue = array[i];
-				// Every criterion is built with operator 2, and then the last one is switched to
-				// 0. This builds one chain across all values with the chain closed at the end.
+				// Every criterion is built with Or, and then the last one is switched to None.
+				// This builds one chain across all values with the chain closed at the end.
 				list.Add(new Criteria(LogicalOperator.Or, 0, 0, searchColumn, searchOperation, searchValue));
 			}
 			if (list.Count > 0)

@@ -1,8 +1,8 @@
 // The missing constructors of the alert panels of 003's settings form (IxviVex/ctlAlert.cs, ctlAlert_FieldTrigger.cs,
 // ctlAlert_AnniversaryTrigger.cs), which the form calls with the framework class and the alert to show: each lays
 // out its controls, fills the user, activity type and time zone lists from the database, shows the alert, and
-// watches its controls for edits. The two trigger panels declare their user and activity type boxes but create them
-// nowhere; they are made here beside the other controls, as ctlAlert makes its own.
+// watches its controls for edits. The field-trigger panel's user box and the anniversary panel's user and activity
+// type boxes are declared but created nowhere; they are made here beside the other controls, as ctlAlert makes its own.
 using System;
 using System.Linq;
 using System.Windows.Forms;

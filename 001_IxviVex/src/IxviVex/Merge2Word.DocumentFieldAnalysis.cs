@@ -146,8 +146,8 @@ namespace IxviVex
                     {
                         try
                         {
-                            // A 23-character skip is used here. A
-                            // short code throws and is ignored.
+                            // A 23-character skip is used here. A short code throws and is
+                            // ignored.
                             string nam = fieldcode.Substring(23);
                             string[] txt = nam.Split(' ');
                             if (txt.Length > 0)

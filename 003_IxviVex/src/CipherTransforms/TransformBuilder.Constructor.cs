@@ -1,4 +1,4 @@
-// The missing constructor of the decryption transform builder (RC2Cipher.cs), which StringDecryptor.Decrypt calls
+// The missing constructor of the decryption transform builder (RC2Cipher.cs), which Decryptor.Decrypt calls
 // with the algorithm and the initialisation vector.
 namespace CipherTransforms
 {
