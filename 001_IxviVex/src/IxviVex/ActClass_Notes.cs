@@ -36,15 +36,15 @@ namespace IxviVex
     {
         private ActClass2 ACTCLASS;
 
-        private ActFramework manactour;
-        private ActApplication manactapp;
+        private ActFramework actFramework;
+        private ActApplication actApplication;
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ActClass_Notes(ActClass2 _ActClass2)
         {
             ACTCLASS = _ActClass2;
 
-            manactour = ACTCLASS.Framework;
-            manactapp = ACTCLASS.actapp;
+            actFramework = ACTCLASS.Framework;
+            actApplication = ACTCLASS.actapp;
         }
 
 
@@ -55,7 +55,7 @@ namespace IxviVex
         [MethodImpl(MethodImplOptions.NoInlining)] public Note addNote(Contact _Contact, DateTime _DateTime, string _Details, bool _isPrivate)
         {
             NoteType ntyNoteType = new NoteType(SystemNoteType.ResponseReceived);
-            Note ntyNote = manactour.Notes.CreateNote(ntyNoteType, _Details, _DateTime, _isPrivate, _Contact);
+            Note ntyNote = actFramework.Notes.CreateNote(ntyNoteType, _Details, _DateTime, _isPrivate, _Contact);
             // CreateNote only builds the note. Update is what saves it, so the returned note is
             // already stored.
             ntyNote.Update();

@@ -38,8 +38,8 @@ namespace IxviVex
     {
         private ActClass2 ACTCLASS; 
 
-        private ActFramework manactour;
-        private ActApplication manactapp;
+        private ActFramework actFramework;
+        private ActApplication actApplication;
 
         private string strAlpha;
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -50,8 +50,8 @@ namespace IxviVex
             strAlpha = IxviVex.Resource1.ActClass_Numbering_strAlpha;
             ACTCLASS = _ActClass2;
 
-            manactour = ACTCLASS.Framework;
-            manactapp = ACTCLASS.actapp;
+            actFramework = ACTCLASS.Framework;
+            actApplication = ACTCLASS.actapp;
         }
 
 
@@ -75,11 +75,11 @@ namespace IxviVex
             // a non-null value in the field is a candidate.
             if (!(_Prefix == string.Empty))
             {
-                oOpportunities = (OpportunityList)manactour.Lookups.LookupOpportunitiesReplace(_Prefix, OperatorEnum.StartsWith, _OpportunityField).GetOpportunities(oScField);
+                oOpportunities = (OpportunityList)actFramework.Lookups.LookupOpportunitiesReplace(_Prefix, OperatorEnum.StartsWith, _OpportunityField).GetOpportunities(oScField);
             }
             else
             {
-                oOpportunities = (OpportunityList)manactour.Lookups.LookupOpportunitiesReplace(ValueEnum.NotNull, OperatorEnum.IsNot, _OpportunityField).GetOpportunities(oScField);
+                oOpportunities = (OpportunityList)actFramework.Lookups.LookupOpportunitiesReplace(ValueEnum.NotNull, OperatorEnum.IsNot, _OpportunityField).GetOpportunities(oScField);
             }
             
             // Every record whose number part parses is checked and the highest number counts,
@@ -152,11 +152,11 @@ namespace IxviVex
             ContactList oContacts;
             if (!(_Prefix == string.Empty))
             {
-                oContacts = (ContactList)manactour.Lookups.LookupContactsReplace(_Prefix, OperatorEnum.StartsWith, _ContactField, true, true).GetContacts(oScField);
+                oContacts = (ContactList)actFramework.Lookups.LookupContactsReplace(_Prefix, OperatorEnum.StartsWith, _ContactField, true, true).GetContacts(oScField);
             }
             else
             {
-                oContacts = (ContactList)manactour.Lookups.LookupContactsReplace(ValueEnum.NotNull, OperatorEnum.IsNot, _ContactField, true, true).GetContacts(oScField);
+                oContacts = (ContactList)actFramework.Lookups.LookupContactsReplace(ValueEnum.NotNull, OperatorEnum.IsNot, _ContactField, true, true).GetContacts(oScField);
             }
 
             if (oContacts.Count > 0)
@@ -222,11 +222,11 @@ namespace IxviVex
             CompanyList oCompanies;
             if (!(_Prefix == string.Empty))
             {
-                oCompanies = (CompanyList)manactour.Lookups.LookupCompaniesReplace(_Prefix, OperatorEnum.StartsWith, _CompanyField).GetCompanies(oScField);
+                oCompanies = (CompanyList)actFramework.Lookups.LookupCompaniesReplace(_Prefix, OperatorEnum.StartsWith, _CompanyField).GetCompanies(oScField);
             }
             else
             {
-                oCompanies = (CompanyList)manactour.Lookups.LookupCompaniesReplace(ValueEnum.NotNull, OperatorEnum.IsNot, _CompanyField).GetCompanies(oScField);
+                oCompanies = (CompanyList)actFramework.Lookups.LookupCompaniesReplace(ValueEnum.NotNull, OperatorEnum.IsNot, _CompanyField).GetCompanies(oScField);
             }
 
             if (oCompanies.Count > 0)
@@ -274,11 +274,11 @@ namespace IxviVex
             GroupList oGroups;
             if (!(_Prefix == string.Empty))
             {
-                oGroups = (GroupList)manactour.Lookups.LookupGroupsReplace(_Prefix, OperatorEnum.StartsWith, _GroupField).GetGroups(oScField);
+                oGroups = (GroupList)actFramework.Lookups.LookupGroupsReplace(_Prefix, OperatorEnum.StartsWith, _GroupField).GetGroups(oScField);
             }
             else
             {
-                oGroups = (GroupList)manactour.Lookups.LookupGroupsReplace(ValueEnum.NotNull, OperatorEnum.IsNot, _GroupField).GetGroups(oScField);
+                oGroups = (GroupList)actFramework.Lookups.LookupGroupsReplace(ValueEnum.NotNull, OperatorEnum.IsNot, _GroupField).GetGroups(oScField);
             }
 
             if (oGroups.Count > 0)
