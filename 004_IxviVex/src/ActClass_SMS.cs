@@ -1716,7 +1716,7 @@ namespace IxviVex
             document.AppendChild(main);
 
             ActClass_XML.addElement(ref document, ref main, eibMRcQ0Ks0IoRspGg.e4C95TCrIaf4yGe7oL.e6ehhpDAp(16970), SETTINGS.Username);
-            ActClass_XML.addElement(ref document, ref main, eibMRcQ0Ks0IoRspGg.e4C95TCrIaf4yGe7oL.e6ehhpDAp(16996), SETTINGS.Password);
+            ActClass_XML.addElement(ref document, ref main, eibMRcQ0Ks0IoRspGg.e4C95TCrIaf4yGe7oL.e6ehhpDAp(16996), string.IsNullOrEmpty(SETTINGS.Password) ? "" : encodePassword(SETTINGS.Password));
             ActClass_XML.addElement(ref document, ref main, eibMRcQ0Ks0IoRspGg.e4C95TCrIaf4yGe7oL.e6ehhpDAp(17016), SETTINGS.ReplyTo);
 
             FileInfo fi = new FileInfo(GetWebSettingsFilename());

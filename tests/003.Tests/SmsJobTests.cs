@@ -442,6 +442,8 @@ namespace IxviVex.Tests
                 api.SaveWebCredentials("web-user", "web-pw", "replies@ardent.example");
                 Assert.True(new PrinoLio(s.App.ActFramework, "", "").GetWebCredentials(out string webUser, out string webPassword, out string replyTo));
                 Assert.Equal(new[] { "web-user", "web-pw", "replies@ardent.example" }, new[] { webUser, webPassword, replyTo });
+                string webFile = (string)typeof(ActClass_SMS).GetMethod("GetWebSettingsFileName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(s.Sender, null);
+                Assert.DoesNotContain("web-pw", File.ReadAllText(webFile));
                 string templates = s.Sender.Context.templatepath + "/sms";
                 Directory.CreateDirectory(templates);
                 File.WriteAllText(Path.Combine(templates, "Reminder.rtf"), "Hello");

@@ -376,7 +376,7 @@ namespace IxviVex
               System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
               doc.Load(fn);
               Settings.Username = doc.SelectSingleNode("sms4web/emailaccount")?.InnerText;
-              Settings.Password = doc.SelectSingleNode("sms4web/password")?.InnerText;
+              Settings.Password = DecodeActivationCode(doc.SelectSingleNode("sms4web/password")?.InnerText);
               Settings.ReplyToEmailAddress = doc.SelectSingleNode("sms4web/replyto")?.InnerText;
            }
           

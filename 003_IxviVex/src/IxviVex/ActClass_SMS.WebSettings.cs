@@ -30,7 +30,7 @@ namespace IxviVex
 
 
             XmlHelpers.XmlBuilder.AppendTextElement(ref doc, ref node, "emailaccount", SETTINGS.Username);
-            XmlHelpers.XmlBuilder.AppendTextElement(ref doc, ref node, "password", SETTINGS.Password);
+            XmlHelpers.XmlBuilder.AppendTextElement(ref doc, ref node, "password", string.IsNullOrEmpty(SETTINGS.Password) ? "" : EncDec.encodeString(SETTINGS.Password, EncryptionKey));
             XmlHelpers.XmlBuilder.AppendTextElement(ref doc, ref node, "replyto", SETTINGS.ReplyTo);
 
 
@@ -40,7 +40,7 @@ namespace IxviVex
 
             if (!Directory.Exists(fileInfo.DirectoryName))
                 Directory.CreateDirectory(fileInfo.DirectoryName);
-            // The password is written as plain text, alongside the other fields.
+            // The password is written encoded, as in the SMS settings file.
             File.WriteAllText(fileInfo.FullName, doc.OuterXml);
         }
 
