@@ -198,7 +198,8 @@ namespace IxviVex
                         WriteLog(string.Format(StringDecoder.Strings.Decode(97646), file));
 
                         //---------------------------------
-                        string docPassword = "";
+                        string docPassword = string.IsNullOrWhiteSpace(preferences.DocumentPassword) ? "" :
+                            MergeTemplateText(preferences.DocumentPassword, "", null, mergeRecord.Payer, null, null, null, "");
                         if (preferences.MergeToDocument)
                         {
                             WriteLog(string.Format(StringDecoder.Strings.Decode(97676), templatefile));
