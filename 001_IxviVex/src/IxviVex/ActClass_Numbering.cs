@@ -327,10 +327,10 @@ namespace IxviVex
                 // A 'Z' under carry becomes 'A' and passes the carry left.
                 if (carry && CURRENTREV[i] == 'Z') {
                     p = "A" + p;
-                    // When the carry runs off the leftmost 'Z', "AA" is prepended on top of the
-                    // 'A' already added. For example, "Z" gives "AAA" and "ZZ" gives "AAAA".
+                    // When the carry runs off the leftmost 'Z', one more "A" is prepended. For
+                    // example, "Z" gives "AA" and "ZZ" gives "AAA".
                     if (i == 0) {
-                        p = "AA" + p;
+                        p = "A" + p;
                         }
                     }
                     else if (carry) {

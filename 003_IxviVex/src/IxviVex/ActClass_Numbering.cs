@@ -284,10 +284,10 @@ namespace IxviVex
                     if (carry && CURRENTREV[i] == 'Z')
                     {
                         nextRevision = "A" + nextRevision;
-                        // When the leftmost character is also a 'Z', "AA" is added in front of the
-                        // result, so "Z" gives "AAA" and "ZZ" gives "AAAA".
+                        // When the leftmost character is also a 'Z', one more "A" is added in front of
+                        // the result, so "Z" gives "AA" and "ZZ" gives "AAA".
                         if (i == 0){
-                            nextRevision = "AA" + nextRevision;
+                            nextRevision = "A" + nextRevision;
                         }
                     }
                     else if (carry)
