@@ -251,8 +251,8 @@ namespace IxviVex
                                         prod_fields.Add(fieldcode1);
                                     }
 
-                                    //Remove the merge code from the table cell.
-                                    var s_newcellhtml = cell.InnerHtml.Replace("[", "").Replace(string.Format("[{0}]", fieldcode1), "");
+                                    //Replace the merge code in the table cell with the placeholder that the fill passes below fill.
+                                    var s_newcellhtml = cell.InnerHtml.Replace(string.Format("[{0}]", fieldcode1), "[REPLACE_ME_WITH_SOMETHING]");
 
                                     cell.InnerHtml = s_newcellhtml;
 
