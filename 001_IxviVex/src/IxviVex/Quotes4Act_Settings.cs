@@ -161,8 +161,8 @@ namespace IxviVex
 
 
         /// <summary>
-        /// Writes each attachment path as a FILE element with a path attribute, one after another
-        /// with no separator; a null or empty list gives an empty string.
+        /// Writes each attachment path followed by a '|', the separator that readXmlConfiguration
+        /// splits on; a null or empty list gives an empty string.
         /// </summary>
         public string SaveAdditionalAttachments()
         {
@@ -170,7 +170,7 @@ namespace IxviVex
 
             if (this.AdditionalAttachments != null && this.AdditionalAttachments.Count > 0)
                 foreach (var item in this.AdditionalAttachments)
-                    res.AppendFormat("<FILE path=\"{0}\" />", item);
+                    res.AppendFormat("{0}|", item);
 
             return res.ToString();
         }
@@ -385,18 +385,20 @@ namespace IxviVex
                                     {
                                         foreach (var d in fields)
                                         {
-                                            // A dotted entry is a related-contact field: the text
-                                            // before the first dot is the relationship and
-                                            // everything after it is handed to the field lookup,
-                                            // so "Spouse.Contact.EmailAddress" gives relationship
-                                            // "Spouse" and column "Contact.EmailAddress".
-                                            if (d.Contains("."))
+                                            // An entry with two dots is a related-contact field:
+                                            // the text before the first dot is the relationship
+                                            // and everything after it is handed to the field
+                                            // lookup, so "Spouse.Contact.EmailAddress" gives
+                                            // relationship "Spouse" and column
+                                            // "Contact.EmailAddress".
+                                            if (d.IndexOf(".") != d.LastIndexOf("."))
                                             {
                                                 try
                                                 {
                                                     var tn = d.Substring(0, d.IndexOf("."));
                                                     // An entry that starts with a dot, such as
-                                                    // ".EmailAddress", gets the relationship "Contact".
+                                                    // ".Contact.EmailAddress", gets the relationship
+                                                    // "Contact".
                                                     if (string.IsNullOrWhiteSpace(tn)) tn = "Contact";
                                                     var cn = d.Substring(d.IndexOf(".") + 1);
                                                     // If the lookup throws or returns null, the catch
@@ -414,8 +416,10 @@ namespace IxviVex
                                             {
                                                 try
                                                 {
-                                                    // An undotted entry is resolved as a plain field
-                                                    // descriptor and stored as the descriptor itself.
+                                                    // Any other entry, such as the "Table.Column" that
+                                                    // GetCCFields writes for a plain field, is resolved
+                                                    // as a plain field descriptor and stored as the
+                                                    // descriptor itself.
                                                     var c = AC2.MutableEntities.getFieldDescriptor(d);
                                                     setting.CCEmailFieldDescriptors.Add(c);
                                                 }
@@ -434,11 +438,11 @@ namespace IxviVex
                                     {
                                         foreach (var d in fields)
                                         {
-                                            // Same parsing as the CC list: text before the first
-                                            // dot is the relationship, an empty prefix becomes
-                                            // "Contact", and a failed lookup drops only that
-                                            // entry.
-                                            if (d.Contains("."))
+                                            // Same parsing as the CC list: with two dots, text
+                                            // before the first dot is the relationship, an empty
+                                            // prefix becomes "Contact", and a failed lookup drops
+                                            // only that entry.
+                                            if (d.IndexOf(".") != d.LastIndexOf("."))
                                             {
                                                 try
                                                 {
