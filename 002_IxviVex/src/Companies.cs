@@ -182,18 +182,16 @@ namespace IxviVex
             SortCriteria[] criterias = ((sortByFieldName == null) ? SortBy_CompanyName : new SortCriteria[] { new SortCriteria((PropertyDescriptor)base.getFieldDescriptor(sortByFieldName), ListSortDirection.Ascending) });
 
             
-            // The lookup is always built with OperatorEnum.Equals. The operater argument is not
-            // used here.
-            CompanyList companies = this.actfwk.Lookups.LookupCompaniesReplace(fieldValue, OperatorEnum.Equals, fd).GetCompanies(criterias);
+            CompanyList companies = this.actfwk.Lookups.LookupCompaniesReplace(fieldValue, operater, fd).GetCompanies(criterias);
 
             return companies;
         }
 
 
         /// <summary>
-        /// Finds companies whose field equals any of fieldValues, with the values ORed together.
-        /// Returns null when the field is unknown, its criteria column is missing, or fieldValues
-        /// is empty. A null fieldValues array throws.
+        /// Finds companies whose field matches any of fieldValues under operater, with the values
+        /// ORed together. Returns null when the field is unknown, its criteria column is missing,
+        /// or fieldValues is empty. A null fieldValues array throws.
         /// </summary>
         public CompanyList getCompanies(string fieldName, string[] fieldValues, OperatorEnum operater = Act.Framework.Lookups.OperatorEnum.Equals, string sortByFieldName = null)
         {
@@ -223,7 +221,7 @@ namespace IxviVex
                                                                     0, // 0=NOT grouped 
                                                                     0, // 0=NOT grouped 
                                                                     entityTypeColumn,
-                                                                    Act.Framework.Lookups.OperatorEnum.Equals,
+                                                                    operater,
                                                                     fieldValue));
                     }
                 }
@@ -353,9 +351,8 @@ namespace IxviVex
 
         public CompanyList getCompanies_EditedAfter(DateTime editDate)
         {
-            // Filters on the "Add date" field, not on an edit date. Companies added on or after
-            // editDate's day are returned, sorted by name.
-            return this.lookupCompanies_DateRange(this.getCompanyFieldDescriptor("Add date"), new DateTime?(editDate), null, "Company Name");
+            // Companies edited on or after editDate's day are returned, sorted by name.
+            return this.lookupCompanies_DateRange(this.getCompanyFieldDescriptor("Edit Date"), new DateTime?(editDate), null, "Company Name");
         }
 
 

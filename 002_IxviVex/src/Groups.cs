@@ -176,7 +176,7 @@ namespace IxviVex
 
 		public Group getGroup(GroupFieldDescriptor fd, string fieldValue, OperatorEnum operater = OperatorEnum.Equals)
 		{
-			GroupList list = actfwk.Lookups.LookupGroupsReplace(fieldValue, OperatorEnum.Equals, fd).GetGroups(null);
+			GroupList list = actfwk.Lookups.LookupGroupsReplace(fieldValue, operater, fd).GetGroups(null);
 
 			if (list != null && list.Count > 0)
 			{
