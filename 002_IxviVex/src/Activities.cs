@@ -191,16 +191,8 @@ namespace IxviVex {
                     sReturnValue = _DT.ToShortTimeString();
                     break;
                 }
-                // This key returns the zone's initials taken from its daylight or standard name,
-                // whichever applies at the start time. It does not return a timeless flag.
                 case "Is Timeless":{
-                    Boolean bDST = myTimezone.IsDaylightSavingTime(activity.OccurTime);
-                    if (bDST == true){
-                        sReturnValue = Converters.ToInitials(myTimezone.DaylightName);
-                    }
-                    else{
-                        sReturnValue = Converters.ToInitials(myTimezone.StandardName);
-                    }
+                    sReturnValue = activity.IsTimeless.ToString();
                     break;
                 }
                 case "Timezone name of the call":{

@@ -1,7 +1,6 @@
 // IxviVex.Converters: the conversions that Activities.GetField_String calls (missing). ChangeTimezone and ToPlainText
 // hand on to the suite's own ActClass_TextMerge.ChangeTimezone and ActClass2.remove_RichTextFormating.
 using System;
-using System.Linq;
 
 namespace IxviVex
 {
@@ -11,13 +10,6 @@ namespace IxviVex
         public static DateTime ChangeTimezone(DateTime date, TimeZoneInfo timezone)
         {
             return ActClass_TextMerge.ChangeTimezone(date, timezone);
-        }
-
-        /// <summary>The first letter of each word: "Eastern Standard Time" gives "EST".</summary>
-        public static string ToInitials(string text)
-        {
-            if (string.IsNullOrWhiteSpace(text)) return string.Empty;
-            return new string(text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(w => char.ToUpperInvariant(w[0])).ToArray());
         }
 
         /// <summary>The text without its rich-text formatting.</summary>

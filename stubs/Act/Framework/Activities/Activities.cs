@@ -265,6 +265,7 @@ namespace Act.Framework.Activities
         string ScheduledWithCompany { get; }
         string ScheduledWithPhone { get; }
         bool IsCleared { get; }
+        bool IsTimeless { get; set; }
         bool IsPrivate { get; set; }
         ActivityContactCollection ActivityContacts { get; }
         OpportunityList GetOpportunities();
