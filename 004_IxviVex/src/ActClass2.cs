@@ -345,8 +345,7 @@ namespace IxviVex
             bool instanceondirectory;
             string retVal;
 
-            // The PrinoLio! subfolder is created, but the returned path points at the
-            // ApplicationData root, not into that subfolder.
+            // The PrinoLio! subfolder is created, and the returned path points into it.
             path = string.Format(@"{0}\Act\PrinoLio!", System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData));
             instanceondirectory = !System.IO.Directory.Exists(path);
 
@@ -355,7 +354,7 @@ namespace IxviVex
                 System.IO.Directory.CreateDirectory(path);
             }
 
-            retVal = string.Format(@"{0}\{1}", System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), filename);
+            retVal = string.Format(@"{0}\{1}", path, filename);
             return retVal;
         }
 
