@@ -551,18 +551,21 @@ namespace IxviVex.SMS
                     // are Or'ed inside their own parentheses, and unknown users are skipped. If
                     // every user fails, this And dangles until the last operator is reset below.
                     queryList[queryList.Count - 1].LogicalOperator = LogicalOperator.And;
+                    int firstUser = queryList.Count;
                     for (int j = 0; j < users.Length; j++)
                     {
                         try
                         {
                             User user = ac.Users.getUser(users[j], false);
-                            queryList.Add(new Criteria(LogicalOperator.Or, (byte)((j == 0) ? 1 : 0), (byte)((j == users.Length - 1) ? 1 : 0), c, OperatorEnum.Equals, user.DisplayName)); // only the manager's records
+                            queryList.Add(new Criteria(LogicalOperator.Or, (byte)((queryList.Count == firstUser) ? 1 : 0), 0, c, OperatorEnum.Equals, user.DisplayName)); // only the manager's records
                         }
                         catch
                         {
                             ; // ignore the not found users
                         }
                     }
+                    if (queryList.Count > firstUser)
+                        queryList[queryList.Count - 1].RightParentheses++;
                 }
 
                 // The final criterion must have no following operator.
@@ -1040,18 +1043,21 @@ namespace IxviVex.SMS
                 if (users.Length > 0)
                 {
                     queryList[queryList.Count - 1].LogicalOperator = LogicalOperator.And;
+                    int firstUser = queryList.Count;
                     for (int j = 0; j < users.Length; j++)
                     {
                         try
                         {
                             User user = ac.Users.getUser(users[j], false);
-                            queryList.Add(new Criteria(LogicalOperator.Or, (byte)((j == 0) ? 1 : 0), (byte)((j == users.Length - 1) ? 1 : 0), c, OperatorEnum.Equals, user.DisplayName)); // only the manager's records
+                            queryList.Add(new Criteria(LogicalOperator.Or, (byte)((queryList.Count == firstUser) ? 1 : 0), 0, c, OperatorEnum.Equals, user.DisplayName)); // only the manager's records
                         }
                         catch
                         {
                             ; // ignore the not found users
                         }
                     }
+                    if (queryList.Count > firstUser)
+                        queryList[queryList.Count - 1].RightParentheses++;
                 }
 
                 queryList[queryList.Count - 1].LogicalOperator = LogicalOperator.None;
