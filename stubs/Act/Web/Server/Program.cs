@@ -22,6 +22,10 @@ namespace Act.Web.Server
                 else { Console.Error.WriteLine("Usage: ActWebServer.exe [--address A] [--port N] [--root FOLDER]"); return 1; }
             }
             string prefix = "http://" + address + ":" + port + "/";
+            // As Act!'s installer does, the program's folder is recorded (HKLM\SOFTWARE\ACT!\pro INSTALLDIR) unless an
+            // install (the desktop host) recorded it already; the plug-in finds its Plugins folder there.
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ACT!\pro"))
+                if (key.GetValue("INSTALLDIR") == null) key.SetValue("INSTALLDIR", AppDomain.CurrentDomain.BaseDirectory);
             WebServer server = Start(root, prefix);
             Console.WriteLine("Serving {0} on {1}; Ctrl+C or end of input stops it.", Path.GetFullPath(root), prefix);
             ManualResetEvent stop = new ManualResetEvent(false);
