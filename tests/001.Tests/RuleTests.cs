@@ -31,6 +31,21 @@ namespace IxviVex.Tests
         }
 
         [Fact]
+        public void SavedMergeSettingsReadBackTheirAdditionalAttachments()
+        {
+            Session.Run(s =>
+            {
+                string file = Path.GetTempFileName();
+                var saved = new Quotes4Act_Settings { AdditionalAttachments = new System.Collections.Generic.List<string> { "/tmp/terms.pdf", "/tmp/prices.pdf" } };
+                Quotes4Act_Settings.writeXmlConfiguration(saved, file);
+                var read = Quotes4Act_Settings.readXmlConfiguration(new ActClass2(s.App), file);
+                File.Delete(file);
+
+                Assert.Equal(saved.AdditionalAttachments, read.AdditionalAttachments);
+            });
+        }
+
+        [Fact]
         public void WordHtmlIsStrippedOfItsOwnMarkupForTheMailBody()
         {
             string html = "<html><head><meta charset=utf-8><xml>x</xml><style>p {}</style></head><body><p class=MsoNormal>Hello<o:p></o:p></p><!--[if gte mso 9]>y<![endif]--></body></html>";
@@ -189,6 +204,7 @@ namespace IxviVex.Tests
                 opportunities[1].Update();
 
                 Assert.Equal("1001", ac.Numbering.nextSequentialNumber(field, "", '0', 3, 1));
+                Assert.Equal("AA", ac.Numbering.NextRevision("Z"));
             });
         }
 

@@ -61,6 +61,30 @@ namespace IxviVex.Tests
         }
 
         [Fact]
+        public void CompanyLookupsTakeTheGivenOperator()
+        {
+            WithSubscription(null, s =>
+            {
+                Func<Act.Framework.Companies.CompanyList, string[]> names = l => l.Cast<Act.Framework.Companies.Company>().Select(c => c.Name).ToArray();
+
+                Assert.Equal(new[] { "Blue Harbour Travel" }, names(s.Ui.Companies.lookupCompanies("Company", "Harbour", Act.Framework.Lookups.OperatorEnum.Contains, "Company")));
+                Assert.Equal(new[] { "Blue Harbour Travel" }, names(s.Ui.Companies.getCompanies("Company", new[] { "Harbour" }, Act.Framework.Lookups.OperatorEnum.Contains, "Company")));
+            });
+        }
+
+        [Fact]
+        public void AnActivitysIsTimelessFieldIsItsTimelessFlag()
+        {
+            WithSubscription(null, s =>
+            {
+                var activity = s.App.ActFramework.Activities.GetActivityList(null, null, DateTime.MinValue, DateTime.MaxValue).ToArray().First();
+                activity.IsTimeless = true;
+
+                Assert.Equal("True", new Activities().GetField_String(activity, "Is Timeless"));
+            });
+        }
+
+        [Fact]
         public void AnUnverifiedSubscriptionFileLeavesTheTrialInForce()
         {
             WithSubscription(null, s =>

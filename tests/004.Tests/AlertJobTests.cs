@@ -187,6 +187,12 @@ namespace IxviVex.Tests
         }
 
         [Fact]
+        public void FieldDateTrigger_AnUnknownFirstUserLeavesTheOthersToTheTrigger()
+        {
+            Assert.Equal(new[] { Carol }, Sent(Settings(FollowUp().Replace("<Users>chris</Users>", "<Users>ghost;chris;chris</Users>"))));
+        }
+
+        [Fact]
         public void NoSend_SendsNothing()
         {
             Assert.Empty(Sent(Settings(Meeting("User and Contacts ~") + FollowUp()), "--no-send"));
