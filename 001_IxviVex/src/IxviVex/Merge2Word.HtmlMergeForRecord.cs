@@ -251,7 +251,7 @@ namespace IxviVex
                                         prod_fields.Add(fieldcode1);
                                     }
 
-                                    //Replace the merge code in the table cell with the placeholder that the fill passes below fill.
+                                    //Replace the merge code in the table cell with the placeholder that the row fill below replaces.
                                     var s_newcellhtml = cell.InnerHtml.Replace(string.Format("[{0}]", fieldcode1), "[REPLACE_ME_WITH_SOMETHING]");
 
                                     cell.InnerHtml = s_newcellhtml;

@@ -284,8 +284,8 @@ namespace IxviVex
                     if (carry && CURRENTREV[i] == 'Z')
                     {
                         nextRevision = "A" + nextRevision;
-                        // When the leftmost character is also a 'Z', one more "A" is added in front of
-                        // the result, so "Z" gives "AA" and "ZZ" gives "AAA".
+                        // When the leftmost character is also a 'Z', one more "A" is added in
+                        // front of the result, so "Z" gives "AA" and "ZZ" gives "AAA".
                         if (i == 0){
                             nextRevision = "A" + nextRevision;
                         }
