@@ -40,7 +40,7 @@ namespace IxviVex
 
             if (!Directory.Exists(fileInfo.DirectoryName))
                 Directory.CreateDirectory(fileInfo.DirectoryName);
-            // The password is written encoded, as in the SMS settings file.
+            // The password is written encoded; GetWebSettings decodes it.
             File.WriteAllText(fileInfo.FullName, doc.OuterXml);
         }
 
