@@ -187,9 +187,27 @@ namespace IxviVex.Tests
         }
 
         [Fact]
+        public void SeveralTriggerFields_EachContactIsTextedOnItsOwnFieldsDate()
+        {
+            string fields = "<Trigger_FieldNames>Follow-up Date;Join Date</Trigger_FieldNames>";
+            Assert.Equal(new[] { Dan }, Sent(Settings(Alert(fields + "<Anniversary>1 year</Anniversary><Template>" + Path.Combine(work, "templates", "anniversary.txt") + "</Template>"))));
+            // Over a span of dates (the last 400 days), the send id holds the date of the field that falls in it.
+            Assert.Equal(new[] { Dan, Carol }, Sent(Settings(Alert(fields + "<Trigger_After>true</Trigger_After><Days_From>400</Days_From><Days_To>0</Days_To><Template>" + Path.Combine(work, "templates", "followup.txt") + "</Template>"))).OrderBy(s => s));
+            Assert.Contains(AlertHistoriesOf("00000000-0000-0000-0001-000000000005"), h => h.Contains("Join Date_" + DateTime.Today.AddYears(-1).ToString("yyyy-MM-dd")));
+        }
+
+        [Fact]
         public void FieldDateTrigger_AnUnknownFirstUserLeavesTheOthersToTheTrigger()
         {
             Assert.Equal(new[] { Carol }, Sent(Settings(FollowUp().Replace("<Users>chris</Users>", "<Users>ghost;chris;chris</Users>"))));
+        }
+
+        [Fact]
+        public void ActivityReminder_WithoutTheSmsAlertHistoryType_IsNotSentAgainAndAgain()
+        {
+            File.WriteAllText(Path.Combine(work, "no-alert-type.xml"), File.ReadAllText(Path.Combine(work, "alerts-db.xml")).Replace("<value column=\"NAME\">SMS Alert</value>", "<value column=\"NAME\">SMS Other</value>"));
+            Assert.Empty(Sent(Settings(Meeting("User and Contacts ~"), "no-alert-type.xml")));
+            Assert.Contains("[E!] Exception thrown in checking to see if its already been sent", Log);
         }
 
         [Fact]
@@ -235,6 +253,18 @@ namespace IxviVex.Tests
             Assert.Equal(before + 1, Directory.GetFiles(mails).Length);
             Assert.Contains("Failed SMS Alert History Records", mail);
             Assert.Contains("SMS #1 to 61412345678", mail);
+        }
+
+        [Fact]
+        public void FailedHistoryLog_ThatCannotBeReported_LeavesTheAlertToRun()
+        {
+            Directory.CreateDirectory(Path.Combine(work, "logfiles"));
+            File.WriteAllText(Path.Combine(work, "logfiles", "alerts_history.log"), "00000000-0000-0000-0001-000000000004\t103\t2024-01-01\tx\tSMS #1 to 61412345678\tHello\r\n");
+            // The report fails with no inner error: the user has no contact record.
+            File.WriteAllText(Path.Combine(work, "no-user-contact.xml"), File.ReadAllText(Path.Combine(work, "alerts-db.xml")).Replace("<value column=\"CONTACTID\" kind=\"guid\">00000000-0000-0000-0001-000000000001</value>", ""));
+            Sent(Settings(FollowUp(), "no-user-contact.xml"), "--no-send");
+            Assert.Contains("Type: System.NullReferenceException", Log);
+            Assert.Contains("[#] Found 1 contact", Log);
         }
     }
 }

@@ -44,9 +44,9 @@ namespace IxviVex.Tests
             Assert.Equal(expected, IsAnniversary(anniversary, fieldDate, runDate));
         }
 
-        private static DateTime NextRun(string now, int everyMinutes, string start, string end, bool weekdaysOnly)
+        private static DateTime NextRun(string now, int everyMinutes, string start, string end, bool weekdaysOnly, SMSAlerts_Settings settings = null)
         {
-            var settings = new SMSAlerts_Settings { Task_Monday = true, Task_Tuesday = true, Task_Wednesday = true, Task_Thursday = true, Task_Friday = true, Task_Saturday = !weekdaysOnly, Task_Sunday = !weekdaysOnly };
+            settings = settings ?? new SMSAlerts_Settings { Task_Monday = true, Task_Tuesday = true, Task_Wednesday = true, Task_Thursday = true, Task_Friday = true, Task_Saturday = !weekdaysOnly, Task_Sunday = !weekdaysOnly };
             return (DateTime)Alerts.GetMethod("DetermineNextRun", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(NewAlerts(settings), new object[] { DateTime.Parse(now), everyMinutes, 0, DateTime.Parse(start), DateTime.Parse(end) });
         }
@@ -58,6 +58,8 @@ namespace IxviVex.Tests
             // Friday evening: the next run day of a weekday task is Monday.
             Assert.Equal(DateTime.Parse("2024-03-04 08:00"), NextRun("2024-03-01 16:30", 60, "2024-03-01 08:00", "2024-03-01 17:00", true));
             Assert.Equal(DateTime.Parse("2024-03-02 08:00"), NextRun("2024-03-01 16:30", 60, "2024-03-01 08:00", "2024-03-01 17:00", false));
+            // No run day at all: the next day.
+            Assert.Equal(DateTime.Parse("2024-03-02 08:00"), NextRun("2024-03-01 16:30", 60, "2024-03-01 08:00", "2024-03-01 17:00", false, new SMSAlerts_Settings()));
         }
 
         /// <summary>A number stored with its country code, as the alert database keeps them, keeps or loses it (numbers

@@ -75,7 +75,7 @@ namespace IxviVex.SMS
             // Newest history first, so that index 0 of any lookup is the latest SMS Alert.
             sortby = new HistorySortCriteria[] { new HistorySortCriteria(new HistoryFieldDescriptor(HistoryField.DateOccurred), System.ComponentModel.ListSortDirection.Descending) };
             // Every duplicate check filters on this type. If it does not exist, those checks fall
-            // into their catch blocks and report "not sent".
+            // into their catch blocks and report "sent", so nothing is sent again and again.
             this.htAlert = ac.Histories.get_HistoryType("SMS Alert");
         }
         //--------------------------------------------------------------------------
@@ -92,7 +92,8 @@ namespace IxviVex.SMS
             {
                 now = NOW.Date;
                 next_time = now.AddDays(1) + VALID_START.TimeOfDay;
-                // If no weekday is enabled in the settings, this loop never ends.
+                // If no weekday is enabled in the settings, the next day stands.
+                int days = 0;
                 while (!(
                     (next_time.DayOfWeek == DayOfWeek.Monday    && settings.Task_Monday)    ||
                     (next_time.DayOfWeek == DayOfWeek.Tuesday   && settings.Task_Tuesday)   ||
@@ -103,6 +104,7 @@ namespace IxviVex.SMS
                     (next_time.DayOfWeek == DayOfWeek.Sunday    && settings.Task_Sunday)))
                 {
                     next_time = next_time.AddDays(1);
+                    if (++days == 7) { next_time = next_time.AddDays(-7); break; }
                 }
             }
 
@@ -143,7 +145,7 @@ namespace IxviVex.SMS
             try
             {
                 // Only the first attendee's history is searched. An activity with no contacts
-                // throws here, which the empty catch turns into "not sent".
+                // throws here; a failed check is logged and counts as sent, so nothing is resent.
                 Contact c = ac.actfwk.Activities.ActivityContactsAsContactList(ACTIVITY, null)[0];
                 hl = (HistoryList)ac.actfwk.Histories.GetHistories(this.sortby, c, new IFilterCriteria[]
                 {
@@ -181,8 +183,10 @@ namespace IxviVex.SMS
                     return true;
                 }
             }
-            catch
+            catch (Exception oops)
             {
+                log.WriteLine("[E!] Exception thrown in checking to see if its already been sent: " + oops.Message);
+                return true;
             }
 
             return false;
@@ -247,6 +251,7 @@ namespace IxviVex.SMS
             catch (Exception oops)
             {
                 Console.Error.WriteLine("Exception thrown in checking to see if its already been sent: " + oops.Message);
+                return true;
             }
 
             return false;
@@ -356,10 +361,8 @@ namespace IxviVex.SMS
                                 catch (Exception oops)
                                 {
                                     log.WriteLine("[E!] Could not resend Contact History Records in " + sms.HistoryFailedLogFilename);
-                                    // Only the inner exception is logged. If oops has no inner
-                                    // exception, this call itself throws, and the per-alert catch
-                                    // reports it.
-                                    log.WriteLine(GetInnerExceptions(oops.InnerException));
+                                    // The inner exception is logged, or oops itself when it has none.
+                                    log.WriteLine(GetInnerExceptions(oops.InnerException ?? oops));
                                     log.WriteLine(response);
                                 }
                             }
@@ -615,14 +618,19 @@ namespace IxviVex.SMS
                     //
                     // SEND TEXT MESSAGE
                     //
+                    // The date is that of the first trigger field within the searched dates.
                     DateTime field_date = startFrom.Value;
-                    try
+                    foreach (string fieldName in triggerFieldNames)
                     {
-                        field_date = ac.Contacts.getField_DateTime(con, current.Trigger_FieldNames);
-                    }
-                    catch
-                    {
-                        ;
+                        try
+                        {
+                            DateTime d = ac.Contacts.getField_DateTime(con, fieldName);
+                            if (d.Date >= startFrom.Value.Date && d.Date <= (afterDecl ? endBy : startFrom).Value.Date) { field_date = d; break; }
+                        }
+                        catch
+                        {
+                            ;
+                        }
                     }
 
                     // The send id ties the history to the field and its date, so the same due date
@@ -1073,22 +1081,25 @@ namespace IxviVex.SMS
                     log.WriteLine(String.Format("[x] Found {0} from company {1}", con.FullName, con.Company));
                     Console.WriteLine(string.Format("[!] Found {0} from company {1}", con.FullName, con.Company));
 
-                    // The field value is read from Trigger_FieldNames as a whole. If it is
-                    // unreadable, the search start date stands in, so the anniversary check still
-                    // runs on that date.
+                    // Each trigger field is read in turn; the first whose date has its
+                    // anniversary today is taken. An empty or unreadable field is skipped.
                     DateTime field_date = startFrom.Value;
+                    bool anniversary = false;
 
                     // Get field value
-                    try
+                    foreach (string fieldName in triggerFieldNames)
                     {
-                        field_date = ac.Contacts.getField_DateTime(con, current.Trigger_FieldNames);
+                        try
+                        {
+                            field_date = ac.Contacts.getField_DateTime(con, fieldName);
+                        }
+                        catch
+                        {
+                            continue;
+                        }
+                        anniversary = field_date != DateTime.MinValue && Is_Anniversary(current, local_start, con, field_date);
+                        if (anniversary) break;
                     }
-                    catch
-                    {
-                        ;
-                    }
-
-                    bool anniversary = Is_Anniversary(current, local_start, con, field_date);
                     if (!anniversary) continue;
 
                     // The anniversary send id includes the run date, so each anniversary
