@@ -59,6 +59,16 @@ namespace IxviVex.Tests
         }
 
         [Fact]
+        public void ARegardingWithoutAMessageIdEndsAsOneWithIt()
+        {
+            Session.Run(s =>
+            {
+                System.Func<uint?, string> regarding = id => s.Sender.Format_HistoryRegarding("dana@ardent.example", "447700900022", id, false, null);
+                Assert.EndsWith(regarding(null).Substring(regarding(null).IndexOf("to ")), regarding(12345u));
+            }, Session.Account());
+        }
+
+        [Fact]
         public void OnlyTheTeamMayTypeFreelyWhenTheTeamExists()
         {
             Session.Run(s => Assert.True(s.Sender.CanIFreeTypeMesssages()), Session.Account()); // no team "15x175"

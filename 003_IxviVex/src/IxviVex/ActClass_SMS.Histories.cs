@@ -126,10 +126,9 @@ namespace IxviVex
         }
 
         /// <summary>
-        /// When there is no message ID and a reply e-mail is given, the text has no closing
-        /// parenthesis. That makes it end differently from the ID form, which matters for the
-        /// EndsWith check in Is_MessageTheSame. A null _ReplyEmail is not equal to string.Empty, so
-        /// it takes the e-mail branch.
+        /// With no message ID the text ends as the ID form does, which the EndsWith check in
+        /// Is_MessageTheSame rests on. A null _ReplyEmail is not equal to string.Empty, so it takes
+        /// the e-mail branch.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string Format_HistoryRegarding(string _ReplyEmail, string _PhoneNumber, uint? _MessageID, bool sendToUser, string alertID)
@@ -148,7 +147,7 @@ namespace IxviVex
             else
             {
                 if (_ReplyEmail != string.Empty)
-                    returnStr = "SMS " + sendToUsr_Str + "to " + _PhoneNumber + " (" + _ReplyEmail;
+                    returnStr = "SMS " + sendToUsr_Str + "to " + _PhoneNumber + " (" + _ReplyEmail + ")";
                 else
                     returnStr = "SMS " + sendToUsr_Str + "to " + _PhoneNumber;
             }

@@ -14,8 +14,7 @@ namespace IxviVex
     {
         /// <summary>
         /// Each queued reply is written to contact history and returned. A reply whose processing
-        /// throws is reported and then dropped, because the live queue has already been cleared and
-        /// the item is neither returned nor queued again.
+        /// throws is logged, reported and queued again for the next call.
         /// </summary>
         public List<PrinoLio_Reply> processReplyQueue(out string Log)
         {
@@ -61,6 +60,8 @@ namespace IxviVex
               }
               catch (System.Exception ex)
               {
+                PendingReplies.replyQ.Add(I);
+                Logging.WriteLine(StringTable.StringTable.GetString(42714) + ex.Message + StringTable.StringTable.GetString(42782) + ex.StackTrace);
                 if (Environment.UserInteractive)
                   MessageBox.Show(StringTable.StringTable.GetString(42714) + ex.Message + StringTable.StringTable.GetString(42782) + ex.StackTrace, StringTable.StringTable.GetString(42790), MessageBoxButtons.OK, MessageBoxIcon.Error);
               }
