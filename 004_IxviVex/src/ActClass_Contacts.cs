@@ -796,6 +796,7 @@ namespace IxviVex
             catch(Exception ex)
             {
                 string s= ex.Message;
+                throw;
             }
         }
 

@@ -658,8 +658,7 @@ namespace IxviVex
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void setField(Contact _Contact, string _FieldName, object _FieldValue)
 		{
-			// Every failure, including a missing field, is silently ignored. Callers can't tell
-			// that the write didn't happen.
+			// A failure, such as a missing field, reaches the caller.
 			try
 			{
 				ContactFieldDescriptor contactFieldDescriptor = getFieldDescriptor(_FieldName);
@@ -684,6 +683,7 @@ namespace IxviVex
 			}
 			catch
 			{
+				throw;
 			}
 		}
 

@@ -785,6 +785,7 @@ namespace IxviVex
 		 catch (Exception ex)
             {
             var msg = ex.Message;
+            throw;
             }
          }
 
