@@ -1210,10 +1210,8 @@ namespace IxviVex
       bool generateHistory = false,
       Decimal defaultValue = 0.0M)
     {
-      // allowBlank, isPrimaryField and generateHistory are not passed on; the field is always
-      // created blank-allowed, non-primary and untracked, with 16 digits before and 2 after the
-      // point.
-      this.addField_Decimal(fieldName, fieldName, Act.Framework.Database.FieldDataType.Currency, true, false, false, defaultValue, 16, 2, (Act.Framework.Database.PickListAttribute) null);
+      // The field is created with 16 digits before and 2 after the point.
+      this.addField_Decimal(fieldName, fieldName, Act.Framework.Database.FieldDataType.Currency, allowBlank, isPrimaryField, generateHistory, defaultValue, 16, 2, (Act.Framework.Database.PickListAttribute) null);
     }
 
     public void addField_Date(

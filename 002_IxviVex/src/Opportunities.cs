@@ -375,8 +375,9 @@ namespace IxviVex
                         return result;
                     }
                 }
-                // Any other non-null, non-DBNull value is converted to int, rounding as above.
-                result = ((fieldValue != null) && (fieldValue != System.DBNull.Value)) ? (int?)System.Convert.ToInt32(fieldValue) : null;
+                // Any other number is converted to int, rounding as above; text, dates and
+                // DBNull give null.
+                result = ((fieldValue != null) && (fieldValue != System.DBNull.Value) && !(fieldValue is string) && !(fieldValue is DateTime)) ? (int?)System.Convert.ToInt32(fieldValue) : null;
                 return result;
             }
             else

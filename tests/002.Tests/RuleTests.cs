@@ -85,6 +85,20 @@ namespace IxviVex.Tests
         }
 
         [Fact]
+        public void FieldsAreAddedAsAskedAndProductTextIsNoNumber()
+        {
+            WithSubscription(null, s =>
+            {
+                new MutableEntities(s.Ui, Act.Framework.RecordType.Contact).addField_Currency("Deposit", false, true, true);
+                var deposit = s.App.ActFramework.Fields.GetFields(Act.Framework.RecordType.Contact).Cast<Act.Framework.Database.FieldDescriptor>().Single(f => f.DisplayName == "Deposit");
+                Assert.Equal(new[] { false, true, true }, new[] { deposit.AllowEmpty, deposit.IsPrimary, deposit.IsTracked });
+
+                var product = s.App.ActFramework.Opportunities.GetOpportunities(null).SelectMany(o => o.GetProducts(null).Cast<Act.Framework.Opportunities.OpportunityProduct>()).First();
+                Assert.Equal(7, new Opportunities(s.Ui).getProductField_Int(product, "Name", 7));
+            });
+        }
+
+        [Fact]
         public void AnUnverifiedSubscriptionFileLeavesTheTrialInForce()
         {
             WithSubscription(null, s =>
