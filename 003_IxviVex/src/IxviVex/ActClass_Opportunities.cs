@@ -25,7 +25,7 @@ namespace IxviVex
 	{
 		#region --> DEFINITIONS
 
-		public delegate DialogResult NewOpportunityFunction( 
+		public delegate DialogResult NewOpportunityDialogFunction( 
 			Opportunity _Opp, OpportunityStageMetrics _OpportunityStageMetrics, CustomEntity _Contact, CustomEntity _Account, ActGridView _Grid, System.DateTime? d1=null, decimal? d2=null, decimal? d3=null);
 
 		#endregion
