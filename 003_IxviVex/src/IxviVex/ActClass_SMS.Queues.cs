@@ -61,9 +61,10 @@ namespace IxviVex
               catch (System.Exception ex)
               {
                 PendingReplies.replyQ.Add(I);
-                Logging.WriteLine(StringTable.StringTable.GetString(42714) + ex.Message + StringTable.StringTable.GetString(42782) + ex.StackTrace);
+                string error = StringTable.StringTable.GetString(42714) + ex.Message + StringTable.StringTable.GetString(42782) + ex.StackTrace;
+                Logging.WriteLine(error);
                 if (Environment.UserInteractive)
-                  MessageBox.Show(StringTable.StringTable.GetString(42714) + ex.Message + StringTable.StringTable.GetString(42782) + ex.StackTrace, StringTable.StringTable.GetString(42790), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                  MessageBox.Show(error, StringTable.StringTable.GetString(42790), MessageBoxButtons.OK, MessageBoxIcon.Error);
               }
             }
           }
