@@ -126,9 +126,9 @@ namespace IxviVex
         }
 
         /// <summary>
-        /// With no message ID the text ends as the ID form does, which the EndsWith check in
-        /// Is_MessageTheSame rests on. A null _ReplyEmail is not equal to string.Empty, so it takes
-        /// the e-mail branch.
+        /// With no message ID the text closes its bracket as the ID form does; it still starts
+        /// "SMS to", not "SMS #n to", so the EndsWith check in Is_MessageTheSame finds no stored
+        /// line. A null _ReplyEmail is not equal to string.Empty, so it takes the e-mail branch.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string Format_HistoryRegarding(string _ReplyEmail, string _PhoneNumber, uint? _MessageID, bool sendToUser, string alertID)
